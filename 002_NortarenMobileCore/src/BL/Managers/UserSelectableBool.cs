@@ -1,0 +1,10 @@
+namespace Nortaren.Mobile.Core.BL.Managers
+{
+    public enum UserSelectableBool
+    {
+        SelectedFalse,
+        SelectedTrue,
+        PredefinedFalse,
+        PredefinedTrue
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Nortaren.Mobile.Core.DL.SQLite
+{
+    public class AutoIncrementAttribute : Attribute
+    {
+        public AutoIncrementAttribute()
+        {
+        }
+    }
+}

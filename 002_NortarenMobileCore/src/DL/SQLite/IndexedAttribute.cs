@@ -1,0 +1,11 @@
+using System;
+
+namespace Nortaren.Mobile.Core.DL.SQLite
+{
+    public class IndexedAttribute : Attribute
+    {
+        public IndexedAttribute()
+        {
+        }
+    }
+}

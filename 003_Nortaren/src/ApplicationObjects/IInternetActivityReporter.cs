@@ -1,0 +1,9 @@
+namespace Nortaren.ApplicationObjects
+{
+    public interface IInternetActivityReporter
+    {
+        void AddInternetActivity();
+        void RemoveInternetActivity();
+        void ResetInternetActivity();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Nortaren.ApplicationObjects
+{
+    public interface IZXingScannerTask
+    {
+        Task<string> Scan();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Nortaren.Helpers
+{
+	public class CacherListHelper : ICacherListHelper
+	{
+		public bool IsScrolling { get; set; }
+	}
+}

@@ -1,0 +1,9 @@
+using Nortaren.ViewModels;
+
+namespace Nortaren
+{
+    public interface IAdvertisingView
+    {
+        void ShowFullScreenBanner(BannerViewModel viewModel);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Nortaren.Localization
+{
+    public interface ILocalizationStrings
+    {
+        void SetStringsLanguage(string language);
+    }
+}

@@ -1,0 +1,10 @@
+namespace Nortaren
+{
+    public enum MessageProcessedResultStatus
+    {
+        None,
+        Success,
+        Failed,
+        ExceptionThrown
+    }
+}

@@ -1,0 +1,8 @@
+namespace Nortaren
+{
+    public enum MessageProcessingAction
+    {
+        MarkAsRead,
+        Send
+    }
+}

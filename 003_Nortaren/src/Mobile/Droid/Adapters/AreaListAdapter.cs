@@ -1,0 +1,24 @@
+using System.Collections;
+using Android.Content;
+using Android.Views;
+using Cirrious.MvvmCross.Binding.Droid.Views;
+
+namespace Nortaren.Mobile.Droid.Adapters
+{
+	public class AreaListAdapter : MvxAdapter
+	{
+		public AreaListAdapter(Context context) : base(context)
+		{
+		}
+
+		protected override void SetItemsSource(IEnumerable value)
+		{
+			base.SetItemsSource(value);
+		}
+
+		protected override View GetBindableView(View convertView, object source, int templateId)
+		{
+			return base.GetBindableView(convertView, source, Resource.Layout.AreaListItem);
+		}
+	}
+}

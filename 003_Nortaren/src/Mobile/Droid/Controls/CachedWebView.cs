@@ -1,0 +1,117 @@
+using System;
+using System.IO;
+using Android.App;
+using Android.Content;
+using Android.Graphics;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+using Android.Widget;
+using Nortaren.Mobile.Droid.Localization;
+
+namespace Nortaren.Mobile.Droid.Controls
+{
+    public class CachedWebView : Android.Webkit.WebView
+    {
+        #region Обявление переменных и событий
+
+        private string cachedGlobalUrl;
+
+        #endregion
+
+        #region Конструкторы
+
+        public CachedWebView(Context context) : base(context)
+        { }
+
+        public CachedWebView(Context context, IAttributeSet attrs) : base(context, attrs)
+        { }
+
+        public CachedWebView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
+        { }
+
+        #endregion
+
+        #region Свойства
+
+        public static Activity CurrentActivity { get; set;}
+        #region CachedGlobalUrl
+
+        public string CachedGlobalUrl
+        {
+            get { return cachedGlobalUrl; }
+            set
+            {
+                if (this.cachedGlobalUrl != value)
+                {
+                    this.SetLayerType(LayerType.Software, null);
+                    this.LoadUrl("file:///android_asset/Content/LoadingHtmlPage.html");
+                    this.cachedGlobalUrl = value;
+                    this.LoadUrlInternal(value);
+                }
+            }
+        }
+
+        #endregion
+
+        #region NavigateRequestCommand
+
+        public Func<string, bool> NavigateRequestCommand { get; set; }
+
+        #endregion
+
+        #endregion
+
+        #region Приватные методы
+
+        #region LoadUrlInternal
+
+        private async void LoadUrlInternal(string value)
+        {
+            var url = value;
+
+            var webView = new MyWebViewClient
+                {
+                    UseLocalWebBrowser = true,
+                    ClientUrlChangeCommand = url1 => false
+                };
+
+            this.SetWebViewClient(webView);
+
+            Settings.JavaScriptEnabled = true;
+            Settings.DefaultTextEncodingName = "ansi-1251";
+            
+            try
+            {
+                if (url == value)
+                {
+                    var linkUri = new Uri(url);
+
+                this.LoadUrl(linkUri.AbsoluteUri);
+
+                    return;
+                }
+
+                var text = string.Empty;
+                if (File.Exists(url))
+                    using (var streamReader = new StreamReader(url))
+                        text = streamReader.ReadToEnd();
+
+                this.LoadDataWithBaseURL(null, text, "text/html", "utf-8", null);
+            }
+            catch
+            {
+                var html1 = string.Empty;
+                using (var stream = Context.Assets.Open("Content/ErrorHtmlPage.html"))
+                        using (var sr = new StreamReader(stream))
+                            html1 = sr.ReadToEnd();
+
+                this.LoadData(String.Format(html1, ViewLocalizationStrings.Instance.MyWebViewErrorLoading), "text/html", "utf-8");
+            }
+        }
+
+        #endregion
+
+        #endregion
+    }
+}

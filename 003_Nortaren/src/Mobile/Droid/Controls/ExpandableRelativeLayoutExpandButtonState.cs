@@ -1,0 +1,9 @@
+namespace Nortaren.Mobile.Droid.Controls
+{
+    public enum ExpandableRelativeLayoutExpandButtonState
+    {
+        expanded,
+        collaspsed,
+        hiden
+    }
+}

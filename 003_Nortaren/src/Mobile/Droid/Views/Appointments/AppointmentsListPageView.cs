@@ -1,0 +1,31 @@
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using Cirrious.MvvmCross.Binding.BindingContext;
+using Cirrious.MvvmCross.Binding.Droid.BindingContext;
+using Nortaren.ViewModels.Appointments;
+
+namespace Nortaren.Mobile.Droid.Views.Appointments
+{
+    public class AppointmentsListPageView : BaseView<AppointmentsListPageViewModel>
+    {
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+        {
+            base.OnCreateView(inflater, container, savedInstanceState);
+
+            SetHeaderContent(-1);
+
+            return this.BindingInflate(Resource.Layout.AppointmentsListPageView, null);
+        }
+
+        public override void OnStart()
+        {
+            base.OnStart();
+            ViewModel.UpdateData();
+            ViewModel.UpdateFromService();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Nortaren
+{
+	[AttributeUsage(AttributeTargets.Class, Inherited = false)]
+	internal sealed class NortarenMenuIgnoreAttribute : Attribute
+	{
+	}
+}

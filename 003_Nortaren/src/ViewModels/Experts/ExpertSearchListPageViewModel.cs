@@ -1,0 +1,11 @@
+namespace Nortaren.ViewModels.Experts
+{
+    [NortarenMenuIgnore]
+    public class ExpertSearchListPageViewModel
+        : ExpertListPageViewModel
+    {
+        public ExpertSearchListPageViewModel()
+        {
+        }
+    }
+}

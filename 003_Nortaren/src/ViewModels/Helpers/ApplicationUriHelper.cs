@@ -1,0 +1,174 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using Cirrious.CrossCore;
+using Cirrious.MvvmCross.ViewModels;
+using Cirrious.MvvmCross.Views;
+using Nortaren.ViewModels.Catalog;
+using Nortaren.ViewModels.Chat.Business.Logic;
+using Nortaren.ViewModels.Chat.UiController.ViewModels.Conversation;
+using Nortaren.ViewModels.Extensions;
+using Nortaren.ViewModels.Program.EventProfile;
+using Nortaren.ViewModels.Areas;
+using Nortaren.ViewModels.Program.LinkedEvents.Manager;
+
+namespace Nortaren.ViewModels.Helpers
+{
+    public static class ApplicationUriHelper
+    {
+        private const RegexOptions regexopt = RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.IgnorePatternWhitespace | RegexOptions.CultureInvariant;
+        private static readonly Regex regex1 = new Regex(@"http://apps.eventhub.example/(?<InternalConferenceName>[-_\w]+)/(?<InternalCollectionName>[-_\w]+)/(?<Id>\w+)", regexopt);
+        private static readonly Regex regex2 = new Regex(@"http://apps.eventhub.example/ViewModel/(?<ViewModel>(\w|\.)+)[\?&](?<name>[^&=]+)=(?<value>[^&=]+)", regexopt);
+        private static readonly Regex regex_par = new Regex(@"[\?&](?<name>[^&=]+)=(?<value>[^&=]+)", regexopt);
+        private static readonly Regex regex_base = new Regex(@"http://apps.eventhub.example/ViewModel/(?<ViewModel>(\w|\.)+)", regexopt);
+
+        public static bool OpenApplicationUrl(string url, IMvxViewPresenter presenter = null, bool isFromNotification = false)
+        {
+            if (LoadingPageViewModel.Instance != null)
+            {
+                return false;
+            }
+
+            presenter = presenter ?? Mvx.Resolve<IMvxViewPresenter>();
+            if (presenter == null)
+            {
+                return false;
+            }
+
+            if (regex1.IsMatch(url))
+            {
+                var match = regex1.Match(url);
+                var groups = match.Groups;
+                string internalConferenceName = groups["InternalConferenceName"].Value;
+                string internalCollectionName = groups["InternalCollectionName"].Value;
+                string id = groups["Id"].Value;
+
+                switch (internalCollectionName)
+                {
+                    case "Participants":
+                    {
+                        presenter.Show(new MvxViewModelRequest(typeof (ExpertProfilePageViewModel),
+                            new MvxBundle(new Dictionary<string, string>
+                            {
+                                {"id", id.ToString()},
+                                {"collectionName", "Participants"},
+                                {"eventsCollectionName", "Events"}
+                            }), new MvxBundle(), new MvxRequestedBy()));
+                        return true;
+                    }
+
+                    case "Events":
+                    {
+                        presenter.Show(
+                            new MvxViewModelRequest(typeof (EventProfilePageViewModel),
+                                new MvxBundle(new Dictionary<string, string>
+                                {
+                                    {"id", id.ToString()},
+                                    {"collectionName", "Events"},
+                                    {"areaCollectionName", "Areas"},
+                                    {"expertsCollectionName", "Experts"},
+                                    {"eventTagsCollectionName", "EventTags"}
+                                }), new MvxBundle(), new MvxRequestedBy()));
+                        return true;
+                    }
+
+                    case "Areas":
+                    {
+                        presenter.Show(new MvxViewModelRequest(typeof (AreaProfilePageViewModel),
+                            new MvxBundle(new Dictionary<string, string>
+                            {
+                                {"id", id.ToString()},
+                                {"collectionName", "Areas"},
+                                {"eventsCollectionName", "Events"}
+                            }), new MvxBundle(), new MvxRequestedBy()));
+                        return true;
+                    }
+
+                    case "Catalog":
+                    {
+                        presenter.Show(new MvxViewModelRequest(typeof (CatalogItemProfilePageViewModel),
+                            new MvxBundle(new Dictionary<string, string>
+                            {
+                                {"id", id.ToString()},
+                                {"collectionName", "Catalog"},
+                                {"expertsCollectionNames", "Participants"}
+                            }), new MvxBundle(), new MvxRequestedBy()));
+                        return true;
+                    }
+                }
+            }
+
+            {
+                MvxViewModelRequest aaa = ParseUrlViewModelRequest(url);
+                if (aaa != null)
+                {
+                    try
+                    {
+                        presenter.Show(new MvxViewModelRequest(aaa.ViewModelType,
+                            new MvxBundle(aaa.ParameterValues), isFromNotification ? BaseViewModel.ClearBackstackPresentationBundle : new MvxBundle(), new MvxRequestedBy()));
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.WriteLine("Application open uri exception {0}", ex);
+                        return false;
+                    }
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
+        private static MvxViewModelRequest ParseUrlViewModelRequest(string url)
+        {
+            if (url != null && regex2.IsMatch(url))
+            {
+                var splittedUrl = url.Split('?');
+                var matchBase = regex_base.Match(splittedUrl.First());
+                var vm = matchBase.Groups["ViewModel"].Value;
+                var pars = new Dictionary<string, string>();
+                if (splittedUrl.Length > 1)
+                {
+                    var matches = regex_par.Matches("?" + splittedUrl.Last());
+                    foreach (Match match in matches)
+                    {
+                        pars.Add(match.Groups[1].Value, match.Groups[2].Value);
+                    }
+                }
+
+                return new MvxViewModelRequest(Type.GetType(vm), new MvxBundle(pars), new MvxBundle(), new MvxRequestedBy());
+            }
+
+            return null;
+        }
+
+        public static string CreateEventUrl(EventInfoViewModel eventInfo)
+        {
+            var url = new StringBuilder(@"http://apps.eventhub.example/ViewModel/Nortaren.ViewModels.Program.EventProfile.EventProfilePageViewModel?id=");
+            url.Append(eventInfo.Item.ID);
+            url.Append(@"&collectionName=");
+            url.Append(eventInfo.CollectionName);
+
+            return url.ToString();
+        }
+
+        public static bool IsCurrentlyOpenedChatUrl(string url)
+        {
+            var parsedRequest = ParseUrlViewModelRequest(url);
+
+            if (parsedRequest != null && parsedRequest.ViewModelType == typeof(ConversationViewModel) && parsedRequest.ParameterValues.ContainsKey("contactId") && parsedRequest.ParameterValues.ContainsKey("contactCollection"))
+            {
+                var urlContactId = long.Parse(parsedRequest.ParameterValues["contactId"]);
+                var contactId = MessagesLogic.CurrentlyOpenedConversationContactId;
+                if (urlContactId == contactId && contactId != null && parsedRequest.ParameterValues["contactCollection"] == MessagesLogic.CurrentlyOpenedConversationContactCollection)
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Nortaren.ApplicationObjects
+{
+    using System;
+
+    public interface IInternetActivityService
+    {
+        event EventHandler ActivityShown;
+        event EventHandler ActivityHidden;
+    }
+}

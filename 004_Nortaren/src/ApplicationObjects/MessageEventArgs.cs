@@ -1,0 +1,21 @@
+using System;
+
+namespace Nortaren.ApplicationObjects
+{
+	public class MessageEventArgs : EventArgs
+	{
+		public MessageEventArgs(String message)
+		{
+			Message = message;
+		}
+
+		public MessageEventArgs(String message, Action<Boolean> callback)
+		{
+			Message = message;
+			Callback = callback;
+		}
+
+		public String Message { get; private set; }
+		public Action<Boolean> Callback { get; private set; }
+	}
+}

@@ -1,0 +1,9 @@
+using System.Runtime.CompilerServices;
+
+namespace Nortaren.Localization
+{
+    public interface ILocalizationStrings
+    {
+        void SetStringsLanguage(string language);
+    }
+}

@@ -1,0 +1,14 @@
+namespace Nortaren.ViewModels.Files
+{
+    public enum FileLinkType
+    {
+        WebSite,
+        Email,
+        Phone,
+        FileDocx,
+        FileXlsx,
+        FilePptx,
+        FilePdf,
+        FileOther
+    }
+}

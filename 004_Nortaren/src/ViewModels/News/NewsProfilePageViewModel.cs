@@ -1,0 +1,166 @@
+namespace Nortaren.ViewModels.News
+{
+    using System;
+    using System.Globalization;
+    using System.Linq;
+    using Nortaren.Mobile.Core.BL.Managers;
+    using Nortaren.Mobile.Core.SAL;
+    using System.Security;
+    using System.Threading;
+    using Nortaren.ViewModels;
+    using System.Collections.Generic;
+
+    public class NewsProfilePageViewModel : DisplayHtmlPageViewModel
+    {
+        private readonly Int64 newsId;
+        private Dictionary<string, string> CollectionNames;
+
+        public NewsProfilePageViewModel(Int64 id, string collectionName)
+        {
+            this.newsId = id;
+            CollectionNames = new Dictionary<string, string>();
+            CollectionNames.Add("collectionName", collectionName);
+            Thread.CurrentThread.CurrentCulture = new CultureInfo(SettingManager.SelectedLanguage);
+        }
+        
+        public NewsListItemViewModel NewsInfo { get; set; }
+
+        public Uri NewsUrl
+        {
+            get
+            {
+                if (NewsInfo.Item.Fields["Url"] != null && 
+                    NewsInfo.Item.Fields["Url"].Value != null)
+                {
+                    return new Uri((string)NewsInfo.Item.Fields["Url"].Value);
+                }
+
+                return null;
+            }
+        }
+
+        public bool UrlLinkVisibility
+        {
+            get 
+            {
+                return NewsInfo.Item.Fields["Url"] != null && NewsInfo.Item.Fields["Url"].Value != null && !string.IsNullOrWhiteSpace((string)NewsInfo.Item.Fields["Url"].Value); 
+            }
+        }
+
+        public bool IsVisibilityPhoto
+        {
+            get { return this.NewsInfo.IsVisibilityPhoto; }
+        }
+
+        public string NewsHtmlText { get; set; }
+
+        public override void UpdateData()
+        {
+            var fullData = Nortaren.Mobile.Core.DAL.DataManager.GetItem(this.newsId, CollectionNames["collectionName"]);
+
+            if (fullData == null)
+            {
+                RequestClose(this);
+                return;
+            }
+
+            this.NewsInfo = new NewsListItemViewModel(this.newsId, CollectionNames);
+            this.FillNewsHtmlText(null);
+            RaisePropertyChanged(() => this.NewsInfo);
+        }
+
+        public void FillNewsHtmlText(string localUrl)
+        {
+            string fileName = string.Empty;
+
+            string Color = ((object)Nortaren.Mobile.Core.DAL.DataManager.GetItemsWhere("Parameter", "AccentColor", "Metadata").First().Fields["Value"].Value).ToString();
+
+            if (Color[0] != '#')
+            {
+                Color = string.Format("#{0}", Color);
+            }
+
+            if (Color.Length == 9)
+            {
+                Color = string.Format("{0}{1}", '#', Color.Substring(3, 6));
+            }
+            fileName = "<html><head><title></title><meta http-equiv=\"content-type\" content=\"text/html;charset=windows-1251\"><style>@font-face{font-family: \"Roboto\";src: url('Roboto_regular.ttf');}a{color:";
+            fileName += Color;
+            fileName += "!important;text-decoration:none!important;}p{font-family: Helvetica Neue, 'Roboto';}img{padding:2pt;border:1pt solid #E2E2E2;background-color:#FFFFFF;}</style></head><body><p align=\"right\" style=\"color:";
+            fileName += Color;
+            fileName += "!important;text-decoration:none!important;}@font-face{font-family: \"Roboto\";src: url('Roboto_regular.ttf');}p{font-family: Helvetica Neue, 'Roboto';}img{padding:2pt;border:1pt solid #E2E2E2;background-color:#FFFFFF;}</style></head><body>";
+            fileName += "<p align=\"right\" style=\"color:";
+            fileName += Color;
+            fileName += "; margin-bottom: -10pt; font-size:12\">";
+
+            //PublicationDate
+            DateTime Date = (DateTime)NewsInfo.Item.Fields["PublicationDate"].Value;
+            CultureInfo selectedCulture = new CultureInfo(SettingManager.SelectedLanguage);
+
+            string DateFormat = string.Empty;
+
+            if (SettingManager.SelectedLanguage == "ru-Ru")
+            {
+                DateFormat = "{0:dd MMMM, HH:mm}";
+            }
+            else
+            {
+                DateFormat = "{0:m}, {0:t}";
+            }
+
+            fileName += string.Format(selectedCulture, DateFormat, Date)
+                .Replace("Январь", "января")
+                .Replace("Февраль", "февраля")
+                .Replace("Март", "марта")
+                .Replace("Апрель", "апреля")
+                .Replace("Май", "мая")
+                .Replace("Июнь", "июня")
+                .Replace("Июль", "июля")
+                .Replace("Август", "августа")
+                .Replace("Сентябрь", "сентября")
+                .Replace("Октябрь", "октября")
+                .Replace("Ноябрь", "ноября")
+                .Replace("Декабрь", "декабря");
+            fileName += "</p>";
+            fileName += "<p style=\"color:#2C2C2C; margin-bottom: 5pt; font-size:16\"><b>";
+            fileName += SecurityElement.Escape((string)NewsInfo.Item.Fields["Title"].Value);
+            fileName += "</b></p>";
+            fileName += "<p style=\"color:#2C2C2C; margin-bottom: 5pt; font-size:13\">";
+            fileName += SecurityElement.Escape((string)NewsInfo.Item.Fields["Author"].Value);
+            fileName += "</p>";
+
+            //Photo
+            if (localUrl == null)
+            {
+                if (!string.IsNullOrWhiteSpace((string)NewsInfo.Item.Fields["Photo"].Value))
+                {
+                    fileName += "<img width=100% src=\"";
+                    fileName += "file:/" + GlobalUrlCacher.Cacher.GetUrl((string)NewsInfo.Item.Fields["Photo"].Value);
+                    fileName += "\"/>";
+                }
+            }
+            else
+            {
+                fileName += "<img width=100% src=\"";
+                fileName += localUrl;
+                fileName += "\"/>";
+            }
+
+            //Text
+            fileName += "<p style=\"color:#666666; font-size:13\">";
+            fileName += (string)NewsInfo.Item.Fields["Text"].Value;
+            fileName += "</p>";
+
+            //Url
+            if (!string.IsNullOrWhiteSpace((string)NewsInfo.Item.Fields["Url"].Value))
+            {
+                fileName += "<p><a style=\"font-size:13\" href=\"";
+                fileName += SecurityElement.Escape((string)NewsInfo.Item.Fields["Url"].Value);
+                fileName += "\">" + LocalizationStrings.NewsProfilePageViewModelGoLink + "</a></p>";
+            }
+            
+            fileName += "</body></html>";
+            this.NewsHtmlText = fileName;
+        }
+    }
+}
