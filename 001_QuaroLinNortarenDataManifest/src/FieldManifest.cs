@@ -85,6 +85,11 @@ namespace QuaroLin.Nortaren.DataManifest
             }
         }
 
+        [DataMember(IsRequired = false)]
+        [XmlAttribute(AttributeName = "dataType")]
+        [DefaultValue(DataType.Default)]
+        public DataType DataType { get; set; }
+
         [XmlIgnore]
         public bool IsLinkToMany
         {

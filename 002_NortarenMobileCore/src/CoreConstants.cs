@@ -5,7 +5,7 @@ namespace Nortaren.Mobile.Core
 {
     public class CoreConstants
     {
-        public const string ServiceBaseUrl = "http://web.apps.example";
+        public static readonly string ServiceBaseUrl = System.Environment.GetEnvironmentVariable("NORTAREN_SERVICE_URL") ?? "http://web.apps.example";
 
         public static string ServiceUrl
         {

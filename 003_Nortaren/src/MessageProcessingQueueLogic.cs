@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Nortaren.Localization;
-using Nortaren.ViewModels.Chat.Business.Logic.Common;
 using Nortaren.ViewModels.Chat.Clients;
 using Nortaren.ViewModels.Chat.DataContracts;
 using Cirrious.CrossCore;
@@ -175,7 +174,7 @@ namespace Nortaren
             var e = new MessageProcessedResultEventArgs(
                 item.Action,
                 item.Message,
-                result ? MessageProcessedResultStatus.Successful : MessageProcessedResultStatus.Failed,
+                result ? MessageProcessedResultStatus.Success : MessageProcessedResultStatus.Failed,
                 null);
 
             InvokeMessageProcessed(e);

@@ -1,6 +1,5 @@
 using Nortaren.Mobile.Core.BL.Contracts;
 using Nortaren.Mobile.Core.BL.Managers;
-using Nortaren.Mobile.Core.Common;
 using Nortaren.Mobile.Core.DL;
 using QuaroLin.Nortaren.DataManifest;
 using System;
@@ -203,6 +202,28 @@ namespace Nortaren.Mobile.Core.DAL
         #endregion
 
         #region Query Methods
+
+        /// <summary>
+        /// Names of the collections that are not conference tables: the application's own system tables.
+        /// </summary>
+        public static ICollection<string> VirtualCollectionsNames
+        {
+            get { return EntitiesManager.SystemEntities.Select(o => o.InternalName).ToList(); }
+        }
+
+        /// <summary>
+        /// Loads the collection's table and the tables its fields link to into the cache.
+        /// </summary>
+        public static void LoadAllTables(string internalCollectionName)
+        {
+            if (EntitiesManager.CurrentConference == null || !EntitiesManager.CurrentConference.Entities.Contains(internalCollectionName)) return;
+            var manifest = EntitiesManager.CurrentConference.Entities[internalCollectionName];
+            var linked = manifest.Fields.Select(o => o.LinkedCollection).Where(o => !string.IsNullOrEmpty(o));
+            foreach (var name in linked.Concat(new[] { internalCollectionName }).Distinct())
+            {
+                GetItems(name).Count();
+            }
+        }
 
         public static IEnumerable<BusinessEntityBase> GetItems(string internalCollectionName)
         {

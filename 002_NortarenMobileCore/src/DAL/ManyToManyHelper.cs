@@ -6,7 +6,6 @@ using Cirrious.CrossCore.Platform;
 using QuaroLin.Nortaren.DataManifest;
 using Nortaren.Mobile.Core.BL.Contracts;
 using Nortaren.Mobile.Core.BL.Managers;
-using Nortaren.Mobile.Core.BL.Shared;
 using Nortaren.Mobile.Core.DL;
 
 namespace Nortaren.Mobile.Core.DAL

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Nortaren.Mobile.Core.DL.SQLite;
 using System.IO;
 using QuaroLin.Nortaren.DataManifest;
-using QuaroLin.Nortaren.DataManifest.Helpers;
 using Nortaren.Mobile.Core.BL.Contracts;
 
 

@@ -16,6 +16,7 @@ using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using QuaroLin.CMS.Nortaren.MobileService.V2.Classes;
+using AppContext = QuaroLin.CMS.Nortaren.MobileService.V2.Classes.AppContext;
 using Nortaren.Mobile.Core.BL.Managers;
 
 namespace Nortaren.Mobile.Core.SAL

@@ -74,7 +74,7 @@ namespace Nortaren.ApplicationObjects
             try
             { 
 
-                if (await AuthenticationManager.IsAuthenticated()){
+                if (AuthenticationManager.IsUserAuthenticated){
                     String key = String.Empty;
                     switch (area)
                     {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Cirrious.MvvmCross.ViewModels;
 using Nortaren.Mobile.Core.BL.Contracts;
-using Nortaren.Mobile.Core.BL.Cortex;
 using Nortaren.Mobile.Core.DAL;
 using Nortaren.Mobile.Core.SAL;
 using Cirrious.CrossCore;

@@ -3,7 +3,7 @@ using Cirrious.MvvmCross.ViewModels;
 
 namespace Nortaren.ApplicationObjects
 {
-    public class ErrorApplicationObject : MvxNavigatingObject, IMessageReporter
+    public class ErrorApplicationObject : MvxNavigatingObject, IMessageReporter, IMessageSource
     {
         public event EventHandler<MessageEventArgs> ErrorReported;
         public event EventHandler<MessageEventArgs> MessageShown;

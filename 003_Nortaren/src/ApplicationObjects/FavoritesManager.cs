@@ -8,7 +8,7 @@ using Nortaren.ViewModels.BasedViewModels;
 
 namespace Nortaren.ApplicationObjects
 {
-	public class FavoritesManager : MvxNavigatingObject, IFavoritesManagerClient
+	public class FavoritesManager : MvxNavigatingObject, IFavoritesManagerClient, IFavoritesManager
 	{
 	    public static bool GetFaveState<T> (T item, string internalCollectionName) where T : BusinessEntityBase
 	    {

@@ -15,8 +15,6 @@ using System.Threading;
 using Nortaren.Mobile.Core.BL;
 using Nortaren.Mobile.Core.BL.Managers;
 using Cirrious.MvvmCross.ViewModels;
-using Nortaren.Common;
-using Nortaren.Common.BL;
 
 namespace Nortaren.Localization
 {
@@ -125,6 +123,7 @@ namespace Nortaren.Localization
         public string AppointmentGetAvailableRooms{ get; set;}
         public string AppointmentGetAvailableRoomsFailure{ get; set;}
         public string AppointmentsEmpty { get; set;}
+        public string ListYourAppointments { get; set;}
         public string AppointmentProfileDateLabel{ get; set;}
         public string AppointmentProfileTimeLabel{ get; set;}
         public string AppointmentProfileAddToCalendarLable{ get; set;}
@@ -689,6 +688,7 @@ namespace Nortaren.Localization
                 AppointmentGetAvailableRooms = "Получение доступных комнат";
                 AppointmentGetAvailableRoomsFailure = "Во время получения доступных переговорок произошла ошибка";
                 AppointmentsEmpty = "Встреч не назначено";
+                ListYourAppointments = "Ваши встречи";
                 AppointmentProfileDateLabel = "Дата встречи";
                 AppointmentProfileTimeLabel = "Время встречи";
                 AppointmentProfileAddToCalendarLable = "Добавить встречу в календарь";
@@ -1015,6 +1015,7 @@ namespace Nortaren.Localization
                     AppointmentGetAvailableRooms = "Loading available rooms";
                     AppointmentGetAvailableRoomsFailure = "Error occurred during available rooms loading";
                     AppointmentsEmpty = "There are no appointments";
+                    ListYourAppointments = "Your appointments";
                     AppointmentProfileDateLabel = "Appointment date";
                     AppointmentProfileTimeLabel = "Appointment time";
                     AppointmentProfileAddToCalendarLable = "Add appointment to calendar";

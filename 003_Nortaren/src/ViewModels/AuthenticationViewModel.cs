@@ -137,7 +137,7 @@ namespace Nortaren.ViewModels
             }
             else
             {
-                AuthenticationManager.Instance.Login(this.Password, userName: this.UserName);    
+                AuthenticationManager.Instance.Login(this.Password, username: this.UserName);    
             }
             
             this.RaisePropertyChanged(() => this.CanAuthenticate);
@@ -161,7 +161,7 @@ namespace Nortaren.ViewModels
                 }
                 else
                 {
-                    MenuListViewModel.Instance.NavigateFirstPage(includePersistentController: true);
+                    MenuListViewModel.Instance.NavigateFirstPage(skipAuthentication: true);
                 }
                 return;
             }
@@ -182,7 +182,7 @@ namespace Nortaren.ViewModels
             }
             else
             {
-                MenuListViewModel.Instance.NavigateFirstPage(includePersistentController: true);
+                MenuListViewModel.Instance.NavigateFirstPage(skipAuthentication: true);
             }
         }
 

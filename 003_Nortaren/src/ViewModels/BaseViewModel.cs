@@ -10,7 +10,6 @@ namespace Nortaren.ViewModels
 	using Cirrious.CrossCore.Core;
 	using Cirrious.MvvmCross.Plugins.Email;
 	using Cirrious.MvvmCross.ViewModels;
-	using QuaroLin.Json;
 	using Nortaren.ApplicationObjects;
 	using Nortaren.ViewModels.Helpers;
 	using Nortaren.Localization;

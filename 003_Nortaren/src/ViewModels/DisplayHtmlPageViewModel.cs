@@ -117,7 +117,7 @@ namespace Nortaren.ViewModels
                 }
                 else
                 {
-                    PluginLoader.Instance.EnsureLoaded();
+                    Cirrious.MvvmCross.Plugins.WebBrowser.PluginLoader.Instance.EnsureLoaded();
                     var browserTask = Mvx.Resolve<IMvxWebBrowserTask>();
                     browserTask.ShowWebPage(urlToOpen);
                     return true;

@@ -43,7 +43,7 @@ namespace Nortaren.ViewModels
 			EventsGroupedCollection = new EventsDateListViewModel();
 			title = LocalizationStrings.ExpertProfilePageViewModelTitle;
 
-			EventsGroupedCollection.DataChanged += (s, e) => RaisePropertyChanged("AndroidScrollInfoList");
+			EventsGroupedCollection.DataChanged += (s, e) => RaisePropertyChanged("EventsGroupedCollection");
 
 			RaisePropertyChanged("IsVisibilityEventsPivotItem");
 		}
@@ -209,7 +209,7 @@ namespace Nortaren.ViewModels
 
 		private void UpdateEvents()
 		{
-		    events = DataManager.GetLinkedItems(CollectionTypes.Default, "Speakers", expertId).ToList();
+		    events = DataManager.GetLinkedItems(CollectionTypes.Events, "Speakers", expertId).ToList();
 			EventsGroupedCollection.SourceEvents = events;
 		}
 

@@ -1,7 +1,6 @@
 using Cirrious.MvvmCross.ViewModels;
 using System;
 using Nortaren.Mobile.Core.BL.Managers;
-using Nortaren.Mobile.Core.BL.Messages;
 using Nortaren.Mobile.Core.DAL;
 using Cirrious.MvvmCross.Plugins.WebBrowser;
 using Cirrious.MvvmCross.Plugins.Messenger;
@@ -9,7 +8,6 @@ using System.Linq.Expressions;
 using Nortaren.ViewModels.ApplicationObjects;
 using System.Globalization;
 using Nortaren.Mobile.Core.SAL;
-using Nortaren.Service.Implementation;
 using System.ComponentModel;
 
 namespace Nortaren.ViewModels

@@ -1,6 +1,4 @@
-using Nortaren.Mobile.NotificationManagers;
 using Nortaren.Mobile.Core.BL.Managers;
-using Nortaren.Mobile.Core.BL.Messages;
 using Nortaren.Mobile.Core.SAL;
 using Cirrious.CrossCore;
 using Cirrious.CrossCore.Platform;

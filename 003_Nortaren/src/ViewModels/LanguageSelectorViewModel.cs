@@ -1,7 +1,6 @@
 using Cirrious.MvvmCross.Plugins.Messenger;
 using Cirrious.MvvmCross.ViewModels;
 using Nortaren.Mobile.Core.BL.Managers;
-using Nortaren.Mobile.Core.BL.Messages;
 using System.Collections.Generic;
 using System.Linq;
 using Nortaren.Localization;

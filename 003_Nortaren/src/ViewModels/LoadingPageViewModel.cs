@@ -7,11 +7,8 @@ using Cirrious.MvvmCross.Views;
 using Nortaren.ApplicationObjects;
 using Nortaren.Mobile.Core;
 using Nortaren.Mobile.Core.BL.Managers;
-using Nortaren.Mobile.Core.Metadata;
-using Nortaren.Mobile.Core.Web;
 using Nortaren.Mobile.Droid;
 using Nortaren.Mobile.Droid.Localization;
-using Nortaren.Mobile.Droid.Theming;
 using Nortaren.ViewModels.Helpers;
 using Nortaren.ViewModels.Menu;
 

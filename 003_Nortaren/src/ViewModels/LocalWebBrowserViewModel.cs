@@ -2,8 +2,6 @@ using System.Windows.Input;
 using Cirrious.MvvmCross.ViewModels;
 using Nortaren.Mobile.Core.BL.Contracts;
 using Nortaren.Mobile.Core.BL.Managers;
-using Nortaren.Mobile.Core.BL.Resources;
-using Nortaren.Mobile.Core.Web;
 using Nortaren.Mobile.Droid.Localization;
 
 namespace Nortaren.ViewModels

@@ -6,7 +6,6 @@ using Cirrious.CrossCore;
 using Cirrious.MvvmCross.ViewModels;
 using Nortaren.ViewModels.Menu;
 using Nortaren.Mobile.Core.BL.Contracts;
-using Nortaren.Mobile.Core.BL.Helpers;
 using Nortaren.Mobile.Core.BL.Managers;
 using Nortaren.Mobile.Core.DAL;
 

@@ -3,7 +3,7 @@ using Cirrious.MvvmCross.ViewModels;
 
 namespace Nortaren.ApplicationObjects
 {
-	public class InternetActivityApplicationObject : MvxApplicationObject, IInternetActivityService, IInternetActivityReporter
+	public class InternetActivityApplicationObject : MvxNavigatingObject, IInternetActivityService, IInternetActivityReporter
 	{
 		public event EventHandler ActivityShown = (s, e) => { };
 		public event EventHandler ActivityHidden = (s, e) => { };

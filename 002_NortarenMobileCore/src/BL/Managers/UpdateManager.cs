@@ -420,7 +420,7 @@ namespace Nortaren.Mobile.Core.BL.Managers
                 DataManager.DeleteItems(modifiedItems.Select(modifiedItem => (long)modifiedItem[key: "Id"]),
                                         manifestItem.InternalName);
                 var businessEntityBases =
-                        await Task.WhenAll(modifiedItems.Select(async modifiedItem => await ServiceClientHelper.TransferItem(manifestItem: manifestItem, modifiedItem: modifiedItem)));
+                        await Task.WhenAll(modifiedItems.Select(async modifiedItem => await ServiceClientHelper.TransferItem(manifest: manifestItem, source: modifiedItem)));
                 DataManager.AddItems(businessEntityBases,
                                      manifestItem.InternalName);
                 #endregion

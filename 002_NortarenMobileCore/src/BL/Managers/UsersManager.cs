@@ -3,7 +3,6 @@ using Android.OS;
 using System.ServiceModel;
 using Nortaren.Mobile.Core.SAL;
 using System.Threading;
-using Nortaren.Mobile.Core.Platform.Droid;
 
 namespace Nortaren.Mobile.Core.BL.Managers
 {

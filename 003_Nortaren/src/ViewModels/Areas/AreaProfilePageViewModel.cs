@@ -59,7 +59,7 @@ namespace Nortaren.ViewModels.Areas
             areaId = id;
 
             EventsGroupedCollection = new EventsDateListViewModel();
-            EventsGroupedCollection.DataChanged += (s, e) => RaisePropertyChanged("AndroidScrollListInfoList");
+            EventsGroupedCollection.DataChanged += (s, e) => RaisePropertyChanged("EventsGroupedCollection");
         }
 
         public override async void UpdateData()

@@ -79,8 +79,8 @@ namespace Nortaren.ViewModels.Areas
             {
                 if (string.IsNullOrWhiteSpace((string)item.Item.Fields["MapPoint"].Value))
                 {
-                    RaisePropertyChanged("VisibleMenu");
-                    RaisePropertyChanged("HeaderTitles");
+                    RaisePropertyChanged("SchemeUrl");
+                    RaisePropertyChanged("Title");
                     continue;
                 }
 
@@ -143,8 +143,8 @@ namespace Nortaren.ViewModels.Areas
                 }
 
                 MarkerList.Add(marker);
-                RaisePropertyChanged("VisibleMenu");
-                RaisePropertyChanged("HeaderTitles");
+                RaisePropertyChanged("SchemeUrl");
+                RaisePropertyChanged("Title");
             }
 
             if ((MaxLat - MinLat) < 0.1)

@@ -6,7 +6,6 @@ using Cirrious.CrossCore;
 using Cirrious.MvvmCross.ViewModels;
 using Nortaren.ApplicationObjects;
 using Nortaren.Mobile.Core;
-using Nortaren.Mobile.Core.BL.Attributes;
 using Nortaren.Mobile.Core.BL.Contracts;
 using Nortaren.Mobile.Core.DAL;
 

@@ -19,6 +19,11 @@ namespace Nortaren.ViewModels.Catalog
         {
         }
 
+        public CatalogGroupedListViewModel(IEnumerable<BusinessEntityBase> catalogItems, CatalogItemInfoParameters parameters)
+            : base(catalogItems, item => item.SetParameters(parameters))
+        {
+        }
+
         public override IEnumerable<IGrouping<string, BusinessEntityBase>> GetGroupedItems(IEnumerable<BusinessEntityBase> catalogItems)
         {
             var groups = catalogItems.GroupBy(

@@ -7,7 +7,6 @@ using Cirrious.MvvmCross.Plugins.WebBrowser;
 using Cirrious.MvvmCross.ViewModels;
 using Nortaren.Converters;
 using Nortaren.Helpers;
-using Nortaren.Mobile.Core.BL.AuxiliaryClasses;
 using Nortaren.Mobile.Core.BL.Contracts;
 using Nortaren.Mobile.Core.BL.Managers;
 using Nortaren.Mobile.Core.DAL;
@@ -16,7 +15,6 @@ using Nortaren.ViewModels.BasedViewModels;
 using Nortaren.ViewModels.Files;
 using Nortaren.ViewModels.Helpers;
 using Nortaren.ViewModels.Scheme;
-using Nortaren.Services;
 
 namespace Nortaren.ViewModels.Catalog
 {

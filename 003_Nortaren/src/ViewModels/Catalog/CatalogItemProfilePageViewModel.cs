@@ -3,15 +3,10 @@ using System.Linq;
 using System.Windows.Input;
 using Cirrious.MvvmCross.ViewModels;
 using Nortaren.Helpers;
-using Nortaren.Mobile.Core.BL.AuxiliaryClasses;
 using Nortaren.Mobile.Core.BL.Contracts;
 using Nortaren.Mobile.Core.DAL;
-using Nortaren.Services;
-using Nortaren.ViewModels.AuxiliaryClasses;
 using Nortaren.ViewModels.Files;
 using Nortaren.ViewModels.Notes;
-using Nortaren.ViewModels.Photos;
-using Nortaren.ViewModels.Contacts;
 using Nortaren.ViewModels.Experts;
 
 namespace Nortaren.ViewModels.Catalog

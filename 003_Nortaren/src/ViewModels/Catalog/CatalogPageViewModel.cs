@@ -46,7 +46,7 @@ namespace Nortaren.ViewModels.Catalog
 
         public void Init(string collectionName, string catalogTagsCollectionName, bool isTitleNoVisibleInList = false, int imageHeightInList = 0, bool showFavBtn = true, bool showSchemeBtn = false, bool isFavoritesView = false, bool isPhotoGallery = false, bool disableSearch = false)
         {
-            base.Init(collectionName: collectionName, tagsCollectionName: collectionName + "TagsAndIsFavorite" + isFavoritesView, isFavoritesView: false);
+            base.Init(collectionName: collectionName, tagsSettingName: collectionName + "TagsAndIsFavorite" + isFavoritesView, showFavorites: false);
             IsPhotoGallery = isPhotoGallery;
             CatalogPhotoManager.ImageHeightInList = imageHeightInList;
             if (!showFavBtn) {
@@ -58,7 +58,7 @@ namespace Nortaren.ViewModels.Catalog
             CatalogItemsList.Init(imageHeightInList, isTitleNoVisibleInList, showFavBtn, showSchemeBtn, isFavoritesView, isPhotoGallery);
             CatalogItemsList.CategoryChanged += (s, e) =>
             {
-                RaisePropertyChanged("AndroidScrollInfoList");
+                RaisePropertyChanged("CatalogItemsList");
                 RaisePropertyChanged("IsEmptyVisible");
             };
         }

@@ -14,7 +14,6 @@ using Nortaren.ViewModels.Experts;
 using Cirrious.CrossCore;
 using Nortaren.Converters;
 using Nortaren.ViewModels.Appointments;
-using Nortaren.ViewModels.Questions;
 
 namespace Nortaren.ViewModels.Experts
 {

@@ -63,7 +63,7 @@ namespace Nortaren.ViewModels.Experts
                 {
                     Item.Fields["RatingVotesCount"].Value = finalValue;
                     RaisePropertyChanged(() => RatingVotesCount);
-                    RaisePropertyChanged("RatingText");
+                    RaisePropertyChanged("RatingVotesCount");
                     RaisePropertyChanged(() => ShareButtonText);
                     RaisePropertyChanged(() => LikeButtonTitle);
                 }
@@ -271,7 +271,7 @@ namespace Nortaren.ViewModels.Experts
 				VotesManager.SetVote(Item.CollectionName, Item.ID, value);
 
 				RaisePropertyChanged(() => ExpertsRating);
-                RaisePropertyChanged(() => IsLiked);
+                RaisePropertyChanged("RatingVotesCount");
                 RaisePropertyChanged(() => ShareButtonText);
 			}
 		}

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 using Android.Content;
-using Nortaren.Mobile.Core.BL.Environment;
 using Nortaren.ViewModels.Notes;
 
 namespace Nortaren.ViewModels.Experts

@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using System.Windows.Input;
 using Cirrious.MvvmCross.ViewModels;
 using Nortaren.Mobile.Core.BL.Managers;
-using Nortaren.Mobile.Core.BL.Messages;
 using Nortaren.Mobile.Core.DAL;
 using Cirrious.MvvmCross.Plugins.WebBrowser;
 using Nortaren.Mobile.Core.SAL;

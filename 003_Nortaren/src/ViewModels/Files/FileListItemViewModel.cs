@@ -9,8 +9,6 @@ using Cirrious.MvvmCross.ViewModels;
 using Nortaren.ApplicationObjects;
 using Nortaren.Link;
 using Nortaren.Mobile.Core.BL.Managers;
-using Nortaren.Mobile.Core.BL.Messages;
-using Nortaren.Service.Implementation;
 
 namespace Nortaren.ViewModels.Files
 {
@@ -114,7 +112,7 @@ namespace Nortaren.ViewModels.Files
                         var spaceIndex = value.IndexOf(' ');
                         this.Url = value.Substring(0, spaceIndex);
                         this.Name = value.Substring(spaceIndex + 1);
-                        this.Type = this.Url.Parse();
+                        this.Type = LinkTypeExtensions.Parse(this.Url);
                     }
                     catch (Exception ex)
                     {

@@ -9,10 +9,8 @@ using Cirrious.MvvmCross.Views;
 using Nortaren.ViewModels.Catalog;
 using Nortaren.ViewModels.Chat.Business.Logic;
 using Nortaren.ViewModels.Chat.UiController.ViewModels.Conversation;
-using Nortaren.ViewModels.Extensions;
 using Nortaren.ViewModels.Program.EventProfile;
 using Nortaren.ViewModels.Areas;
-using Nortaren.ViewModels.Program.LinkedEvents.Manager;
 
 namespace Nortaren.ViewModels.Helpers
 {

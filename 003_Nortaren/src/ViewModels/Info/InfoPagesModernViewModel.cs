@@ -4,12 +4,10 @@ using Cirrious.MvvmCross.ViewModels;
 using Nortaren.Converters;
 using Nortaren.Mobile.Core.BL.Contracts;
 using Nortaren.Mobile.Core.BL.Managers;
-using Nortaren.Mobile.Core.BL.Messages;
 using Nortaren.Mobile.Core.DAL;
 using Cirrious.MvvmCross.Plugins.WebBrowser;
 using Cirrious.MvvmCross.Plugins.Messenger;
 using Nortaren.ViewModels.Experts;
-using Nortaren.Mobile.Core.NotificationManagers;
 
 namespace Nortaren.ViewModels.Info
 {

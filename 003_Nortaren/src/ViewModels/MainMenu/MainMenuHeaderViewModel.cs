@@ -2,7 +2,6 @@ using Android.Graphics;
 using Nortaren.Mobile.Core.BL.Contracts;
 using Nortaren.Mobile.Core.BL.Managers;
 using Nortaren.Mobile.Core.DAL;
-using Nortaren.Mobile.Core.Metadata;
 using System.Linq;
 
 namespace Nortaren.ViewModels.MainMenu

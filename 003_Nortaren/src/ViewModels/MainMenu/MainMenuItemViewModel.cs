@@ -1,10 +1,8 @@
 using System;
 using Cirrious.MvvmCross.ViewModels;
-using Nortaren.Mobile.Droid.Theming;
 using System.Windows.Input;
 using Android.Graphics;
 using Nortaren.Mobile.Core.BL.Managers;
-using Nortaren.Mobile.Core.BL.Resources;
 using Nortaren.ViewModels.Menu;
 
 namespace Nortaren.ViewModels.MainMenu

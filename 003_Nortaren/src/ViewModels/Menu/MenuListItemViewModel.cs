@@ -4,7 +4,6 @@ using System.Linq;
 using Cirrious.CrossCore;
 using Cirrious.MvvmCross.ViewModels;
 using Nortaren.ApplicationObjects;
-using Nortaren.Navigation;
 using Nortaren.ViewModels.BasedViewModels;
 using Nortaren.ViewModels.Chat.ViewModels.History;
 using Nortaren.ViewModels.Appointments;

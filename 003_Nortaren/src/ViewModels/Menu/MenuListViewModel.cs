@@ -13,7 +13,6 @@ using System.Linq;
 using System.Xml.Linq;
 using Cirrious.MvvmCross.ViewModels;
 using Nortaren.Mobile.Core.BL.Managers;
-using Nortaren.Mobile.Core.BL.Tools.Extensions;
 using Nortaren.Mobile.Core.DAL;
 using Nortaren.ViewModels.ApplicationObjects;
 using Nortaren.ViewModels.BasedViewModels;

@@ -4,7 +4,6 @@ using Cirrious.CrossCore.Core;
 using Cirrious.MvvmCross.ViewModels;
 using Nortaren.Mobile.Core.BL.Managers;
 using Nortaren.Mobile.Core.DAL;
-using Nortaren.Mobile.DroidClasses;
 
 namespace Nortaren.ViewModels.Menu
 {

@@ -4,7 +4,6 @@ using System.Text;
 using Nortaren.ViewModels.BasedViewModels;
 using Nortaren.Mobile.Core.BL.Contracts;
 using Nortaren.Mobile.Core.BL.Managers;
-using Nortaren.Mobile.Core.BL.Models;
 using Nortaren.Mobile.Core.DAL;
 using System.Linq;
 using System.Linq.Expressions;

@@ -7,7 +7,6 @@ using Cirrious.CrossCore.Exceptions;
 using Cirrious.MvvmCross.ViewModels;
 using Nortaren.Mobile.Core.BL.Contracts;
 using Nortaren.Mobile.Core.BL.Managers;
-using Nortaren.Mobile.Core.BL.Models;
 using Nortaren.Mobile.Core.DAL;
 using Nortaren.ViewModels.BasedViewModels;
 

@@ -6,7 +6,6 @@ using Nortaren.Localization;
 using Nortaren.Mobile.Core;
 using Nortaren.Mobile.Core.BL.Contracts;
 using Nortaren.Mobile.Core.DAL;
-using Nortaren.ViewModels.Events;
 using Nortaren.ViewModels.Experts;
 using Nortaren.ViewModels.News;
 using Nortaren.ViewModels.Program;

@@ -119,7 +119,7 @@ namespace Nortaren.ViewModels.Program
             this.EventsGroupedCollection = new EventsDateListViewModel();
             this.EventsGroupedCollection.DataChanged += (s, e) =>
                 {
-                    base.RaisePropertyChanged("AndroidScrollInfoList");
+                    base.RaisePropertyChanged("EventsGroupedCollection");
                     base.RaisePropertyChanged("IsEmptyVisible");
                 };
         }

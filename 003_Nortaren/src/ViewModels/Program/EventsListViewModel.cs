@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Cirrious.CrossCore;
-using QuaroLin.Nortaren.DAL.Events.Tables.Tag;
 using Nortaren.Localization;
 using Nortaren.Mobile.Core.BL.Contracts;
 using Nortaren.Mobile.Core.DAL;

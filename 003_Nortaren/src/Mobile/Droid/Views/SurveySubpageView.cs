@@ -158,7 +158,7 @@ namespace Nortaren.Mobile.Droid.Views
 
         private View CreateRadioGroup(RadioGroupUI radioGroupUI)
         {
-            if (radioGroupUI.RadioType == ControlType.CheckBox)
+            if (radioGroupUI.RadioType == (int)ControlType.CheckBox)
             {
                 LinearLayout linLayout = new LinearLayout(Activity);
                 linLayout.Orientation = Android.Widget.Orientation.Vertical;

@@ -5,7 +5,6 @@ using QuaroLin.Nortaren.DataManifest;
 using Nortaren.Mobile.Core.BL.Contracts;
 using Nortaren.Mobile.Core.BL.Managers;
 using Nortaren.Mobile.Core.DAL;
-using Nortaren.ViewModels.User.DataContracts;
 using Nortaren.ViewModels.Chat.DataContracts;
 
 namespace Nortaren.ViewModels.Chat.DAL

@@ -13,10 +13,8 @@ using Nortaren.Mobile.Core.BL.Managers;
 using Nortaren.ViewModels;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using LocalizationResources;
 using Cirrious.CrossCore;
 using Nortaren.ViewModels.Areas;
-using Nortaren.ViewModels.Favorites;
 using Nortaren.ViewModels.Notes;
 
 namespace Nortaren.ViewModels.Program.EventProfile
@@ -48,9 +46,9 @@ namespace Nortaren.ViewModels.Program.EventProfile
             Info = new EventInfoViewModel(currentEvent);
             EventsGroupedCollection = new EventsDateListViewModel();
             RaisePropertyChanged("Info");
-            RaisePropertyChanged("IsVisibilityExpertsPivotItem");
-            RaisePropertyChanged("IsVisibilityFilesPivotItem");
-            RaisePropertyChanged("IsVisibilitySubEventsPivotItem");
+            RaisePropertyChanged("ExpertsCollection");
+            RaisePropertyChanged("Files");
+            RaisePropertyChanged("EventsGroupedCollection");
         }
 
         public bool IsListLoadingVisible
@@ -222,7 +220,7 @@ namespace Nortaren.ViewModels.Program.EventProfile
             Files = new FilesListViewModel((string)currentEvent.Fields["Urls"].Value);
             RaisePropertyChanged("Info");
             RaisePropertyChanged("Files");
-            RaisePropertyChanged("IsVisibilityFilesPivotItem");
+            RaisePropertyChanged("Files");
             RaisePropertyChanged("IsQuestionsAwailible");
             await ThreadDispatcher.Value.RunOnBackgroundThread(UpdateExpertsAndSubevents);
         }
@@ -261,8 +259,8 @@ namespace Nortaren.ViewModels.Program.EventProfile
             RaisePropertyChanged("ExpertsCollection");
             RaisePropertyChanged("EventsGroupedCollection");
 
-            RaisePropertyChanged("IsVisibilityExpertsPivotItem");
-            RaisePropertyChanged("IsVisibilitySubEventsPivotItem");
+            RaisePropertyChanged("ExpertsCollection");
+            RaisePropertyChanged("EventsGroupedCollection");
             RaisePropertyChanged(() => FirstExpert);
         }
 

@@ -53,7 +53,7 @@ namespace Nortaren.Mobile.Droid.Views.Program
                     {
                         return;
                     }
-                    if (item.Type == LinkType.Web || item.Type == LinkType.Phone || item.Type == LinkType.Email
+                    if (item.Type == LinkType.WebSite || item.Type == LinkType.Phone || item.Type == LinkType.Email
                     || item.Type == LinkType.FileOther)
                     {
                         item.TapCommand.Execute();

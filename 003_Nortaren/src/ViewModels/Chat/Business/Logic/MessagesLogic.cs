@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Nortaren.Mobile.Core.BL.Managers;
-using Nortaren.ViewModels.User.DataContracts;
-using Nortaren.ViewModels.User.Business.Logic;
 using Nortaren.ViewModels.Chat.DataContracts;
 using Nortaren.ViewModels.Chat.Clients;
 using Nortaren.ViewModels.Chat.DAL;

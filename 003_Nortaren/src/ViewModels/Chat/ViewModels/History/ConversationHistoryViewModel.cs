@@ -11,7 +11,6 @@ using Cirrious.MvvmCross.ViewModels;
 
 using Nortaren.Mobile.Core;
 using Nortaren.Mobile.Core.BL.Managers;
-using Nortaren.Mobile.Core.Mvx;
 using Nortaren.ViewModels.Chat.BusinessLogic;
 using Nortaren.ViewModels.Chat.Business.Logic;
 using Nortaren.ViewModels.Chat.DAL;

@@ -6,8 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Cirrious.MvvmCross.ViewModels;
 using Nortaren.Mobile.Core.BL.Managers;
-using Nortaren.Mobile.Core.AuthenticationService;
-using Nortaren.ViewModels.Chat.Business.DataProvider;
 using Nortaren.ViewModels.Chat.Business.Logic;
 using Nortaren.ViewModels.Chat.DataContracts;
 using Nortaren.ViewModels.Chat.DAL;

@@ -1,0 +1,8 @@
+namespace QuaroLin.Nortaren.DataManifest
+{
+    public enum DataType
+    {
+        Default,
+        Binary
+    }
+}

@@ -1,0 +1,7 @@
+namespace Nortaren.Mobile.Core.BL.Contracts
+{
+    public static class FieldNames
+    {
+        public const string CacheIsActive = "CacheIsActive";
+    }
+}

@@ -1,0 +1,140 @@
+// Stand-in of the device (Mono.Android): Android.App.DownloadManager; downloads really fetch the file (HTTP or file:) into external storage, then the completion broadcast is sent.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Android.Content;
+using Android.Database;
+using Android.StandIn;
+
+namespace Android.App
+{
+	[Flags] public enum DownloadStatus { Pending = 1, Running = 2, Paused = 4, Successful = 8, Failed = 16 }
+	public enum DownloadVisibility { Visible = 0, VisibleNotifyCompleted = 1, Hidden = 2 }
+	[Flags] public enum DownloadNetwork { Mobile = 1, Wifi = 2 }
+
+	public class DownloadManager : Java.Lang.Object
+	{
+		public const string ActionDownloadComplete = "android.intent.action.DOWNLOAD_COMPLETE";
+		public const string ActionNotificationClicked = "android.intent.action.DOWNLOAD_NOTIFICATION_CLICKED";
+		public const string ExtraDownloadId = "extra_download_id";
+		public const string ColumnId = "_id", ColumnStatus = "status", ColumnLocalUri = "local_uri", ColumnUri = "uri", ColumnTitle = "title", ColumnDescription = "description",
+			ColumnMediaType = "media_type", ColumnReason = "reason", ColumnTotalSizeBytes = "total_size", ColumnBytesDownloadedSoFar = "bytes_so_far", ColumnLocalFilename = "local_filename";
+
+		public static readonly DownloadManager Instance = new DownloadManager();
+		static readonly HttpClient http = new HttpClient();
+		readonly Dictionary<long, Row> rows = new Dictionary<long, Row>();
+		long nextId = 1;
+
+		class Row { public long Id; public Request Request; public DownloadStatus Status = DownloadStatus.Pending; public string Local, Mime; public long Size; public int Reason; public Task Task; }
+
+		public class Request : Java.Lang.Object
+		{
+			internal readonly Android.Net.Uri Uri;
+			internal string Destination, MimeType, Title, Description;
+			internal readonly Dictionary<string, string> Headers = new Dictionary<string, string>();
+			public Request(Android.Net.Uri uri) { Uri = uri; }
+			public Request SetDestinationInExternalPublicDir(string dirType, string subPath) { Destination = Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(dirType).AbsolutePath, subPath.TrimStart('/')); return this; }
+			public Request SetDestinationUri(Android.Net.Uri uri) { Destination = uri.Path; return this; }
+			public Request SetMimeType(string mimeType) { MimeType = mimeType; return this; }
+			public Request SetTitle(string title) { Title = title; return this; }
+			public Request SetDescription(string description) { Description = description; return this; }
+			public Request AddRequestHeader(string header, string value) { Headers[header] = value; return this; }
+			public Request SetNotificationVisibility(DownloadVisibility visibility) { return this; }
+			public Request SetVisibleInDownloadsUi(bool visible) { return this; }
+			public Request SetAllowedNetworkTypes(DownloadNetwork flags) { return this; }
+			public Request SetAllowedOverRoaming(bool allowed) { return this; }
+			public void AllowScanningByMediaScanner() { }
+		}
+
+		public class Query : Java.Lang.Object
+		{
+			internal long[] Ids;
+			internal DownloadStatus? Status;
+			public Query SetFilterById(params long[] ids) { Ids = ids; return this; }
+			public Query SetFilterByStatus(DownloadStatus flags) { Status = flags; return this; }
+		}
+
+		public long Enqueue(Request request)
+		{
+			Row row;
+			lock (rows) { row = new Row { Id = nextId++, Request = request, Mime = request.MimeType }; rows[row.Id] = row; }
+			row.Task = Task.Run(() => Download(row));
+			return row.Id;
+		}
+
+		async Task Download(Row row)
+		{
+			var req = row.Request;
+			var dest = req.Destination ?? Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath, req.Uri.LastPathSegment ?? ("download" + row.Id));
+			row.Status = DownloadStatus.Running;
+			try
+			{
+				Directory.CreateDirectory(Path.GetDirectoryName(dest));
+				if (req.Uri.Scheme == "file") File.Copy(req.Uri.Path, dest, true);
+				else
+				{
+					var msg = new HttpRequestMessage(HttpMethod.Get, req.Uri.ToString());
+					foreach (var h in req.Headers) msg.Headers.TryAddWithoutValidation(h.Key, h.Value);
+					using (var resp = await http.SendAsync(msg))
+					{
+						if (!resp.IsSuccessStatusCode) throw new HttpRequestException("HTTP " + (int)resp.StatusCode);
+						if (row.Mime == null && resp.Content.Headers.ContentType != null) row.Mime = resp.Content.Headers.ContentType.MediaType;
+						using (var f = File.Create(dest)) await resp.Content.CopyToAsync(f);
+					}
+				}
+				row.Local = "file://" + dest;
+				row.Size = new FileInfo(dest).Length;
+				row.Status = DownloadStatus.Successful;
+			}
+			catch (Exception e)
+			{
+				row.Status = DownloadStatus.Failed;
+				row.Reason = 1000;
+				Android.Util.Log.Warn("DownloadManager", req.Uri + ": " + e.Message);
+			}
+			var done = new Intent(ActionDownloadComplete);
+			done.PutExtra(ExtraDownloadId, row.Id);
+			Device.Application.SendBroadcast(done);
+		}
+
+		public int Remove(params long[] ids)
+		{
+			int n = 0;
+			lock (rows) foreach (var id in ids) { Row r; if (rows.TryGetValue(id, out r)) { rows.Remove(id); n++; if (r.Local != null && r.Status == DownloadStatus.Successful) File.Delete(new Uri(r.Local).LocalPath); } }
+			return n;
+		}
+
+		public ICursor InvokeQuery(Query query)
+		{
+			var columns = new[] { ColumnId, ColumnStatus, ColumnLocalUri, ColumnUri, ColumnTitle, ColumnDescription, ColumnMediaType, ColumnReason, ColumnTotalSizeBytes, ColumnBytesDownloadedSoFar };
+			var cursor = new MatrixCursor(columns);
+			List<Row> list;
+			lock (rows) list = rows.Values.Where(r => (query.Ids == null || query.Ids.Contains(r.Id)) && (query.Status == null || (query.Status.Value & r.Status) != 0)).ToList();
+			foreach (var r in list)
+				cursor.AddRow(new object[] { r.Id, (int)r.Status, r.Local, r.Request.Uri.ToString(), r.Request.Title, r.Request.Description, GetMime(r), r.Reason, r.Size, r.Status == DownloadStatus.Successful ? r.Size : 0 });
+			return cursor;
+		}
+
+		public string GetMimeTypeForDownloadedFile(long id) { Row r; lock (rows) rows.TryGetValue(id, out r); return r == null || r.Status != DownloadStatus.Successful ? null : GetMime(r); }
+
+		static readonly Dictionary<string, string> mimes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+		{
+			{ ".pdf", "application/pdf" }, { ".doc", "application/msword" }, { ".docx", "application/vnd.openxmlformats-officedocument.wordprocessingml.document" },
+			{ ".xls", "application/vnd.ms-excel" }, { ".xlsx", "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet" }, { ".ppt", "application/vnd.ms-powerpoint" },
+			{ ".pptx", "application/vnd.openxmlformats-officedocument.presentationml.presentation" }, { ".mp4", "video/mp4" }, { ".mp3", "audio/mpeg" },
+			{ ".jpg", "image/jpeg" }, { ".jpeg", "image/jpeg" }, { ".png", "image/png" }, { ".txt", "text/plain" }, { ".html", "text/html" }
+		};
+		static string GetMime(Row r)
+		{
+			if (r.Mime != null) return r.Mime;
+			string m;
+			return mimes.TryGetValue(Path.GetExtension(r.Request.Uri.LastPathSegment ?? ""), out m) ? m : "application/octet-stream";
+		}
+
+		// Waits for the downloads started so far (for the host and tests).
+		public void WaitAll() { Task[] tasks; lock (rows) tasks = rows.Values.Select(r => r.Task).Where(t => t != null).ToArray(); Task.WaitAll(tasks); }
+	}
+}

@@ -1,0 +1,47 @@
+// Test set-up: before any Core static constructor runs, HOME points at a fresh folder for this run, so the
+// database that Core keeps under MyDocuments ($HOME/Documents, used only when it exists) is the run's own.
+// Core keeps one static database and static caches, so tests run one at a time.
+// NORTAREN_SERVICE_URL points Core's ServiceClient at a free loopback port where tests start the CMS stand-in,
+// and an inline main-thread dispatcher stands in for the UI thread that UpdateManager resolves.
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using Cirrious.CrossCore;
+using Cirrious.CrossCore.Core;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Nortaren.Tests
+{
+    internal static class TestEnvironment
+    {
+        internal static int ServicePort { get; private set; }
+
+        [ModuleInitializer]
+        internal static void Initialize()
+        {
+            var home = Path.Combine(Path.GetTempPath(), "nortaren-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
+            Environment.SetEnvironmentVariable("HOME", home);
+
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            ServicePort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Environment.SetEnvironmentVariable("NORTAREN_SERVICE_URL", "http://127.0.0.1:" + ServicePort);
+            Mvx.RegisterSingleton<IMvxMainThreadDispatcher>(new InlineDispatcher());
+        }
+
+        private class InlineDispatcher : IMvxMainThreadDispatcher
+        {
+            public bool RequestMainThreadAction(Action action)
+            {
+                action();
+                return true;
+            }
+        }
+    }
+}
