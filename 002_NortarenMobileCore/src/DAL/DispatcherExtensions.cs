@@ -13,5 +13,13 @@ namespace Nortaren.Mobile.Core.DAL
         {
             return Task.Run(action);
         }
+
+        /// <summary>
+        /// Runs the asynchronous work off the dispatcher's main thread; the returned task completes when it is done.
+        /// </summary>
+        public static Task RunOnBackgroundThread(this IMvxMainThreadDispatcher dispatcher, Func<Task> action)
+        {
+            return Task.Run(action);
+        }
     }
 }

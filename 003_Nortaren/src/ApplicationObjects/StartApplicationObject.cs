@@ -53,7 +53,7 @@ namespace Nortaren.ApplicationObjects
 			}
 			else if (!string.IsNullOrWhiteSpace(SettingManager.SelectedLanguage))
 			{
-                ShowViewModel<LoadingPageViewModel>(new { autentificationRequested = "true" }, BaseViewModel.ClearBackstackPresentationBundle);
+                ShowViewModel<LoadingPageViewModel>(new { ensureUserRegistrationFlag = "true" }, BaseViewModel.ClearBackstackPresentationBundle);
 			}
 			else
 			{
@@ -68,7 +68,7 @@ namespace Nortaren.ApplicationObjects
 					}
 				}
 
-                ShowViewModel<LoadingPageViewModel>(new { autentificationRequested = "true" }, BaseViewModel.ClearBackstackPresentationBundle);
+                ShowViewModel<LoadingPageViewModel>(new { ensureUserRegistrationFlag = "true" }, BaseViewModel.ClearBackstackPresentationBundle);
 			}
 			updateTimer.Change(UpdateInterval, UpdateInterval);
 		}
@@ -197,7 +197,7 @@ namespace Nortaren.ApplicationObjects
 
 					if (isFromAuthentication)
 					{
-                        ShowViewModel<LoadingPageViewModel>(new { autentificationRequested = bool.TrueString }, BaseViewModel.ClearBackstackPresentationBundle);
+                        ShowViewModel<LoadingPageViewModel>(new { ensureUserRegistrationFlag = bool.TrueString }, BaseViewModel.ClearBackstackPresentationBundle);
 					}
 					else
 					{
@@ -221,7 +221,7 @@ namespace Nortaren.ApplicationObjects
 
 				if (isFromAuthentication)
 				{
-                    ShowViewModel<LoadingPageViewModel>(new { autentificationRequested = bool.TrueString }, BaseViewModel.ClearBackstackPresentationBundle);
+                    ShowViewModel<LoadingPageViewModel>(new { ensureUserRegistrationFlag = bool.TrueString }, BaseViewModel.ClearBackstackPresentationBundle);
 				}
 				else
 				{

@@ -62,7 +62,7 @@ namespace Nortaren.ViewModels
 		public MvxCommand GoProgram {
 			get {
 				return new MvxCommand (() => ShowViewModel<ViewModels.Program.EventsListPageViewModel>(new {
-					param1 = "Events",
+					collectionName = "Events",
 					param2 = "Areas",
 					param3 = "Participants",
 					param4 = "EventTags"

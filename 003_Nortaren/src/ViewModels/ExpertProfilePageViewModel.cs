@@ -135,7 +135,7 @@ namespace Nortaren.ViewModels
 		{
 			get
 			{
-				return new MvxCommand(() => ShowViewModel<NoteViewModel>(new { collectionName = collectionName, linkKey = Expert.ID, noteType = NoteType.Person, initParams = SerializerHelper.SerializeInitParamsToString(initParams) }));
+				return new MvxCommand(() => ShowViewModel<NoteViewModel>(new { linkedItemCollectionName = collectionName, linkedItemId = Expert.ID, noteType = NoteType.Person, navigatingParams = Nortaren.Helpers.SerializerHelper.SerializeInitParamsToString(initParams) }));
 			}
 		}
 

@@ -38,7 +38,7 @@ namespace Nortaren.ViewModels
 			SettingManager.SelectedLanguage = LanguageCode;
 			LocalizationStrings.SetStringsLanguage(LanguageCode);
 
-			this.ShowViewModel<LoadingPageViewModel>(new { isLanguageChanged = "true" }, BaseViewModel.ClearBackstackPresentationBundle, MvxRequestedBy.UserAction);
+			this.ShowViewModel<LoadingPageViewModel>(new { newLanguage = LanguageCode }, BaseViewModel.ClearBackstackPresentationBundle, MvxRequestedBy.UserAction);
 		}
 
 		#endregion

@@ -90,7 +90,7 @@ namespace Nortaren.ViewModels
                 return new MvxCommand(delegate 
                 { 
                     isAuthStateUpdateRequested = true;
-                    ShowViewModel<AuthenticationViewModel>(new { returnDirectlyToSettings = false, closeSettings = true });
+                    ShowViewModel<AuthenticationViewModel>(new { enableSkipCounting = false, isNavigatedFromSettingPage = true });
                 });
             }
         }
@@ -242,7 +242,7 @@ namespace Nortaren.ViewModels
                                                        // The new and the stored language codes both go to
                                                        // the loading page, and the back stack is cleared so
                                                        // the user cannot return to this page.
-                                                       ShowViewModel<LoadingPageViewModel>(new { selectedLanguage = language.LanguageCode, prevSelectedLanguage = SettingManager.SelectedLanguage }, ClearBackstackPresentationBundle, new MvxRequestedBy());
+                                                       ShowViewModel<LoadingPageViewModel>(new { newLanguage = language.LanguageCode, previousLanguage = SettingManager.SelectedLanguage }, ClearBackstackPresentationBundle, new MvxRequestedBy());
 
                                                        lastSelectedIndex = LanguageSelectedIndex;
                                                    }

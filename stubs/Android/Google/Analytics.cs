@@ -25,8 +25,6 @@ namespace Google.Analytics.Tracking
 			foreach (var kv in hit) if (kv.Value != null) merged[kv.Key] = kv.Value;
 			lock (gate) SentHits.Add(merged);
 		}
-		public void ActivityStart(Android.App.Activity activity) { }
-		public void ActivityStop(Android.App.Activity activity) { }
 	}
 
 	public class MapBuilder : Java.Lang.Object
@@ -39,16 +37,13 @@ namespace Google.Analytics.Tracking
 			return value != null ? b.Set("&ev", value.LongValue().ToString()) : b;
 		}
 		public static MapBuilder CreateAppView() { return new MapBuilder().Set("&t", "appview"); }
-		public static MapBuilder CreateException(string description, Java.Lang.Long fatal) { return new MapBuilder().Set("&t", "exception").Set("&exd", description); }
 		public MapBuilder Set(string key, string value) { if (value == null) map.Remove(key); else map[key] = value; return this; }
-		public string Get(string key) { string v; return map.TryGetValue(key, out v) ? v : null; }
 		public IDictionary<string, string> Build() { return new Dictionary<string, string>(map); }
 	}
 
 	public abstract class ServiceManager : Java.Lang.Object
 	{
 		public abstract void SetLocalDispatchPeriod(int dispatchPeriodInSeconds);
-		public abstract void DispatchLocalHits();
 	}
 
 	public class GAServiceManager : ServiceManager
@@ -57,6 +52,5 @@ namespace Google.Analytics.Tracking
 		public static GAServiceManager Instance { get { return instance; } }
 		public int LocalDispatchPeriod { get; private set; } = 1800;
 		public override void SetLocalDispatchPeriod(int dispatchPeriodInSeconds) { LocalDispatchPeriod = dispatchPeriodInSeconds; }
-		public override void DispatchLocalHits() { }
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in of the YouTube Android player API: the player fragment initialises at once and its player records the videos it is given; nothing plays.
+// Stand-in of the YouTube Android player API: the player fragment initialises on the UI thread and its player records the videos it is cued; nothing plays.
 using System;
 using System.Collections.Generic;
 
@@ -15,13 +15,6 @@ namespace Google.YouTube.Player
 	public interface IYouTubePlayer
 	{
 		void CueVideo(string videoId);
-		void CueVideo(string videoId, int timeMillis);
-		void LoadVideo(string videoId);
-		void Play();
-		void Pause();
-		void Release();
-		bool IsPlaying { get; }
-		void SetFullscreen(bool fullscreen);
 	}
 
 	public sealed class YouTubeInitializationResult : Java.Lang.Object
@@ -29,9 +22,7 @@ namespace Google.YouTube.Player
 		readonly string name;
 		YouTubeInitializationResult(string name) { this.name = name; }
 		public override string ToString() { return name; }
-		public static readonly YouTubeInitializationResult Success = new YouTubeInitializationResult("SUCCESS"), ServiceMissing = new YouTubeInitializationResult("SERVICE_MISSING"),
-			InvalidApplicationSignature = new YouTubeInitializationResult("INVALID_APPLICATION_SIGNATURE"), DeveloperKeyInvalid = new YouTubeInitializationResult("DEVELOPER_KEY_INVALID");
-		public bool IsUserRecoverableError { get { return false; } }
+		public static readonly YouTubeInitializationResult DeveloperKeyInvalid = new YouTubeInitializationResult("DEVELOPER_KEY_INVALID");
 	}
 
 	public class YouTubePlayer : Java.Lang.Object, IYouTubePlayer
@@ -39,15 +30,7 @@ namespace Google.YouTube.Player
 		// Videos cued or loaded, in order.
 		public List<string> Videos { get; } = new List<string>();
 		public string CurrentVideo { get; private set; }
-		public bool IsPlaying { get; private set; }
-		public bool Fullscreen { get; private set; }
-		public void CueVideo(string videoId) { CurrentVideo = videoId; Videos.Add(videoId); IsPlaying = false; }
-		public void CueVideo(string videoId, int timeMillis) { CueVideo(videoId); }
-		public void LoadVideo(string videoId) { CueVideo(videoId); IsPlaying = true; }
-		public void Play() { IsPlaying = CurrentVideo != null; }
-		public void Pause() { IsPlaying = false; }
-		public void Release() { IsPlaying = false; CurrentVideo = null; }
-		public void SetFullscreen(bool fullscreen) { Fullscreen = fullscreen; }
+		public void CueVideo(string videoId) { CurrentVideo = videoId; Videos.Add(videoId); }
 	}
 
 	public class YouTubePlayerSupportFragment : Android.Support.V4.App.Fragment, IYouTubePlayerProvider

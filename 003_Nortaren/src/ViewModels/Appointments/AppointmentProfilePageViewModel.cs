@@ -228,6 +228,7 @@ namespace Nortaren.ViewModels.Appointments
                 item.Fields["ParticipantCollection"].Value = participantCollection;
                 item.Fields["InitiatorParticipantId"].Value = AuthenticationManager.CurrentUserId;
                 item.Fields["InitiatorParticipantCollection"].Value = AuthenticationManager.CurrentUserCollectionName;
+                item.Fields["StartDateTime"].Value = DateTime.Today;
                 item.Fields["Duration"].Value = DefaultDuration;
                 item.Fields["Status"].Value = AppointmentInfoViewModel.StateNew;
 

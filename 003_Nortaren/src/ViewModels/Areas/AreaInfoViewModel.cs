@@ -154,9 +154,9 @@ namespace Nortaren.ViewModels.Areas
                                 ShowViewModel<SchemeViewModel>(new
                                     {
                                         collectionName = Item.CollectionName,
-                                        schemeGroupCollectionName = "InfoPages",
-                                        schemeGroupName = SchemeInfoPageId,
-                                        selectedId = Item.ID
+                                        infoPageCollectionName = "InfoPages",
+                                        infoPageId = SchemeInfoPageId,
+                                        selectedItemId = Item.ID
                                     });
                                 return;
                             }

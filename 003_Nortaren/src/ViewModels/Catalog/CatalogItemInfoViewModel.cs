@@ -50,7 +50,7 @@ namespace Nortaren.ViewModels.Catalog
 
 		public MvxCommand GoSchemeCommand
 		{
-			get { return new MvxCommand(() => ShowViewModel<SchemeViewModel>(new { title = Item.CollectionName, pageName = "InfoPages", infoPageId = SchemeInfoPageId, returnToPage = true, pageId = Item.ID })); }
+			get { return new MvxCommand(() => ShowViewModel<SchemeViewModel>(new { collectionName = Item.CollectionName, infoPageCollectionName = "InfoPages", infoPageId = SchemeInfoPageId, isCatalogView = true, selectedItemId = Item.ID })); }
 		}
 
 		public double CatalogItemRating
@@ -277,7 +277,7 @@ namespace Nortaren.ViewModels.Catalog
 				else if ((long)Item.Fields["ParentId"].Value != 0)
 				{
 					var photos = DataManager.GetItemsWhere("ParentId", Item.GetValue<long>("ParentId"), Item.CollectionName).Where(o => !string.IsNullOrEmpty((string)o.Fields["Photo"].Value)).OrderBy(o => (int)o.Fields["SortIndex"].Value).ThenBy(o2 => (string)o2.Fields["Title"].Value).Select(o => (string)o.Fields["Photo"].Value).ToList();
-					ShowViewModel<PhotoGalleryViewModel>(new { photoId = NavigationServiceExtender.PutObject(photos), photo = Item.GetValue<string>("Photo") });
+					ShowViewModel<PhotoGalleryViewModel>(new { photoLinksKey = NavigationServiceExtender.PutObject(photos), startFrom = Item.GetValue<string>("Photo") });
 				}
 			}
 			else

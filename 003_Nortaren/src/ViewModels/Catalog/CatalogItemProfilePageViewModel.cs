@@ -99,7 +99,7 @@ namespace Nortaren.ViewModels.Catalog
 		{
 			get
 			{
-				return new MvxCommand(() => ShowViewModel<NoteViewModel>(new { collectionName = Info.Item.CollectionName, itemId = Info.Item.ID, typeNote = NoteType.Company, notesInitParams = SerializerHelper.SerializeInitParamsToString(initParams) }));
+				return new MvxCommand(() => ShowViewModel<NoteViewModel>(new { linkedItemCollectionName = Info.Item.CollectionName, linkedItemId = Info.Item.ID, noteType = NoteType.Company, navigatingParams = SerializerHelper.SerializeInitParamsToString(initParams) }));
 			}
 		}
 

@@ -104,7 +104,7 @@ namespace Nortaren.ViewModels.Conferences
                 SettingManager.SelectedLanguage = selectedLanguage;
                 LocalizationStrings.SetStringsLanguage(SettingManager.SelectedLanguage);
                 AuthenticationManager.UppdateCurrentUser();
-                ShowViewModel<LoadingPageViewModel>(new { startPageLoaded = "true" }, BaseViewModel.ClearBackstackPresentationBundle);
+                ShowViewModel<LoadingPageViewModel>(new { updateConferenceFlag = "true" }, BaseViewModel.ClearBackstackPresentationBundle);
             }
         }
     }

@@ -271,7 +271,7 @@ namespace Nortaren.ViewModels.Experts
 				VotesManager.SetVote(Item.CollectionName, Item.ID, value);
 
 				RaisePropertyChanged(() => ExpertsRating);
-                RaisePropertyChanged("RatingVotesCount");
+                RaisePropertyChanged(() => IsLiked);
                 RaisePropertyChanged(() => ShareButtonText);
 			}
 		}
@@ -318,7 +318,7 @@ namespace Nortaren.ViewModels.Experts
 						if (AuthenticationManager.CheckIfAuthenticationIsEnabled() && 
                             !AuthenticationManager.IsUserAuthenticated)
 						{
-							ShowViewModel<AuthenticationViewModel>(new { isFromQuestions = true});
+							ShowViewModel<AuthenticationViewModel>(new { isNavigatedFromSettingPage = true});
 							return;
 						}
                         ShowViewModel<AppointmentProfilePageViewModel>(new { participantId = Item.ID, collectionName = Item.CollectionName });
@@ -375,7 +375,7 @@ namespace Nortaren.ViewModels.Experts
 									return;
 								}
                                     
-                                ShowViewModel<ConversationViewModel>(new { collectionName = this.Item.CollectionName, participantId = this.Item.ID });
+                                ShowViewModel<ConversationViewModel>(new { contactCollection = this.Item.CollectionName, contactId = this.Item.ID });
 							});
 						});
 				}
@@ -392,7 +392,7 @@ namespace Nortaren.ViewModels.Experts
 
         protected override void TapAction()
 		{
-            ShowViewModel<ExpertProfilePageViewModel>(new { itemID = Item.ID, collectionName = Item.CollectionName, expertsGroups = ExpertsGroups });
+            ShowViewModel<ExpertProfilePageViewModel>(new { id = Item.ID, collectionName = Item.CollectionName, expertsGroups = ExpertsGroups });
 		}
 
 		public override string ToString()

@@ -141,7 +141,7 @@ namespace Nortaren.ViewModels.Files
 					{
 				        if (AuthenticationManager.CheckIfAuthenticationIsEnabled() && AuthenticationManager.IsUserAuthenticated == false)
                         {
-                            this.ShowViewModel<AuthenticationViewModel>(new { returningToThis = true });
+                            this.ShowViewModel<AuthenticationViewModel>(new { isNavigatedFromSettingPage = true });
 				            return;
                         }
 

@@ -146,7 +146,7 @@ namespace Nortaren.ViewModels.News
 
 		protected override void TapAction()
 		{
-            ShowViewModel<NewsProfilePageViewModel>(new { newsId = Item.ID, collectionName = collectionName });
+            ShowViewModel<NewsProfilePageViewModel>(new { id = Item.ID, collectionName = collectionName });
 		}
 	}
 }

@@ -80,7 +80,7 @@ namespace Nortaren.ViewModels.News
                                       StringComparison.OrdinalIgnoreCase);
                     if (authenticationIsEnabled && !allowEditContactsTag &&
                         !AuthenticationManager.IsUserAuthenticated)
-                        ShowViewModel<AuthenticationViewModel>(new { isGoingToAddNews = true });
+                        ShowViewModel<AuthenticationViewModel>(new { isNavigatedFromSettingPage = true });
                     else
                         ShowViewModel<SendNewsViewModel>();
                 });

@@ -198,11 +198,11 @@ namespace Nortaren.ViewModels.Notes
 
             ShowViewModel<NoteViewModel>(new
             {
-                LinkedItemCollectionName = (string)Item.Fields["LinkedItemCollectionName"].Value,
-                LinkedItemId = (long)Item.Fields["LinkedItemId"].Value,
-                Type = noteType,
-                NavigatingParams = (string)Item.Fields["LinkedItemInitParams"].Value,
-                FromList = true
+                linkedItemCollectionName = (string)Item.Fields["LinkedItemCollectionName"].Value,
+                linkedItemId = (long)Item.Fields["LinkedItemId"].Value,
+                noteType = noteType,
+                navigatingParams = (string)Item.Fields["LinkedItemInitParams"].Value,
+                fromList = true
             });
         }
 

@@ -36,8 +36,8 @@ namespace Nortaren.ViewModels.Notes
                         ShowViewModel<NotesDigestViewModel>(
                             new
                             {
-                                Notes2HtmlString = HtmlDigest,
-                                Notes2PlainTextString = PlainTextDigest
+                                htmlText = HtmlDigest,
+                                plainText = PlainTextDigest
                             });
                     }
                 });
@@ -135,9 +135,9 @@ namespace Nortaren.ViewModels.Notes
 
             ShowViewModel<NoteViewModel>(new
             {
-                LinkedItemCollectionName = Guid.NewGuid().ToString(),
-                LinkedItemId = 0,
-                Type = NoteType.Note
+                linkedItemCollectionName = Guid.NewGuid().ToString(),
+                linkedItemId = 0,
+                noteType = NoteType.Note
             });
         }
 

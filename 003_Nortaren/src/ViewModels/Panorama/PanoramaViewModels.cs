@@ -125,7 +125,7 @@ namespace Nortaren.ViewModels.Panorama
                                 collectionName = CollectionNames["collectionName"],
                                 eventsCollectionName = CollectionNames["eventsCollectionName"],
                                 expertsGroups = CollectionNames["expertsGroups"],
-                                selectedCategoryName = TypeKey
+                                typeKey = TypeKey
                             });
                     });
             }

@@ -11,7 +11,7 @@ namespace Nortaren.ViewModels.Areas
         public AreaListViewModel(long parentId, Dictionary<string, string> collectionNames)
         {
             var groups = DataManager.GetItemsWhere("ParentId", parentId, collectionNames["collectionName"]).OrderBy(o => (string)o.Fields["Title"].Value).OrderBy(o => { return o.Fields.Contains("SortIndex") && o.Fields["SortIndex"].Value != null ? (int)o.Fields["SortIndex"].Value : 0; });
-            FillList(groups, collectionNames);
+            FillList(groups);
         }
     }
 }

@@ -84,7 +84,7 @@ namespace Nortaren.ViewModels.Catalog
 
         protected override void TapAction()
         {
-            RequestNavigate<CatalogItemProfilePageViewModel>(new {id = Item.ID, collectionName = (string)collectionNames["collectionName"], expertsCollectionNames = (string)collectionNames["expertsCollectionNames"]});
+            ShowViewModel<CatalogItemProfilePageViewModel>(new {id = Item.ID, collectionName = (string)collectionNames["collectionName"], expertsCollectionNames = (string)collectionNames["expertsCollectionNames"]});
         }
     }
 }

@@ -28,11 +28,11 @@ namespace Nortaren.ViewModels.News
 
             if (itemsCountToTake > 0)
             {
-                Items = new ObservableCollection<NewsListItemViewModel>(needNewsLoad.Select(news => new NewsListItemViewModel(news, CollectionNames)).Take(itemsCountToTake));
+                Items = new ObservableCollection<NewsListItemViewModel>(needNewsLoad.Select(news => new NewsListItemViewModel(news, CollectionNames["collectionName"], false, false)).Take(itemsCountToTake));
             }
             else
             {
-                Items = new ObservableCollection<NewsListItemViewModel>(needNewsLoad.Select(news => new NewsListItemViewModel(news, CollectionNames)));
+                Items = new ObservableCollection<NewsListItemViewModel>(needNewsLoad.Select(news => new NewsListItemViewModel(news, CollectionNames["collectionName"], false, false)));
             }
 
             RaisePropertyChanged("NewsViewModelList");

@@ -22,8 +22,6 @@ namespace Android.App
 		public string Theme { get; set; }
 		public bool NoHistory { get; set; }
 		public ConfigChanges ConfigurationChanges { get; set; }
-		public ScreenOrientation ScreenOrientation { get; set; }
-		public LaunchMode LaunchMode { get; set; }
 		public string Name { get; set; }
 		public bool Exported { get; set; }
 	}
@@ -67,7 +65,6 @@ namespace Android.App
 		public bool IsResumedState { get { return State == ActivityState.Resumed; } }
 		public Application Application { get { return Device.Application; } }
 		public string Title { get; set; }
-		public ScreenOrientation RequestedOrientation { get; set; }
 		public ComponentName ComponentName { get { return new ComponentName(this, GetType()); } }
 		public Activity Parent { get { return null; } }
 

@@ -12,16 +12,12 @@ using Android.StandIn;
 namespace Android.App
 {
 	[Flags] public enum DownloadStatus { Pending = 1, Running = 2, Paused = 4, Successful = 8, Failed = 16 }
-	public enum DownloadVisibility { Visible = 0, VisibleNotifyCompleted = 1, Hidden = 2 }
-	[Flags] public enum DownloadNetwork { Mobile = 1, Wifi = 2 }
 
 	public class DownloadManager : Java.Lang.Object
 	{
 		public const string ActionDownloadComplete = "android.intent.action.DOWNLOAD_COMPLETE";
-		public const string ActionNotificationClicked = "android.intent.action.DOWNLOAD_NOTIFICATION_CLICKED";
 		public const string ExtraDownloadId = "extra_download_id";
-		public const string ColumnId = "_id", ColumnStatus = "status", ColumnLocalUri = "local_uri", ColumnUri = "uri", ColumnTitle = "title", ColumnDescription = "description",
-			ColumnMediaType = "media_type", ColumnReason = "reason", ColumnTotalSizeBytes = "total_size", ColumnBytesDownloadedSoFar = "bytes_so_far", ColumnLocalFilename = "local_filename";
+		public const string ColumnId = "_id", ColumnStatus = "status", ColumnLocalUri = "local_uri", ColumnUri = "uri", ColumnTitle = "title", ColumnMediaType = "media_type", ColumnReason = "reason", ColumnTotalSizeBytes = "total_size";
 
 		public static readonly DownloadManager Instance = new DownloadManager();
 		static readonly HttpClient http = new HttpClient();
@@ -33,34 +29,22 @@ namespace Android.App
 		public class Request : Java.Lang.Object
 		{
 			internal readonly Android.Net.Uri Uri;
-			internal string Destination, MimeType, Title, Description;
-			internal readonly Dictionary<string, string> Headers = new Dictionary<string, string>();
+			internal string Destination, Title;
 			public Request(Android.Net.Uri uri) { Uri = uri; }
 			public Request SetDestinationInExternalPublicDir(string dirType, string subPath) { Destination = Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(dirType).AbsolutePath, subPath.TrimStart('/')); return this; }
-			public Request SetDestinationUri(Android.Net.Uri uri) { Destination = uri.Path; return this; }
-			public Request SetMimeType(string mimeType) { MimeType = mimeType; return this; }
 			public Request SetTitle(string title) { Title = title; return this; }
-			public Request SetDescription(string description) { Description = description; return this; }
-			public Request AddRequestHeader(string header, string value) { Headers[header] = value; return this; }
-			public Request SetNotificationVisibility(DownloadVisibility visibility) { return this; }
-			public Request SetVisibleInDownloadsUi(bool visible) { return this; }
-			public Request SetAllowedNetworkTypes(DownloadNetwork flags) { return this; }
-			public Request SetAllowedOverRoaming(bool allowed) { return this; }
-			public void AllowScanningByMediaScanner() { }
 		}
 
 		public class Query : Java.Lang.Object
 		{
 			internal long[] Ids;
-			internal DownloadStatus? Status;
 			public Query SetFilterById(params long[] ids) { Ids = ids; return this; }
-			public Query SetFilterByStatus(DownloadStatus flags) { Status = flags; return this; }
 		}
 
 		public long Enqueue(Request request)
 		{
 			Row row;
-			lock (rows) { row = new Row { Id = nextId++, Request = request, Mime = request.MimeType }; rows[row.Id] = row; }
+			lock (rows) { row = new Row { Id = nextId++, Request = request }; rows[row.Id] = row; }
 			row.Task = Task.Run(() => Download(row));
 			return row.Id;
 		}
@@ -77,7 +61,6 @@ namespace Android.App
 				else
 				{
 					var msg = new HttpRequestMessage(HttpMethod.Get, req.Uri.ToString());
-					foreach (var h in req.Headers) msg.Headers.TryAddWithoutValidation(h.Key, h.Value);
 					using (var resp = await http.SendAsync(msg))
 					{
 						if (!resp.IsSuccessStatusCode) throw new HttpRequestException("HTTP " + (int)resp.StatusCode);
@@ -109,12 +92,12 @@ namespace Android.App
 
 		public ICursor InvokeQuery(Query query)
 		{
-			var columns = new[] { ColumnId, ColumnStatus, ColumnLocalUri, ColumnUri, ColumnTitle, ColumnDescription, ColumnMediaType, ColumnReason, ColumnTotalSizeBytes, ColumnBytesDownloadedSoFar };
+			var columns = new[] { ColumnId, ColumnStatus, ColumnLocalUri, ColumnUri, ColumnTitle, ColumnMediaType, ColumnReason, ColumnTotalSizeBytes };
 			var cursor = new MatrixCursor(columns);
 			List<Row> list;
-			lock (rows) list = rows.Values.Where(r => (query.Ids == null || query.Ids.Contains(r.Id)) && (query.Status == null || (query.Status.Value & r.Status) != 0)).ToList();
+			lock (rows) list = rows.Values.Where(r => query.Ids == null || query.Ids.Contains(r.Id)).ToList();
 			foreach (var r in list)
-				cursor.AddRow(new object[] { r.Id, (int)r.Status, r.Local, r.Request.Uri.ToString(), r.Request.Title, r.Request.Description, GetMime(r), r.Reason, r.Size, r.Status == DownloadStatus.Successful ? r.Size : 0 });
+				cursor.AddRow(new object[] { r.Id, (int)r.Status, r.Local, r.Request.Uri.ToString(), r.Request.Title, GetMime(r), r.Reason, r.Size });
 			return cursor;
 		}
 

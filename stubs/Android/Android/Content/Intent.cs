@@ -8,8 +8,7 @@ namespace Android.Content
 	[Flags]
 	public enum ActivityFlags
 	{
-		NoHistory = 0x40000000, SingleTop = 0x20000000, NewTask = 0x10000000, MultipleTask = 0x08000000, ClearTop = 0x04000000,
-		ForwardResult = 0x02000000, NoAnimation = 0x00010000, ReorderToFront = 0x00020000, ClearTask = 0x00008000, GrantReadUriPermission = 1
+		NoHistory = 0x40000000, NewTask = 0x10000000, ClearTop = 0x04000000, ReorderToFront = 0x00020000
 	}
 
 	public class Intent : Java.Lang.Object, IParcelable
@@ -64,7 +63,7 @@ namespace Android.Content
 
 		public string GetStringExtra(string key) { return extras != null ? extras.GetString(key) : null; }
 		public long GetLongExtra(string key, long defaultValue) { return extras != null ? extras.GetLong(key, defaultValue) : defaultValue; }
-		public Java.Lang.Object GetParcelableExtra(string key) { return extras != null ? extras.GetParcelable(key) : null; }
+		public Java.Lang.Object GetParcelableExtra(string key) { return extras != null ? extras.Get(key) : null; }
 
 		public static Intent CreateChooser(Intent target, string title)
 		{

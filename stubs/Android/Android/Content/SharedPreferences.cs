@@ -11,10 +11,6 @@ namespace Android.Content
 		string GetString(string key, string defValue);
 		bool GetBoolean(string key, bool defValue);
 		int GetInt(string key, int defValue);
-		long GetLong(string key, long defValue);
-		float GetFloat(string key, float defValue);
-		bool Contains(string key);
-		IDictionary<string, object> All { get; }
 		ISharedPreferencesEditor Edit();
 	}
 
@@ -23,12 +19,7 @@ namespace Android.Content
 		ISharedPreferencesEditor PutString(string key, string value);
 		ISharedPreferencesEditor PutBoolean(string key, bool value);
 		ISharedPreferencesEditor PutInt(string key, int value);
-		ISharedPreferencesEditor PutLong(string key, long value);
-		ISharedPreferencesEditor PutFloat(string key, float value);
-		ISharedPreferencesEditor Remove(string key);
-		ISharedPreferencesEditor Clear();
 		bool Commit();
-		void Apply();
 	}
 
 	internal class SharedPreferences : Java.Lang.Object, ISharedPreferences
@@ -60,8 +51,6 @@ namespace Android.Content
 				{
 					case "b": values[p[1]] = bool.Parse(s); break;
 					case "i": values[p[1]] = int.Parse(s, CultureInfo.InvariantCulture); break;
-					case "l": values[p[1]] = long.Parse(s, CultureInfo.InvariantCulture); break;
-					case "f": values[p[1]] = float.Parse(s, CultureInfo.InvariantCulture); break;
 					default: values[p[1]] = s; break;
 				}
 			}
@@ -71,10 +60,6 @@ namespace Android.Content
 		public string GetString(string key, string defValue) { return Read(key, defValue); }
 		public bool GetBoolean(string key, bool defValue) { return Read(key, defValue); }
 		public int GetInt(string key, int defValue) { return Read(key, defValue); }
-		public long GetLong(string key, long defValue) { return Read(key, defValue); }
-		public float GetFloat(string key, float defValue) { return Read(key, defValue); }
-		public bool Contains(string key) { lock (values) return values.ContainsKey(key); }
-		public IDictionary<string, object> All { get { lock (values) return new Dictionary<string, object>(values); } }
 		public ISharedPreferencesEditor Edit() { return new Editor(this); }
 
 		void Save()
@@ -82,7 +67,7 @@ namespace Android.Content
 			var lines = new List<string>();
 			foreach (var kv in values)
 			{
-				var kind = kv.Value is bool ? "b" : kv.Value is int ? "i" : kv.Value is long ? "l" : kv.Value is float ? "f" : "s";
+				var kind = kv.Value is bool ? "b" : kv.Value is int ? "i" : "s";
 				lines.Add(kind + "\t" + kv.Key + "\t" + Uri.EscapeDataString(Convert.ToString(kv.Value, CultureInfo.InvariantCulture)));
 			}
 			File.WriteAllLines(path, lines);
@@ -92,22 +77,15 @@ namespace Android.Content
 		{
 			readonly SharedPreferences owner;
 			readonly Dictionary<string, object> changes = new Dictionary<string, object>();
-			bool clear;
 			public Editor(SharedPreferences owner) { this.owner = owner; }
 			ISharedPreferencesEditor Put(string key, object value) { changes[key] = value; return this; }
 			public ISharedPreferencesEditor PutString(string key, string value) { return Put(key, value); }
 			public ISharedPreferencesEditor PutBoolean(string key, bool value) { return Put(key, value); }
 			public ISharedPreferencesEditor PutInt(string key, int value) { return Put(key, value); }
-			public ISharedPreferencesEditor PutLong(string key, long value) { return Put(key, value); }
-			public ISharedPreferencesEditor PutFloat(string key, float value) { return Put(key, value); }
-			public ISharedPreferencesEditor Remove(string key) { return Put(key, null); }
-			public ISharedPreferencesEditor Clear() { clear = true; return this; }
-			public void Apply() { Commit(); }
 			public bool Commit()
 			{
 				lock (owner.values)
 				{
-					if (clear) owner.values.Clear();
 					foreach (var kv in changes) { if (kv.Value == null) owner.values.Remove(kv.Key); else owner.values[kv.Key] = kv.Value; }
 					owner.Save();
 				}

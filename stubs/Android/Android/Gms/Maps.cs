@@ -15,14 +15,14 @@ namespace Android.Gms.Common
 {
 	public class ConnectionResult : Java.Lang.Object
 	{
-		public const int Success = 0, ServiceMissing = 1, ServiceVersionUpdateRequired = 2, ServiceDisabled = 3;
+		public const int Success = 0, ServiceVersionUpdateRequired = 2, ServiceDisabled = 3;
 	}
 
 	public static class GooglePlayServicesUtil
 	{
 		// The stand-in device has Play Services.
 		public static int IsGooglePlayServicesAvailable(Context context) { return ConnectionResult.Success; }
-		public static bool IsUserRecoverableError(int errorCode) { return errorCode >= 1 && errorCode <= 3; }
+		public static bool IsUserRecoverableError(int errorCode) { return errorCode == ConnectionResult.ServiceVersionUpdateRequired || errorCode == ConnectionResult.ServiceDisabled; }
 		public static bool ShowErrorDialogFragment(int errorCode, Activity activity, int requestCode, IDialogInterfaceOnCancelListener cancelListener)
 		{
 			var d = new AlertDialog.Builder(activity).SetMessage("Google Play services error " + errorCode).Create();
@@ -42,43 +42,32 @@ namespace Android.Gms.Maps
 
 	public class CameraUpdate : Java.Lang.Object
 	{
-		internal LatLngBounds Bounds; internal LatLng Target; internal float Zoom = -1;
+		internal LatLng Target;
 	}
 
 	public static class CameraUpdateFactory
 	{
-		public static CameraUpdate NewLatLngBounds(LatLngBounds bounds, int padding) { return new CameraUpdate { Bounds = bounds, Target = bounds.Center }; }
-		public static CameraUpdate NewLatLng(LatLng latLng) { return new CameraUpdate { Target = latLng }; }
-		public static CameraUpdate NewLatLngZoom(LatLng latLng, float zoom) { return new CameraUpdate { Target = latLng, Zoom = zoom }; }
-		public static CameraUpdate ZoomTo(float zoom) { return new CameraUpdate { Zoom = zoom }; }
+		public static CameraUpdate NewLatLngBounds(LatLngBounds bounds, int padding) { return new CameraUpdate { Target = bounds.Center }; }
 	}
 
 	public class UiSettings : Java.Lang.Object
 	{
 		public bool MyLocationButtonEnabled { get; set; } = true;
 		public bool ZoomControlsEnabled { get; set; } = true;
-		public bool CompassEnabled { get; set; } = true;
-		public bool RotateGesturesEnabled { get; set; } = true;
-		public bool ScrollGesturesEnabled { get; set; } = true;
-		public bool ZoomGesturesEnabled { get; set; } = true;
 	}
 
 	public class GoogleMap : Java.Lang.Object
 	{
-		public const int MapTypeNone = 0, MapTypeNormal = 1, MapTypeSatellite = 2, MapTypeTerrain = 3, MapTypeHybrid = 4;
+		public const int MapTypeNormal = 1;
 
 		public interface IOnMapClickListener { void OnMapClick(LatLng point); }
 		public interface IInfoWindowAdapter { View GetInfoContents(Marker marker); View GetInfoWindow(Marker marker); }
-		public interface IOnMarkerClickListener { bool OnMarkerClick(Marker marker); }
 
 		public class InfoWindowClickEventArgs : EventArgs { public InfoWindowClickEventArgs(Marker marker) { Marker = marker; } public Marker Marker { get; private set; } }
 		public class CameraChangeEventArgs : EventArgs { public CameraChangeEventArgs(CameraPosition position) { Position = position; } public CameraPosition Position { get; private set; } }
-		public class MarkerClickEventArgs : EventArgs { public MarkerClickEventArgs(bool handled, Marker marker) { Handled = handled; Marker = marker; } public bool Handled { get; set; } public Marker Marker { get; private set; } }
-		public class MapClickEventArgs : EventArgs { public MapClickEventArgs(LatLng point) { Point = point; } public LatLng Point { get; private set; } }
 
 		readonly List<Marker> markers = new List<Marker>();
 		IOnMapClickListener mapClickListener;
-		IOnMarkerClickListener markerClickListener;
 		int nextMarker;
 
 		public UiSettings UiSettings { get; } = new UiSettings();
@@ -91,31 +80,21 @@ namespace Android.Gms.Maps
 
 		public event EventHandler<InfoWindowClickEventArgs> InfoWindowClick;
 		public event EventHandler<CameraChangeEventArgs> CameraChange;
-		public event EventHandler<MarkerClickEventArgs> MarkerClick;
-		public event EventHandler<MapClickEventArgs> MapClick;
 
 		public Marker AddMarker(MarkerOptions options) { var m = new Marker(this, "m" + nextMarker++, options); markers.Add(m); return m; }
 		internal void Remove(Marker m) { markers.Remove(m); }
-		public void Clear() { markers.Clear(); }
 		public void SetOnMapClickListener(IOnMapClickListener l) { mapClickListener = l; }
-		public void SetOnMarkerClickListener(IOnMarkerClickListener l) { markerClickListener = l; }
 		public void SetInfoWindowAdapter(IInfoWindowAdapter adapter) { InfoWindowAdapter = adapter; }
-		public void MoveCamera(CameraUpdate update) { Apply(update); }
 		public void AnimateCamera(CameraUpdate update) { Android.OS.Looper.MainLooper.Post(() => Apply(update)); }
 		void Apply(CameraUpdate u)
 		{
-			CameraPosition = new CameraPosition(u.Target ?? CameraPosition.Target, u.Zoom >= 0 ? u.Zoom : CameraPosition.Zoom);
+			CameraPosition = new CameraPosition(u.Target, CameraPosition.Zoom);
 			if (CameraChange != null) CameraChange(this, new CameraChangeEventArgs(CameraPosition));
 		}
 
 		// The host's taps: on the map, on a marker, on a marker's info window.
-		public void TapMap(LatLng point) { if (mapClickListener != null) mapClickListener.OnMapClick(point); if (MapClick != null) MapClick(this, new MapClickEventArgs(point)); }
-		public void TapMarker(Marker m)
-		{
-			var handled = markerClickListener != null && markerClickListener.OnMarkerClick(m);
-			if (!handled && MarkerClick != null) { var e = new MarkerClickEventArgs(true, m); MarkerClick(this, e); handled = e.Handled; }
-			if (!handled) m.ShowInfoWindow();
-		}
+		public void TapMap(LatLng point) { if (mapClickListener != null) mapClickListener.OnMapClick(point); }
+		public void TapMarker(Marker m) { m.ShowInfoWindow(); }
 		public void TapInfoWindow(Marker m) { if (InfoWindowClick != null) InfoWindowClick(this, new InfoWindowClickEventArgs(m)); }
 	}
 
@@ -154,7 +133,6 @@ namespace Android.Gms.Maps.Model
 		public LatLng Southwest { get; private set; }
 		public LatLng Northeast { get; private set; }
 		public LatLng Center { get { return new LatLng((Southwest.Latitude + Northeast.Latitude) / 2, (Southwest.Longitude + Northeast.Longitude) / 2); } }
-		public bool Contains(LatLng p) { return p.Latitude >= Southwest.Latitude && p.Latitude <= Northeast.Latitude && p.Longitude >= Southwest.Longitude && p.Longitude <= Northeast.Longitude; }
 	}
 
 	public class CameraPosition : Java.Lang.Object
@@ -169,8 +147,6 @@ namespace Android.Gms.Maps.Model
 	public static class BitmapDescriptorFactory
 	{
 		public static BitmapDescriptor FromBitmap(Bitmap image) { return new BitmapDescriptor { Bitmap = image }; }
-		public static BitmapDescriptor FromResource(int resourceId) { return new BitmapDescriptor { ResourceId = resourceId }; }
-		public static BitmapDescriptor DefaultMarker() { return new BitmapDescriptor(); }
 	}
 
 	public class MarkerOptions : Java.Lang.Object
@@ -188,12 +164,11 @@ namespace Android.Gms.Maps.Model
 	public class Marker : Java.Lang.Object
 	{
 		readonly GoogleMap map;
-		internal Marker(GoogleMap map, string id, MarkerOptions o) { this.map = map; Id = id; Position = o.Position; Title = o.Title; Snippet = o.Snippet; Icon = o.Icon; Visible = true; }
+		internal Marker(GoogleMap map, string id, MarkerOptions o) { this.map = map; Id = id; Position = o.Position; Title = o.Title; Snippet = o.Snippet; Icon = o.Icon; }
 		public string Id { get; private set; }
 		public LatLng Position { get; set; }
 		public string Title { get; set; }
 		public string Snippet { get; set; }
-		public bool Visible { get; set; }
 		public BitmapDescriptor Icon { get; private set; }
 		public bool IsInfoWindowShown { get; private set; }
 		// The view the map's info-window adapter made when the info window was last shown.

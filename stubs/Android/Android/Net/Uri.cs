@@ -9,26 +9,12 @@ namespace Android.Net
 		protected Uri(string text) { this.text = text; }
 
 		public static Uri Parse(string text) { return text == null ? null : new StringUri(text); }
-		public static Uri FromFile(Java.IO.File file) { return new StringUri("file://" + file.AbsolutePath); }
 		public static Uri WithAppendedPath(Uri baseUri, string segment) { return new StringUri(baseUri.text.TrimEnd('/') + "/" + segment); }
 
 		System.Uri Parsed { get { System.Uri u; return System.Uri.TryCreate(text, System.UriKind.Absolute, out u) ? u : null; } }
 		public string Scheme { get { var i = text.IndexOf(':'); return i > 0 ? text.Substring(0, i) : null; } }
-		public string Host { get { var u = Parsed; return u != null ? u.Host : null; } }
 		public string Path { get { var u = Parsed; return u != null ? System.Uri.UnescapeDataString(u.AbsolutePath) : text; } }
-		public string Authority { get { var u = Parsed; return u != null ? u.Authority : null; } }
 		public string LastPathSegment { get { var p = Path.TrimEnd('/'); var i = p.LastIndexOf('/'); return i >= 0 ? p.Substring(i + 1) : p; } }
-		public string GetQueryParameter(string key)
-		{
-			var u = Parsed;
-			if (u == null) return null;
-			foreach (var part in u.Query.TrimStart('?').Split('&'))
-			{
-				var kv = part.Split(new[] { '=' }, 2);
-				if (System.Uri.UnescapeDataString(kv[0]) == key) return kv.Length > 1 ? System.Uri.UnescapeDataString(kv[1].Replace('+', ' ')) : "";
-			}
-			return null;
-		}
 
 		public override string ToString() { return text; }
 		public override bool Equals(object o) { return o is Uri && ((Uri)o).text == text; }

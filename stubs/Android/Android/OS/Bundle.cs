@@ -13,12 +13,7 @@ namespace Android.OS
 		public Bundle() { }
 		public Bundle(Bundle other) { if (other != null) PutAll(other); }
 
-		public int Size() { return values.Count; }
-		public bool IsEmpty { get { return values.Count == 0; } }
-		public ICollection<string> KeySet() { return new List<string>(values.Keys); }
 		public bool ContainsKey(string key) { return values.ContainsKey(key); }
-		public void Remove(string key) { values.Remove(key); }
-		public void Clear() { values.Clear(); }
 		public void PutAll(Bundle other) { foreach (var kv in other.values) values[kv.Key] = kv.Value; }
 
 		public Java.Lang.Object Get(string key) { object v; return values.TryGetValue(key, out v) ? Java.Lang.Object.Wrap(v) : null; }
@@ -28,10 +23,7 @@ namespace Android.OS
 		public void PutInt(string key, int value) { values[key] = value; }
 		public void PutLong(string key, long value) { values[key] = value; }
 		public void PutBoolean(string key, bool value) { values[key] = value; }
-		public void PutDouble(string key, double value) { values[key] = value; }
-		public void PutFloat(string key, float value) { values[key] = value; }
 		public void PutBundle(string key, Bundle value) { values[key] = value; }
-		public void PutStringArrayList(string key, IList<string> value) { values[key] = value; }
 		public void PutParcelable(string key, IParcelable value) { values[key] = value; }
 
 		public string GetString(string key) { return Read<string>(key, null); }
@@ -39,10 +31,5 @@ namespace Android.OS
 		public int GetInt(string key, int defaultValue = 0) { return Read(key, defaultValue); }
 		public long GetLong(string key, long defaultValue = 0) { return Read(key, defaultValue); }
 		public bool GetBoolean(string key, bool defaultValue = false) { return Read(key, defaultValue); }
-		public double GetDouble(string key, double defaultValue = 0) { return Read(key, defaultValue); }
-		public float GetFloat(string key, float defaultValue = 0) { return Read(key, defaultValue); }
-		public Bundle GetBundle(string key) { return Read<Bundle>(key, null); }
-		public IList<string> GetStringArrayList(string key) { return Read<IList<string>>(key, null); }
-		public Java.Lang.Object GetParcelable(string key) { return Get(key); }
 	}
 }

@@ -24,8 +24,6 @@ namespace Android.OS
 		}
 
 		public static Looper MainLooper { get { lock (gate) return main ?? (main = new Looper()); } }
-		public static Looper MyLooper() { return main != null && main.IsCurrentThread ? main : null; }
-		public Thread Thread { get { return thread; } }
 		public bool IsCurrentThread { get { return Thread.CurrentThread == thread; } }
 
 		static long Now { get { return System.Environment.TickCount64; } }
@@ -120,21 +118,16 @@ namespace Android.OS
 		public Looper Looper { get { return looper; } }
 		public bool Post(Action work) { looper.Enqueue(work, 0, this); return true; }
 		public bool PostDelayed(Action work, long delayMillis) { looper.Enqueue(work, delayMillis, this); return true; }
-		public void RemoveCallbacks(Action work) { looper.Remove(this, work); }
-		public void RemoveCallbacksAndMessages(Java.Lang.Object token) { looper.Remove(this, null); }
 	}
 
 	public static class Environment
 	{
 		public const string DirectoryDownloads = "Download";
-		public const string DirectoryPictures = "Pictures";
-		public const string MediaMounted = "mounted";
-		public static string ExternalStorageState { get { return MediaMounted; } }
 		public static Java.IO.File ExternalStorageDirectory
 		{
-			get { var p = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile), "sdcard"); System.IO.Directory.CreateDirectory(p); return new Java.IO.File(p); }
+			get { var p = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile, System.Environment.SpecialFolderOption.DoNotVerify), "sdcard"); System.IO.Directory.CreateDirectory(p); return new Java.IO.File(p); }
 		}
-		public static Java.IO.File GetExternalStoragePublicDirectory(string type) { var f = new Java.IO.File(ExternalStorageDirectory, type); f.Mkdirs(); return f; }
+		public static Java.IO.File GetExternalStoragePublicDirectory(string type) { var p = System.IO.Path.Combine(ExternalStorageDirectory.AbsolutePath, type); System.IO.Directory.CreateDirectory(p); return new Java.IO.File(p); }
 	}
 }
 

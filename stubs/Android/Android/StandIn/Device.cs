@@ -20,6 +20,7 @@ namespace Android.StandIn
 		static readonly List<KeyValuePair<BroadcastReceiver, IntentFilter>> receivers = new List<KeyValuePair<BroadcastReceiver, IntentFilter>>();
 		static readonly Dictionary<Type, Service> services = new Dictionary<Type, Service>();
 		static List<Type> manifestReceivers;
+		static int scannedAssemblies;
 
 		public class PostedNotification { public string Tag; public int Id; public Notification Notification; public override string ToString() { return Notification.ToString(); } }
 		public class Alarm { public AlarmType Type; public long TriggerAtMillis, IntervalMillis; public PendingIntent Operation; }
@@ -37,11 +38,13 @@ namespace Android.StandIn
 		public static event EventHandler AllActivitiesFinished;
 
 		public static Looper UiThread { get { return Looper.MainLooper; } }
-		public static string PackageName { get; set; } = DefaultPackage();
-		public static string ApplicationLabel { get; set; } = DefaultLabel();
-		public static string VersionName { get; set; } = "1.0";
-		public static int VersionCode { get; set; } = 1;
-		public static Bundle MetaData { get; private set; } = ManifestMetaData();
+		static string packageName, applicationLabel;
+		static Bundle metaData;
+		// Read from the app's AndroidManifest.xml and Resource class once the app is loaded; the host may set them.
+		public static string PackageName { get { return packageName ?? Settle(DefaultPackage(), ref packageName); } set { packageName = value; } }
+		public static string ApplicationLabel { get { return applicationLabel ?? Settle(DefaultLabel(), ref applicationLabel); } set { applicationLabel = value; } }
+		public static Bundle MetaData { get { return metaData ?? Settle(ManifestMetaData(), ref metaData); } }
+		static T Settle<T>(T value, ref T field) where T : class { if (ResourceTable.ResourceClass != null) field = value; return value; }
 
 		public static Application Application
 		{
@@ -83,7 +86,7 @@ namespace Android.StandIn
 		// The app's private folders (files, cache, shared_prefs) under $HOME/.device/<package>.
 		public static Java.IO.File DataDir(string name)
 		{
-			var dir = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile), ".device", PackageName, name);
+			var dir = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile, System.Environment.SpecialFolderOption.DoNotVerify), ".device", PackageName, name);
 			Directory.CreateDirectory(dir);
 			return new Java.IO.File(dir);
 		}
@@ -190,7 +193,7 @@ namespace Android.StandIn
 			a.Window.Attach();
 		}
 		static void Pause(Activity a) { if (a.State != ActivityState.Resumed) return; a.DispatchState(ActivityState.Paused); a.OnPause(); a.State = ActivityState.Paused; }
-		static void Stop(Activity a) { if (a.State == ActivityState.Resumed) Pause(a); if (a.State != ActivityState.Paused && a.State != ActivityState.Started && a.State != ActivityState.Created) return; a.DispatchState(ActivityState.Stopped); a.OnStop(); a.State = ActivityState.Stopped; }
+		static void Stop(Activity a) { if (a.State == ActivityState.Resumed) Pause(a); if (a.State != ActivityState.Paused && a.State != ActivityState.Started) return; a.DispatchState(ActivityState.Stopped); a.OnStop(); a.State = ActivityState.Stopped; }
 		static void Destroy(Activity a)
 		{
 			if (a.State == ActivityState.Destroyed) return;
@@ -335,9 +338,13 @@ namespace Android.StandIn
 			if (intent.Component != null && intent.Component.Type != null) return new[] { intent.Component.Type };
 			lock (gate)
 			{
-				if (manifestReceivers == null)
+				var assemblies = AppDomain.CurrentDomain.GetAssemblies().Length;
+				if (manifestReceivers == null || assemblies != scannedAssemblies)
+				{
+					scannedAssemblies = assemblies;
 					manifestReceivers = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic && a != typeof(Device).Assembly).SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
 						.Where(t => typeof(BroadcastReceiver).IsAssignableFrom(t) && !t.IsAbstract && t.IsDefined(typeof(BroadcastReceiverAttribute), false)).ToList();
+				}
 				return manifestReceivers.Where(t => t.GetCustomAttributes(typeof(IntentFilterAttribute), false).Cast<IntentFilterAttribute>().Any(f => f.Actions.Contains(intent.Action))).ToList();
 			}
 		}

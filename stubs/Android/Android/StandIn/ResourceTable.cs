@@ -79,13 +79,16 @@ namespace Android.StandIn
 			return Directory.Exists(b) ? b : a;
 		}
 
+		static Type loadedFrom;
+
 		static void Load()
 		{
-			if (byName != null) return;
+			var rc = ResourceClass;
+			if (byName != null && (loadedFrom != null || rc == null)) return;
+			loadedFrom = rc;
 			var names = new Dictionary<string, Dictionary<string, int>>();
 			var ids = new Dictionary<int, KeyValuePair<string, string>>();
 			foreach (var kv in kindClass) names[kv.Key] = new Dictionary<string, int>(StringComparer.Ordinal);
-			var rc = ResourceClass;
 			if (rc != null)
 				foreach (var kv in kindClass)
 				{

@@ -8,8 +8,6 @@ using Java.Lang;
 namespace Android.Text
 {
 	public interface ISpanned : ICharSequence { }
-	public interface IEditable : ICharSequence { }
-	public interface ITextWatcher { }
 
 	public class SpannedString : Java.Lang.Object, ISpanned
 	{
@@ -27,7 +25,6 @@ namespace Android.Text
 			s = Regex.Replace(s, "<[^>]*>", "");
 			return new SpannedString(WebUtility.HtmlDecode(s).Trim());
 		}
-		public static string ToHtml(ISpanned text) { return WebUtility.HtmlEncode(text.ToString()); }
 	}
 
 	public class TextChangedEventArgs : EventArgs
@@ -39,27 +36,10 @@ namespace Android.Text
 		public int AfterCount { get; private set; }
 	}
 
-	public class AfterTextChangedEventArgs : EventArgs
-	{
-		public AfterTextChangedEventArgs(IEditable editable) { Editable = editable; }
-		public IEditable Editable { get; private set; }
-	}
-
 	[Flags]
 	public enum InputTypes
 	{
-		Null = 0, ClassText = 1, ClassNumber = 2, ClassPhone = 3, ClassDatetime = 4, TextVariationEmailAddress = 32, TextVariationPassword = 128,
-		TextVariationVisiblePassword = 144, TextFlagCapSentences = 16384, TextFlagAutoCorrect = 32768, TextFlagMultiLine = 131072, TextFlagNoSuggestions = 524288
-	}
-
-	public static class TextUtils
-	{
-		public static bool IsEmpty(string s) { return string.IsNullOrEmpty(s); }
-		public sealed class TruncateAt : Java.Lang.Object
-		{
-			TruncateAt() { }
-			public static readonly TruncateAt Start = new TruncateAt(), Middle = new TruncateAt(), End = new TruncateAt(), Marquee = new TruncateAt();
-		}
+		Null = 0, ClassText = 1, TextFlagMultiLine = 131072
 	}
 
 	public class TextPaint : Android.Graphics.Paint
@@ -67,25 +47,17 @@ namespace Android.Text
 		public TextPaint() { }
 	}
 
-	public class StaticLayout : Java.Lang.Object
-	{
-		public enum Alignment { AlignNormal, AlignCenter, AlignOpposite }
-	}
 }
 
 namespace Android.Text.Method
 {
 	public interface IMovementMethod { }
-	public interface ITransformationMethod { }
-	public class ScrollingMovementMethod : Java.Lang.Object, IMovementMethod { public static IMovementMethod Instance { get; } = new ScrollingMovementMethod(); }
-	public class LinkMovementMethod : ScrollingMovementMethod { public new static IMovementMethod Instance { get; } = new LinkMovementMethod(); }
-	public class PasswordTransformationMethod : Java.Lang.Object, ITransformationMethod { public static ITransformationMethod Instance { get; } = new PasswordTransformationMethod(); }
+	public class ScrollingMovementMethod : Java.Lang.Object, IMovementMethod { }
 }
 
 namespace Android.Text.Style
 {
 	public class ForegroundColorSpan : Java.Lang.Object { public ForegroundColorSpan(Android.Graphics.Color color) { ForegroundColor = color; } public Android.Graphics.Color ForegroundColor { get; private set; } }
-	public class UnderlineSpan : Java.Lang.Object { }
 }
 
 namespace Android.Text.Util

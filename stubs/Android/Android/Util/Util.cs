@@ -22,7 +22,6 @@ namespace Android.Util
 	{
 		public float Density { get; set; } = 2f;
 		public float ScaledDensity { get; set; } = 2f;
-		public int DensityDpi { get; set; } = 320;
 		public int WidthPixels { get; set; } = 720;
 		public int HeightPixels { get; set; } = 1280;
 		public float Xdpi { get; set; } = 320f;
@@ -58,7 +57,6 @@ namespace Android.Util
 			return 0;
 		}
 		public static int Verbose(string tag, string msg) { return Write(LogPriority.Verbose, tag, msg); }
-		public static int Debug(string tag, string msg) { return Write(LogPriority.Debug, tag, msg); }
 		public static int Info(string tag, string msg) { return Write(LogPriority.Info, tag, msg); }
 		public static int Warn(string tag, string msg) { return Write(LogPriority.Warn, tag, msg); }
 		public static int Error(string tag, string msg) { return Write(LogPriority.Error, tag, msg); }

@@ -56,7 +56,6 @@ namespace Android.Views
 		int paddingLeft, paddingTop, paddingRight, paddingBottom;
 		int left, top, right, bottom, measuredWidth, measuredHeight;
 		IOnTouchListener touchListener;
-		Animation animation;
 
 		public View(Context context) { Context = context; }
 		public View(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
@@ -96,7 +95,7 @@ namespace Android.Views
 		public virtual ViewStates Visibility
 		{
 			get { return visibility; }
-			set { if (visibility == value) return; visibility = value; OnVisibilityChanged(this, value); RequestLayout(); }
+			set { if (visibility == value) return; visibility = value; RequestLayout(); }
 		}
 		public virtual bool Enabled { get { return enabled; } set { enabled = value; RefreshDrawableState(); } }
 		public bool Pressed { get { return pressed; } set { pressed = value; RefreshDrawableState(); } }
@@ -141,7 +140,6 @@ namespace Android.Views
 		public void SetBackgroundColor(Color color) { SetBackgroundDrawable(new ColorDrawable(color)); }
 		public virtual void SetBackgroundResource(int resid) { SetBackgroundDrawable(resid == 0 ? null : Resources.GetDrawable(resid)); }
 		public void SetBackgroundDrawable(Drawable d) { background = d; if (d != null) d.SetState(GetDrawableState()); }
-		public void SetBackground(Drawable d) { SetBackgroundDrawable(d); }
 
 		public void Invalidate() { }
 		public virtual void RequestLayout() { if (Parent != null) Parent.RequestLayout(); else if (Window != null) Window.LayoutRequested = true; }
@@ -154,7 +152,7 @@ namespace Android.Views
 		public bool Post(Action action) { Looper.MainLooper.Enqueue(action, 0, this); return true; }
 		public bool PostDelayed(Action action, long delayMillis) { Looper.MainLooper.Enqueue(action, delayMillis, this); return true; }
 
-		public void StartAnimation(Animation a) { animation = a; if (a != null) a.Run(this); }
+		public void StartAnimation(Animation a) { if (a != null) a.Run(this); }
 		public void SetLayerType(LayerType type, Paint paint) { LayerType = type; }
 		public void SetWillNotDraw(bool willNotDraw) { WillNotDraw = willNotDraw; }
 
@@ -211,7 +209,6 @@ namespace Android.Views
 		internal void FinishInflate() { OnFinishInflate(); }
 		protected virtual void OnAttachedToWindow() { }
 		protected virtual void OnDetachedFromWindow() { }
-		protected virtual void OnVisibilityChanged(View changedView, ViewStates visibility) { }
 		internal virtual void DispatchAttached(Window window)
 		{
 			Window = window;

@@ -1,4 +1,4 @@
-// Stand-in of the device (Mono.Android): adapter views (ListView, GridView, Spinner); their children are the adapter's item views, rebuilt on the UI thread when the data changes.
+// Stand-in of the device (Mono.Android): adapter views (ListView, Spinner); their children are the adapter's item views, rebuilt on the UI thread when the data changes.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -58,9 +58,9 @@ namespace Android.Widget
 		readonly Observer observer;
 		IAdapter observed;
 		bool populatePending;
-		protected int selectedPosition = InvalidPosition;
+		internal int selectedPosition = InvalidPosition;
 		int reportedSelection = InvalidPosition;
-		protected int firstPosition;
+		internal int firstPosition;
 
 		protected AdapterView(Context context) : base(context) { observer = new Observer(this); }
 		protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { observer = new Observer(this); }
@@ -113,9 +113,9 @@ namespace Android.Widget
 		// The host's tap on an item (the device's click on a list row).
 		public bool PerformItemClick(View view, int position, long id)
 		{
-			bool handled = false;
-			if (ItemClick != null) { ItemClick(this, new ItemClickEventArgs(this, view, position, id)); handled = true; }
-			return handled;
+			if (ItemClick == null) return false;
+			ItemClick(this, new ItemClickEventArgs(this, view, position, id));
+			return true;
 		}
 		public bool PerformItemLongClick(View view, int position, long id)
 		{
@@ -143,6 +143,8 @@ namespace Android.Widget
 			RemoveAllViews();
 			oldItemTypes.Clear();
 			childPositions.Clear();
+			if (selectedPosition >= Count) selectedPosition = Count > 0 && SelectsFirst ? Count - 1 : InvalidPosition;
+			if (selectedPosition < 0 && Count > 0 && SelectsFirst) selectedPosition = 0;
 			var count = adapter != null ? Math.Min(adapter.Count, MaxItemViews) : 0;
 			for (int p = 0; p < count; p++)
 			{
@@ -158,9 +160,9 @@ namespace Android.Widget
 				oldItemTypes.Add(type);
 				childPositions.Add(p);
 			}
-			if (selectedPosition >= Count) selectedPosition = Count > 0 && SelectsFirst ? Count - 1 : InvalidPosition;
 			AfterPopulate();
-			if (selectedPosition != reportedSelection)
+			// A spinner reports its selection after each layout that changed it, the first one included, as on the device.
+			if (SelectsFirst && selectedPosition != reportedSelection)
 			{
 				reportedSelection = selectedPosition;
 				if (selectedPosition >= 0) { if (ItemSelected != null) ItemSelected(this, new ItemSelectedEventArgs(this, GetViewForPosition(selectedPosition), selectedPosition, SelectedItemId)); }

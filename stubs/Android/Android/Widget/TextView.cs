@@ -30,7 +30,7 @@ namespace Android.Widget
 		}
 
 		string text = "";
-		ColorStateList textColors = ColorStateList.ValueOf(Color.Black);
+		ColorStateList textColors = ColorStateList.Of(Color.Black);
 		Drawable[] compound = new Drawable[4];
 
 		public TextView(Context context) : base(context) { }
@@ -45,7 +45,7 @@ namespace Android.Widget
 			if ((v = a.Android("text")) != null) text = ResourceTable.ResolveString(v);
 			if ((v = a.Android("hint")) != null) Hint = ResourceTable.ResolveString(v);
 			if ((v = a.Android("textSize")) != null) TextSize = ResourceTable.ParseDimension(v);
-			if ((v = a.Android("textColor")) != null && v.StartsWith("#")) textColors = ColorStateList.ValueOf(ResourceTable.ParseColor(v));
+			if ((v = a.Android("textColor")) != null && v.StartsWith("#")) textColors = ColorStateList.Of(ResourceTable.ParseColor(v));
 			if ((v = a.Android("singleLine")) != null) SingleLine = bool.Parse(v);
 			if ((v = a.Android("maxLines")) != null) MaxLines = int.Parse(v);
 			if ((v = a.Android("lines")) != null) MaxLines = int.Parse(v);
@@ -85,7 +85,7 @@ namespace Android.Widget
 
 		public ColorStateList TextColors { get { return textColors; } }
 		public int CurrentTextColor { get { return textColors.GetColorForState(GetDrawableState(), textColors.DefaultColor); } }
-		public void SetTextColor(Color color) { textColors = ColorStateList.ValueOf(color); }
+		public void SetTextColor(Color color) { textColors = ColorStateList.Of(color); }
 		public void SetTextColor(ColorStateList colors) { textColors = colors; }
 		public void SetCursorVisible(bool visible) { }
 		public void SetSingleLine(bool single) { SingleLine = single; if (single) MaxLines = 1; }

@@ -163,7 +163,8 @@ namespace Cirrious.MvvmCross.Binding.Bindings.Target
 				setter.Invoke(target, new[] { MvxValueCoercion.To(value, setter.GetParameters()[0].ParameterType) });
 				return;
 			}
-			if (property.CanRead && property.GetIndexParameters().Length == 0 && Equals(property.GetValue(target), value))
+			// An unchanged value or string is not set again; an object (a list raised again after a change) is.
+			if (property.CanRead && (value == null || value is string || value.GetType().IsValueType) && Equals(property.GetValue(target), value))
 				return;
 			property.SetValue(target, value);
 		}

@@ -5,11 +5,11 @@ using System;
 using System.Collections.Generic;
 using Android.App;
 using Android.Content;
-using Android.OS;
 using Cirrious.CrossCore;
 using Cirrious.CrossCore.Droid.Platform;
 using Cirrious.MvvmCross.ViewModels;
 using Cirrious.MvvmCross.Views;
+using Newtonsoft.Json;
 
 namespace Cirrious.MvvmCross.Droid.Views
 {
@@ -52,47 +52,37 @@ namespace Cirrious.MvvmCross.Droid.Views
 		}
 	}
 
+	// The request travels as one JSON string extra.
 	public static class MvxAndroidViewModelRequest
 	{
 		private const string Key = "MvxLaunchData";
 
+		private class Data
+		{
+			public string ViewModelType;
+			public IDictionary<string, string> ParameterValues;
+			public IDictionary<string, string> PresentationValues;
+		}
+
 		public static void Write(Intent intent, MvxViewModelRequest request)
 		{
-			var bundle = new Bundle();
-			bundle.PutString("ViewModelType", request.ViewModelType.AssemblyQualifiedName);
-			bundle.PutBundle("ParameterValues", ToBundle(request.ParameterValues));
-			if (request.PresentationValues != null)
-				bundle.PutBundle("PresentationValues", ToBundle(request.PresentationValues));
-			intent.PutExtra(Key, bundle);
+			intent.PutExtra(Key, JsonConvert.SerializeObject(new Data
+			{
+				ViewModelType = request.ViewModelType.AssemblyQualifiedName,
+				ParameterValues = request.ParameterValues,
+				PresentationValues = request.PresentationValues
+			}));
 		}
 
 		// The request an Intent carries, or null.
 		public static MvxViewModelRequest Read(Intent intent)
 		{
-			var bundle = intent == null ? null : intent.GetBundleExtra(Key);
-			if (bundle == null)
+			var text = intent == null ? null : intent.GetStringExtra(Key);
+			if (text == null)
 				return null;
-			var type = Type.GetType(bundle.GetString("ViewModelType"), true);
-			var presentation = bundle.GetBundle("PresentationValues");
-			return new MvxViewModelRequest(type, new MvxBundle(FromBundle(bundle.GetBundle("ParameterValues"))),
-				presentation == null ? null : new MvxBundle(FromBundle(presentation)), null);
-		}
-
-		private static Bundle ToBundle(IDictionary<string, string> values)
-		{
-			var bundle = new Bundle();
-			foreach (var pair in values)
-				bundle.PutString(pair.Key, pair.Value);
-			return bundle;
-		}
-
-		private static IDictionary<string, string> FromBundle(Bundle bundle)
-		{
-			var values = new Dictionary<string, string>();
-			if (bundle != null)
-				foreach (var key in bundle.KeySet())
-					values[key] = bundle.GetString(key);
-			return values;
+			var data = JsonConvert.DeserializeObject<Data>(text);
+			return new MvxViewModelRequest(Type.GetType(data.ViewModelType, true), new MvxBundle(data.ParameterValues),
+				data.PresentationValues == null ? null : new MvxBundle(data.PresentationValues), null);
 		}
 	}
 }

@@ -63,9 +63,9 @@ namespace Cirrious.MvvmCross.Plugins.Email.Droid
 		{
 			var intent = new Intent(Intent.ActionSend);
 			intent.SetType(isHtml ? "text/html" : "text/plain");
-			intent.PutExtra(Intent.ExtraEmail, new[] { to ?? "" });
+			intent.PutExtra("android.intent.extra.EMAIL", to ?? "");
 			if (cc != null)
-				intent.PutExtra(Intent.ExtraCc, new[] { cc });
+				intent.PutExtra("android.intent.extra.CC", cc);
 			intent.PutExtra(Intent.ExtraSubject, subject ?? "");
 			intent.PutExtra(Intent.ExtraText, body ?? "");
 			StartActivity(intent);
@@ -110,7 +110,7 @@ namespace Cirrious.MvvmCross.Plugins.PhoneCall.Droid
 	{
 		public void MakePhoneCall(string name, string number)
 		{
-			StartActivity(new Intent(Intent.ActionDial, Android.Net.Uri.Parse("tel:" + number)));
+			StartActivity(new Intent("android.intent.action.DIAL", Android.Net.Uri.Parse("tel:" + number)));
 		}
 	}
 
@@ -127,7 +127,7 @@ namespace Cirrious.MvvmCross.Plugins.PictureChooser.Droid
 {
 	using Cirrious.MvvmCross.Droid.Platform;
 
-	// Picks (GET_CONTENT image/*) or takes (IMAGE_CAPTURE into a cache file) a picture; the result is scaled so that
+	// Picks (GET_CONTENT image/*) or takes (IMAGE_CAPTURE into a temporary file) a picture; the result is scaled so that
 	// its longer side is at most maxPixelDimension and handed over as JPEG of percentQuality.
 	public class MvxPictureChooserTask : MvxAndroidTask, IMvxPictureChooserTask
 	{
@@ -136,7 +136,7 @@ namespace Cirrious.MvvmCross.Plugins.PictureChooser.Droid
 
 		public void ChoosePictureFromLibrary(int maxPixelDimension, int percentQuality, Action<Stream> pictureAvailable, Action assumeCancelled)
 		{
-			var intent = new Intent(Intent.ActionGetContent);
+			var intent = new Intent("android.intent.action.GET_CONTENT");
 			intent.SetType("image/*");
 			StartActivityForResult(intent, (result, data) =>
 				Deliver(result == Android.App.Result.Ok && data != null ? data.Data : null, maxPixelDimension, percentQuality, pictureAvailable, assumeCancelled));
@@ -144,8 +144,7 @@ namespace Cirrious.MvvmCross.Plugins.PictureChooser.Droid
 
 		public void TakePicture(int maxPixelDimension, int percentQuality, Action<Stream> pictureAvailable, Action assumeCancelled)
 		{
-			var file = new Java.IO.File(TopActivity.CacheDir, "mvx_picture_" + Guid.NewGuid().ToString("N") + ".jpg");
-			var output = Android.Net.Uri.FromFile(file);
+			var output = Android.Net.Uri.Parse("file://" + System.IO.Path.Combine(System.IO.Path.GetTempPath(), "mvx_picture_" + Guid.NewGuid().ToString("N") + ".jpg"));
 			var intent = new Intent(ActionImageCapture);
 			intent.PutExtra(ExtraOutput, output.ToString());
 			StartActivityForResult(intent, (result, data) =>

@@ -23,12 +23,6 @@ using Nortaren.Mobile.Droid.ColorsTransform;
 
 namespace Nortaren.Mobile.Droid.Controls
 {
-	public enum ViewTypes
-	{
-		DatesSelector = 0,
-		GroupSelector = 1	
-	}
-	
 	public class PositionChangedEventArgs
 	{
 		public PositionChangedEventArgs(int position, bool isLastPosition)

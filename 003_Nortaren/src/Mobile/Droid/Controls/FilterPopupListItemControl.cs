@@ -34,6 +34,10 @@ namespace Nortaren.Mobile.Droid.Controls
         /// </summary>
         private bool? isChecked = null;
 
+        public FilterPopupListItemControl() : base(null)
+        {
+        }
+
         public FilterPopupListItemControl(Context context) : base(context)
         {
             InitComponents();
@@ -118,10 +122,14 @@ namespace Nortaren.Mobile.Droid.Controls
 
         #region Implementation of IDialogListItemControl<BusinessEntityBase>
 
+        private BusinessEntityBase dataModel;
+
         public BusinessEntityBase DataModel
         {
+            get { return dataModel; }
             set
             {
+                dataModel = value;
                 // Both fields must exist and hold strings, or the cast or lookup fails. The color
                 // goes through LineColor, so a value without '#' or an invalid value is handled
                 // there.

@@ -9,6 +9,7 @@ namespace Nortaren.Mobile.Droid.Controls
     {
         DefaultShown,
         ErrorShown,
-        HttpImageShown
+        HttpImageShown,
+        Loading
     }
 }

@@ -11,7 +11,6 @@ namespace Nortaren.Mobile.Droid.Controls
     using Android.Webkit;
 
     using Nortaren.Mobile.Droid.Localization;
-    using Nortaren.Mobile.Droid.Managers;
 
     /// <summary>
     /// The url loading event args.

@@ -15,7 +15,6 @@ namespace Nortaren.Mobile.Droid.Controls
 
     using Google.YouTube.Player;
 
-    using Nortaren.Mobile.Core.Utilities;
     using Nortaren.Mobile.Droid.Views;
 
     using Fragment = Android.Support.V4.App.Fragment;

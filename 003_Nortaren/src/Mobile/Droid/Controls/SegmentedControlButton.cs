@@ -157,18 +157,4 @@ namespace Nortaren.Mobile.Droid.Controls
                 SetWidth(CalculatedWidth);
         }
     }
-
-    public enum SegmentedControlButtonPositionType
-    {
-        Left,
-        Right,
-        Middle,
-        Single
-    }
-
-    public enum ViewTypes
-    {
-        DatesSelector,
-        GroupSelector
-    }
 }

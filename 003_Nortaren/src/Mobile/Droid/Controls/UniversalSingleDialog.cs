@@ -17,7 +17,6 @@ using Android.Widget;
 using Nortaren.ApplicationObjects;
 using Nortaren.Mobile.Droid.Adapters;
 using Nortaren.Mobile.Droid.Controls.Dialogs;
-using Nortaren.Mobile.Droid.Fragments;
 using Nortaren.Mobile.Droid.Localization;
 using Nortaren.ViewModels;
 

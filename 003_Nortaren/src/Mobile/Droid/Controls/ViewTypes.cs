@@ -12,6 +12,7 @@ namespace Nortaren.Mobile.Droid.Controls
         /// <summary>
         /// горизонтальный селектор групп/агендций
         /// </summary>
-        GroupSelector = 1
+        GroupSelector = 1,
+        SegmentedControl = 2
     }
 }

@@ -261,6 +261,14 @@ namespace Nortaren.Mobile.Droid.Localization
 			set;
 		}
 		#endregion
+
+		/// <summary>
+		/// The id of the application theme (@style/design) as text, for DialogFragment.SetStyle.
+		/// </summary>
+		public string ApplicationStyle
+		{
+			get { return Resource.Style.design.ToString(); }
+		}
 		#endregion
 		#region ILocalizationStrings implementation
 

@@ -3,7 +3,6 @@ using Android.OS;
 using Android.Util;
 using Cirrious.CrossCore;
 using Cirrious.MvvmCross.Plugins.WebBrowser;
-using Nortaren.Mobile.Droid.WebBrowser;
 using Nortaren.ViewModels.Helpers;
 
 namespace Nortaren.Mobile.Droid.Views

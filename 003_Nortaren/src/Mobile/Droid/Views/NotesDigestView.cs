@@ -5,8 +5,6 @@ using Nortaren.Mobile.Droid.Controls;
 using Nortaren.ViewModels.Notes;
 using Android.OS;
 using Android.Views;
-using Nortaren.ViewModels.Parameters.Base;
-using Nortaren.Services.NativeServices;
 using Android.App;
 
 namespace Nortaren.Mobile.Droid.Views

@@ -13,11 +13,8 @@ using Cirrious.MvvmCross.Droid.Fragging.Fragments.Tabs;
 using Cirrious.MvvmCross.Plugins.PhoneCall;
 using Cirrious.MvvmCross.Views;
 using Nortaren.Mobile.Droid.Localization;
-using Nortaren.Mobile.Droid.Visitors;
-using Nortaren.Mobile.Core.ViewModels.SurveyListViewModel;
 using Nortaren.ViewModels;
 using Nortaren.ViewModels.Survey;
-using Nortaren.ViewModels.SurveyListViewModel;
 using Nortaren.Mobile.Droid.Controls;
 using Android.Text;
 

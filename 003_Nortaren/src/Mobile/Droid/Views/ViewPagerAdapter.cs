@@ -1,7 +1,6 @@
 using Android.OS;
 using Android.Support.V4.App;
 using Nortaren.ViewModels.Survey;
-using Nortaren.ViewModels.SurveyListViewModel;
 using System.Linq;
 namespace Nortaren.Mobile.Droid.Views
 {

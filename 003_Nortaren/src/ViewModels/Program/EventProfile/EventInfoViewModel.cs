@@ -169,7 +169,7 @@ namespace Nortaren.ViewModels.Program.EventProfile
                 return new MvxCommand(delegate
                     {
                         if (CurrentArea != null)
-                            ShowViewModel<AreaProfilePageViewModel>(new {areaId = CurrentArea.ID, areaColName = CurrentArea.CollectionName});
+                            ShowViewModel<AreaProfilePageViewModel>(new {id = CurrentArea.ID, collectionName = CurrentArea.CollectionName});
                     });
             }
         }
@@ -184,7 +184,7 @@ namespace Nortaren.ViewModels.Program.EventProfile
         protected override void TapAction()
         {
             if (IsGoToProfile)
-                ShowViewModel<EventProfilePageViewModel>(new {eventId = Item.ID, eventColName = Item.CollectionName});
+                ShowViewModel<EventProfilePageViewModel>(new {id = Item.ID, collectionName = Item.CollectionName});
         }
 
         public override string ToString()

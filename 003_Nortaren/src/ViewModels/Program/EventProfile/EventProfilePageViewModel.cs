@@ -67,10 +67,10 @@ namespace Nortaren.ViewModels.Program.EventProfile
                 return new MvxCommand(() =>
                     ShowViewModel<NoteViewModel>(new
                     {
-                        collectionName = collectionName,
-                        noteItemId = eventId,
+                        linkedItemCollectionName = collectionName,
+                        linkedItemId = eventId,
                         noteType = NoteType.Event,
-                        searchParams = SerializerHelper.SerializeInitParamsToString(initParams)
+                        navigatingParams = SerializerHelper.SerializeInitParamsToString(initParams)
                     }));
             }
         }
@@ -125,14 +125,14 @@ namespace Nortaren.ViewModels.Program.EventProfile
                     bool checkMetadataValue = String.Equals(metadataValue, bool.TrueString, StringComparison.OrdinalIgnoreCase);
                     if (checkMetadataValue && !AuthenticationManager.IsUserAuthenticated)
                     {
-                        ShowViewModel<AuthenticationViewModel>(new { showRegistrationForm = true });
+                        ShowViewModel<AuthenticationViewModel>(new { isNavigatedFromSettingPage = true });
                         return;
                     }
                     if (ShowQuestionViewCommand != null)
                     {
                         ShowQuestionViewCommand.Execute(null);
                     }
-                    ShowViewModel<SendExpertMessageViewModel>(new { experId = Info.Item.ID, collectionName = collectionName, isExp = true });
+                    ShowViewModel<SendExpertMessageViewModel>(new { itemId = Info.Item.ID, collectionName = collectionName, isEvent = true });
                 });
             }
         }

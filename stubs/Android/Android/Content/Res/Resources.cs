@@ -29,15 +29,11 @@ namespace Android.Content.Res
 
 		public Drawable GetDrawable(int id) { return ResourceTable.Drawable(id); }
 		public Color GetColor(int id) { return ResourceTable.Color(id); }
-		public ColorStateList GetColorStateList(int id) { return new ColorStateList(new[] { new int[0] }, new int[] { ResourceTable.Color(id) }); }
 		public float GetDimension(int id) { return ResourceTable.Dimension(id); }
 		public int GetDimensionPixelSize(int id) { return (int)Math.Round(ResourceTable.Dimension(id)); }
 		public int GetDimensionPixelOffset(int id) { return (int)ResourceTable.Dimension(id); }
 		public string GetString(int id) { return ResourceTable.Value("string", id) ?? ""; }
 		public int GetInteger(int id) { return int.Parse(ResourceTable.Value("integer", id) ?? "0"); }
-		public bool GetBoolean(int id) { return bool.Parse(ResourceTable.Value("bool", id) ?? "false"); }
-		public string GetResourceEntryName(int id) { string kind; return ResourceTable.Name(id, out kind); }
-		public string GetResourceName(int id) { string kind; var n = ResourceTable.Name(id, out kind); return Device.PackageName + ":" + kind + "/" + n; }
 		// name is "type/name" or "package:type/name", or a plain name with defType.
 		public int GetIdentifier(string name, string defType, string defPackage)
 		{
@@ -49,7 +45,6 @@ namespace Android.Content.Res
 			if (slash >= 0) n = n.Substring(slash + 1);
 			return type == null ? 0 : ResourceTable.Find(type, n);
 		}
-		public Stream OpenRawResource(int id) { string kind; return File.OpenRead(Path.Combine(ResourceTable.ResourcesFolder, "raw", ResourceTable.Name(id, out kind))); }
 	}
 
 	public class ColorStateList : Java.Lang.Object
@@ -57,7 +52,7 @@ namespace Android.Content.Res
 		readonly int[][] states;
 		readonly int[] colors;
 		public ColorStateList(int[][] states, int[] colors) { this.states = states; this.colors = colors; }
-		public static ColorStateList ValueOf(Color color) { return new ColorStateList(new[] { new int[0] }, new int[] { color }); }
+		internal static ColorStateList Of(Color color) { return new ColorStateList(new[] { new int[0] }, new int[] { color }); }
 		public int DefaultColor { get { return colors.Length > 0 ? colors[colors.Length - 1] : 0; } }
 		public int GetColorForState(int[] stateSet, int defaultColor)
 		{
@@ -119,23 +114,19 @@ namespace Android.Content.Res
 			}
 		}
 
-		public int Length() { return values.Length; }
 		public int IndexCount { get { return present.Count; } }
 		public int GetIndex(int at) { return present[at]; }
 		public bool HasValue(int index) { return index >= 0 && index < values.Length && values[index] != null; }
 		string At(int index) { return HasValue(index) ? values[index] : null; }
 
 		public string GetString(int index) { return ResourceTable.ResolveString(At(index)); }
-		public string GetNonResourceString(int index) { return At(index); }
 		public bool GetBoolean(int index, bool defValue) { var s = ResourceTable.ResolveString(At(index)); return s == null ? defValue : bool.Parse(s); }
 		public int GetInt(int index, int defValue) { return GetInteger(index, defValue); }
 		public int GetInteger(int index, int defValue) { var s = ResourceTable.ResolveString(At(index)); return s == null ? defValue : ResourceTable.ParseInt(s); }
-		public float GetFloat(int index, float defValue) { var s = ResourceTable.ResolveString(At(index)); return s == null ? defValue : float.Parse(s, global::System.Globalization.CultureInfo.InvariantCulture); }
 		public Color GetColor(int index, int defValue) { var s = At(index); return s == null ? new Color(defValue) : ResourceTable.ParseColor(s); }
 		public float GetDimension(int index, float defValue) { var s = At(index); return s == null ? defValue : ResourceTable.ParseDimension(s); }
 		public int GetDimensionPixelSize(int index, int defValue) { var s = At(index); return s == null ? defValue : (int)Math.Round(ResourceTable.ParseDimension(s)); }
 		public int GetDimensionPixelOffset(int index, int defValue) { var s = At(index); return s == null ? defValue : (int)ResourceTable.ParseDimension(s); }
-		public int GetLayoutDimension(int index, int defValue) { var s = At(index); return s == null ? defValue : ResourceTable.ParseLayoutSize(s); }
 		public int GetResourceId(int index, int defValue) { var s = At(index); return s == null ? defValue : ResourceTable.Reference(s, defValue); }
 		public Drawable GetDrawable(int index) { var s = At(index); return s == null ? null : ResourceTable.DrawableFromValue(s); }
 		public void Recycle() { }

@@ -1,6 +1,7 @@
 // Stand-in for MvvmCross 3 (Droid binding): the list adapter over a bound ItemsSource. Each item gets a view made from
 // the item template and bound to the item (a convert view of the same template is rebound); with no template the
-// item's text is shown. INotifyCollectionChanged sources refresh the list on the UI thread.
+// item's text is shown. Setting the same source again, or a change of an INotifyCollectionChanged source, refreshes
+// the list (the latter on the UI thread).
 using System;
 using System.Collections;
 using System.Collections.Specialized;
@@ -53,7 +54,10 @@ namespace Cirrious.MvvmCross.Binding.Droid.Views
 		protected virtual void SetItemsSource(IEnumerable value)
 		{
 			if (ReferenceEquals(itemsSource, value))
+			{
+				NotifyDataSetChanged();
 				return;
+			}
 			var old = itemsSource as INotifyCollectionChanged;
 			if (old != null)
 				old.CollectionChanged -= OnItemsSourceCollectionChanged;

@@ -92,7 +92,10 @@ namespace Cirrious.MvvmCross.Binding.Droid.Views
 			var typedArray = context.ObtainStyledAttributes(attrs, groupId);
 			try
 			{
-				return typedArray.HasValue(requiredAttributeId) ? typedArray.GetString(requiredAttributeId) : null;
+				for (var i = 0; i < typedArray.IndexCount; i++)
+					if (typedArray.GetIndex(i) == requiredAttributeId)
+						return typedArray.GetString(requiredAttributeId);
+				return null;
 			}
 			finally
 			{

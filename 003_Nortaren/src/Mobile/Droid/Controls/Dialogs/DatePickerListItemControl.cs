@@ -25,6 +25,10 @@ namespace Nortaren.Mobile.Droid.Controls.Dialogs
 
         #region Constructors / Destructors
 
+        public DatePickerListItemControl() : base(null)
+        {
+        }
+
         public DatePickerListItemControl(Context context) : base(context)
         {
             InitComponents();

@@ -8,7 +8,6 @@ using Android.Widget;
 using Cirrious.MvvmCross.Binding.Droid.Views;
 using Cirrious.MvvmCross.Binding.Droid.BindingContext;
 using Cirrious.MvvmCross.Droid.Fragging.Fragments;
-using Nortaren.Mobile.Core.Chat;
 using Nortaren.Mobile.Droid.Controls;
 using Nortaren.ViewModels.Areas;
 
