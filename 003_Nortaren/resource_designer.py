@@ -17,6 +17,8 @@ CLASSES = {'attr': 'Attribute', 'id': 'Id', 'layout': 'Layout', 'drawable': 'Dra
 
 
 def main(project, framework, work, output, namespace):
+    if not shutil.which('aapt'):
+        sys.exit('resource_designer: aapt is not installed (apt-get install -y aapt)')
     res, gen = os.path.join(work, 'res'), os.path.join(work, 'gen')
     for d in (res, gen):
         shutil.rmtree(d, ignore_errors=True)

@@ -12,7 +12,8 @@
 //                                     "~/files/" in a value or the manifest stands for this service's own /files/ address.
 //   files/                            files served under /files/ (images, pages); posted photos are added here
 //   users.json, votes.json, messages.json, participantMessages.json, appointments.json   what the operations keep
-// Start: MobileService <port> [<dataDir>]; without a folder it uses the data folder beside the program.
+// Start: MobileService <port> [<dataDir>]; without a folder it uses the data folder beside the program. The chat hub
+// (ChatHub.cs) listens on CoreConstants.ChatPort.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -28,6 +29,8 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.DependencyInjection;
+using Nortaren.Mobile.Core;
 using Nortaren.Mobile.Core.SAL;
 using QuaroLin.CMS.Nortaren.MobileService.V2.Classes;
 using QuaroLin.Nortaren.DataManifest;
@@ -45,23 +48,25 @@ namespace QuaroLin.CMS.Nortaren.MobileService.V2
                 Environment.Exit(2);
             }
             var dataDir = args.Length > 1 ? args[1] : Path.Combine(System.AppContext.BaseDirectory, "data");
-            using (var app = Start(int.Parse(args[0]), dataDir))
+            using (var app = Start(int.Parse(args[0]), dataDir, CoreConstants.ChatPort))
             {
-                Console.WriteLine("MobileService: http://127.0.0.1:{0}/Services/V2/api, data {1}", args[0], Path.GetFullPath(dataDir));
+                Console.WriteLine("MobileService: http://127.0.0.1:{0}/Services/V2/api, chat hub http://127.0.0.1:{1}/chat, data {2}", args[0], CoreConstants.ChatPort, Path.GetFullPath(dataDir));
                 app.WaitForShutdown();
             }
         }
 
         /// <summary>
-        /// Starts the service on 127.0.0.1:port over the given data folder; dispose the result to stop it.
+        /// Starts the service on 127.0.0.1:port over the given data folder, and the chat hub (ChatHub.cs) on chatPort
+        /// unless it is 0; dispose the result to stop it.
         /// </summary>
-        public static WebApplication Start(int port, string dataDir)
+        public static WebApplication Start(int port, string dataDir, int chatPort = 0)
         {
             var builder = WebApplication.CreateSlimBuilder();
-            builder.WebHost.ConfigureKestrel(o => o.Listen(IPAddress.Loopback, port));
+            builder.WebHost.ConfigureKestrel(o => { o.Listen(IPAddress.Loopback, port); if (chatPort != 0) o.Listen(IPAddress.Loopback, chatPort); });
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
-            var app = builder.Build();
             var service = new ServiceBackend(dataDir);
+            builder.Services.AddSingleton(service).AddSignalR();
+            var app = builder.Build();
 
             app.MapPost("/Services/V2/api", async (HttpContext context) =>
             {
@@ -80,6 +85,8 @@ namespace QuaroLin.CMS.Nortaren.MobileService.V2
                 var path = service.FilePath(name);
                 return path == null ? Results.NotFound() : Results.File(path, ContentType(path));
             });
+            if (chatPort != 0)
+                app.MapHub<ChatHub>("/chat").RequireHost("*:" + chatPort);
             app.Start();
             return app;
         }
@@ -97,7 +104,7 @@ namespace QuaroLin.CMS.Nortaren.MobileService.V2
         }
     }
 
-    public class ServiceBackend
+    public partial class ServiceBackend
     {
         private const string StateNew = "AwaitConfirmation";
         private const string StateApproved = "approved";

@@ -22,6 +22,7 @@ namespace Android.Content
 		public const string ExtraText = "android.intent.extra.TEXT";
 		public const string ExtraTitle = "android.intent.extra.TITLE";
 		public const string ExtraIntent = "android.intent.extra.INTENT";
+		public const string ExtraStream = "android.intent.extra.STREAM";
 
 		Bundle extras;
 		readonly List<string> categories = new List<string>();
@@ -42,11 +43,13 @@ namespace Android.Content
 		public string Type { get; set; }
 		public ActivityFlags Flags { get; set; }
 		public ComponentName Component { get; set; }
+		public string Package { get; set; }
 		public ICollection<string> Categories { get { return categories; } }
 		public Bundle Extras { get { return extras != null ? new Bundle(extras) : null; } }
 		Bundle Put() { return extras ?? (extras = new Bundle()); }
 
 		public Intent SetType(string type) { Type = type; return this; }
+		public Intent SetPackage(string packageName) { Package = packageName; return this; }
 		public Intent SetDataAndType(Android.Net.Uri data, string type) { Data = data; Type = type; return this; }
 		public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
 		public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }

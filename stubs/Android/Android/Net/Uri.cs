@@ -1,7 +1,7 @@
 // Stand-in of the device (Mono.Android): Android.Net.Uri, an immutable URI string with its parts.
 namespace Android.Net
 {
-	public abstract class Uri : Java.Lang.Object
+	public abstract class Uri : Java.Lang.Object, Android.OS.IParcelable
 	{
 		sealed class StringUri : Uri { public StringUri(string s) : base(s) { } }
 

@@ -118,8 +118,15 @@ namespace Cirrious.MvvmCross.Binding.Bindings.Source
 				var property = MvxReflection.FindProperty(source.GetType(), step.Name);
 				if (property == null || !property.CanRead)
 					return false;
-				value = property.GetValue(source);
-				return true;
+				try
+				{
+					value = property.GetValue(source);
+					return true;
+				}
+				catch (TargetInvocationException)
+				{
+					return false;
+				}
 			}
 			var list = source as IList;
 			if (list != null && step.Index is int)

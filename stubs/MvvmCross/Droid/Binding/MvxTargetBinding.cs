@@ -164,9 +164,22 @@ namespace Cirrious.MvvmCross.Binding.Bindings.Target
 				return;
 			}
 			// An unchanged value or string is not set again; an object (a list raised again after a change) is.
-			if (property.CanRead && (value == null || value is string || value.GetType().IsValueType) && Equals(property.GetValue(target), value))
+			if (property.CanRead && (value == null || value is string || value.GetType().IsValueType) && Equals(CurrentValue(target), value))
 				return;
 			property.SetValue(target, value);
+		}
+
+		// The target's value, or this binding (equal to no value) when the getter throws, e.g. before a first set.
+		private object CurrentValue(object target)
+		{
+			try
+			{
+				return property.GetValue(target);
+			}
+			catch (TargetInvocationException)
+			{
+				return this;
+			}
 		}
 
 		public override void SubscribeToEvents()

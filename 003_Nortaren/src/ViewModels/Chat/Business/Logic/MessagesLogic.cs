@@ -102,9 +102,9 @@ namespace Nortaren.ViewModels.Chat.Business.Logic
 
             IsChatHistoryUpdating = true;
 
-            var response = await new ServiceClient().GetChatHistoryUpdate(LastUpdatedDate);
+            var response = await new ServiceClient().GetChatHistoryUpdate(LastUpdatedDate).ContinueWith(t => t.IsFaulted ? null : t.Result);
 
-            if (!response.Success || !((Dictionary<string, object>)response.Result).ContainsKey("Messages"))
+            if (response == null || !response.Success || !((Dictionary<string, object>)response.Result).ContainsKey("Messages"))
             {
                 IsChatHistoryUpdating = false;
                 return;

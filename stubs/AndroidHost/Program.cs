@@ -1,0 +1,211 @@
+// Stand-in of the device's part of the start (no Android counterpart): a console program that launches the app as
+// Android does and no more. It finds the [Activity(MainLauncher = true)] activity, starts it and each activity an intent
+// asks for with their lifecycle (Android.StandIn.Device), runs the UI thread (Looper.MainLooper), and delivers back presses.
+// After each change it prints the screen: the top activity and its fragments as a tree of views (type#id "text", state,
+// list items) and any open dialog with its buttons. It reads commands from standard input:
+//   tap <id>          taps a view (in the top dialog first, else in the activity); a view without an id goes by its type
+//   tap <id> <n>      taps the n-th item of a list (or turns a pager to page n); "tap items <n>" picks a dialog's list item
+//   type <id> <text>  types text into a view
+//   back              presses the back key
+//   quit              ends the program
+// Usage: AndroidHost [<app assembly name>]   (default Nortaren)
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using Android.App;
+using Android.StandIn;
+using Android.Support.V4.App;
+using Android.Support.V4.Widget;
+using Android.Views;
+using Android.Widget;
+using ViewPager = Android.Support.V4.View.ViewPager;
+
+namespace AndroidHost
+{
+	public static class Program
+	{
+		// The screen goes to standard output; what the app itself writes to the console (the device's log) goes to standard error.
+		static readonly TextWriter screen = new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true };
+		static readonly object output = new object();
+		static int screens, toasts;
+
+		public static int Main(string[] args)
+		{
+			Console.SetOut(Console.Error);
+			var app = Assembly.Load(args.Length > 0 ? args[0] : "Nortaren");
+			Device.AllActivitiesFinished += (s, e) => { Print("(no activity: the app has closed)"); Environment.Exit(0); };
+			Device.LaunchMain(app);
+			new Thread(Watch) { IsBackground = true, Name = "screen" }.Start();
+			string line;
+			while ((line = Console.ReadLine()) != null)
+			{
+				var words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+				if (words.Length == 0) continue;
+				if (words[0] == "quit") break;
+				try { Run(words); Print("ok " + line.Trim()); }
+				catch (Exception e) { Print("? " + line.Trim() + ": " + (e is AggregateException ? e.InnerException : e).Message); }
+			}
+			return 0;
+		}
+
+		static void Print(string text) { lock (output) screen.WriteLine(text); }
+
+		static void Run(string[] w)
+		{
+			if (w[0] == "back" && w.Length == 1) { Device.Back(); return; }
+			if ((w[0] != "tap" && w[0] != "type") || w.Length < 2 || (w[0] == "type" && w.Length < 3)) throw new ArgumentException("commands: tap <id> [<n>], type <id> <text>, back, quit");
+			Device.UiThread.Invoke(() =>
+			{
+				var dialog = Device.Dialogs.LastOrDefault() as AlertDialog;
+				if (w[0] == "tap" && dialog != null && w[1].StartsWith("button") && FindIn(w[1]) == null) { dialog.PerformButtonClick(-int.Parse(w[1].Substring(6))); return; }
+				if (w[0] == "tap" && dialog != null && w[1] == "items" && dialog.Items != null) { dialog.PerformItemClick(int.Parse(w[2])); return; }
+				var view = FindIn(w[1]);
+				if (view == null) throw new ArgumentException("no view " + w[1] + " on the screen");
+				if (w[0] == "type")
+				{
+					var text = view as TextView;
+					if (text == null) throw new ArgumentException(w[1] + " takes no text");
+					text.RequestFocus();
+					text.Text = w[2];
+				}
+				else if (w.Length == 3) TapItem(view, int.Parse(w[2]));
+				else Tap(view);
+			});
+		}
+
+		// The top dialog's window, else the top activity's: the first shown view of that id (or of that type, where it has no id).
+		static View FindIn(string id)
+		{
+			var dialog = Device.Dialogs.LastOrDefault();
+			var activity = Device.TopActivity;
+			var root = dialog != null ? dialog.Window.DecorView : activity != null ? activity.Window.DecorView : null;
+			return root == null ? null : Find(root, id);
+		}
+
+		static View Find(View v, string id)
+		{
+			if (v.Visibility != ViewStates.Visible || ClosedDrawer(v)) return null;
+			if (ResourceTable.IdName(v.Id) == id || (ResourceTable.IdName(v.Id) == null && v.GetType().Name == id)) return v;
+			var g = v as ViewGroup;
+			for (int i = 0; g != null && i < g.ChildCount; i++) { var f = Find(g.GetChildAt(i), id); if (f != null) return f; }
+			return null;
+		}
+
+		static bool ClosedDrawer(View v)
+		{
+			var drawer = v.LayoutParameters as DrawerLayout.LayoutParams;
+			return v.Parent is DrawerLayout && drawer != null && drawer.Gravity != 0 && !((DrawerLayout)v.Parent).IsDrawerOpen(v);
+		}
+
+		// A touch goes to the view, else to the nearest parent that takes clicks; a row of a list is an item click.
+		static void Tap(View view)
+		{
+			for (var v = view; v != null; v = v.Parent as View)
+			{
+				if (v.PerformClick()) return;
+				var list = v.Parent as AdapterView;
+				if (list != null) { var p = list.GetPositionForView(v); list.PerformItemClick(v, p, list.GetItemIdAtPosition(p)); return; }
+			}
+			throw new ArgumentException(view + " takes no tap");
+		}
+
+		static void TapItem(View view, int n)
+		{
+			var list = view as AdapterView;
+			var pager = view as ViewPager;
+			if (list != null)
+			{
+				if (n < 0 || n >= list.Count) throw new ArgumentException(view + " has " + list.Count + " items");
+				var row = Enumerable.Range(0, list.ChildCount).Select(list.GetChildAt).FirstOrDefault(c => list.GetPositionForView(c) == n);
+				// The finger lands on the innermost view that fills the row (a row's single child, and so on).
+				while (row is ViewGroup && ((ViewGroup)row).ChildCount == 1 && ((ViewGroup)row).GetChildAt(0).Visibility == ViewStates.Visible) row = ((ViewGroup)row).GetChildAt(0);
+				if (row != null) Tap(row); else list.PerformItemClick(n);
+			}
+			else if (pager != null) pager.SetCurrentItem(n, true);
+			else throw new ArgumentException(view + " is not a list");
+		}
+
+		// Prints the screen whenever it has changed and stayed so while the UI thread was idle.
+		static void Watch()
+		{
+			string seen = null, shown = null;
+			while (true)
+			{
+				Thread.Sleep(150);
+				if (!Device.UiThread.WaitIdle(0, 2000)) continue;
+				string now = null;
+				Device.UiThread.Invoke(() => now = Screen());
+				var newToasts = Device.Toasts.Skip(toasts).ToList();
+				toasts += newToasts.Count;
+				foreach (var t in newToasts) Print("toast \"" + t.Text + "\"");
+				if (now == seen && now != shown) { shown = now; Print("=== screen " + ++screens + " ===\n" + now + "=== end ==="); }
+				seen = now;
+			}
+		}
+
+		static string Screen()
+		{
+			var s = new StringBuilder();
+			var activity = Device.TopActivity;
+			if (activity == null) return "(no activity)\n";
+			var fragments = new Dictionary<View, Fragment>();
+			var fa = activity as FragmentActivity;
+			s.Append("activity ").Append(activity.GetType().Name);
+			if (fa != null) s.Append(" fragments ").Append(Fragments(fa.SupportFragmentManager, fragments));
+			s.Append('\n');
+			Tree(s, activity.Window.DecorView, 1, fragments);
+			foreach (var d in Device.Dialogs)
+			{
+				var alert = d as AlertDialog;
+				s.Append("dialog ").Append(d.GetType().Name).Append(d.Title != null ? " \"" + d.Title + "\"" : "").Append('\n');
+				if (alert != null && alert.Message != null) s.Append("  message \"").Append(alert.Message).Append("\"\n");
+				if (d.Window.DecorView.ChildCount > 0) Tree(s, d.Window.DecorView, 1, fragments);
+				if (alert != null && alert.Items != null) for (int i = 0; i < alert.Items.Length; i++) s.Append("  items [").Append(i).Append("] \"").Append(alert.Items[i]).Append("\"\n");
+				if (alert != null) foreach (var b in alert.Buttons.OrderByDescending(b => b.Key)) s.Append("  button").Append(-b.Key).Append(" \"").Append(b.Value).Append("\"\n");
+			}
+			return s.ToString();
+		}
+
+		static string Fragments(FragmentManager m, Dictionary<View, Fragment> views)
+		{
+			var list = (m.Fragments ?? new List<Fragment>()).Where(f => f != null && f.IsAdded).ToList();
+			foreach (var f in list) if (f.View != null) views[f.View] = f;
+			return "[" + string.Join(", ", list.Select(f => f.GetType().Name + (f.IsHidden ? " (hidden)" : "") + (f.ChildFragmentManager.Fragments != null ? " " + Fragments(f.ChildFragmentManager, views) : ""))) + "]";
+		}
+
+		static void Tree(StringBuilder s, View v, int depth, Dictionary<View, Fragment> fragments, int item = -1)
+		{
+			s.Append(' ', depth * 2);
+			if (item >= 0) s.Append('[').Append(item).Append("] ");
+			s.Append(v.GetType().Name);
+			var id = ResourceTable.IdName(v.Id);
+			if (id != null) s.Append('#').Append(id);
+			Fragment f;
+			if (fragments.TryGetValue(v, out f)) s.Append(" <").Append(f.GetType().Name).Append('>');
+			var text = v as TextView;
+			if (text != null && text.Text.Length > 0) s.Append(" \"").Append(text.Text.Replace("\n", "\\n")).Append('"');
+			if (text is EditText && text.Text.Length == 0 && text.Hint != null) s.Append(" hint \"").Append(text.Hint).Append('"');
+			if (v is ImageView && ((ImageView)v).Drawable is ResourceDrawable) s.Append(' ').Append(((ImageView)v).Drawable);
+			if (v is ICheckable) s.Append(((ICheckable)v).Checked ? " [x]" : " [ ]");
+			if (v is ProgressBar) s.Append(" progress ").Append(((ProgressBar)v).Progress).Append('/').Append(((ProgressBar)v).Max);
+			if (!v.Enabled) s.Append(" disabled");
+			if (v.Visibility != ViewStates.Visible) { s.Append(v.Visibility == ViewStates.Gone ? " gone\n" : " invisible\n"); return; }
+			if (ClosedDrawer(v)) { s.Append(" (drawer closed)\n"); return; }
+			var list = v as AdapterView;
+			var pager = v as ViewPager;
+			if (list != null) s.Append(" (").Append(list.Count).Append(" items)");
+			if (pager != null && pager.Adapter != null) s.Append(" (page ").Append(pager.CurrentItem).Append(" of ").Append(pager.Adapter.Count).Append(')');
+			s.Append('\n');
+			var g = v as ViewGroup;
+			for (int i = 0; g != null && i < g.ChildCount; i++)
+			{
+				var c = g.GetChildAt(i);
+				Tree(s, c, depth + 1, fragments, list != null ? list.GetPositionForView(c) : -1);
+			}
+		}
+	}
+}
