@@ -1,8 +1,8 @@
 // Jobs J13-J15, the chat, through the app's own code as NortarenApp joins it after a login (MessagesLogic.Init,
 // NortarenServiceClient.StartAutoreconnect, MessageProcessingQueueLogic.Init), against the CMS stand-in and its chat hub,
 // started on free loopback ports (NORTAREN_SERVICE_URL, NORTAREN_CHAT_PORT) over a copy of its data folder.
-// A second participant is a second device: the same assemblies loaded once more in an AssemblyLoadContext of their own,
-// with their own statics, settings, database and chat connection.
+// Each participant is a device of its own: this assembly and the app's loaded again in an AssemblyLoadContext, with their
+// own statics, settings, database and chat connection (ChatDevice runs there), so the shared database stays untouched.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,13 +18,13 @@ using System.Threading.Tasks;
 using Cirrious.CrossCore;
 using Microsoft.AspNetCore.Builder;
 using Nortaren.Mobile.Core.BL.Managers;
-using Nortaren.Mobile.Core.DAL;
 using Nortaren.Mobile.Core.DL;
 using Nortaren.ViewModels.Chat.Business.Logic;
 using Nortaren.ViewModels.Chat.Clients;
 using Nortaren.ViewModels.Chat.DAL;
 using Nortaren.ViewModels.Chat.DataContracts;
 using Nortaren.ViewModels.Chat.UiController.ViewModels.Conversation;
+using Nortaren.ViewModels.Chat.UiController.ViewModels.Conversation.DataModel;
 using Nortaren.ViewModels.Chat.ViewModels.History;
 using QuaroLin.CMS.Nortaren.MobileService.V2;
 using Xunit;
@@ -55,102 +55,49 @@ namespace Nortaren.Tests
             StartService();
         }
 
-        /// <summary>
-        /// Signs out and leaves an empty database, as the other tests of the shared database expect to find it.
-        /// </summary>
         public void Dispose()
         {
-            ChatDevice.SignOut();
             StopService();
             Directory.Delete(dataDir, true);
-            EntitiesManager.RecreateDataBase();
-            DBCache.InvalidateCache();
-            SettingManager.CurrentConferenceInternalName = null;
         }
 
         [Fact]
         public void MessageFromOneParticipantReachesTheOtherAndIsReadThere()
         {
-            ChatDevice.SignIn("4444");
+            using (var david = new PeerDevice())
             using (var peter = new PeerDevice())
             {
+                david.Call("SignIn", "4444");
                 peter.Call("SignIn", "6666");
+                david.Call("OpenHistory");
 
-                Mvx.RegisterSingleton<ApplicationObjects.IFavoritesManagerClient>(new ApplicationObjects.FavoritesManager());
-                var unread = -1;
-                new ApplicationObjects.IndicatorManager().IndicatorStateChanged += (s, e) =>
-                {
-                    if (e.InternalCollectionName == ApplicationObjects.IndicatorManager.MessagesIndicatorName)
-                        unread = e.IndicatorValue;
-                };
-                var history = new ConversationHistoryViewModel();
-                history.UpdateData();
-                Assert.True(history.IsConversationHistoryEmpty);
+                var serverId = (long)peter.Call("Send", "See you at the keynote?", 4L, "Participants");
 
-                var received = new TaskCompletionSource<Message>();
-                EventHandler<MessageEventArgs> onReceived = (s, e) => received.TrySetResult(e.Message);
-                MessagesLogic.MessageReceived += onReceived;
-                try
-                {
-                    var serverId = (long)peter.Call("Send", "See you at the keynote?", 4L, "Participants");
-                    Assert.True(received.Task.Wait(TimeSpan.FromSeconds(30)), "the message did not come");
-                    Assert.Equal(serverId, received.Task.Result.Id);
-                    Assert.Equal(6, received.Task.Result.SenderId);
-                }
-                finally
-                {
-                    MessagesLogic.MessageReceived -= onReceived;
-                }
-
-                // The open history got the conversation as it came; read afresh it lists it too.
-                Assert.Equal(new[] { "Peter" }, history.HistoryItems.Select(o => o.Contact.FirstName));
-                history.UpdateData();
-                var item = history.HistoryItems.Single();
-                Assert.Equal(6, item.Contact.ContactId);
-                Assert.Equal("See you at the keynote?", item.LastMessageText);
-                Assert.False(item.AllMessagesIsRead);
-                Assert.Equal(1, unread);
-
-                // David opens the conversation and sees the message: it is marked read on the hub and here.
-                var markedOnHub = WaitForProcessed(MessageProcessingAction.MarkAsRead);
-                var conversation = new ConversationViewModel();
-                conversation.Init(6, "Participants");
-                conversation.OnMessageShown(conversation.Messages.Single());
-                Assert.Equal(MessageProcessedResultStatus.Success, Await(markedOnHub).Status);
-                Assert.True(ServerMessages().Single(o => o["Text"].GetValue<string>() == "See you at the keynote?")["IsRead"].GetValue<bool>());
-                Assert.True(SpinWait.SpinUntil(() => unread == 0, TimeSpan.FromSeconds(10)), "the unread count stayed");
-                Assert.True(item.AllMessagesIsRead);
-                conversation.Destroy();
+                david.Call("ExpectConversation", serverId, 6L, "Peter", "See you at the keynote?");
+                david.Call("ReadConversation", 6L);
+                Assert.True(ServerMessages().Single(o => o["ServerId"].GetValue<long>() == serverId)["IsRead"].GetValue<bool>());
             }
         }
 
         [Fact]
         public void MessageSentWhileTheHubIsDownWaitsAndGoesOutAfterReconnect()
         {
-            ChatDevice.SignIn("4444");
-            var conversation = new ConversationViewModel();
-            conversation.Init(6, "Participants");
+            using (var david = new PeerDevice())
+            {
+                david.Call("SignIn", "4444");
+                david.Call("OpenConversation", 6L);
 
-            StopService();
-            Assert.True(SpinWait.SpinUntil(() => !NortarenServiceClient.IsChatConnected, TimeSpan.FromSeconds(10)));
+                StopService();
+                david.Call("SendWhileTheHubIsDown", "Are you at the stand?");
+                Assert.DoesNotContain(ServerMessages(), o => o["Text"].GetValue<string>() == "Are you at the stand?");
 
-            var sent = WaitForProcessed(MessageProcessingAction.Send);
-            conversation.NewMessageText = "Are you at the stand?";
-            conversation.Send();
-            var message = conversation.Messages.Single();
-            Assert.False(sent.Wait(TimeSpan.FromSeconds(3)), "a message went out with the hub down");
-            Assert.False(message.IsSent);
-            Assert.False(MessagesDao.IsMessageSaved(message.DataContract));
-
-            StartService();
-            Assert.Equal(MessageProcessedResultStatus.Success, Await(sent).Status);
-            Assert.True(message.IsSent);
-            var stored = ServerMessages().Single(o => o["Text"].GetValue<string>() == "Are you at the stand?");
-            Assert.Equal(4, stored["SenderId"].GetValue<long>());
-            Assert.Equal(6, stored["RecipientId"].GetValue<long>());
-            Assert.Equal(stored["ServerId"].GetValue<long>(), message.DataContract.Id);
-            Assert.True(MessagesDao.IsMessageSaved(message.DataContract));
-            conversation.Destroy();
+                StartService();
+                var serverId = (long)david.Call("ExpectSent");
+                var stored = ServerMessages().Single(o => o["Text"].GetValue<string>() == "Are you at the stand?");
+                Assert.Equal(serverId, stored["ServerId"].GetValue<long>());
+                Assert.Equal(4, stored["SenderId"].GetValue<long>());
+                Assert.Equal(6, stored["RecipientId"].GetValue<long>());
+            }
         }
 
         private void StartService()
@@ -172,28 +119,6 @@ namespace Nortaren.Tests
             return JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "messages.json"))).AsArray().OfType<JsonObject>().ToList();
         }
 
-        private static Task<MessageProcessedResultEventArgs> WaitForProcessed(MessageProcessingAction action)
-        {
-            var processed = new TaskCompletionSource<MessageProcessedResultEventArgs>();
-            EventHandler<MessageProcessedResultEventArgs> handler = null;
-            handler = (s, e) =>
-            {
-                if (e.Action == action)
-                {
-                    MessageProcessingQueueLogic.MessageProcessed -= handler;
-                    processed.TrySetResult(e);
-                }
-            };
-            MessageProcessingQueueLogic.MessageProcessed += handler;
-            return processed.Task;
-        }
-
-        private static T Await<T>(Task<T> task)
-        {
-            Assert.True(task.Wait(TimeSpan.FromSeconds(30)), "no " + typeof(T).Name + " came");
-            return task.Result;
-        }
-
         private static int FreePort()
         {
             var listener = new TcpListener(System.Net.IPAddress.Loopback, 0);
@@ -204,14 +129,14 @@ namespace Nortaren.Tests
         }
 
         /// <summary>
-        /// A second device: this test assembly and the app's assemblies loaded again in their own context; its module
-        /// initializer gives it a HOME of its own, where it opens its database before HOME is set back.
+        /// A device: this test assembly and the app's assemblies loaded again in their own context. Its module initializer
+        /// gives it a HOME of its own, where it opens its database before HOME is set back.
         /// </summary>
         private class PeerDevice : AssemblyLoadContext, IDisposable
         {
             private readonly Type device;
 
-            public PeerDevice() : base("peer device")
+            public PeerDevice() : base("device")
             {
                 var home = Environment.GetEnvironmentVariable("HOME");
                 var serviceUrl = Environment.GetEnvironmentVariable("NORTAREN_SERVICE_URL");
@@ -247,11 +172,17 @@ namespace Nortaren.Tests
     }
 
     /// <summary>
-    /// What a participant's device does, in whichever load context it runs.
+    /// What a participant's device does; runs in the device's own load context.
     /// </summary>
     public static class ChatDevice
     {
-        private static bool messagingStarted;
+        private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
+        private static int unread = -1;
+        private static ConversationHistoryViewModel history;
+        private static TaskCompletionSource<Message> received;
+        private static ConversationViewModel conversation;
+        private static MessageModel pending;
+        private static Task<MessageProcessedResultEventArgs> pendingSent;
 
         public static void Open(string serviceUrl)
         {
@@ -266,7 +197,6 @@ namespace Nortaren.Tests
         public static void SignIn(string code)
         {
             SettingManager.SelectedLanguage = "en-Us";
-            SettingManager.MobileUserId = Guid.Empty;
             Assert.True(Wait<EnsureUserRegistrationFinishedEventArgs>(h => UsersManager.EnsureUserRegistrationFinished += h,
                 h => UsersManager.EnsureUserRegistrationFinished -= h, UsersManager.EnsureUserRegistration).Success);
             Assert.True(Wait<UpdateFinishedEventArgs>(h => UpdateManager.UpdateManifestFinished += h,
@@ -282,21 +212,103 @@ namespace Nortaren.Tests
             try
             {
                 AuthenticationManager.Instance.Login(code);
-                Assert.True(login.Task.Wait(TimeSpan.FromSeconds(60)) && login.Task.Result, "login failed");
+                Assert.True(login.Task.Wait(Timeout) && login.Task.Result, "login failed");
             }
             finally
             {
                 AuthenticationManager.Instance.LoginCompleted -= completed;
             }
 
-            if (!messagingStarted)
-            {
-                MessagesLogic.Init();
-                messagingStarted = true;
-            }
+            MessagesLogic.Init();
             NortarenServiceClient.StartAutoreconnect();
             MessageProcessingQueueLogic.Init();
-            Assert.True(SpinWait.SpinUntil(() => NortarenServiceClient.IsChatConnected, TimeSpan.FromSeconds(30)), "the chat did not connect");
+            Assert.True(SpinWait.SpinUntil(() => NortarenServiceClient.IsChatConnected, Timeout), "the chat did not connect");
+        }
+
+        /// <summary>
+        /// Shows the conversation history (empty) and the menu's unread count, and watches for messages.
+        /// </summary>
+        public static void OpenHistory()
+        {
+            Mvx.RegisterSingleton<ApplicationObjects.IFavoritesManagerClient>(new ApplicationObjects.FavoritesManager());
+            new ApplicationObjects.IndicatorManager().IndicatorStateChanged += (s, e) =>
+            {
+                if (e.InternalCollectionName == ApplicationObjects.IndicatorManager.MessagesIndicatorName)
+                    unread = e.IndicatorValue;
+            };
+            history = new ConversationHistoryViewModel();
+            history.UpdateData();
+            Assert.True(history.IsConversationHistoryEmpty);
+
+            received = new TaskCompletionSource<Message>();
+            MessagesLogic.MessageReceived += (s, e) => received.TrySetResult(e.Message);
+        }
+
+        /// <summary>
+        /// The message comes; the open history got the conversation as it came, and read afresh lists it too, unread.
+        /// </summary>
+        public static void ExpectConversation(long serverId, long senderId, string senderName, string text)
+        {
+            Assert.True(received.Task.Wait(Timeout), "the message did not come");
+            Assert.Equal(serverId, received.Task.Result.Id);
+            Assert.Equal(senderId, received.Task.Result.SenderId);
+
+            Assert.Equal(new[] { senderName }, history.HistoryItems.Select(o => o.Contact.FirstName));
+            history.UpdateData();
+            var item = history.HistoryItems.Single();
+            Assert.Equal(senderId, item.Contact.ContactId);
+            Assert.Equal(text, item.LastMessageText);
+            Assert.False(item.AllMessagesIsRead);
+            Assert.Equal(1, unread);
+        }
+
+        /// <summary>
+        /// Opens the conversation and sees its message: it is marked read on the hub, the unread count clears.
+        /// </summary>
+        public static void ReadConversation(long contactId)
+        {
+            var marked = WaitForProcessed(MessageProcessingAction.MarkAsRead);
+            OpenConversation(contactId);
+            conversation.OnMessageShown(conversation.Messages.Single());
+            Assert.True(marked.Wait(Timeout), "the message was not marked read");
+            Assert.Equal(MessageProcessedResultStatus.Success, marked.Result.Status);
+            Assert.True(SpinWait.SpinUntil(() => unread == 0, Timeout), "the unread count stayed");
+            Assert.True(history.HistoryItems.Single().AllMessagesIsRead);
+            conversation.Destroy();
+        }
+
+        public static void OpenConversation(long contactId)
+        {
+            conversation = new ConversationViewModel();
+            conversation.Init(contactId, "Participants");
+        }
+
+        /// <summary>
+        /// With the hub gone the connection drops; a message written then stays in the queue, shown as not sent.
+        /// </summary>
+        public static void SendWhileTheHubIsDown(string text)
+        {
+            Assert.True(SpinWait.SpinUntil(() => !NortarenServiceClient.IsChatConnected, Timeout));
+            pendingSent = WaitForProcessed(MessageProcessingAction.Send);
+            conversation.NewMessageText = text;
+            conversation.Send();
+            pending = conversation.Messages.Single();
+            Assert.False(pendingSent.Wait(TimeSpan.FromSeconds(3)), "a message went out with the hub down");
+            Assert.False(pending.IsSent);
+            Assert.False(MessagesDao.IsMessageSaved(pending.DataContract));
+        }
+
+        /// <summary>
+        /// Once the chat connects again the queued message goes out, shows as sent and is kept with the server's id.
+        /// </summary>
+        public static long ExpectSent()
+        {
+            Assert.True(pendingSent.Wait(Timeout), "the message did not go out");
+            Assert.Equal(MessageProcessedResultStatus.Success, pendingSent.Result.Status);
+            Assert.True(pending.IsSent);
+            Assert.True(MessagesDao.IsMessageSaved(pending.DataContract));
+            conversation.Destroy();
+            return pending.DataContract.Id;
         }
 
         public static long Send(string text, long recipientId, string recipientCollection)
@@ -310,18 +322,32 @@ namespace Nortaren.Tests
                 ConferenceName = SettingManager.CurrentConferenceInternalName,
                 Text = text
             };
-            var processed = Wait<MessageProcessedResultEventArgs>(h => MessageProcessingQueueLogic.MessageProcessed += h,
-                h => MessageProcessingQueueLogic.MessageProcessed -= h,
-                () => MessageProcessingQueueLogic.ScheduleSendMessage(message, ContactsLogic.GetContact(recipientId, recipientCollection)));
-            Assert.Equal(MessageProcessedResultStatus.Success, processed.Status);
+            var sent = WaitForProcessed(MessageProcessingAction.Send);
+            MessageProcessingQueueLogic.ScheduleSendMessage(message, ContactsLogic.GetContact(recipientId, recipientCollection));
+            Assert.True(sent.Wait(Timeout), "the message did not go out");
+            Assert.Equal(MessageProcessedResultStatus.Success, sent.Result.Status);
             return message.Id;
         }
 
         public static void SignOut()
         {
             NortarenServiceClient.DestroyConnection();
-            if (AuthenticationManager.IsUserAuthenticated)
-                AuthenticationManager.Instance.Logout();
+        }
+
+        private static Task<MessageProcessedResultEventArgs> WaitForProcessed(MessageProcessingAction action)
+        {
+            var processed = new TaskCompletionSource<MessageProcessedResultEventArgs>();
+            EventHandler<MessageProcessedResultEventArgs> handler = null;
+            handler = (s, e) =>
+            {
+                if (e.Action == action)
+                {
+                    MessageProcessingQueueLogic.MessageProcessed -= handler;
+                    processed.TrySetResult(e);
+                }
+            };
+            MessageProcessingQueueLogic.MessageProcessed += handler;
+            return processed.Task;
         }
 
         private static T Wait<T>(Action<EventHandler<T>> subscribe, Action<EventHandler<T>> unsubscribe, Action start) where T : EventArgs

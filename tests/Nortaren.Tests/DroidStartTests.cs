@@ -1,18 +1,22 @@
 // The start (jobs.md §1) through the app's own Droid code on the device stand-in: the launcher starts SplashScreen,
-// whose MvvmCross base runs Setup against the stand-ins and starts the app; NortarenPresenter then shows every fragment
-// view inside FragmentContainer. No CMS answers on NORTAREN_SERVICE_URL here, so the start stops at its first page.
+// whose MvvmCross base runs Setup against the stand-ins and starts the app; NortarenPresenter then shows each view
+// model's fragment view inside FragmentContainer. The device is a new install of its own: the same assemblies loaded
+// once more in an AssemblyLoadContext, whose module initializer gives it its own HOME (database) and an address where
+// no CMS answers, so the start stops at its loading page.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Linq;
+using System.IO;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Runtime.Loader;
 using System.Threading;
 using Android.StandIn;
+using Android.Widget;
 using Cirrious.CrossCore;
-using Cirrious.CrossCore.Core;
 using Cirrious.MvvmCross.Plugins.PictureChooser;
 using Cirrious.MvvmCross.ViewModels;
 using Cirrious.MvvmCross.Views;
-using Nortaren.Mobile.Core.BL.Managers;
 using Nortaren.Mobile.Droid;
 using Nortaren.Mobile.Droid.Controls;
 using Nortaren.Mobile.Droid.Plugins;
@@ -28,37 +32,68 @@ namespace Nortaren.Tests
         [Fact]
         public void SetupStartsTheAppAndThePresenterShowsEachViewModelsFragmentInFragmentContainer()
         {
-            var dispatcher = Mvx.Resolve<IMvxMainThreadDispatcher>();
+            var home = Environment.GetEnvironmentVariable("HOME");
+            var serviceUrl = Environment.GetEnvironmentVariable("NORTAREN_SERVICE_URL");
+            try
+            {
+                var device = new NewDevice().LoadFromAssemblyPath(typeof(DroidStartTests).Assembly.Location);
+                device.GetType(typeof(DroidStart).FullName).GetMethod("Run").Invoke(null, null);
+            }
+            catch (TargetInvocationException e)
+            {
+                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HOME", home);
+                Environment.SetEnvironmentVariable("NORTAREN_SERVICE_URL", serviceUrl);
+            }
+        }
+
+        private class NewDevice : AssemblyLoadContext
+        {
+            protected override Assembly Load(AssemblyName assemblyName)
+            {
+                var path = Path.Combine(AppContext.BaseDirectory, assemblyName.Name + ".dll");
+                return File.Exists(path) ? LoadFromAssemblyPath(path) : null;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The scenario, run inside the new device's load context.
+    /// </summary>
+    public static class DroidStart
+    {
+        public static void Run()
+        {
             try
             {
                 Device.LaunchMain(typeof(Setup).Assembly);
 
-                // Setup ran its registrations after the plugins, and the app's first page is a fragment in FragmentContainer.
+                // Setup made its registrations after the plugins', and the loading page is a fragment in FragmentContainer.
                 var container = WaitFor(() => Device.TopActivity as FragmentContainer);
-                var first = WaitFor(() => ShownFragment(container));
+                var loading = WaitFor(() => ShownFragment(container) as LoadingPageView);
+                Assert.IsType<LoadingPageViewModel>(loading.ViewModel);
                 Assert.IsType<CustomMvxPictureChooserTask>(Mvx.Resolve<IMvxPictureChooserTask>());
                 Assert.Same(container, ((NortarenPresenter)Mvx.Resolve<IMvxViewPresenter>()).FragmentContainer);
-                Assert.NotNull(first.ViewModel);
-                Assert.Equal(first.GetType(), Mvx.Resolve<IMvxViewsContainer>().GetViewType(first.ViewModel.GetType()));
 
                 // A view model request shows its view in the running FragmentContainer, with the view model loaded from
                 // the request and the page's header in the container's header.
                 const string url = "http://example.org/programme";
                 Device.UiThread.Invoke(() => Mvx.Resolve<IMvxViewPresenter>().Show(new MvxViewModelRequest(typeof(LocalWebBrowserViewModel),
                     new MvxBundle(new Dictionary<string, string> { { "url", url } }), null, null)));
-                var page = (LocalWebBrowserPage)WaitFor(() => ShownFragment(container) as LocalWebBrowserPage);
+                var page = WaitFor(() => ShownFragment(container) as LocalWebBrowserPage);
                 Assert.Equal(url, page.ViewModel.Url);
                 Assert.Equal(url, page.View.FindViewById<LocalWebView>(Resource.Id.localWebView).Url);
-                var header = container.FindViewById<Android.Widget.RelativeLayout>(Resource.Id.headerContainer);
-                Assert.Equal(1, header.ChildCount);
+                Assert.Equal(1, container.FindViewById<RelativeLayout>(Resource.Id.headerContainer).ChildCount);
                 Assert.Empty(Device.Errors);
             }
             finally
             {
-                // The app stops (its update timer with it) and the other tests get their dispatcher back.
+                // The app stops, and its update timer with it.
                 Device.UiThread.Invoke(() => { foreach (var activity in Device.Activities) activity.Finish(); });
-                WaitFor(() => Device.UiThread.WaitIdle() && !UsersManager.IsEnsuring && !UpdateManager.IsConferenceUpdating ? "" : null);
-                Mvx.RegisterSingleton(dispatcher);
+                Device.UiThread.WaitIdle();
             }
         }
 
@@ -80,7 +115,7 @@ namespace Nortaren.Tests
                     return value;
                 Thread.Sleep(50);
             }
-            throw new TimeoutException(string.Join(" | ", Device.Activities.Select(a => a + " " + a.IsFinishing + " " + string.Join(",", (a as Android.Support.V4.App.FragmentActivity)?.SupportFragmentManager.Fragments ?? new List<Android.Support.V4.App.Fragment>()))) + " ERR " + string.Join(" || ", Device.Errors.Select(e => e.ToString())) + " DLG " + string.Join(",", Device.Dialogs));
+            throw new TimeoutException(string.Join(", ", Device.Errors));
         }
     }
 }

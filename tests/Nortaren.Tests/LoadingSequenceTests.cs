@@ -23,14 +23,7 @@ namespace Nortaren.Tests
 
         public LoadingSequenceTests()
         {
-            dataDir = Path.Combine(Path.GetTempPath(), "nortaren-service-" + Guid.NewGuid().ToString("N"));
-            var source = Path.Combine(AppContext.BaseDirectory, "data");
-            foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
-            {
-                var target = Path.Combine(dataDir, Path.GetRelativePath(source, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target);
-            }
+            dataDir = TestEnvironment.CopyServiceData();
             service = MobileServiceHost.Start(TestEnvironment.ServicePort, dataDir);
             SettingManager.SelectedLanguage = "en-Us";
         }
@@ -109,19 +102,19 @@ namespace Nortaren.Tests
             Assert.True(SettingManager.GetIsConferenceFullyUpdated(forum.InternalName));
         }
 
-        private static UpdateFinishedEventArgs UpdateManifest()
+        internal static UpdateFinishedEventArgs UpdateManifest()
         {
             return Wait<UpdateFinishedEventArgs>(h => UpdateManager.UpdateManifestFinished += h,
                 h => UpdateManager.UpdateManifestFinished -= h, UpdateManager.UpdateManifest);
         }
 
-        private static UpdateConferenceFinishedEventArgs UpdateConference(ConferenceManifest conference)
+        internal static UpdateConferenceFinishedEventArgs UpdateConference(ConferenceManifest conference)
         {
             return Wait<UpdateConferenceFinishedEventArgs>(h => UpdateManager.UpdateConferenceFinished += h,
                 h => UpdateManager.UpdateConferenceFinished -= h, () => UpdateManager.UpdateConference(conference));
         }
 
-        private static T Wait<T>(Action<EventHandler<T>> subscribe, Action<EventHandler<T>> unsubscribe, Action start) where T : EventArgs
+        internal static T Wait<T>(Action<EventHandler<T>> subscribe, Action<EventHandler<T>> unsubscribe, Action start) where T : EventArgs
         {
             var finished = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
             EventHandler<T> handler = (sender, e) => finished.TrySetResult(e);

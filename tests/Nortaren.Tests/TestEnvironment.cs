@@ -35,6 +35,20 @@ namespace Nortaren.Tests
             Mvx.RegisterSingleton<IMvxMainThreadDispatcher>(new InlineDispatcher());
         }
 
+        /// <summary>A fresh copy of the CMS stand-in's data folder, for one test to change.</summary>
+        internal static string CopyServiceData()
+        {
+            var dataDir = Path.Combine(Path.GetTempPath(), "nortaren-service-" + Guid.NewGuid().ToString("N"));
+            var source = Path.Combine(AppContext.BaseDirectory, "data");
+            foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+            {
+                var target = Path.Combine(dataDir, Path.GetRelativePath(source, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+            return dataDir;
+        }
+
         private class InlineDispatcher : IMvxMainThreadDispatcher
         {
             public bool RequestMainThreadAction(Action action)
