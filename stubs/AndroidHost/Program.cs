@@ -138,8 +138,9 @@ namespace AndroidHost
 				Thread.Sleep(150);
 				if (!Device.UiThread.WaitIdle(0, 2000)) continue;
 				string now = null;
-				Device.UiThread.Invoke(() => now = Screen());
-				var newToasts = Device.Toasts.Skip(toasts).ToList();
+				var newToasts = new List<Toast>();
+				try { Device.UiThread.Invoke(() => { now = Screen(); lock (Device.Toasts) newToasts.AddRange(Device.Toasts.Skip(toasts)); }); }
+				catch (Exception e) { now = "(the screen cannot be read: " + e.InnerException.Message + ")\n"; }
 				toasts += newToasts.Count;
 				foreach (var t in newToasts) Print("toast \"" + t.Text + "\"");
 				if (now == seen && now != shown) { shown = now; Print("=== screen " + ++screens + " ===\n" + now + "=== end ==="); }

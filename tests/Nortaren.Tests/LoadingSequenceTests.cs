@@ -25,6 +25,9 @@ namespace Nortaren.Tests
         {
             dataDir = TestEnvironment.CopyServiceData();
             service = MobileServiceHost.Start(TestEnvironment.ServicePort, dataDir);
+            // A new install: an empty database.
+            EntitiesManager.RecreateDataBase();
+            DBCache.InvalidateCache();
             SettingManager.SelectedLanguage = "en-Us";
         }
 

@@ -20,6 +20,9 @@ namespace Nortaren.Tests
     {
         internal static int ServicePort { get; private set; }
 
+        /// <summary>Runs the main-thread work at once on the caller's thread.</summary>
+        internal static readonly IMvxMainThreadDispatcher Inline = new InlineDispatcher();
+
         [ModuleInitializer]
         internal static void Initialize()
         {
@@ -32,7 +35,7 @@ namespace Nortaren.Tests
             ServicePort = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             Environment.SetEnvironmentVariable("NORTAREN_SERVICE_URL", "http://127.0.0.1:" + ServicePort);
-            Mvx.RegisterSingleton<IMvxMainThreadDispatcher>(new InlineDispatcher());
+            Mvx.RegisterSingleton(Inline);
         }
 
         /// <summary>A fresh copy of the CMS stand-in's data folder, for one test to change.</summary>

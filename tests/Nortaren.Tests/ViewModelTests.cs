@@ -31,7 +31,8 @@ namespace Nortaren.Tests
         {
             service = MobileServiceHost.Start(TestEnvironment.ServicePort, dataDir);
             Mvx.RegisterSingleton<IMvxViewPresenter>(presenter);
-            Mvx.RegisterSingleton<IMvxViewDispatcher>(new MvxViewDispatcher(Mvx.Resolve<IMvxMainThreadDispatcher>()));
+            Mvx.RegisterSingleton(TestEnvironment.Inline);
+            Mvx.RegisterSingleton<IMvxViewDispatcher>(new MvxViewDispatcher(TestEnvironment.Inline));
             Mvx.RegisterSingleton<IMvxViewModelLoader>(new MvxViewModelLoader());
             new NortarenApp();
             SettingManager.SelectedLanguage = "en-Us";
@@ -83,6 +84,7 @@ namespace Nortaren.Tests
             var favourites = (EventsListPageViewModel)Load(Request<EventsListPageViewModel>("collectionName", "Events", "isFavoritesView", "True"));
             favourites.UpdateData();
             Assert.Equal(new[] { chosen.ID }, favourites.Items.Select(o => o.ID));
+            WaitFor(() => !DataManager.GetSystemItems("Votes").Any());
         }
 
         [Fact]
@@ -99,6 +101,9 @@ namespace Nortaren.Tests
 
         private static QuaroLin.Nortaren.DataManifest.ConferenceManifest LoadConference()
         {
+            SettingManager.MobileUserId = Guid.Empty;
+            LoadingSequenceTests.Wait<EnsureUserRegistrationFinishedEventArgs>(h => UsersManager.EnsureUserRegistrationFinished += h,
+                h => UsersManager.EnsureUserRegistrationFinished -= h, UsersManager.EnsureUserRegistration);
             Assert.True(LoadingSequenceTests.UpdateManifest().Success);
             var conference = EntitiesManager.Conferencies.First();
             EntitiesManager.CurrentConference = conference;

@@ -338,11 +338,11 @@ namespace Android.StandIn
 			if (intent.Component != null && intent.Component.Type != null) return new[] { intent.Component.Type };
 			lock (gate)
 			{
-				var assemblies = AppDomain.CurrentDomain.GetAssemblies().Length;
+				var assemblies = System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(Device).Assembly).Assemblies.ToArray().Length;
 				if (manifestReceivers == null || assemblies != scannedAssemblies)
 				{
 					scannedAssemblies = assemblies;
-					manifestReceivers = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic && a != typeof(Device).Assembly).SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+					manifestReceivers = System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(Device).Assembly).Assemblies.ToArray().Where(a => !a.IsDynamic && a != typeof(Device).Assembly).SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
 						.Where(t => typeof(BroadcastReceiver).IsAssignableFrom(t) && !t.IsAbstract && t.IsDefined(typeof(BroadcastReceiverAttribute), false)).ToList();
 				}
 				return manifestReceivers.Where(t => t.GetCustomAttributes(typeof(IntentFilterAttribute), false).Cast<IntentFilterAttribute>().Any(f => f.Actions.Contains(intent.Action))).ToList();

@@ -37,7 +37,7 @@ namespace Android.StandIn
 				{
 					if (resourceClass != null) return resourceClass;
 					var own = typeof(ResourceTable).Assembly;
-					foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+					foreach (var asm in System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(ResourceTable).Assembly).Assemblies.ToArray())
 					{
 						if (asm == own || asm.IsDynamic) continue;
 						Type[] types;

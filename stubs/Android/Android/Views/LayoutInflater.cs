@@ -146,7 +146,7 @@ namespace Android.Views
 			{
 				Type found;
 				if (types.TryGetValue(tag, out found)) return found;
-				var views = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(SafeTypes).Where(t => typeof(View).IsAssignableFrom(t) && !t.IsAbstract).ToList();
+				var views = System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(LayoutInflater).Assembly).Assemblies.ToArray().Where(a => !a.IsDynamic).SelectMany(SafeTypes).Where(t => typeof(View).IsAssignableFrom(t) && !t.IsAbstract).ToList();
 				if (!tag.Contains("."))
 					found = prefixes.Select(p => typeof(View).Assembly.GetType(p + tag)).FirstOrDefault(t => t != null);
 				if (found == null)

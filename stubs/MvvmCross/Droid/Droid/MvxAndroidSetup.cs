@@ -119,7 +119,7 @@ namespace Cirrious.MvvmCross.Droid.Platform
 
 		private static Type FindSetupType(Assembly appAssembly)
 		{
-			var assemblies = new[] { appAssembly }.Concat(AppDomain.CurrentDomain.GetAssemblies().Where(a => a != appAssembly && !a.IsDynamic));
+			var assemblies = new[] { appAssembly }.Concat(System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(MvxAndroidSetup).Assembly).Assemblies.ToArray().Where(a => a != appAssembly && !a.IsDynamic));
 			foreach (var assembly in assemblies)
 			{
 				Type[] types;

@@ -38,7 +38,7 @@ namespace Cirrious.CrossCore.Plugins
 				if (HasPlatformPart)
 				{
 					var name = GetType().Namespace + ".Droid.Plugin";
-					platformType = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null);
+					platformType = System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(MvxPluginLoader).Assembly).Assemblies.ToArray().Select(a => a.GetType(name)).FirstOrDefault(t => t != null);
 					if (platformType == null)
 						return;
 				}
