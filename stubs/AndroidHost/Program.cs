@@ -139,7 +139,7 @@ namespace AndroidHost
 				if (!Device.UiThread.WaitIdle(0, 2000)) continue;
 				string now = null;
 				var newToasts = new List<Toast>();
-				try { Device.UiThread.Invoke(() => { now = Screen(); lock (Device.Toasts) newToasts.AddRange(Device.Toasts.Skip(toasts)); }); }
+				try { Device.UiThread.Invoke(() => { now = Screen(); newToasts.AddRange(Device.Toasts.Skip(toasts)); }); }
 				catch (Exception e) { now = "(the screen cannot be read: " + e.InnerException.Message + ")\n"; }
 				toasts += newToasts.Count;
 				foreach (var t in newToasts) Print("toast \"" + t.Text + "\"");

@@ -44,14 +44,7 @@ namespace Nortaren.Tests
 
         public ChatTests()
         {
-            dataDir = Path.Combine(Path.GetTempPath(), "nortaren-service-" + Guid.NewGuid().ToString("N"));
-            var source = Path.Combine(AppContext.BaseDirectory, "data");
-            foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
-            {
-                var target = Path.Combine(dataDir, Path.GetRelativePath(source, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target);
-            }
+            dataDir = TestEnvironment.CopyServiceData();
             StartService();
         }
 
@@ -197,13 +190,13 @@ namespace Nortaren.Tests
         public static void SignIn(string code)
         {
             SettingManager.SelectedLanguage = "en-Us";
-            Assert.True(Wait<EnsureUserRegistrationFinishedEventArgs>(h => UsersManager.EnsureUserRegistrationFinished += h,
+            Assert.True(LoadingSequenceTests.Wait<EnsureUserRegistrationFinishedEventArgs>(h => UsersManager.EnsureUserRegistrationFinished += h,
                 h => UsersManager.EnsureUserRegistrationFinished -= h, UsersManager.EnsureUserRegistration).Success);
-            Assert.True(Wait<UpdateFinishedEventArgs>(h => UpdateManager.UpdateManifestFinished += h,
+            Assert.True(LoadingSequenceTests.Wait<UpdateFinishedEventArgs>(h => UpdateManager.UpdateManifestFinished += h,
                 h => UpdateManager.UpdateManifestFinished -= h, UpdateManager.UpdateManifest).Success);
             var conference = EntitiesManager.Conferencies.Single(c => c.InternalName == "nortaren2027");
             EntitiesManager.CurrentConference = conference;
-            Assert.True(Wait<UpdateConferenceFinishedEventArgs>(h => UpdateManager.UpdateConferenceFinished += h,
+            Assert.True(LoadingSequenceTests.Wait<UpdateConferenceFinishedEventArgs>(h => UpdateManager.UpdateConferenceFinished += h,
                 h => UpdateManager.UpdateConferenceFinished -= h, () => UpdateManager.UpdateConference(conference)).Success);
 
             var login = new TaskCompletionSource<bool>();
@@ -348,23 +341,6 @@ namespace Nortaren.Tests
             };
             MessageProcessingQueueLogic.MessageProcessed += handler;
             return processed.Task;
-        }
-
-        private static T Wait<T>(Action<EventHandler<T>> subscribe, Action<EventHandler<T>> unsubscribe, Action start) where T : EventArgs
-        {
-            var finished = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
-            EventHandler<T> handler = (sender, e) => finished.TrySetResult(e);
-            subscribe(handler);
-            try
-            {
-                start();
-                Assert.True(finished.Task.Wait(TimeSpan.FromSeconds(60)), typeof(T).Name + " did not come");
-                return finished.Task.Result;
-            }
-            finally
-            {
-                unsubscribe(handler);
-            }
         }
     }
 }

@@ -20,14 +20,7 @@ namespace Nortaren.Tests
 
         public StartTests()
         {
-            dataDir = Path.Combine(Path.GetTempPath(), "nortaren-service-" + Guid.NewGuid().ToString("N"));
-            var source = Path.Combine(AppContext.BaseDirectory, "data");
-            foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
-            {
-                var target = Path.Combine(dataDir, Path.GetRelativePath(source, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target);
-            }
+            dataDir = TestEnvironment.CopyServiceData();
             service = MobileServiceHost.Start(TestEnvironment.ServicePort, dataDir);
             home = Path.Combine(Path.GetTempPath(), "nortaren-device-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(home, "Documents"));
