@@ -32,12 +32,18 @@ namespace Nortaren.Tests
         [Fact]
         public void SetupStartsTheAppAndThePresenterShowsEachViewModelsFragmentInFragmentContainer()
         {
+            RunOnNewDevice(typeof(DroidStart));
+        }
+
+        /// <summary>Runs the scenario's static Run() on a new device (a load context of its own).</summary>
+        internal static void RunOnNewDevice(Type scenario)
+        {
             var home = Environment.GetEnvironmentVariable("HOME");
             var serviceUrl = Environment.GetEnvironmentVariable("NORTAREN_SERVICE_URL");
             try
             {
                 var device = new NewDevice().LoadFromAssemblyPath(typeof(DroidStartTests).Assembly.Location);
-                device.GetType(typeof(DroidStart).FullName).GetMethod("Run").Invoke(null, null);
+                device.GetType(scenario.FullName).GetMethod("Run").Invoke(null, null);
             }
             catch (TargetInvocationException e)
             {
@@ -97,14 +103,14 @@ namespace Nortaren.Tests
             }
         }
 
-        private static BaseView ShownFragment(FragmentContainer container)
+        internal static BaseView ShownFragment(FragmentContainer container)
         {
             BaseView fragment = null;
             Device.UiThread.Invoke(() => fragment = container.SupportFragmentManager.FindFragmentById(Resource.Id.contentLayout) as BaseView);
             return fragment != null && fragment.View != null ? fragment : null;
         }
 
-        private static T WaitFor<T>(Func<T> probe) where T : class
+        internal static T WaitFor<T>(Func<T> probe) where T : class
         {
             var watch = Stopwatch.StartNew();
             while (watch.Elapsed < TimeSpan.FromSeconds(30))

@@ -2,9 +2,11 @@ using System;
 using System.Linq;
 using Android.App;
 using Android.Content;
+using Nortaren.Mobile.Core;
 using Nortaren.Mobile.Core.BL.Contracts;
 using Nortaren.Mobile.Core.BL.Managers;
 using Nortaren.Mobile.Core.DAL;
+using Nortaren.Mobile.Core.DL.SQLite;
 
 namespace Nortaren.Mobile.Droid.ServiceConsumers.Notifications
 {
@@ -26,21 +28,34 @@ namespace Nortaren.Mobile.Droid.ServiceConsumers.Notifications
 			var remind = SettingManager.NotificationsSwitcher;
 			foreach (var collectionName in EntitiesManager.GetCurrentConferenceCollectionNames(CollectionTypes.Events))
 			{
-				var favoriteIds = DataManager.GetFavorites(collectionName).Select(item => item.ID).ToList();
-				foreach (var item in DataManager.GetItems(collectionName))
+				try
 				{
-					var begin = item.Fields["DateBegin"].Value as DateTime?;
-					var intent = new Intent(StaticContext, typeof(NotificationExecutor));
-					intent.PutExtra(NotificationExecutor.IdExtra, item.ID);
-					intent.PutExtra(NotificationExecutor.TitleExtra, item.Fields["Title"].Value as string);
-					intent.PutExtra(NotificationExecutor.BeginExtra, begin != null ? begin.Value.ToString("HH:mm") : "");
-					intent.PutExtra(NotificationExecutor.UrlExtra, string.Format(EventUrlFormat, item.ID, collectionName));
-					var alarm = PendingIntent.GetBroadcast(StaticContext, (int)item.ID, intent, PendingIntentFlags.UpdateCurrent);
-
-					alarmManager.Cancel(alarm);
-					if (remind && favoriteIds.Contains(item.ID) && begin != null && begin.Value - SettingManager.RemindBeforeTime > DateTime.Now)
-						alarmManager.Set(AlarmType.RtcWakeup, new DateTimeOffset(begin.Value - SettingManager.RemindBeforeTime).ToUnixTimeMilliseconds(), alarm);
+					UpdateCollection(alarmManager, collectionName, remind);
 				}
+				catch (SQLiteException exception)
+				{
+					// The collection's table is made when the conference is loaded; until then it has no reminders.
+					Logger.Instance.Log(exception);
+				}
+			}
+		}
+
+		private static void UpdateCollection(AlarmManager alarmManager, string collectionName, bool remind)
+		{
+			var favoriteIds = DataManager.GetFavorites(collectionName).Select(item => item.ID).ToList();
+			foreach (var item in DataManager.GetItems(collectionName))
+			{
+				var begin = item.Fields["DateBegin"].Value as DateTime?;
+				var intent = new Intent(StaticContext, typeof(NotificationExecutor));
+				intent.PutExtra(NotificationExecutor.IdExtra, item.ID);
+				intent.PutExtra(NotificationExecutor.TitleExtra, item.Fields["Title"].Value as string);
+				intent.PutExtra(NotificationExecutor.BeginExtra, begin != null ? begin.Value.ToString("HH:mm") : "");
+				intent.PutExtra(NotificationExecutor.UrlExtra, string.Format(EventUrlFormat, item.ID, collectionName));
+				var alarm = PendingIntent.GetBroadcast(StaticContext, (int)item.ID, intent, PendingIntentFlags.UpdateCurrent);
+
+				alarmManager.Cancel(alarm);
+				if (remind && favoriteIds.Contains(item.ID) && begin != null && begin.Value - SettingManager.RemindBeforeTime > DateTime.Now)
+					alarmManager.Set(AlarmType.RtcWakeup, new DateTimeOffset(begin.Value - SettingManager.RemindBeforeTime).ToUnixTimeMilliseconds(), alarm);
 			}
 		}
 	}
