@@ -99,7 +99,7 @@ namespace Nortaren.Tests
             Assert.Same(item, profile.Info.Item);
         }
 
-        private static QuaroLin.Nortaren.DataManifest.ConferenceManifest LoadConference()
+        internal static QuaroLin.Nortaren.DataManifest.ConferenceManifest LoadConference()
         {
             SettingManager.MobileUserId = Guid.Empty;
             LoadingSequenceTests.Wait<EnsureUserRegistrationFinishedEventArgs>(h => UsersManager.EnsureUserRegistrationFinished += h,
@@ -111,7 +111,7 @@ namespace Nortaren.Tests
             return conference;
         }
 
-        private static MvxViewModelRequest Request<T>(params string[] keysAndValues)
+        internal static MvxViewModelRequest Request<T>(params string[] keysAndValues)
         {
             var values = new Dictionary<string, string>();
             for (var i = 0; i < keysAndValues.Length; i += 2)
@@ -119,12 +119,12 @@ namespace Nortaren.Tests
             return new MvxViewModelRequest(typeof(T), new MvxBundle(values), null, null);
         }
 
-        private static IMvxViewModel Load(MvxViewModelRequest request)
+        internal static IMvxViewModel Load(MvxViewModelRequest request)
         {
             return Mvx.Resolve<IMvxViewModelLoader>().LoadViewModel(request, null);
         }
 
-        private static void WaitFor(Func<bool> probe)
+        internal static void WaitFor(Func<bool> probe)
         {
             var deadline = DateTime.UtcNow.AddSeconds(60);
             while (!probe())
@@ -134,7 +134,7 @@ namespace Nortaren.Tests
             }
         }
 
-        private class RecordingPresenter : IMvxViewPresenter
+        internal class RecordingPresenter : IMvxViewPresenter
         {
             public readonly List<MvxViewModelRequest> Requests = new List<MvxViewModelRequest>();
 

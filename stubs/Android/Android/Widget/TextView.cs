@@ -50,6 +50,9 @@ namespace Android.Widget
 			if ((v = a.Android("maxLines")) != null) MaxLines = int.Parse(v);
 			if ((v = a.Android("lines")) != null) MaxLines = int.Parse(v);
 			if ((v = a.Android("inputType")) != null && v.Contains("textMultiLine")) InputType = InputTypes.ClassText | InputTypes.TextFlagMultiLine;
+			string[] sides = { "drawableLeft", "drawableTop", "drawableRight", "drawableBottom" };
+			for (int i = 0; i < 4; i++)
+				if ((v = a.Android(sides[i])) != null) compound[i] = ResourceTable.DrawableFromValue(v);
 		}
 
 		public string Text
