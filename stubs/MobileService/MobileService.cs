@@ -916,11 +916,24 @@ namespace QuaroLin.CMS.Nortaren.MobileService.V2
                     .ToList();
             }
 
+            /// <summary>
+            /// The free start times of the day (every half hour, 9:00-18:00) with the meeting areas free then for both
+            /// sides: start time → space-separated area ids.
+            /// </summary>
             private void GetAvailableAreas()
             {
                 var conference = CurrentConference;
-                Me(conference);
-                result["Areas"] = AvailableAreas(conference, Param<DateTime>("Date"), Param<long>("ParticipantId"), Param<string>("ParticipantCollection"));
+                var me = Me(conference);
+                var day = Param<DateTime>("Date").Date;
+                var slots = new Dictionary<DateTime, string>();
+                for (var time = day.AddHours(9); time < day.AddHours(18); time = time.AddMinutes(30))
+                {
+                    var areas = AvailableAreas(conference, time, Param<long>("ParticipantId"), Param<string>("ParticipantCollection"))
+                        .Intersect(AvailableAreas(conference, time, me["ParticipantId"].GetValue<long>(), me["ParticipantCollection"].GetValue<string>())).ToList();
+                    if (areas.Count > 0)
+                        slots[time] = string.Join(" ", areas);
+                }
+                result["AvailableAreas"] = slots;
             }
 
             private void MakeAppointment()

@@ -63,7 +63,6 @@ namespace Nortaren.ViewModels.Experts
                 {
                     Item.Fields["RatingVotesCount"].Value = finalValue;
                     RaisePropertyChanged(() => RatingVotesCount);
-                    RaisePropertyChanged("RatingVotesCount");
                     RaisePropertyChanged(() => ShareButtonText);
                     RaisePropertyChanged(() => LikeButtonTitle);
                 }

@@ -34,7 +34,7 @@ namespace Nortaren.ViewModels.News
 
         public void Init(string collectionName, string allowAddNews, bool isPhotoFeed = false)
         {
-            Init(collectionName, collectionName + "Tags");
+            base.Init(collectionName, collectionName + "Tags");
             this.allowAddNews = allowAddNews ?? "false";
             IsPhotoFeed = isPhotoFeed;
             IsRefreshing = false;
@@ -82,7 +82,7 @@ namespace Nortaren.ViewModels.News
                         !AuthenticationManager.IsUserAuthenticated)
                         ShowViewModel<AuthenticationViewModel>(new { isNavigatedFromSettingPage = true });
                     else
-                        ShowViewModel<SendNewsViewModel>();
+                        ShowViewModel<SendNewsViewModel>(new { collectionName = CollectionName, isPhotoFeed = IsPhotoFeed });
                 });
             }
         }

@@ -220,7 +220,6 @@ namespace Nortaren.ViewModels.Program.EventProfile
             Files = new FilesListViewModel((string)currentEvent.Fields["Urls"].Value);
             RaisePropertyChanged("Info");
             RaisePropertyChanged("Files");
-            RaisePropertyChanged("Files");
             RaisePropertyChanged("IsQuestionsAwailible");
             await ThreadDispatcher.Value.RunOnBackgroundThread(UpdateExpertsAndSubevents);
         }
@@ -259,8 +258,6 @@ namespace Nortaren.ViewModels.Program.EventProfile
             RaisePropertyChanged("ExpertsCollection");
             RaisePropertyChanged("EventsGroupedCollection");
 
-            RaisePropertyChanged("ExpertsCollection");
-            RaisePropertyChanged("EventsGroupedCollection");
             RaisePropertyChanged(() => FirstExpert);
         }
 

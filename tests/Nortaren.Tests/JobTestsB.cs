@@ -1,0 +1,350 @@
+// Jobs J26, J27, J31, J32, J35-J37, J39 and J41 through the app's view models as NortarenApp joins them (set up as in
+// ViewModelTests, against the CMS stand-in), and J29, the reminders, on a device of its own (as in BindingTests).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Loader;
+using System.Text.Json.Nodes;
+using Android.StandIn;
+using Cirrious.CrossCore;
+using Cirrious.MvvmCross.ViewModels;
+using Cirrious.MvvmCross.Views;
+using Nortaren.ApplicationObjects;
+using Nortaren.Link;
+using Nortaren.Localization;
+using Nortaren.Mobile.Core.BL.Managers;
+using Nortaren.Mobile.Core.DAL;
+using Nortaren.Mobile.Droid;
+using Nortaren.Mobile.Droid.ServiceConsumers.Notifications;
+using Nortaren.Mobile.Droid.Views;
+using Nortaren.ViewModels;
+using Nortaren.ViewModels.Appointments;
+using Nortaren.ViewModels.Experts;
+using Nortaren.ViewModels.GuideTour;
+using Nortaren.ViewModels.Info;
+using Nortaren.ViewModels.Notes;
+using Nortaren.ViewModels.Program.EventProfile;
+using QuaroLin.CMS.Nortaren.MobileService.V2;
+using Xunit;
+
+namespace Nortaren.Tests
+{
+    public class JobTestsB : IDisposable
+    {
+        private static readonly FieldInfo VoteSyncRunning = typeof(VotesManager).GetField("syncInProgress", BindingFlags.NonPublic | BindingFlags.Static);
+        private readonly string dataDir = TestEnvironment.CopyServiceData();
+        private readonly IDisposable service;
+        private readonly ViewModelTests.RecordingPresenter presenter = new ViewModelTests.RecordingPresenter();
+        private readonly List<MessageEventArgs> errors = new List<MessageEventArgs>();
+        private readonly List<MessageEventArgs> messages = new List<MessageEventArgs>();
+
+        public JobTestsB()
+        {
+            // Page view models of earlier tests, whose views are gone, no longer follow the conference updates.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            service = MobileServiceHost.Start(TestEnvironment.ServicePort, dataDir);
+            Mvx.RegisterSingleton<IMvxViewPresenter>(presenter);
+            Mvx.RegisterSingleton(TestEnvironment.Inline);
+            Mvx.RegisterSingleton<IMvxViewDispatcher>(new MvxViewDispatcher(TestEnvironment.Inline));
+            Mvx.RegisterSingleton<IMvxViewModelLoader>(new MvxViewModelLoader());
+            new NortarenApp();
+            SettingManager.SelectedLanguage = "en-Us";
+            // The user answers yes to every prompt.
+            var source = Mvx.Resolve<IMessageSource>();
+            source.ErrorReported += (s, e) => { lock (errors) errors.Add(e); };
+            source.MessageShown += (s, e) => { lock (messages) messages.Add(e); };
+            source.PromptShown += (s, e) => e.Callback(true);
+            ViewModelTests.LoadConference();
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                // Every ExpertInfoViewModel queues the expert's vote; it goes to the stand-in before the stand-in stops.
+                ViewModelTests.WaitFor(() =>
+                {
+                    if ((bool)VoteSyncRunning.GetValue(null))
+                        return false;
+                    if (!DataManager.GetSystemItems("Votes").Any())
+                        return true;
+                    VotesManager.SyncVotes();
+                    return false;
+                });
+                if (AuthenticationManager.IsUserAuthenticated)
+                    AuthenticationManager.Instance.Logout();
+            }
+            finally
+            {
+                service.Dispose();
+                // This test's page view models, whose views are gone, no longer follow the conference updates.
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+            }
+        }
+
+        [Fact]
+        public void NoteWrittenOnAnEventShowsInTheNotesListAndItsDigest()
+        {
+            var title = DataManager.GetItem(1, "Events").GetValue<string>("Title");
+            var profile = (EventProfilePageViewModel)Load(ViewModelTests.Request<EventProfilePageViewModel>("id", "1", "collectionName", "Events"));
+            profile.EditNoteCommand.Execute(null);
+            var note = (NoteViewModel)Load(presenter.Requests.Last());
+            note.Text = "Ask about city data licences";
+            note.Save.Execute(null);
+
+            var notes = (NotesListViewModel)Load(ViewModelTests.Request<NotesListViewModel>());
+            var shown = Assert.Single(notes.ItemsViewModel.Items, o => o.Text == note.Text);
+            Assert.Equal(title, shown.Header);
+            notes.ExportDigestCommand.Execute(null);
+            var digest = (NotesDigestViewModel)Load(presenter.Requests.Last());
+            Assert.Contains(title + "</h2>", digest.HtmlText);
+            Assert.Contains(note.Text, digest.PlainText);
+        }
+
+        [Fact]
+        public void CollectionFilesListsTheDocumentsOfTheCollectionsUrls()
+        {
+            var files = (CollectionFilesListViewModel)Load(ViewModelTests.Request<CollectionFilesListViewModel>("collectionName", "Events"));
+            files.UpdateData();
+
+            var file = Assert.Single(files.Files);
+            Assert.Equal("Keynote slides", file.Name);
+            Assert.Equal(LinkType.FilePdf, file.Type);
+            Assert.EndsWith("/files/keynote.pdf", file.Url);
+        }
+
+        [Fact]
+        public void ExpertShareReachesTheShareSourceWithTheMetadataTextAndLink()
+        {
+            var shares = new List<ShareEventArgs>();
+            Mvx.Resolve<IShareSource>().ShareShown += (s, e) => shares.Add(e);
+            var expert = new ExpertInfoViewModel(DataManager.GetItem(1, "Participants"));
+
+            expert.ShareCommand.Execute(null);
+
+            var share = Assert.Single(shares);
+            Assert.Equal("", share.Subject);
+            Assert.StartsWith("Anna Petrova, ", share.Text);
+            Assert.EndsWith(": meet me at Nortaren Summit 2027", share.Text);
+            Assert.Equal("http://apps.eventhub.example/nortaren2027/Participants/1", share.Link);
+        }
+
+        [Fact]
+        public void InfoPagesShowTheStoredPages()
+        {
+            var about = (InfoPagesViewModel)Load(ViewModelTests.Request<InfoPagesViewModel>("infoPageType", "AboutPages", "blockFlayoutGestures", "false", "canZoom", "false"));
+            Assert.Equal("About the summit", about.PageTitle);
+            Assert.Equal(DataManager.GetItemValue<string>("Parameter", "AboutPage", "Metadata"), about.InfoPage);
+            Assert.Contains("Two days of talks", about.InfoPage);
+
+            var travel = (InfoPagesModernViewModel)Load(ViewModelTests.Request<InfoPagesModernViewModel>("collectionName", "InfoPages", "infoPagesIds", "3",
+                "forceCollectionUpdate", "false", "useLocalBrowser", "true"));
+            Assert.Equal("Getting there", travel.PageTitle);
+            Assert.Contains("Tram 2 or 3 to Harbour Square", travel.InfoPage);
+        }
+
+        [Fact]
+        public void LanguageChangeOpensTheLoadingPageWithBothLanguagesAndSwitchesPersist()
+        {
+            var settings = (SettingsPageViewModel)Load(ViewModelTests.Request<SettingsPageViewModel>());
+            try
+            {
+                settings.SelectionChangedCommand.Execute(1);
+
+                var loading = presenter.Requests.Last();
+                Assert.Equal(typeof(LoadingPageViewModel), loading.ViewModelType);
+                Assert.Equal("ru-Ru", loading.ParameterValues["newLanguage"]);
+                Assert.Equal("en-Us", loading.ParameterValues["previousLanguage"]);
+
+                settings.NotificationsSwitcher = false;
+                Assert.False(((SettingsPageViewModel)Load(ViewModelTests.Request<SettingsPageViewModel>())).NotificationsSwitcher);
+            }
+            finally
+            {
+                LocalizationStrings.Instance.SetStringsLanguage("en-Us");
+                SettingManager.NotificationsSwitcher = true;
+            }
+        }
+
+        [Fact]
+        public void LoginWithAParticipantsCodeAuthenticatesAndLogoutForgetsIt()
+        {
+            SignIn("2222");
+            Assert.True(AuthenticationManager.IsUserAuthenticated);
+            Assert.Equal(2, AuthenticationManager.CurrentUserId);
+            Assert.Equal("Miller", SettingManager.GetSetting<string>("LastName"));
+
+            var settings = (SettingsPageViewModel)Load(ViewModelTests.Request<SettingsPageViewModel>());
+            Assert.True(settings.LogoutButtonVisibility);
+            settings.Logout.Execute(null);
+            ViewModelTests.WaitFor(() => !settings.IsLoading);
+            Assert.False(AuthenticationManager.IsUserAuthenticated);
+            Assert.False(settings.LogoutButtonVisibility);
+        }
+
+        [Fact]
+        public void WrongCodeReportsAnErrorAndSkippingCounts()
+        {
+            var page = SignIn("0000");
+            Assert.False(AuthenticationManager.IsUserAuthenticated);
+            Assert.Equal(LocalizationStrings.Instance.AuthenticationFailedErrorMessage, Assert.Single(errors).Message);
+
+            var skipped = AuthenticationManager.Instance.LoadSkipInfo();
+            var skipping = (AuthenticationViewModel)Load(ViewModelTests.Request<AuthenticationViewModel>("enableSkipCounting", "true", "isNavigatedFromSettingPage", "true"));
+            skipping.SkipAuthentication.Execute(null);
+            Assert.Equal(skipped + 1, AuthenticationManager.Instance.LoadSkipInfo());
+        }
+
+        [Fact]
+        public void GuideTourFromSettingsShowsTheAppsPagesInTheLanguage()
+        {
+            ((SettingsPageViewModel)Load(ViewModelTests.Request<SettingsPageViewModel>())).StartGuideTour.Execute(null);
+            var tour = (GuideTourViewModel)Load(presenter.Requests.Last());
+
+            Assert.Equal(new[] { "guide1_en.png", "guide2_en.png" }, tour.WelcomeTourImages);
+            foreach (var image in tour.WelcomeTourImages)
+                Assert.NotNull(typeof(Resource.Drawable).GetField(Path.GetFileNameWithoutExtension(image)));
+        }
+
+        [Fact]
+        public void AccessErrorIsReportedToMessageSubscribers()
+        {
+            // A participant without HyperlinksAccess opens a document.
+            SignIn("5555");
+            var files = (CollectionFilesListViewModel)Load(ViewModelTests.Request<CollectionFilesListViewModel>("collectionName", "Events"));
+            files.UpdateData();
+
+            files.Files.Single().TapCommand.Execute(null);
+
+            ViewModelTests.WaitFor(() => errors.Count > 0);
+            Assert.Equal(LocalizationStrings.Instance.AccessManagerFilesAccessError, Assert.Single(errors).Message);
+        }
+
+        [Fact]
+        public void AppointmentsListTheUsersMeetingsAndAnInvitationIsAccepted()
+        {
+            SignIn("1111");
+            var list = (AppointmentsListPageViewModel)Load(ViewModelTests.Request<AppointmentsListPageViewModel>());
+            list.UpdateFromService();
+            ViewModelTests.WaitFor(() => list.ItemsViewModel.Items != null && list.ItemsViewModel.Items.Count == 1);
+            var invitation = list.ItemsViewModel.Items.Single();
+            Assert.Equal(AppointmentInfoViewModel.State.Incoming, invitation.Status);
+            Assert.Equal(4, invitation.NotMe.Item.ID);
+
+            invitation.TapCommand.Execute(null);
+            var profile = (AppointmentProfilePageViewModel)Load(presenter.Requests.Last());
+            profile.UpdateData();
+            Assert.True(profile.IsAcceptVisible);
+            profile.AcceptCommand.Execute(null);
+            WaitForMessage(LocalizationStrings.Instance.AppointmentAcceptSuccess);
+            Assert.Equal("approved", (string)ServerAppointments().Single(o => (long)o["Id"] == 1)["Status"]);
+        }
+
+        [Fact]
+        public void AppointmentRequestedInAFreeRoomIsSentAndCanBeCancelled()
+        {
+            SignIn("1111");
+            new ExpertInfoViewModel(DataManager.GetItem(2, "Participants")).AppointmentCommand.Execute(null);
+            var request = (AppointmentProfilePageViewModel)Load(presenter.Requests.Last());
+            request.UpdateData();
+            ViewModelTests.WaitFor(() => request.AvalibleTimes != null && !request.IsLoading);
+            request.SelectAreaCommand.Execute(null);
+            var rooms = (AppointmentsAreaChooserViewModel)Load(presenter.Requests.Last());
+            rooms.UpdateData();
+            var room = rooms.ItemsViewModel.Items.First();
+            room.TapCommand.Execute(null);
+            request.SendCommand.Execute(null);
+            WaitForMessage(LocalizationStrings.Instance.AppointmentCreateSuccess);
+
+            var sent = ServerAppointments().Single(o => (long)o["InitiatorParticipantId"] == 1 && (long)o["ParticipantId"] == 2);
+            Assert.Equal(room.Item.ID, (long)sent["AreaId"]);
+            Assert.Equal(request.SelectedDate, (DateTime)sent["StartDateTime"]);
+            ViewModelTests.WaitFor(() => DataManager.GetSystemItem((long)sent["Id"], "Appointments") != null);
+            var profile = (AppointmentProfilePageViewModel)Load(ViewModelTests.Request<AppointmentProfilePageViewModel>("AppointmentId", sent["Id"].ToString()));
+            profile.UpdateData();
+            Assert.True(profile.IsCancelVisible);
+            profile.CancelCommand.Execute(null);
+            WaitForMessage(LocalizationStrings.Instance.AppointmentCancelSuccess);
+            Assert.Equal("Finished", (string)ServerAppointments().Single(o => (long)o["Id"] == (long)sent["Id"])["Status"]);
+        }
+
+        private void WaitForMessage(string message)
+        {
+            ViewModelTests.WaitFor(() => { lock (messages) return messages.Any(o => o.Message == message); });
+        }
+
+        private List<JsonNode> ServerAppointments()
+        {
+            return JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "appointments.json"))).AsArray().ToList();
+        }
+
+        private AuthenticationViewModel SignIn(string code)
+        {
+            var page = (AuthenticationViewModel)Load(ViewModelTests.Request<AuthenticationViewModel>("enableSkipCounting", "false", "isNavigatedFromSettingPage", "true"));
+            page.PassCode = code;
+            page.DoAuthentication.Execute(null);
+            ViewModelTests.WaitFor(() => page.IsNotBusy);
+            return page;
+        }
+
+        private static IMvxViewModel Load(MvxViewModelRequest request)
+        {
+            return ViewModelTests.Load(request);
+        }
+    }
+
+    public class JobTestsBDevice
+    {
+        [Fact]
+        public void FavouringAnUpcomingEventSetsItsReminderAndUnfavouringCancelsIt()
+        {
+            DroidStartTests.RunOnNewDevice(typeof(EventReminders));
+        }
+    }
+
+    /// <summary>
+    /// The scenario, run inside the new device's load context: the app starts and opens a conference as in BindingTests,
+    /// then an event of the programme is liked and unliked.
+    /// </summary>
+    public static class EventReminders
+    {
+        public static void Run()
+        {
+            var host = AssemblyLoadContext.Default.LoadFromAssemblyName(typeof(MobileServiceHost).Assembly.GetName()).GetType(typeof(MobileServiceHost).FullName);
+            var service = (IDisposable)host.GetMethod("Start").Invoke(null, new object[] { TestEnvironment.ServicePort, TestEnvironment.CopyServiceData(), 0 });
+            try
+            {
+                SettingManager.SelectedLanguage = "en-Us";
+                Device.LaunchMain(typeof(Setup).Assembly);
+                var container = DroidStart.WaitFor(() => Device.TopActivity as FragmentContainer);
+                var conferences = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as ConferencesListView);
+                Device.UiThread.Invoke(() => conferences.ViewModel.ConferenceList[0].TapCommand.Execute(null));
+                var loading = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as LoadingPageView);
+                DroidStart.WaitFor(() => loading.ViewModel.State == LoadingPageViewModel.LoadingState.Done ? loading : null);
+
+                var keynote = new EventInfoViewModel(DataManager.GetItem(1, "Events"));
+                var reminderAt = new DateTimeOffset(keynote.Item.GetValue<DateTime>("DateBegin") - SettingManager.RemindBeforeTime).ToUnixTimeMilliseconds();
+                Device.UiThread.Invoke(() => keynote.LikeCommand.Execute(null));
+                var alarm = DroidStart.WaitFor(() => Device.Alarms.FirstOrDefault(o => o.Operation.Intent.Extras.GetLong(NotificationExecutor.IdExtra) == 1));
+                Assert.Equal(reminderAt, alarm.TriggerAtMillis);
+                Assert.Equal(keynote.Item.GetValue<string>("Title"), alarm.Operation.Intent.Extras.GetString(NotificationExecutor.TitleExtra));
+
+                Device.UiThread.Invoke(() => keynote.LikeCommand.Execute(null));
+                Assert.DoesNotContain(Device.Alarms, o => o.Operation.Intent.Extras.GetLong(NotificationExecutor.IdExtra) == 1);
+                var voteSyncRunning = typeof(VotesManager).GetField("syncInProgress", BindingFlags.NonPublic | BindingFlags.Static);
+                DroidStart.WaitFor(() => DataManager.GetSystemItems("Votes").Any() || (bool)voteSyncRunning.GetValue(null) ? null : keynote);
+                Assert.Empty(Device.Errors);
+            }
+            finally
+            {
+                Device.UiThread.Invoke(() => { foreach (var activity in Device.Activities) activity.Finish(); });
+                Device.UiThread.WaitIdle();
+                service.Dispose();
+            }
+        }
+    }
+}
