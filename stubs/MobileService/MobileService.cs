@@ -12,6 +12,8 @@
 //                                     "~/files/" in a value or the manifest stands for this service's own /files/ address.
 //   files/                            files served under /files/ (images, pages); posted photos are added here
 //   users.json, votes.json, messages.json, participantMessages.json, appointments.json   what the operations keep
+//   surveyResponses.json              the answers sent to GET /v4/survey/{id}/surveyresponse, the survey service's call
+//                                     (SurveyState, NORTAREN_SURVEY_URL), answered {"result_ok": true}
 // Start: MobileService <port> [<dataDir>]; without a folder it uses the data folder beside the program. The chat hub
 // (ChatHub.cs) listens on CoreConstants.ChatPort.
 using System;
@@ -85,6 +87,7 @@ namespace QuaroLin.CMS.Nortaren.MobileService.V2
                 var path = service.FilePath(name);
                 return path == null ? Results.NotFound() : Results.File(path, ContentType(path));
             });
+            app.MapGet("/v4/survey/{id}/surveyresponse", (int id, HttpContext context) => Results.Text(service.SurveyResponse(id, context.Request.Query), "application/json"));
             if (chatPort != 0)
                 app.MapHub<ChatHub>("/chat").RequireHost("*:" + chatPort);
             app.Start();
@@ -129,6 +132,21 @@ namespace QuaroLin.CMS.Nortaren.MobileService.V2
         {
             var path = Path.Combine(dataDir, "files", Path.GetFileName(name));
             return File.Exists(path) ? path : null;
+        }
+
+        /// <summary>Keeps a survey's answers (the query's data[question] and data[question][option] values).</summary>
+        public string SurveyResponse(int surveyId, IQueryCollection query)
+        {
+            lock (sync)
+            {
+                var data = new JsonObject();
+                foreach (var pair in query.Where(o => o.Key.StartsWith("data[")))
+                    data[pair.Key] = pair.Value.ToString();
+                var responses = ReadArray("surveyResponses.json");
+                responses.Add(new JsonObject { ["SurveyId"] = surveyId, ["Data"] = data, ["Date"] = DateTime.UtcNow.ToString("o") });
+                Write("surveyResponses.json", responses);
+            }
+            return "{\"result_ok\":true}";
         }
 
         public ServiceResponse Handle(ServiceRequest request, string baseUrl)

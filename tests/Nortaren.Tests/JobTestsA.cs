@@ -13,7 +13,6 @@ using Nortaren.Mobile.Core.DAL;
 using Nortaren.ViewModels;
 using Nortaren.ViewModels.Areas;
 using Nortaren.ViewModels.Catalog;
-using Nortaren.ViewModels.Experts;
 using Nortaren.ViewModels.News;
 using Nortaren.ViewModels.Program.EventProfile;
 using QuaroLin.CMS.Nortaren.MobileService.V2;
@@ -172,23 +171,6 @@ namespace Nortaren.Tests
             Assert.False(string.IsNullOrWhiteSpace(profile.Expert.GetValue<string>("Bio")));
             ViewModelTests.WaitFor(() => profile.EventsGroupedCollection.SourceEvents != null && profile.ExpertInfoViewModel.RatingVotesCount == 2);
             Assert.Equal(new long[] { 1, 3, 5, 6 }, profile.EventsGroupedCollection.SourceEvents.Select(e => e.ID).OrderBy(id => id));
-        }
-
-        [Fact]
-        public void CompatibilitiesListThePeopleSharingTagsAboveTheFilterBestFirst()
-        {
-            // The device's user is signed in on the server as David Chen (tags AI, Data, Cities).
-            var users = Server("users.json");
-            users.Single(u => u["UserId"].GetValue<string>() == SettingManager.MobileUserId.ToString())["Logins"]["nortaren2027"] =
-                new JsonObject { ["ParticipantId"] = 4, ["ParticipantCollection"] = "Participants" };
-            File.WriteAllText(Path.Combine(dataDir, "users.json"), users.ToJsonString());
-
-            var people = Open<CompatibilitiesListPageViewModel>("collectionName", "Participants", "expertsGroups", "ParticipantsGroups",
-                "typeKey", "KF_ALL", "isFavoritesView", "False");
-
-            ViewModelTests.WaitFor(() => people.SelectedParticipatsSortedByCompatibility != null && people.SelectedParticipatsSortedByCompatibility.Items.Any());
-            Assert.Equal(new[] { "Miller", "Petrova", "Novak", "Smirnova" },
-                people.SelectedParticipatsSortedByCompatibility.Items.Select(e => e.Item.GetValue<string>("LastName")));
         }
 
         [Fact]

@@ -132,8 +132,11 @@ namespace Nortaren.ViewModels.Menu
 						var autorizeAccessOnly = menuItem.Attribute("autorizeAccessOnly") != null ? bool.Parse(menuItem.Attribute("autorizeAccessOnly").Value) : false;
 						var unAutorizeAccessOnly = menuItem.Attribute("unAutorizeAccessOnly") != null ? bool.Parse(menuItem.Attribute("unAutorizeAccessOnly").Value) : false;
 
+						// As in the menu, signed-out users get no entry with an expert list other than speakers, so a tile's id is its menu entry's.
 						if ((!autorizeAccessOnly || AuthenticationManager.IsUserAuthenticated) &&
-							(!unAutorizeAccessOnly || !AuthenticationManager.IsUserAuthenticated)){
+							(!unAutorizeAccessOnly || !AuthenticationManager.IsUserAuthenticated) &&
+							(AuthenticationManager.IsUserAuthenticated || !menuItem.Descendants("tabItem").Any(t => typeof(Nortaren.ViewModels.Experts.ExpertListPageViewModelBase).IsAssignableFrom(Type.GetType(t.Attribute("viewModelTitle").Value) ?? typeof(object))
+								&& t.Descendants("navigationParams").Elements().Any(p => (string)p.Attribute("key") == "expertsGroups" && (string)p.Attribute("value") != "SpeakersGroups")))){
 							menuIndex ++;
 
 

@@ -24,7 +24,7 @@ namespace Nortaren.ViewModels.Survey
         /// Format string whose {0} receives SurveyId; each answer is appended as a further query
         /// parameter.
         /// </summary>
-        private static string PostResponseUrl = "https://restapi.surveygizmo.com/v4/survey/{0}/surveyresponse?_method=PUT&user:pass=surveys@example.com:YOUR_PASSWORD";
+        private static string PostResponseUrl = (Environment.GetEnvironmentVariable("NORTAREN_SURVEY_URL") ?? "https://restapi.surveygizmo.com") + "/v4/survey/{0}/surveyresponse?_method=PUT&user:pass=surveys@example.com:YOUR_PASSWORD";
         
         /// <summary>
         /// Example: {7: {0: "yes"}, 9: {3: "A", 4: "_No_"}} holds one plain answer for question 7
