@@ -13,6 +13,7 @@ using Nortaren.Mobile.Core.DAL;
 using Nortaren.ViewModels;
 using Nortaren.ViewModels.Areas;
 using Nortaren.ViewModels.Catalog;
+using Nortaren.ViewModels.Experts;
 using Nortaren.ViewModels.News;
 using Nortaren.ViewModels.Program.EventProfile;
 using QuaroLin.CMS.Nortaren.MobileService.V2;
