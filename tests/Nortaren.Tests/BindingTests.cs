@@ -4,7 +4,6 @@
 // a row runs the row's TapCommand, which opens that conference.
 using System;
 using System.Linq;
-using System.Runtime.Loader;
 using Android.StandIn;
 using Android.Views;
 using Android.Widget;
@@ -14,7 +13,6 @@ using Nortaren.Mobile.Droid;
 using Nortaren.Mobile.Droid.Views;
 using Nortaren.ViewModels;
 using Nortaren.ViewModels.Conferences;
-using QuaroLin.CMS.Nortaren.MobileService.V2;
 using Xunit;
 
 namespace Nortaren.Tests
@@ -35,9 +33,7 @@ namespace Nortaren.Tests
     {
         public static void Run()
         {
-            // The CMS stand-in runs in the test's own load context, where ASP.NET Core's assemblies are.
-            var host = AssemblyLoadContext.Default.LoadFromAssemblyName(typeof(MobileServiceHost).Assembly.GetName()).GetType(typeof(MobileServiceHost).FullName);
-            var service = (IDisposable)host.GetMethod("Start").Invoke(null, new object[] { TestEnvironment.ServicePort, TestEnvironment.CopyServiceData(), 0 });
+            var service = DroidStart.StartService();
             try
             {
                 // A new install on a device whose language the app offers, so that no language popup waits for a choice.

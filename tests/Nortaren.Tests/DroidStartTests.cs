@@ -22,7 +22,9 @@ using Nortaren.Mobile.Droid.Controls;
 using Nortaren.Mobile.Droid.Plugins;
 using Nortaren.Mobile.Droid.Views;
 using Nortaren.Mobile.Droid.Views.Catalog;
+using Nortaren.Mobile.Core.BL.Managers;
 using Nortaren.ViewModels;
+using QuaroLin.CMS.Nortaren.MobileService.V2;
 using Xunit;
 
 namespace Nortaren.Tests
@@ -71,6 +73,29 @@ namespace Nortaren.Tests
     /// </summary>
     public static class DroidStart
     {
+        /// <summary>Starts the CMS stand-in in the test's own load context, where ASP.NET Core's assemblies are.</summary>
+        public static IDisposable StartService()
+        {
+            var host = AssemblyLoadContext.Default.LoadFromAssemblyName(typeof(MobileServiceHost).Assembly.GetName()).GetType(typeof(MobileServiceHost).FullName);
+            return (IDisposable)host.GetMethod("Start").Invoke(null, new object[] { TestEnvironment.ServicePort, TestEnvironment.CopyServiceData(), 0 });
+        }
+
+        /// <summary>
+        /// Launches the app as a new install on a device whose language the app offers, opens the first conference of
+        /// the list and waits until the loading page has loaded it.
+        /// </summary>
+        public static FragmentContainer LaunchAndLoadFirstConference()
+        {
+            SettingManager.SelectedLanguage = "en-Us";
+            Device.LaunchMain(typeof(Setup).Assembly);
+            var container = WaitFor(() => Device.TopActivity as FragmentContainer);
+            var conferences = WaitFor(() => ShownFragment(container) as ConferencesListView);
+            Device.UiThread.Invoke(() => conferences.ViewModel.ConferenceList[0].TapCommand.Execute(null));
+            var loading = WaitFor(() => ShownFragment(container) as LoadingPageView);
+            WaitFor(() => loading.ViewModel.State == LoadingPageViewModel.LoadingState.Done ? loading : null);
+            return container;
+        }
+
         public static void Run()
         {
             try

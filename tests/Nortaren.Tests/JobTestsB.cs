@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Loader;
 using System.Text.Json.Nodes;
 using Android.StandIn;
 using Cirrious.CrossCore;
@@ -314,17 +313,10 @@ namespace Nortaren.Tests
     {
         public static void Run()
         {
-            var host = AssemblyLoadContext.Default.LoadFromAssemblyName(typeof(MobileServiceHost).Assembly.GetName()).GetType(typeof(MobileServiceHost).FullName);
-            var service = (IDisposable)host.GetMethod("Start").Invoke(null, new object[] { TestEnvironment.ServicePort, TestEnvironment.CopyServiceData(), 0 });
+            var service = DroidStart.StartService();
             try
             {
-                SettingManager.SelectedLanguage = "en-Us";
-                Device.LaunchMain(typeof(Setup).Assembly);
-                var container = DroidStart.WaitFor(() => Device.TopActivity as FragmentContainer);
-                var conferences = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as ConferencesListView);
-                Device.UiThread.Invoke(() => conferences.ViewModel.ConferenceList[0].TapCommand.Execute(null));
-                var loading = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as LoadingPageView);
-                DroidStart.WaitFor(() => loading.ViewModel.State == LoadingPageViewModel.LoadingState.Done ? loading : null);
+                DroidStart.LaunchAndLoadFirstConference();
 
                 var keynote = new EventInfoViewModel(DataManager.GetItem(1, "Events"));
                 var reminderAt = new DateTimeOffset(keynote.Item.GetValue<DateTime>("DateBegin") - SettingManager.RemindBeforeTime).ToUnixTimeMilliseconds();
