@@ -69,9 +69,7 @@ namespace Nortaren.Tests
             }
             finally
             {
-                Device.UiThread.Invoke(() => { foreach (var activity in Device.Activities) activity.Finish(); });
-                Device.UiThread.WaitIdle();
-                service.Dispose();
+                DroidStart.Stop(service);
             }
         }
     }

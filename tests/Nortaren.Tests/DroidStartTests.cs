@@ -80,6 +80,14 @@ namespace Nortaren.Tests
             return (IDisposable)host.GetMethod("Start").Invoke(null, new object[] { TestEnvironment.ServicePort, TestEnvironment.CopyServiceData(), 0 });
         }
 
+        /// <summary>The app stops, its update timer with it, and then the CMS stand-in.</summary>
+        public static void Stop(IDisposable service)
+        {
+            Device.UiThread.Invoke(() => { foreach (var activity in Device.Activities) activity.Finish(); });
+            Device.UiThread.WaitIdle();
+            service.Dispose();
+        }
+
         /// <summary>
         /// Launches the app as a new install on a device whose language the app offers, opens the first conference of
         /// the list and waits until the loading page has loaded it.

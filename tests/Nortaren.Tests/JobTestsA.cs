@@ -49,12 +49,7 @@ namespace Nortaren.Tests
         {
             try
             {
-                // A vote set while a sync runs waits for the next timer tick: sync now, as that tick would.
-                ViewModelTests.WaitFor(() =>
-                {
-                    VotesManager.SyncVotes();
-                    return !DataManager.GetSystemItems("Votes").Any();
-                });
+                TestEnvironment.WaitForVotesSent();
                 SettingManager.SetSetting("IsAuthenticated", false);
             }
             finally

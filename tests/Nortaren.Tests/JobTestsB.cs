@@ -32,7 +32,6 @@ namespace Nortaren.Tests
 {
     public class JobTestsB : IDisposable
     {
-        private static readonly FieldInfo VoteSyncRunning = typeof(VotesManager).GetField("syncInProgress", BindingFlags.NonPublic | BindingFlags.Static);
         private readonly string dataDir = TestEnvironment.CopyServiceData();
         private readonly IDisposable service;
         private readonly ViewModelTests.RecordingPresenter presenter = new ViewModelTests.RecordingPresenter();
@@ -64,15 +63,7 @@ namespace Nortaren.Tests
             try
             {
                 // Every ExpertInfoViewModel queues the expert's vote; it goes to the stand-in before the stand-in stops.
-                ViewModelTests.WaitFor(() =>
-                {
-                    if ((bool)VoteSyncRunning.GetValue(null))
-                        return false;
-                    if (!DataManager.GetSystemItems("Votes").Any())
-                        return true;
-                    VotesManager.SyncVotes();
-                    return false;
-                });
+                TestEnvironment.WaitForVotesSent();
                 if (AuthenticationManager.IsUserAuthenticated)
                     AuthenticationManager.Instance.Logout();
             }
@@ -327,15 +318,12 @@ namespace Nortaren.Tests
 
                 Device.UiThread.Invoke(() => keynote.LikeCommand.Execute(null));
                 Assert.DoesNotContain(Device.Alarms, o => o.Operation.Intent.Extras.GetLong(NotificationExecutor.IdExtra) == 1);
-                var voteSyncRunning = typeof(VotesManager).GetField("syncInProgress", BindingFlags.NonPublic | BindingFlags.Static);
-                DroidStart.WaitFor(() => DataManager.GetSystemItems("Votes").Any() || (bool)voteSyncRunning.GetValue(null) ? null : keynote);
+                TestEnvironment.WaitForVotesSent();
                 Assert.Empty(Device.Errors);
             }
             finally
             {
-                Device.UiThread.Invoke(() => { foreach (var activity in Device.Activities) activity.Finish(); });
-                Device.UiThread.WaitIdle();
-                service.Dispose();
+                DroidStart.Stop(service);
             }
         }
     }

@@ -31,7 +31,6 @@ namespace Nortaren.Tests
 {
     public class JobTestsC : IDisposable
     {
-        internal static readonly FieldInfo VoteSyncRunning = typeof(VotesManager).GetField("syncInProgress", BindingFlags.NonPublic | BindingFlags.Static);
         private readonly string dataDir = TestEnvironment.CopyServiceData();
         private readonly IDisposable service;
         private readonly ViewModelTests.RecordingPresenter presenter = new ViewModelTests.RecordingPresenter();
@@ -57,15 +56,7 @@ namespace Nortaren.Tests
             try
             {
                 // Every ExpertInfoViewModel queues the expert's vote; it goes to the stand-in before the stand-in stops.
-                ViewModelTests.WaitFor(() =>
-                {
-                    if ((bool)VoteSyncRunning.GetValue(null))
-                        return false;
-                    if (!DataManager.GetSystemItems("Votes").Any())
-                        return true;
-                    VotesManager.SyncVotes();
-                    return false;
-                });
+                TestEnvironment.WaitForVotesSent();
             }
             finally
             {
@@ -275,13 +266,11 @@ namespace Nortaren.Tests
                 var profile = DroidStart.WaitFor(() => Device.TopActivity is FragmentContainer top ? DroidStart.ShownFragment(top) as ExpertProfileListView : null);
                 Assert.Equal(1, profile.ViewModel.Expert.ID);
                 Assert.Empty(Device.Errors);
-                DroidStart.WaitFor(() => DataManager.GetSystemItems("Votes").Any() || (bool)JobTestsC.VoteSyncRunning.GetValue(null) ? null : profile);
+                TestEnvironment.WaitForVotesSent();
             }
             finally
             {
-                Device.UiThread.Invoke(() => { foreach (var activity in Device.Activities) activity.Finish(); });
-                Device.UiThread.WaitIdle();
-                service.Dispose();
+                DroidStart.Stop(service);
             }
         }
     }

@@ -7,9 +7,13 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using Cirrious.CrossCore;
 using Cirrious.CrossCore.Core;
+using Nortaren.Mobile.Core.BL.Managers;
+using Nortaren.Mobile.Core.DAL;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -36,6 +40,24 @@ namespace Nortaren.Tests
             listener.Stop();
             Environment.SetEnvironmentVariable("NORTAREN_SERVICE_URL", "http://127.0.0.1:" + ServicePort);
             Mvx.RegisterSingleton(Inline);
+        }
+
+        /// <summary>
+        /// Waits until the votes the app queued have gone to the CMS stand-in, syncing as VotesManager's timer would: a vote
+        /// still on its way when the stand-in stops ends the process (SyncVotes has no error handling).
+        /// </summary>
+        internal static void WaitForVotesSent()
+        {
+            var syncRunning = typeof(VotesManager).GetField("syncInProgress", BindingFlags.NonPublic | BindingFlags.Static);
+            ViewModelTests.WaitFor(() =>
+            {
+                if ((bool)syncRunning.GetValue(null))
+                    return false;
+                if (!DataManager.GetSystemItems("Votes").Any())
+                    return true;
+                VotesManager.SyncVotes();
+                return false;
+            });
         }
 
         /// <summary>A fresh copy of the CMS stand-in's data folder, for one test to change.</summary>
