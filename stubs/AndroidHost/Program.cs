@@ -3,9 +3,12 @@
 // asks for with their lifecycle (Android.StandIn.Device), runs the UI thread (Looper.MainLooper), and delivers back presses.
 // After each change it prints the screen: the top activity and its fragments as a tree of views (type#id "text", state,
 // list items) and any open dialog with its buttons. It reads commands from standard input:
-//   tap <id>          taps a view (in the top dialog first, else in the activity); a view without an id goes by its type
-//   tap <id> <n>      taps the n-th item of a list (or turns a pager to page n); "tap items <n>" picks a dialog's list item
-//   type <id> <text>  types text into a view
+//   tap <view>          taps a view (in the top dialog first, else in the activity)
+//   tap <view> <n>      taps the n-th item of a list (picks it in a spinner, turns a pager to page n); "tap items <n>" picks
+//                       a dialog's list item
+//   type <view> <text>  types text into a view
+// <view> is an id (a view without an id goes by its type), <id>:<n> for the n-th shown view of that id or type
+// (from 0), or "<text>" for the shown view whose text (or, while empty, hint) that is.
 //   back              presses the back key
 //   quit              ends the program
 // Usage: AndroidHost [<app assembly name>]   (default Nortaren)
@@ -43,7 +46,7 @@ namespace AndroidHost
 			string line;
 			while ((line = Console.ReadLine()) != null)
 			{
-				var words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+				var words = Words(line.Trim());
 				if (words.Length == 0) continue;
 				if (words[0] == "quit") break;
 				try { Run(words); Print("ok " + line.Trim()); }
@@ -54,10 +57,23 @@ namespace AndroidHost
 
 		static void Print(string text) { lock (output) screen.WriteLine(text); }
 
+		// The command, the view (a quoted text may hold spaces) and the rest of the line.
+		static string[] Words(string line)
+		{
+			var words = line.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries).ToList();
+			if (words.Count < 2) return words.ToArray();
+			var rest = words[1];
+			var end = rest.StartsWith("\"") ? rest.IndexOf('"', 1) + 1 : rest.IndexOf(' ');
+			if (end <= 0) end = rest.Length;
+			words[1] = rest.Substring(0, end);
+			if (rest.Substring(end).Trim().Length > 0) words.Add(rest.Substring(end).Trim());
+			return words.ToArray();
+		}
+
 		static void Run(string[] w)
 		{
 			if (w[0] == "back" && w.Length == 1) { Device.Back(); return; }
-			if ((w[0] != "tap" && w[0] != "type") || w.Length < 2 || (w[0] == "type" && w.Length < 3)) throw new ArgumentException("commands: tap <id> [<n>], type <id> <text>, back, quit");
+			if ((w[0] != "tap" && w[0] != "type") || w.Length < 2 || (w[0] == "type" && w.Length < 3)) throw new ArgumentException("commands: tap <view> [<n>], type <view> <text>, back, quit");
 			Device.UiThread.Invoke(() =>
 			{
 				var dialog = Device.Dialogs.LastOrDefault() as AlertDialog;
@@ -77,23 +93,31 @@ namespace AndroidHost
 			});
 		}
 
-		// The top dialog's window, else the top activity's: the first shown view of that id (or of that type, where it has no id).
-		static View FindIn(string id)
+		// The top dialog's window, else the top activity's: the n-th shown view (the first where no n is given) of that id
+		// (or of that type, where it has no id), or the first that shows that text.
+		static View FindIn(string spec)
 		{
 			var dialog = Device.Dialogs.LastOrDefault();
 			var activity = Device.TopActivity;
 			var root = dialog != null ? dialog.Window.DecorView : activity != null ? activity.Window.DecorView : null;
-			return root == null ? null : Find(root, id);
+			var shown = new List<View>();
+			if (root != null) Shown(root, shown);
+			if (spec.Length > 1 && spec.StartsWith("\"") && spec.EndsWith("\""))
+				return shown.FirstOrDefault(v => v is TextView && ShownText((TextView)v) == spec.Substring(1, spec.Length - 2).Trim());
+			int n = 0, colon = spec.LastIndexOf(':');
+			var id = colon > 0 && int.TryParse(spec.Substring(colon + 1), out n) ? spec.Substring(0, colon) : spec;
+			return shown.Where(v => ResourceTable.IdName(v.Id) == id || (ResourceTable.IdName(v.Id) == null && v.GetType().Name == id)).Skip(n).FirstOrDefault();
 		}
 
-		static View Find(View v, string id)
+		static void Shown(View v, List<View> shown)
 		{
-			if (v.Visibility != ViewStates.Visible || ClosedDrawer(v)) return null;
-			if (ResourceTable.IdName(v.Id) == id || (ResourceTable.IdName(v.Id) == null && v.GetType().Name == id)) return v;
+			if (v.Visibility != ViewStates.Visible || ClosedDrawer(v)) return;
+			shown.Add(v);
 			var g = v as ViewGroup;
-			for (int i = 0; g != null && i < g.ChildCount; i++) { var f = Find(g.GetChildAt(i), id); if (f != null) return f; }
-			return null;
+			for (int i = 0; g != null && i < g.ChildCount; i++) Shown(g.GetChildAt(i), shown);
 		}
+
+		static string ShownText(TextView v) { return (v is EditText && v.Text.Length == 0 && v.Hint != null ? v.Hint : v.Text).Trim(); }
 
 		static bool ClosedDrawer(View v)
 		{
@@ -120,6 +144,8 @@ namespace AndroidHost
 			if (list != null)
 			{
 				if (n < 0 || n >= list.Count) throw new ArgumentException(view + " has " + list.Count + " items");
+				// A spinner's pick selects the item (the item-selected event follows its layout).
+				if (list is AbsSpinner) { list.SetSelection(n); return; }
 				var row = Enumerable.Range(0, list.ChildCount).Select(list.GetChildAt).FirstOrDefault(c => list.GetPositionForView(c) == n);
 				// The finger lands on the innermost view that fills the row (a row's single child, and so on).
 				while (row is ViewGroup && ((ViewGroup)row).ChildCount == 1 && ((ViewGroup)row).GetChildAt(0).Visibility == ViewStates.Visible) row = ((ViewGroup)row).GetChildAt(0);

@@ -1,5 +1,5 @@
 // Stand-in for the chat hub that the app's NortarenServiceClient connects to (ASP.NET Core SignalR, path /chat, on the
-// chat port: CoreConstants.ChatPort when the program starts, the port a test gives to MobileServiceHost.Start).
+// chat port: CoreConstants.ChatPort, or NORTAREN_CHAT_PORT, when the program starts; the port a test gives to MobileServiceHost.Start).
 // A connection names its mobile user and conference in the query (the fields of Nortaren.Chat.AppContext); it is taken
 // as the participant that users.json has that user logged in as at that conference, else refused.
 // SendMessage keeps the message in messages.json (the store GetHistoryUpdate answers from), hands it to the recipient's

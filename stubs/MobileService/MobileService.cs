@@ -15,7 +15,7 @@
 //   surveyResponses.json              the answers sent to GET /v4/survey/{id}/surveyresponse, the survey service's call
 //                                     (SurveyState, NORTAREN_SURVEY_URL), answered {"result_ok": true}
 // Start: MobileService <port> [<dataDir>]; without a folder it uses the data folder beside the program. The chat hub
-// (ChatHub.cs) listens on CoreConstants.ChatPort.
+// (ChatHub.cs) listens on CoreConstants.ChatPort, or on the port NORTAREN_CHAT_PORT gives where it is set.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -50,9 +50,11 @@ namespace QuaroLin.CMS.Nortaren.MobileService.V2
                 Environment.Exit(2);
             }
             var dataDir = args.Length > 1 ? args[1] : Path.Combine(System.AppContext.BaseDirectory, "data");
-            using (var app = Start(int.Parse(args[0]), dataDir, CoreConstants.ChatPort))
+            int chatPort;
+            if (!int.TryParse(Environment.GetEnvironmentVariable("NORTAREN_CHAT_PORT"), out chatPort)) chatPort = CoreConstants.ChatPort;
+            using (var app = Start(int.Parse(args[0]), dataDir, chatPort))
             {
-                Console.WriteLine("MobileService: http://127.0.0.1:{0}/Services/V2/api, chat hub http://127.0.0.1:{1}/chat, data {2}", args[0], CoreConstants.ChatPort, Path.GetFullPath(dataDir));
+                Console.WriteLine("MobileService: http://127.0.0.1:{0}/Services/V2/api, chat hub http://127.0.0.1:{1}/chat, data {2}", args[0], chatPort, Path.GetFullPath(dataDir));
                 app.WaitForShutdown();
             }
         }
