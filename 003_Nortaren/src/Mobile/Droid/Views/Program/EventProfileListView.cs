@@ -121,6 +121,14 @@ namespace Nortaren.Mobile.Droid.Views.Program
             {
                 UpdateFilesLoadingStates ();
             }
+            if (e.PropertyName == "EventsGroupedCollection")
+            {
+                eventView.Sections = new List<BindableGroupListViewSection> {
+                    new BindableGroupListViewSection { Header = ViewModel.ExpertsListSubheader, HeaderTemplateResource = Resource.Layout.ListSubtitleItem, Items = ViewModel.ExpertsCollection.Items, ItemTemplateResource = Resource.Layout.ExpertItem },
+                    new BindableGroupListViewSection { Header = ViewModel.EventsListSubheader, HeaderTemplateResource = Resource.Layout.ListSubtitleItem, Items = ViewModel.EventsGroupedCollection.GroupedEvents.GropedItems.SelectMany(o => o.GetItems()), ItemTemplateResource = Resource.Layout.EventItem },
+                    new BindableGroupListViewSection { Header = new ListSubtitleViewModel(ViewModel.FilesCollectionTitle), HeaderTemplateResource = Resource.Layout.ListSubtitleItem, Items = ViewModel.Files.Items, ItemTemplateResource = Resource.Layout.FileItem }
+                };
+            }
             if (e.PropertyName == "IsQuestionsAwailible")
             {
                 if (tabsSelector != null)
