@@ -148,6 +148,7 @@ namespace Nortaren.ViewModels.Catalog
 			RaisePropertyChanged(() => IsVisibleBorder);
 			RaisePropertyChanged(() => IsVisibleLinks);
 			RaisePropertyChanged(() => IsVisibleContactsCollection);
+			RaisePropertyChanged(() => IsVisibleSubItems);
 			RaisePropertyChanged(() => CatalogItemsGroupedCollection);
 
 		}
