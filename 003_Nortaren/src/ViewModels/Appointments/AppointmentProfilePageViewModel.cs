@@ -235,6 +235,11 @@ namespace Nortaren.ViewModels.Appointments
                 Appointment = new AppointmentInfoViewModel(item);
                 Appointment.ParticipantInfo = new ExpertInfoViewModel(DataManager.GetItem(participantId, participantCollection));
             }
+            else
+            {
+                // The form comes back (from the room chooser): what the user has chosen stays.
+                return;
+            }
 
             var conference = EntitiesManager.CurrentConference;
             AvalibleDates = new List<DateTime>();

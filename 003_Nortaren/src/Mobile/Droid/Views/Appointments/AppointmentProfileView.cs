@@ -43,6 +43,7 @@ namespace Nortaren.Mobile.Droid.Views.Appointments
         public override void OnStart()
         {
             base.OnStart();
+            ViewModel.PropertyChanged -= PropertyChanged;
             ViewModel.PropertyChanged += PropertyChanged;
             ViewModel.UpdateData();
         }
