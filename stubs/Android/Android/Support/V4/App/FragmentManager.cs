@@ -67,7 +67,8 @@ namespace Android.Support.V4.App
 		public void PopBackStack() { Schedule(() => PopOne(null, 0)); }
 		public void PopBackStack(string name, int flags) { Schedule(() => PopOne(name, flags)); }
 		public void PopBackStack(int id, int flags) { Schedule(() => PopTo(id, flags)); }
-		public bool PopBackStackImmediate() { ExecutePendingTransactions(); return PopOne(null, 0); }
+		// A pop asked for while a transaction runs (a fragment that closes itself as it starts) follows that transaction.
+		public bool PopBackStackImmediate() { if (executing) { PopBackStack(); return true; } ExecutePendingTransactions(); return PopOne(null, 0); }
 		public bool PopBackStackImmediate(string name, int flags) { ExecutePendingTransactions(); return PopOne(name, flags); }
 
 		bool PopOne(string name, int flags)
