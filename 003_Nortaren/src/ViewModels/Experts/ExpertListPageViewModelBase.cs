@@ -67,6 +67,7 @@ namespace Nortaren.ViewModels.Experts
                 return new MvxCommand(() =>
                 {
                     searchText = "";
+                    RaisePropertyChanged(() => SearchText);
                     UpdateSearchData(null);
                 });
             }
