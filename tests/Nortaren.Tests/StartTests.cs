@@ -1,7 +1,7 @@
 // Job J1, the start as Android makes it: the device stand-in (stubs/AndroidHost) runs as a process of its own from a
 // new install, against the CMS stand-in, and is driven through its standard input and output: the loading page
 // (registration, manifest, language, conference choice, conference data, welcome tour), then the first page of the
-// menu; a second start goes straight to the first page and refreshes the data in the background.
+// menu; a second start goes straight to the first page, refreshes the data in the background and its drawer lists the menu.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -65,6 +65,8 @@ namespace Nortaren.Tests
                 device.Tap("ButtonSettings");
                 device.WaitFor("\"Opening keynote, moved to 9:45\"");
                 Assert.DoesNotContain("LoadingPageView", device.Output);
+                device.Tap("menuButton");
+                device.WaitFor("TextViewPlus#menuItemTextTextView \"Speakers\"");
             }
         }
 

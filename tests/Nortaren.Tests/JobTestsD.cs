@@ -1,0 +1,144 @@
+// Jobs J5 (event profile), J18 (catalog item profile) and J31 (appointments) through the app's own Droid views on a device
+// of its own (as in JobTestsBDevice): each scenario opens the page as the app does and uses it as a user would.
+using System.IO;
+using System.Linq;
+using Android.StandIn;
+using Android.Views;
+using Android.Widget;
+using Cirrious.MvvmCross.Binding.Droid.Views;
+using Nortaren.Localization;
+using Nortaren.Mobile.Core.DAL;
+using Nortaren.Mobile.Droid;
+using Nortaren.Mobile.Droid.Adapters;
+using Nortaren.Mobile.Droid.Controls;
+using Nortaren.Mobile.Droid.Views;
+using Nortaren.Mobile.Droid.Views.Appointments;
+using Nortaren.Mobile.Droid.Views.Catalog;
+using Nortaren.Mobile.Droid.Views.Program;
+using Nortaren.ViewModels;
+using Nortaren.ViewModels.Catalog;
+using Nortaren.ViewModels.Experts;
+using Nortaren.ViewModels.Files;
+using Nortaren.ViewModels.Program.EventProfile;
+using Xunit;
+
+namespace Nortaren.Tests
+{
+    public class JobTestsDDevice
+    {
+        [Fact]
+        public void EventProfileListsTheSpeakersAndFilesAndAFileTapDownloadsIt()
+        {
+            DroidStartTests.RunOnNewDevice(typeof(EventProfileSections));
+        }
+
+        [Fact]
+        public void CatalogItemProfileShowsItsSubItems()
+        {
+            DroidStartTests.RunOnNewDevice(typeof(CatalogSubItems));
+        }
+
+        [Fact]
+        public void AppointmentFormKeepsTheChosenRoomAndTheRequestReachesTheServer()
+        {
+            DroidStartTests.RunOnNewDevice(typeof(AppointmentRequest));
+        }
+    }
+
+    /// <summary>The scenario, run inside the new device's load context: the keynote's profile and its slides.</summary>
+    public static class EventProfileSections
+    {
+        public static void Run()
+        {
+            var service = DroidStart.StartService();
+            try
+            {
+                var container = DroidStart.LaunchAndLoadFirstConference();
+                Device.UiThread.Invoke(() => new EventInfoViewModel(DataManager.GetItem(1, "Events")).TapCommand.Execute(null));
+                var profile = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as EventProfileListView);
+                var list = profile.View.FindViewById<BindableGroupListView>(Resource.Id.eventProfileListView);
+                var rows = DroidStart.WaitFor(() => list.Count == 4 ? Enumerable.Range(0, 4).Select(((BindableGroupListAdapter)list.Adapter).GetRawItem).ToList() : null);
+
+                Assert.Equal(profile.ViewModel.ExpertsCollectionTitle, ((ListSubtitleViewModel)rows[0]).SubTitleText);
+                Assert.Equal(1, ((ExpertInfoViewModel)rows[1]).Item.ID);
+                Assert.Equal(profile.ViewModel.FilesCollectionTitle, ((ListSubtitleViewModel)rows[2]).SubTitleText);
+                var slides = (FileListItemViewModel)rows[3];
+                Assert.Equal("Keynote slides", slides.Name);
+
+                Device.UiThread.Invoke(() => list.PerformItemClick(3));
+                Assert.Equal(LocalizationStrings.Instance.FileLoadStartedText, Device.Toasts.Last().Text);
+                var downloads = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
+                DroidStart.WaitFor(() => File.Exists(Path.Combine(downloads, "keynote.pdf")) ? slides : null);
+                Assert.Empty(Device.Errors);
+            }
+            finally
+            {
+                DroidStart.Stop(service);
+            }
+        }
+    }
+
+    /// <summary>The scenario, run inside the new device's load context: the album "Expo photos" and its photos.</summary>
+    public static class CatalogSubItems
+    {
+        public static void Run()
+        {
+            var service = DroidStart.StartService();
+            try
+            {
+                var container = DroidStart.LaunchAndLoadFirstConference();
+                var album = new CatalogItemInfoViewModel(DataManager.GetItem(4, "Catalog"));
+                album.SetParameters(new CatalogItemInfoParameters(200, true, false, false, true));
+                Device.UiThread.Invoke(() => album.TapCommand.Execute(null));
+                var profile = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as CatalogProfilePage);
+
+                var page = (ViewGroup)((ViewGroup)profile.View).GetChildAt(0);
+                var subItems = (MvxListView)page.GetChildAt(page.ChildCount - 1);
+                DroidStart.WaitFor(() => subItems.Visibility == ViewStates.Visible && subItems.ChildCount == 1 ? subItems : null);
+                Assert.Empty(Device.Errors);
+            }
+            finally
+            {
+                DroidStart.Stop(service);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The scenario, run inside the new device's load context: a signed-in participant asks James Miller for a meeting,
+    /// chooses a room on the room chooser's page, comes back to the form and sends it.
+    /// </summary>
+    public static class AppointmentRequest
+    {
+        public static void Run()
+        {
+            var service = DroidStart.StartService();
+            try
+            {
+                var container = DroidStart.LaunchAndLoadFirstConference();
+                var loading = (LoadingPageView)DroidStart.ShownFragment(container);
+                Device.UiThread.Invoke(() => loading.ViewModel.StartCommand.Execute(null));
+                var signIn = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as AuthenticationPageView);
+                Device.UiThread.Invoke(() => { signIn.ViewModel.PassCode = "1111"; signIn.ViewModel.DoAuthentication.Execute(null); });
+                DroidStart.WaitFor(() => DroidStart.ShownFragment(container) is AuthenticationPageView ? null : container);
+
+                Device.UiThread.Invoke(() => new ExpertInfoViewModel(DataManager.GetItem(2, "Participants")).AppointmentCommand.Execute(null));
+                var form = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as AppointmentProfileView);
+                DroidStart.WaitFor(() => form.ViewModel.AvalibleTimes != null && !form.ViewModel.IsLoading ? form : null);
+                Device.UiThread.Invoke(() => form.ViewModel.SelectAreaCommand.Execute(null));
+                var rooms = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as AppointmentsAreaChooserView);
+                var room = rooms.ViewModel.ItemsViewModel.Items.First();
+                Device.UiThread.Invoke(() => room.TapCommand.Execute(null));
+
+                DroidStart.WaitFor(() => DroidStart.ShownFragment(container) == form && !form.ViewModel.IsLoading ? form : null);
+                Device.UiThread.Invoke(() => form.ViewModel.SendCommand.Execute(null));
+                DroidStart.WaitFor(() => DataManager.GetSystemItems("Appointments").FirstOrDefault(o => o.GetValue<long>("ParticipantId") == 2 && o.GetValue<long>("AreaId") == room.Item.ID));
+                Assert.Empty(Device.Errors);
+            }
+            finally
+            {
+                DroidStart.Stop(service);
+            }
+        }
+    }
+}
