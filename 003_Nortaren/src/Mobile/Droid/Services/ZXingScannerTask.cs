@@ -7,7 +7,7 @@ using ZXing.Mobile;
 namespace Nortaren.Mobile.Droid.Services
 {
 	/// <summary>
-	/// Scans a barcode with the camera; the result is the code's text, or null when the scan is cancelled.
+	/// Scans a barcode with the camera; the result is the code's text, or an empty text (a link to nothing) when the scan is cancelled.
 	/// </summary>
 	public class ZXingScannerTask : IZXingScannerTask
 	{
@@ -15,7 +15,7 @@ namespace Nortaren.Mobile.Droid.Services
 		{
 			var scanner = new MobileBarcodeScanner(Mvx.Resolve<IMvxAndroidCurrentTopActivity>().Activity);
 			var result = await scanner.Scan();
-			return result != null ? result.Text : null;
+			return result != null ? result.Text : string.Empty;
 		}
 	}
 }
