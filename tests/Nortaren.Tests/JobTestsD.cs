@@ -1,11 +1,17 @@
-// Jobs J5 (event profile), J18 (catalog item profile) and J31 (appointments) through the app's own Droid views on a device
-// of its own (as in JobTestsBDevice): each scenario opens the page as the app does and uses it as a user would.
+// Jobs J6 (event profile), J21 (catalog item profile), J35 (appointments) and J38 (barcode scanner) through the app's own
+// Droid views on a device of its own (as in JobTestsBDevice): each scenario opens the page as the app does and uses it as a
+// user would.
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Android.StandIn;
 using Android.Views;
-using Android.Widget;
+using Cirrious.CrossCore;
+using Cirrious.CrossCore.Platform;
 using Cirrious.MvvmCross.Binding.Droid.Views;
+using Cirrious.MvvmCross.ViewModels;
+using Cirrious.MvvmCross.Views;
 using Nortaren.Localization;
 using Nortaren.Mobile.Core.DAL;
 using Nortaren.Mobile.Droid;
@@ -21,6 +27,7 @@ using Nortaren.ViewModels.Experts;
 using Nortaren.ViewModels.Files;
 using Nortaren.ViewModels.Program.EventProfile;
 using Xunit;
+using ZXing.Mobile;
 
 namespace Nortaren.Tests
 {
@@ -42,6 +49,12 @@ namespace Nortaren.Tests
         public void AppointmentFormKeepsTheChosenRoomAndTheRequestReachesTheServer()
         {
             DroidStartTests.RunOnNewDevice(typeof(AppointmentRequest));
+        }
+
+        [Fact]
+        public void CancelledScanOpensNothingAndTheNextScanOpensItsLink()
+        {
+            DroidStartTests.RunOnNewDevice(typeof(CancelledScan));
         }
     }
 
@@ -138,6 +151,69 @@ namespace Nortaren.Tests
             finally
             {
                 DroidStart.Stop(service);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The scenario, run inside the new device's load context: past the loading page, where scanned links open, the scanner
+    /// page starts a scan, the user cancels it, scans again and the link opens its page. The UI thread masks its
+    /// exceptions and traces them as errors.
+    /// </summary>
+    public static class CancelledScan
+    {
+        public static void Run()
+        {
+            var service = DroidStart.StartService();
+            var errors = new ErrorTrace();
+            try
+            {
+                var container = DroidStart.LaunchAndLoadFirstConference();
+                var loading = (LoadingPageView)DroidStart.ShownFragment(container);
+                Device.UiThread.Invoke(() => loading.ViewModel.StartCommand.Execute(null));
+                DroidStart.WaitFor(() => DroidStart.ShownFragment(container) is LoadingPageView ? null : container);
+                Mvx.RegisterSingleton<IMvxTrace>(errors);
+
+                Device.UiThread.Invoke(() => Mvx.Resolve<IMvxViewPresenter>().Show(new MvxViewModelRequest(typeof(BarcodeScannerViewModel),
+                    new MvxBundle(new Dictionary<string, string> { { "autoStartScan", "true" } }), null, null)));
+                var scanner = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as BarcodeScannerView);
+                DroidStart.WaitFor(() => MobileBarcodeScanner.IsScanning ? scanner : null);
+                new MobileBarcodeScanner().Cancel();
+                Device.UiThread.WaitIdle();
+
+                Device.UiThread.Invoke(() => ((ViewGroup)scanner.View).GetChildAt(0).PerformClick());
+                DroidStart.WaitFor(() => MobileBarcodeScanner.IsScanning ? scanner : null);
+                MobileBarcodeScanner.Deliver("http://apps.eventhub.example/nortaren2027/Participants/1");
+                var profile = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as ExpertProfileListView);
+                Assert.Equal(1, profile.ViewModel.Expert.ID);
+                Assert.DoesNotContain(errors.Traced, o => o.Contains("Exception"));
+                Assert.Empty(Device.Errors);
+            }
+            finally
+            {
+                DroidStart.Stop(service);
+            }
+        }
+
+        private class ErrorTrace : IMvxTrace
+        {
+            public readonly List<string> Traced = new List<string>();
+
+            public void Trace(MvxTraceLevel level, string tag, Func<string> message)
+            {
+                Trace(level, tag, message());
+            }
+
+            public void Trace(MvxTraceLevel level, string tag, string message)
+            {
+                if (level == MvxTraceLevel.Error)
+                    lock (Traced)
+                        Traced.Add(message);
+            }
+
+            public void Trace(MvxTraceLevel level, string tag, string message, params object[] args)
+            {
+                Trace(level, tag, string.Format(message, args));
             }
         }
     }
