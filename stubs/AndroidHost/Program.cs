@@ -6,25 +6,47 @@
 //   tap <view>          taps a view (in the top dialog first, else in the activity)
 //   tap <view> <n>      taps the n-th item of a list (picks it in a spinner, turns a pager to page n); "tap items <n>" picks
 //                       a dialog's list item
+//   tap <web view> <url>   taps a link to that URL in the page (the web view's own client may take it over)
+//   tap <map view> <n>     taps the n-th marker; tap <map view> <lat>,<lng> taps the map there
 //   type <view> <text>  types text into a view
 // <view> is an id (a view without an id goes by its type), <id>:<n> for the n-th shown view of that id or type
 // (from 0), or "<text>" for the shown view whose text (or, while empty, hint) that is.
+//   call <web view> <interface>.<method> [<argument> ...]   calls a method of the page's JavaScript interface, as a
+//                       script of the page does (on a thread of its own)
+//   tap notification <n>   taps the n-th notification
+//   alarm <n>           lets the n-th alarm's time come
+//   push <key>=<value> ...  delivers a push message with these extras (a value may be quoted), as the GCM client does
+//   scan <code>         hands the code to the barcode scanner that waits for one (back cancels the scan)
+//   pick <file>         picks that image for the app that waits for a picture (back cancels)
 //   back              presses the back key
 //   quit              ends the program
+// Beside the screen it prints what the app hands to the device: the activities of other apps it starts ("started",
+// with action, data, type and extras; one that waits for its result stays listed), its notifications and alarms, and
+// a scan in progress; the web views' pages (URL, or the start of the HTML's body, and its links) and the maps' markers.
 // Usage: AndroidHost [<app assembly name>]   (default Nortaren)
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
 using Android.App;
+using Android.Content;
+using Android.Gms.Maps;
+using Android.Gms.Maps.Model;
 using Android.StandIn;
 using Android.Support.V4.App;
 using Android.Support.V4.Widget;
 using Android.Views;
+using Android.Webkit;
 using Android.Widget;
+using Java.Interop;
+using PushSharp.Client;
+using ZXing.Mobile;
 using ViewPager = Android.Support.V4.View.ViewPager;
 
 namespace AndroidHost
@@ -34,7 +56,7 @@ namespace AndroidHost
 		// The screen goes to standard output; what the app itself writes to the console (the device's log) goes to standard error.
 		static readonly TextWriter screen = new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true };
 		static readonly object output = new object();
-		static int screens, toasts;
+		static int screens, toasts, started;
 
 		public static int Main(string[] args)
 		{
@@ -72,10 +94,19 @@ namespace AndroidHost
 
 		static void Run(string[] w)
 		{
-			if (w[0] == "back" && w.Length == 1) { Device.Back(); return; }
-			if ((w[0] != "tap" && w[0] != "type") || w.Length < 2 || (w[0] == "type" && w.Length < 3)) throw new ArgumentException("commands: tap <view> [<n>], type <view> <text>, back, quit");
+			var rest = string.Join(" ", w.Skip(1));
+			if (w[0] == "back" && w.Length == 1) { if (MobileBarcodeScanner.IsScanning) new MobileBarcodeScanner().Cancel(); else Device.Back(); return; }
+			if (w[0] == "alarm" && w.Length == 2) { var alarms = Device.Alarms.ToList(); Device.UiThread.Invoke(() => Device.Ring(alarms[Index(w[1], alarms.Count, "the device", "alarms")])); return; }
+			if (w[0] == "push" && w.Length > 1) { Push(rest); return; }
+			if (w[0] == "scan" && w.Length > 1) { if (!MobileBarcodeScanner.Deliver(Unquote(rest))) throw new ArgumentException("no scan waits for a code"); return; }
+			if (w[0] == "pick" && w.Length > 1) { Pick(Unquote(rest)); return; }
+			if (w[0] == "call" && w.Length == 3) { Call(w[1], w[2].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)); return; }
+			if ((w[0] != "tap" && w[0] != "type") || w.Length < 2 || (w[0] == "type" && w.Length < 3))
+				throw new ArgumentException("commands: tap <view> [<n> | <url> | <lat>,<lng>], tap notification <n>, type <view> <text>, call <web view> <interface>.<method> [<argument> ...], alarm <n>, push <key>=<value> ..., scan <code>, pick <file>, back, quit");
 			Device.UiThread.Invoke(() =>
 			{
+				var notifications = Device.Notifications.ToList();
+				if (w[0] == "tap" && w[1] == "notification" && w.Length == 3 && FindIn(w[1]) == null) { Device.TapNotification(notifications[Index(w[2], notifications.Count, "the device", "notifications")]); return; }
 				var dialog = Device.Dialogs.LastOrDefault() as AlertDialog;
 				if (w[0] == "tap" && dialog != null && w[1].StartsWith("button") && FindIn(w[1]) == null) { dialog.PerformButtonClick(-int.Parse(w[1].Substring(6))); return; }
 				if (w[0] == "tap" && dialog != null && w[1] == "items" && dialog.Items != null) { dialog.PerformItemClick(int.Parse(w[2])); return; }
@@ -88,9 +119,53 @@ namespace AndroidHost
 					text.RequestFocus();
 					text.Text = w[2];
 				}
-				else if (w.Length == 3) TapItem(view, int.Parse(w[2]));
+				else if (w.Length == 3) TapItem(view, w[2]);
 				else Tap(view);
 			});
+		}
+
+		static string Unquote(string s) { return s.Length > 1 && s.StartsWith("\"") && s.EndsWith("\"") ? s.Substring(1, s.Length - 2) : s; }
+
+		static int Index(string n, int count, object owner, string what)
+		{
+			int i;
+			if (!int.TryParse(n, out i) || i < 0 || i >= count) throw new ArgumentException(owner + " has " + count + " " + what);
+			return i;
+		}
+
+		// A GCM message as the push client hands it on: a broadcast to the app's receiver, its extras as strings.
+		static void Push(string extras)
+		{
+			var message = new Intent(PushClient.IntentFromGcmMessage).AddCategory(Device.PackageName);
+			foreach (Match m in Regex.Matches(extras, "(\\S+?)=(\"[^\"]*\"|\\S*)")) message.PutExtra(m.Groups[1].Value, Unquote(m.Groups[2].Value));
+			Device.Application.SendBroadcast(message);
+		}
+
+		// The picture app's answer: a camera writes the picture where the app asked (extra "output"), a gallery hands its URI.
+		static void Pick(string file)
+		{
+			var request = Device.AwaitingResult;
+			if (request == null) throw new ArgumentException("no app waits for a picture");
+			if (!File.Exists(file)) throw new ArgumentException("no file " + file);
+			var output = request.GetStringExtra("output");
+			if (output != null) File.Copy(file, Android.Net.Uri.Parse(output).Path, true);
+			Device.AnswerResult(Result.Ok, output != null ? null : new Intent { Data = Android.Net.Uri.Parse("file://" + Path.GetFullPath(file)) });
+		}
+
+		// A script of the page calls the interface's method by its exported name; the device runs it on a thread of its own.
+		static void Call(string spec, string[] call)
+		{
+			WebView web = null;
+			Device.UiThread.Invoke(() => web = FindIn(spec) as WebView);
+			if (web == null) throw new ArgumentException("no web view " + spec + " on the screen");
+			var name = call[0].Split('.');
+			Java.Lang.Object target;
+			if (name.Length != 2 || !web.JavascriptInterfaces.TryGetValue(name[0], out target)) throw new ArgumentException(spec + " has no JavaScript interface " + call[0]);
+			var method = target.GetType().GetMethods().FirstOrDefault(m => m.IsDefined(typeof(JavascriptInterfaceAttribute), false) && m.GetParameters().Length == call.Length - 1
+				&& m.GetCustomAttributes(typeof(ExportAttribute), false).Cast<ExportAttribute>().Any(e => (e.Name ?? m.Name) == name[1]));
+			if (method == null) throw new ArgumentException(name[0] + " has no method " + name[1] + " of " + (call.Length - 1) + " arguments");
+			var args = method.GetParameters().Select((p, i) => Convert.ChangeType(call[i + 1], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+			Task.Run(() => method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null)).Wait();
 		}
 
 		// The top dialog's window, else the top activity's: the n-th shown view (the first where no n is given) of that id
@@ -137,13 +212,19 @@ namespace AndroidHost
 			throw new ArgumentException(view + " takes no tap");
 		}
 
-		static void TapItem(View view, int n)
+		// The n-th item of a list or pager, a link of a web view, a marker of a map or a point on it.
+		static void TapItem(View view, string at)
 		{
 			var list = view as AdapterView;
 			var pager = view as ViewPager;
-			if (list != null)
+			var map = view as MapView;
+			var point = at.Split(',');
+			if (view is WebView) ((WebView)view).FollowLink(at);
+			else if (map != null && point.Length == 2) map.Map.TapMap(new LatLng(double.Parse(point[0], CultureInfo.InvariantCulture), double.Parse(point[1], CultureInfo.InvariantCulture)));
+			else if (map != null) map.Map.TapMarker(map.Map.Markers[Index(at, map.Map.Markers.Count, view, "markers")]);
+			else if (list != null)
 			{
-				if (n < 0 || n >= list.Count) throw new ArgumentException(view + " has " + list.Count + " items");
+				var n = Index(at, list.Count, view, "items");
 				// A spinner's pick selects the item (the item-selected event follows its layout).
 				if (list is AbsSpinner) { list.SetSelection(n); return; }
 				var row = Enumerable.Range(0, list.ChildCount).Select(list.GetChildAt).FirstOrDefault(c => list.GetPositionForView(c) == n);
@@ -151,7 +232,7 @@ namespace AndroidHost
 				while (row is ViewGroup && ((ViewGroup)row).ChildCount == 1 && ((ViewGroup)row).GetChildAt(0).Visibility == ViewStates.Visible) row = ((ViewGroup)row).GetChildAt(0);
 				if (row != null) Tap(row); else list.PerformItemClick(n);
 			}
-			else if (pager != null) pager.SetCurrentItem(n, true);
+			else if (pager != null) pager.SetCurrentItem(int.Parse(at), true);
 			else throw new ArgumentException(view + " is not a list");
 		}
 
@@ -165,10 +246,13 @@ namespace AndroidHost
 				if (!Device.UiThread.WaitIdle(0, 2000)) continue;
 				string now = null;
 				var newToasts = new List<Toast>();
-				try { Device.UiThread.Invoke(() => { now = Screen(); newToasts.AddRange(Device.Toasts.Skip(toasts)); }); }
+				var newIntents = new List<Intent>();
+				try { Device.UiThread.Invoke(() => { now = Screen(); newToasts.AddRange(Device.Toasts.Skip(toasts)); newIntents.AddRange(Device.ExternalIntents.Skip(started)); }); }
 				catch (Exception e) { now = "(the screen cannot be read: " + e.InnerException.Message + ")\n"; }
 				toasts += newToasts.Count;
+				started += newIntents.Count;
 				foreach (var t in newToasts) Print("toast \"" + t.Text + "\"");
+				foreach (var i in newIntents) Print("started " + Describe(i));
 				if (now == seen && now != shown) { shown = now; Print("=== screen " + ++screens + " ===\n" + now + "=== end ==="); }
 				seen = now;
 			}
@@ -194,7 +278,34 @@ namespace AndroidHost
 				if (alert != null && alert.Items != null) for (int i = 0; i < alert.Items.Length; i++) s.Append("  items [").Append(i).Append("] \"").Append(alert.Items[i]).Append("\"\n");
 				if (alert != null) foreach (var b in alert.Buttons.OrderByDescending(b => b.Key)) s.Append("  button").Append(-b.Key).Append(" \"").Append(b.Value).Append("\"\n");
 			}
+			if (Device.AwaitingResult != null) s.Append("awaiting the result of ").Append(Describe(Device.AwaitingResult)).Append('\n');
+			if (MobileBarcodeScanner.IsScanning) s.Append("scanner waiting for a code\n");
+			var notifications = Device.Notifications.ToList();
+			for (int i = 0; i < notifications.Count; i++)
+				s.Append("notification [").Append(i).Append("] \"").Append(notifications[i]).Append("\" ").Append(Describe(notifications[i].Notification.ContentIntent != null ? notifications[i].Notification.ContentIntent.Intent : null)).Append('\n');
+			var alarms = Device.Alarms.ToList();
+			for (int i = 0; i < alarms.Count; i++)
+			{
+				var a = alarms[i];
+				var rtc = a.Type == AlarmType.Rtc || a.Type == AlarmType.RtcWakeup;
+				s.Append("alarm [").Append(i).Append("] ").Append(rtc ? DateTimeOffset.FromUnixTimeMilliseconds(a.TriggerAtMillis).LocalDateTime.ToString("yyyy-MM-dd HH:mm") : "uptime " + a.TriggerAtMillis + " ms")
+					.Append(a.IntervalMillis > 0 ? " every " + a.IntervalMillis / 1000 + " s " : " ").Append(Describe(a.Operation.Intent)).Append('\n');
+			}
 			return s.ToString();
+		}
+
+		// An intent with its action, data, type, component and extras (an intent among them described in turn).
+		static string Describe(Intent i)
+		{
+			if (i == null) return "(no intent)";
+			var extras = i.Extras;
+			var values = extras == null ? "" : " {" + string.Join(", ", extras.KeySet().Select(k =>
+			{
+				var v = Java.Lang.Object.Unwrap(extras.Get(k));
+				return k + "=" + (v is Intent ? Describe((Intent)v) : v is string ? "\"" + v + "\"" : v);
+			})) + "}";
+			return "Intent { " + (i.Action != null ? "act=" + i.Action + " " : "") + (i.Data != null ? "dat=" + i.Data + " " : "") + (i.Type != null ? "typ=" + i.Type + " " : "")
+				+ (i.Component != null ? "cmp=" + i.Component.ClassName + " " : "") + "}" + values;
 		}
 
 		static string Fragments(FragmentManager m, Dictionary<View, Fragment> views)
@@ -219,6 +330,15 @@ namespace AndroidHost
 			if (v is ImageView && ((ImageView)v).Drawable is ResourceDrawable) s.Append(' ').Append(((ImageView)v).Drawable);
 			if (v is ICheckable) s.Append(((ICheckable)v).Checked ? " [x]" : " [ ]");
 			if (v is ProgressBar) s.Append(" progress ").Append(((ProgressBar)v).Progress).Append('/').Append(((ProgressBar)v).Max);
+			var web = v as WebView;
+			if (web != null && web.Data != null)
+			{
+				var body = web.Data.IndexOf("<body", StringComparison.OrdinalIgnoreCase);
+				var html = (body >= 0 ? web.Data.Substring(body) : web.Data).Replace("\n", " ");
+				s.Append(" html \"").Append(html.Length > 100 ? html.Substring(0, 100) + "..." : html).Append('"');
+			}
+			else if (web != null && web.Url != null) s.Append(" page \"").Append(web.Url).Append('"');
+			if (web != null && web.JavascriptInterfaces.Count > 0) s.Append(" js ").Append(string.Join(", ", web.JavascriptInterfaces.Keys));
 			if (!v.Enabled) s.Append(" disabled");
 			if (v.Visibility != ViewStates.Visible) { s.Append(v.Visibility == ViewStates.Gone ? " gone\n" : " invisible\n"); return; }
 			if (ClosedDrawer(v)) { s.Append(" (drawer closed)\n"); return; }
@@ -227,6 +347,11 @@ namespace AndroidHost
 			if (list != null) s.Append(" (").Append(list.Count).Append(" items)");
 			if (pager != null && pager.Adapter != null) s.Append(" (page ").Append(pager.CurrentItem).Append(" of ").Append(pager.Adapter.Count).Append(')');
 			s.Append('\n');
+			if (web != null && web.Data != null)
+				foreach (Match m in Regex.Matches(web.Data, "href=[\"']([^\"']*)[\"']", RegexOptions.IgnoreCase)) s.Append(' ', depth * 2 + 2).Append("link \"").Append(m.Groups[1].Value).Append("\"\n");
+			var markers = v is MapView ? ((MapView)v).Map.Markers : new List<Marker>();
+			for (int i = 0; i < markers.Count; i++)
+				s.Append(' ', depth * 2 + 2).Append('[').Append(i).Append("] marker \"").Append(markers[i].Title).Append("\" \"").Append(markers[i].Snippet).Append("\" ").Append(markers[i].Position.Latitude.ToString(CultureInfo.InvariantCulture)).Append(',').Append(markers[i].Position.Longitude.ToString(CultureInfo.InvariantCulture)).Append('\n');
 			var g = v as ViewGroup;
 			for (int i = 0; g != null && i < g.ChildCount; i++)
 			{

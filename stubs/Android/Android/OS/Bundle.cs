@@ -14,6 +14,7 @@ namespace Android.OS
 		public Bundle(Bundle other) { if (other != null) PutAll(other); }
 
 		public bool ContainsKey(string key) { return values.ContainsKey(key); }
+		public ICollection<string> KeySet() { return values.Keys; }
 		public void PutAll(Bundle other) { foreach (var kv in other.values) values[kv.Key] = kv.Value; }
 
 		public Java.Lang.Object Get(string key) { object v; return values.TryGetValue(key, out v) ? Java.Lang.Object.Wrap(v) : null; }

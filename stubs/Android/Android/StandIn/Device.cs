@@ -24,6 +24,8 @@ namespace Android.StandIn
 
 		public class PostedNotification { public string Tag; public int Id; public Notification Notification; public override string ToString() { return Notification.ToString(); } }
 		public class Alarm { public AlarmType Type; public long TriggerAtMillis, IntervalMillis; public PendingIntent Operation; }
+		class ForResult { public Activity Caller; public int RequestCode; public Intent Intent; }
+		static readonly List<ForResult> forResult = new List<ForResult>();
 
 		// What the device shows or hands to other apps, in the order it happened.
 		public static readonly List<Android.Widget.Toast> Toasts = new List<Android.Widget.Toast>();
@@ -137,7 +139,7 @@ namespace Android.StandIn
 			var type = intent.Component != null ? intent.Component.Type : null;
 			if (type == null || !typeof(Activity).IsAssignableFrom(type))
 			{
-				lock (gate) ExternalIntents.Add(intent);
+				lock (gate) { ExternalIntents.Add(intent); if (requestCode >= 0 && from is Activity) forResult.Add(new ForResult { Caller = (Activity)from, RequestCode = requestCode, Intent = intent }); }
 				var h = ExternalIntentStarted;
 				if (h != null) h(null, intent);
 				RaiseChanged();
@@ -159,19 +161,26 @@ namespace Android.StandIn
 			}
 			var previous = TopActivity;
 			if (previous != null) Pause(previous);
-			var activity = (Activity)Activator.CreateInstance(type);
-			activity.Intent = intent;
-			activity.Caller = caller;
-			activity.RequestCode = requestCode;
-			lock (gate) stack.Add(activity);
-			activity.OnCreate(null);
-			activity.State = ActivityState.Created;
-			activity.DispatchState(ActivityState.Created);
-			if (!activity.IsFinishing)
+			Activity activity;
+			lock (gate) activity = (intent.Flags & ActivityFlags.ReorderToFront) != 0 ? stack.LastOrDefault(a => a.GetType() == type && !a.IsFinishing) : null;
+			// One that runs already comes to the front with the intent (FLAG_ACTIVITY_REORDER_TO_FRONT), else a new one starts.
+			if (activity != null) { lock (gate) { stack.Remove(activity); stack.Add(activity); } activity.OnNewIntent(intent); Resume(activity); }
+			else
 			{
-				Start(activity);
-				activity.OnPostCreate(null);
-				Resume(activity);
+				activity = (Activity)Activator.CreateInstance(type);
+				activity.Intent = intent;
+				activity.Caller = caller;
+				activity.RequestCode = requestCode;
+				lock (gate) stack.Add(activity);
+				activity.OnCreate(null);
+				activity.State = ActivityState.Created;
+				activity.DispatchState(ActivityState.Created);
+				if (!activity.IsFinishing)
+				{
+					Start(activity);
+					activity.OnPostCreate(null);
+					Resume(activity);
+				}
 			}
 			if (previous != null && previous.State == ActivityState.Paused && !previous.IsFinishing && TopActivity != previous)
 			{
@@ -231,13 +240,14 @@ namespace Android.StandIn
 			});
 		}
 
-		// The host's back key: the top dialog takes it, else the top activity.
+		// The host's back key: another app's activity that awaits its result is cancelled, else the top dialog takes it, else the top activity.
 		public static void Back()
 		{
 			UiThread.Invoke(() =>
 			{
 				var d = Dialogs.LastOrDefault();
-				if (d != null) d.BackKey();
+				if (AwaitingResult != null) AnswerResult(Result.Canceled, null);
+				else if (d != null) d.BackKey();
 				else { var a = TopActivity; if (a != null) a.OnKeyDown(Keycode.Back, new KeyEvent(KeyEventActions.Down, Keycode.Back)); }
 			});
 		}
@@ -255,8 +265,16 @@ namespace Android.StandIn
 			});
 		}
 
-		// A result for an activity that asked another app for something with StartActivityForResult (e.g. a picture).
-		public static void DeliverResult(Activity to, int requestCode, Result resultCode, Intent data) { UiThread.Post(() => to.OnActivityResult(requestCode, resultCode, data)); }
+		// The other app's activity that the app started for a result (e.g. a picture) stays on top until the host answers it.
+		public static Intent AwaitingResult { get { lock (gate) return forResult.Select(r => r.Intent).LastOrDefault(); } }
+		public static void AnswerResult(Result resultCode, Intent data)
+		{
+			ForResult r;
+			lock (gate) { r = forResult.LastOrDefault(); forResult.Remove(r); }
+			if (r == null) throw new InvalidOperationException("No activity waits for a result");
+			UiThread.Post(() => r.Caller.OnActivityResult(r.RequestCode, resultCode, data));
+			RaiseChanged();
+		}
 
 		internal static void LayoutIfRequested()
 		{
@@ -300,16 +318,19 @@ namespace Android.StandIn
 		}
 		static void Schedule(Alarm alarm)
 		{
-			var delay = Math.Max(0, alarm.TriggerAtMillis - NowFor(alarm.Type));
+			var due = alarm.TriggerAtMillis;
+			var delay = Math.Max(0, due - NowFor(alarm.Type));
 			if (delay > int.MaxValue) return;
-			UiThread.PostDelayed(() =>
-			{
-				lock (gate) if (!Alarms.Contains(alarm)) return;
-				if (alarm.IntervalMillis > 0) { alarm.TriggerAtMillis += alarm.IntervalMillis * Math.Max(1, (NowFor(alarm.Type) - alarm.TriggerAtMillis) / alarm.IntervalMillis + 1); Schedule(alarm); }
-				else lock (gate) Alarms.Remove(alarm);
-				alarm.Operation.Send();
-				RaiseChanged();
-			}, delay);
+			UiThread.PostDelayed(() => { if (alarm.TriggerAtMillis == due) Ring(alarm); }, delay);
+		}
+		// The alarm's time has come (or the host lets it come now): a repeating one is set for its next time, and its intent is sent.
+		public static void Ring(Alarm alarm)
+		{
+			lock (gate) if (!Alarms.Contains(alarm)) return;
+			if (alarm.IntervalMillis > 0) { alarm.TriggerAtMillis += alarm.IntervalMillis * Math.Max(1, (NowFor(alarm.Type) - alarm.TriggerAtMillis) / alarm.IntervalMillis + 1); Schedule(alarm); }
+			else lock (gate) Alarms.Remove(alarm);
+			alarm.Operation.Send();
+			RaiseChanged();
 		}
 		internal static void CancelAlarm(PendingIntent operation) { lock (gate) Alarms.RemoveAll(a => a.Operation.Equals(operation)); }
 
