@@ -12,6 +12,8 @@
 //                                     "~/files/" in a value or the manifest stands for this service's own /files/ address.
 //   files/                            files served under /files/ (images, pages); posted photos are added here
 //   users.json, votes.json, messages.json, participantMessages.json, appointments.json   what the operations keep
+//   GET /MobilePhotos/Image.jpg?width|height=..&file=<url>   the image resizer's address (NORTAREN_MEDIA_URL): hands back
+//                                     unresized the file of files/ that the url's last segment names
 //   surveyResponses.json              the answers sent to GET /v4/survey/{id}/surveyresponse, the survey service's call
 //                                     (SurveyState, NORTAREN_SURVEY_URL), answered {"result_ok": true}
 // Start: MobileService <port> [<dataDir>]; without a folder it uses the data folder beside the program. The chat hub
@@ -87,6 +89,11 @@ namespace QuaroLin.CMS.Nortaren.MobileService.V2
             app.MapGet("/files/{name}", (string name) =>
             {
                 var path = service.FilePath(name);
+                return path == null ? Results.NotFound() : Results.File(path, ContentType(path));
+            });
+            app.MapGet("/MobilePhotos/Image.jpg", (string file) =>
+            {
+                var path = service.FilePath(file);
                 return path == null ? Results.NotFound() : Results.File(path, ContentType(path));
             });
             app.MapGet("/v4/survey/{id}/surveyresponse", (int id, HttpContext context) => Results.Text(service.SurveyResponse(id, context.Request.Query), "application/json"));

@@ -42,6 +42,7 @@ namespace Nortaren.Tests
         {
             var home = Environment.GetEnvironmentVariable("HOME");
             var serviceUrl = Environment.GetEnvironmentVariable("NORTAREN_SERVICE_URL");
+            var mediaUrl = Environment.GetEnvironmentVariable("NORTAREN_MEDIA_URL");
             try
             {
                 var device = new NewDevice().LoadFromAssemblyPath(typeof(DroidStartTests).Assembly.Location);
@@ -55,6 +56,7 @@ namespace Nortaren.Tests
             {
                 Environment.SetEnvironmentVariable("HOME", home);
                 Environment.SetEnvironmentVariable("NORTAREN_SERVICE_URL", serviceUrl);
+                Environment.SetEnvironmentVariable("NORTAREN_MEDIA_URL", mediaUrl);
             }
         }
 

@@ -1,7 +1,8 @@
 // Test set-up: before any Core static constructor runs, HOME points at a fresh folder for this run, so the
 // database that Core keeps under MyDocuments ($HOME/Documents, used only when it exists) is the run's own.
 // Core keeps one static database and static caches, so tests run one at a time.
-// NORTAREN_SERVICE_URL points Core's ServiceClient at a free loopback port where tests start the CMS stand-in,
+// NORTAREN_SERVICE_URL points Core's ServiceClient (and NORTAREN_MEDIA_URL the image resizer) at a free loopback port
+// where tests start the CMS stand-in,
 // and an inline main-thread dispatcher stands in for the UI thread that UpdateManager resolves.
 using System;
 using System.IO;
@@ -39,6 +40,7 @@ namespace Nortaren.Tests
             ServicePort = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             Environment.SetEnvironmentVariable("NORTAREN_SERVICE_URL", "http://127.0.0.1:" + ServicePort);
+            Environment.SetEnvironmentVariable("NORTAREN_MEDIA_URL", "http://127.0.0.1:" + ServicePort);
             Mvx.RegisterSingleton(Inline);
         }
 

@@ -18,7 +18,7 @@ namespace Nortaren.ViewModels.ApplicationObjects
     public class AdvertisingManager : MvxNotifyPropertyChanged
     {
         public const string BannersCollectionName = "Banners";
-        private const string ResizedImageUrlFormat = "http://media.example/MobilePhotos/Image.jpg?width={0}&file={1}";
+        private static readonly string ResizedImageUrlFormat = (Environment.GetEnvironmentVariable("NORTAREN_MEDIA_URL") ?? "http://media.example") + "/MobilePhotos/Image.jpg?width={0}&file={1}";
         private static readonly TimeSpan BarBannerPeriod = TimeSpan.FromSeconds(15);
         private static readonly TimeSpan PageBannerPeriod = TimeSpan.FromMinutes(3);
 

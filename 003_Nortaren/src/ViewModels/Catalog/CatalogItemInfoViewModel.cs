@@ -153,7 +153,7 @@ namespace Nortaren.ViewModels.Catalog
 				{
 					var photo = string.Format("{0}", Item.Fields["Photo"].Value);
 					var height = ScreenHelper.ConvertDPIToPixels(PhotoMaxHeight);
-					var resizedPhoto = "http://photos.example/MobilePhotos/Image.jpg?height=" + PhotoMaxHeight + "&file=" + System.Web.HttpUtility.UrlEncode(photo);
+					var resizedPhoto = (System.Environment.GetEnvironmentVariable("NORTAREN_MEDIA_URL") ?? "http://photos.example") + "/MobilePhotos/Image.jpg?height=" + PhotoMaxHeight + "&file=" + System.Web.HttpUtility.UrlEncode(photo);
 					return resizedPhoto;
 				}
 				return null;

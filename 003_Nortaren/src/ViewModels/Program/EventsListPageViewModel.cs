@@ -91,7 +91,7 @@ namespace Nortaren.ViewModels.Program
                     return null;
 
                 const string imageResizerRequestFormat = "{0}?height={1}&file={2}";
-                const string imageResizerUrl = "http://images.example/MobilePhotos/Image.jpg";
+                string imageResizerUrl = (System.Environment.GetEnvironmentVariable("NORTAREN_MEDIA_URL") ?? "http://images.example") + "/MobilePhotos/Image.jpg";
 
                 var height = ScreenHelper.ConvertDPIToPixels(100f);
 

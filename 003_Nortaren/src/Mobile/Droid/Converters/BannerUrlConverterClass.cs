@@ -17,7 +17,7 @@ namespace Nortaren.Mobile.Droid.Converters
 			{
 				int width = CurrentActivityHelper.Current.WindowManager.DefaultDisplay.Width;
 
-				return "http://media.example/MobilePhotos/Image.jpg?width=" + width + "&file=" +
+				return (System.Environment.GetEnvironmentVariable("NORTAREN_MEDIA_URL") ?? "http://media.example") + "/MobilePhotos/Image.jpg?width=" + width + "&file=" +
                     System.Web.HttpUtility.UrlEncode(imageURl);
             }
             return "NoPhoto";

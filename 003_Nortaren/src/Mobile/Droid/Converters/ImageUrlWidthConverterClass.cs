@@ -14,7 +14,7 @@ namespace Nortaren.Mobile.Droid.Converters
 			var imageUrl = value as string;
 			if (!string.IsNullOrEmpty(imageUrl))
 			{
-				return "http://media.example/MobilePhotos/Image.jpg?width=" + width + "&file=" + System.Web.HttpUtility.UrlEncode(imageUrl);
+				return (System.Environment.GetEnvironmentVariable("NORTAREN_MEDIA_URL") ?? "http://media.example") + "/MobilePhotos/Image.jpg?width=" + width + "&file=" + System.Web.HttpUtility.UrlEncode(imageUrl);
 			}
 
 			return null;
