@@ -1,5 +1,5 @@
 // Jobs J3, J19, J22, J33, J34 and J40 through the app's view models as NortarenApp joins them (set up as in JobTestsA,
-// against the CMS stand-in), and J28, the push notifications, on a device of its own (as in JobTestsBDevice).
+// against the CMS stand-in), and J28, the push notifications, and J30, the banners, on a device of its own (as in JobTestsBDevice).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -8,15 +8,18 @@ using System.Reflection;
 using System.Text.Json.Nodes;
 using Android.Content;
 using Android.StandIn;
+using Android.Views;
 using Cirrious.CrossCore;
 using Cirrious.MvvmCross.ViewModels;
 using Cirrious.MvvmCross.Views;
+using Google.Analytics.Tracking;
 using Nortaren.ApplicationObjects;
 using Nortaren.Localization;
 using Nortaren.Mobile.Core.BL.Managers;
 using Nortaren.Mobile.Core.DAL;
 using Nortaren.Mobile.Droid;
 using Nortaren.Mobile.Droid.Views;
+using Nortaren.Mobile.Droid.Views.Catalog;
 using Nortaren.ViewModels;
 using Nortaren.ViewModels.Catalog;
 using Nortaren.ViewModels.Info;
@@ -236,6 +239,12 @@ namespace Nortaren.Tests
         {
             DroidStartTests.RunOnNewDevice(typeof(PushMessages));
         }
+
+        [Fact]
+        public void MenuEntrysBarBannerShowsOnceCachedAndItsTapIsTrackedAndOpensItsUrl()
+        {
+            DroidStartTests.RunOnNewDevice(typeof(BarBanners));
+        }
     }
 
     /// <summary>
@@ -267,6 +276,40 @@ namespace Nortaren.Tests
                 Assert.Equal(1, profile.ViewModel.Expert.ID);
                 Assert.Empty(Device.Errors);
                 TestEnvironment.WaitForVotesSent();
+            }
+            finally
+            {
+                DroidStart.Stop(service);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The scenario, run inside the new device's load context: the app starts and opens a conference as in EventReminders,
+    /// then the menu entry that names a bar banner is opened.
+    /// </summary>
+    public static class BarBanners
+    {
+        public static void Run()
+        {
+            var service = DroidStart.StartService();
+            try
+            {
+                var container = DroidStart.LaunchAndLoadFirstConference();
+                var programme = MenuListViewModel.Instance.GropedItems.SelectMany(g => g).Single(o => o.Title == "Programme");
+                Device.UiThread.Invoke(() => programme.TapCommand.Execute(null));
+
+                // The banner view, under the pages, shows once its image has come through the resizer's address.
+                var root = (ViewGroup)container.FindViewById(Nortaren.Mobile.Droid.Resource.Id.actionBar).Parent;
+                var banner = root.GetChildAt(root.ChildCount - 1);
+                DroidStart.WaitFor(() => banner.Visibility == ViewStates.Visible ? banner : null);
+                Device.UiThread.Invoke(() => banner.PerformClick());
+
+                var browser = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as LocalWebBrowserPage);
+                Assert.EndsWith("/files/site.html", browser.ViewModel.Url);
+                var hit = EasyTracker.SentHits.Single(h => h["&t"] == "event");
+                Assert.Equal(new[] { "Advertising", "OpenUrl", "Nortaren Summit website" }, new[] { hit["&ec"], hit["&ea"], hit["&el"] });
+                Assert.Empty(Device.Errors);
             }
             finally
             {
