@@ -129,7 +129,7 @@ namespace Nortaren.Tests
             var about = (InfoPagesViewModel)Load(ViewModelTests.Request<InfoPagesViewModel>("infoPageType", "AboutPages", "blockFlayoutGestures", "false", "canZoom", "false"));
             Assert.Equal("About the summit", about.PageTitle);
             Assert.Equal(DataManager.GetItemValue<string>("Parameter", "AboutPage", "Metadata"), about.InfoPage);
-            Assert.Contains("Two days of talks", about.InfoPage);
+            Assert.EndsWith("/files/about.html", about.Url);
 
             var travel = (InfoPagesModernViewModel)Load(ViewModelTests.Request<InfoPagesModernViewModel>("collectionName", "InfoPages", "infoPagesIds", "3",
                 "forceCollectionUpdate", "false", "useLocalBrowser", "true"));
