@@ -4,8 +4,8 @@
 // After each change it prints the screen: the top activity and its fragments as a tree of views (type#id "text", state,
 // list items) and any open dialog with its buttons. It reads commands from standard input:
 //   tap <view>          taps a view (in the top dialog first, else in the activity)
-//   tap <view> <n>      taps the n-th item of a list (picks it in a spinner, turns a pager to page n); "tap items <n>" picks
-//                       a dialog's list item
+//   tap <view> <n>      taps the n-th item of a list (picks it in a spinner, turns a pager to page n, gives a rating bar
+//                       n stars); "tap items <n>" picks a dialog's list item
 //   type <view> <text>  types text into a view
 // <view> is an id (a view without an id goes by its type), <id>:<n> for the n-th shown view of that id or type
 // (from 0), or "<text>" for the shown view whose text (or, while empty, hint) that is.
@@ -152,6 +152,7 @@ namespace AndroidHost
 				if (row != null) Tap(row); else list.PerformItemClick(n);
 			}
 			else if (pager != null) pager.SetCurrentItem(n, true);
+			else if (view is RatingBar) ((RatingBar)view).SetRating(n, true);
 			else throw new ArgumentException(view + " is not a list");
 		}
 
@@ -218,7 +219,8 @@ namespace AndroidHost
 			if (text is EditText && text.Text.Length == 0 && text.Hint != null) s.Append(" hint \"").Append(text.Hint).Append('"');
 			if (v is ImageView && ((ImageView)v).Drawable is ResourceDrawable) s.Append(' ').Append(((ImageView)v).Drawable);
 			if (v is ICheckable) s.Append(((ICheckable)v).Checked ? " [x]" : " [ ]");
-			if (v is ProgressBar) s.Append(" progress ").Append(((ProgressBar)v).Progress).Append('/').Append(((ProgressBar)v).Max);
+			if (v is RatingBar) s.Append(" rating ").Append(((RatingBar)v).Rating).Append('/').Append(((RatingBar)v).NumStars);
+			else if (v is ProgressBar) s.Append(" progress ").Append(((ProgressBar)v).Progress).Append('/').Append(((ProgressBar)v).Max);
 			if (!v.Enabled) s.Append(" disabled");
 			if (v.Visibility != ViewStates.Visible) { s.Append(v.Visibility == ViewStates.Gone ? " gone\n" : " invisible\n"); return; }
 			if (ClosedDrawer(v)) { s.Append(" (drawer closed)\n"); return; }

@@ -221,6 +221,18 @@ namespace Nortaren.Tests
         }
 
         [Fact]
+        public void RatedCatalogItemIsListedInTheCatalogsFavourites()
+        {
+            var catalog = Open<CatalogPageViewModel>("collectionName", "Catalog", "catalogTagsCollectionName", "CatalogTags",
+                "showFavBtn", "True", "showSchemeBtn", "True", "isFavoritesView", "False");
+            catalog.CatalogItemsList.CurrentCatalogItemsGroup.First(i => i.Item.ID == 2).RatingCommand.Execute(4.0);
+
+            var favourites = Open<CatalogPageViewModel>("collectionName", "Catalog", "catalogTagsCollectionName", "CatalogTags",
+                "showFavBtn", "True", "showSchemeBtn", "True", "isFavoritesView", "True");
+            Assert.Equal("Northwind Data", favourites.CatalogItemsList.CurrentCatalogItemsGroup.Single().Item.GetValue<string>("Title"));
+        }
+
+        [Fact]
         public void NewsFeedListsTheNewsNewestFirstAndRefreshBringsANewItem()
         {
             var feed = Open<NewsListPageViewModel>("collectionName", "News", "allowAddNews", "true", "isPhotoFeed", "False");

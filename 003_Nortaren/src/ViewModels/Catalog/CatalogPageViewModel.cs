@@ -104,6 +104,12 @@ namespace Nortaren.ViewModels.Catalog
             return DataManager.GetItemsWhere("ParentId", 0L, CollectionName);
         }
 
+        // The catalog's favourites are its rated items, which CatalogItemsList picks out.
+        protected override IEnumerable<BusinessEntityBase> GetFavoriteItems()
+        {
+            return GetItems();
+        }
+
         protected override void OnItemsUpdated()
         {
             CatalogItemsList.SourceCatalog = Items.ToList();
