@@ -2,27 +2,29 @@
 // Android does and no more. It finds the [Activity(MainLauncher = true)] activity, starts it and each activity an intent
 // asks for with their lifecycle (Android.StandIn.Device), runs the UI thread (Looper.MainLooper), and delivers back presses.
 // After each change it prints the screen: the top activity and its fragments as a tree of views (type#id "text", state,
-// list items) and any open dialog with its buttons. It reads commands from standard input:
+// list items, a web view's page: its URL, or the start of its HTML's body and its links; a map's markers) and any open
+// dialog with its buttons; then what the app hands to the device: another app's activity that waits for its result, a
+// scan in progress, the notifications and the alarms. Each activity of another app that the app starts (share chooser,
+// e-mail, browser, phone call, a file to open) is printed once as "started" with its action, data, type and extras.
+// It reads commands from standard input:
 //   tap <view>          taps a view (in the top dialog first, else in the activity)
-//   tap <view> <n>      taps the n-th item of a list (picks it in a spinner, turns a pager to page n); "tap items <n>" picks
-//                       a dialog's list item
-//   tap <web view> <url>   taps a link to that URL in the page (the web view's own client may take it over)
-//   tap <map view> <n>     taps the n-th marker; tap <map view> <lat>,<lng> taps the map there
+//   tap <view> <n>      taps the n-th item of a list (picks it in a spinner, turns a pager to page n, taps a map's marker
+//                       n); "tap items <n>" picks a dialog's list item
+//   tap <view> <url>    taps a link to the URL in a web view's page (the web view's own client may take it over)
+//   tap <view> <lat>,<lng>   taps a map there
 //   type <view> <text>  types text into a view
+//   call <view> <interface>.<method> [<argument> ...]   calls a method of a web view's JavaScript interface as a script
+//                       of its page does (on a thread of its own)
 // <view> is an id (a view without an id goes by its type), <id>:<n> for the n-th shown view of that id or type
 // (from 0), or "<text>" for the shown view whose text (or, while empty, hint) that is.
-//   call <web view> <interface>.<method> [<argument> ...]   calls a method of the page's JavaScript interface, as a
-//                       script of the page does (on a thread of its own)
 //   tap notification <n>   taps the n-th notification
 //   alarm <n>           lets the n-th alarm's time come
-//   push <key>=<value> ...  delivers a push message with these extras (a value may be quoted), as the GCM client does
-//   scan <code>         hands the code to the barcode scanner that waits for one (back cancels the scan)
-//   pick <file>         picks that image for the app that waits for a picture (back cancels)
-//   back              presses the back key
+//   push <key>=<value> ...   hands the app a push message with these extras (a value may be quoted), as GCM does
+//   scan <code>         hands the code to the barcode scanner that waits for one
+//   pick <file>         picks the image file for the app that waits for a picture (from the gallery or the camera)
+//   back              presses the back key (it cancels a scan in progress, or another app's activity that waits for its
+//                     result)
 //   quit              ends the program
-// Beside the screen it prints what the app hands to the device: the activities of other apps it starts ("started",
-// with action, data, type and extras; one that waits for its result stays listed), its notifications and alarms, and
-// a scan in progress; the web views' pages (URL, or the start of the HTML's body, and its links) and the maps' markers.
 // Usage: AndroidHost [<app assembly name>]   (default Nortaren)
 using System;
 using System.Collections.Generic;
@@ -102,11 +104,10 @@ namespace AndroidHost
 			if (w[0] == "pick" && w.Length > 1) { Pick(Unquote(rest)); return; }
 			if (w[0] == "call" && w.Length == 3) { Call(w[1], w[2].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)); return; }
 			if ((w[0] != "tap" && w[0] != "type") || w.Length < 2 || (w[0] == "type" && w.Length < 3))
-				throw new ArgumentException("commands: tap <view> [<n> | <url> | <lat>,<lng>], tap notification <n>, type <view> <text>, call <web view> <interface>.<method> [<argument> ...], alarm <n>, push <key>=<value> ..., scan <code>, pick <file>, back, quit");
+				throw new ArgumentException("commands: tap <view> [<n> | <url> | <lat>,<lng>], tap notification <n>, type <view> <text>, call <view> <interface>.<method> [<argument> ...], alarm <n>, push <key>=<value> ..., scan <code>, pick <file>, back, quit");
 			Device.UiThread.Invoke(() =>
 			{
-				var notifications = Device.Notifications.ToList();
-				if (w[0] == "tap" && w[1] == "notification" && w.Length == 3 && FindIn(w[1]) == null) { Device.TapNotification(notifications[Index(w[2], notifications.Count, "the device", "notifications")]); return; }
+				if (w[0] == "tap" && w[1] == "notification" && w.Length == 3 && FindIn(w[1]) == null) { var posted = Device.Notifications.ToList(); Device.TapNotification(posted[Index(w[2], posted.Count, "the device", "notifications")]); return; }
 				var dialog = Device.Dialogs.LastOrDefault() as AlertDialog;
 				if (w[0] == "tap" && dialog != null && w[1].StartsWith("button") && FindIn(w[1]) == null) { dialog.PerformButtonClick(-int.Parse(w[1].Substring(6))); return; }
 				if (w[0] == "tap" && dialog != null && w[1] == "items" && dialog.Items != null) { dialog.PerformItemClick(int.Parse(w[2])); return; }
@@ -282,22 +283,16 @@ namespace AndroidHost
 			if (MobileBarcodeScanner.IsScanning) s.Append("scanner waiting for a code\n");
 			var notifications = Device.Notifications.ToList();
 			for (int i = 0; i < notifications.Count; i++)
-				s.Append("notification [").Append(i).Append("] \"").Append(notifications[i]).Append("\" ").Append(Describe(notifications[i].Notification.ContentIntent != null ? notifications[i].Notification.ContentIntent.Intent : null)).Append('\n');
+				s.Append("notification [").Append(i).Append("] \"").Append(notifications[i]).Append("\" ").Append(Describe(notifications[i].Notification.ContentIntent.Intent)).Append('\n');
 			var alarms = Device.Alarms.ToList();
 			for (int i = 0; i < alarms.Count; i++)
-			{
-				var a = alarms[i];
-				var rtc = a.Type == AlarmType.Rtc || a.Type == AlarmType.RtcWakeup;
-				s.Append("alarm [").Append(i).Append("] ").Append(rtc ? DateTimeOffset.FromUnixTimeMilliseconds(a.TriggerAtMillis).LocalDateTime.ToString("yyyy-MM-dd HH:mm") : "uptime " + a.TriggerAtMillis + " ms")
-					.Append(a.IntervalMillis > 0 ? " every " + a.IntervalMillis / 1000 + " s " : " ").Append(Describe(a.Operation.Intent)).Append('\n');
-			}
+				s.Append("alarm [").Append(i).Append("] ").Append(DateTimeOffset.FromUnixTimeMilliseconds(alarms[i].TriggerAtMillis).LocalDateTime.ToString("yyyy-MM-dd HH:mm ")).Append(Describe(alarms[i].Operation.Intent)).Append('\n');
 			return s.ToString();
 		}
 
 		// An intent with its action, data, type, component and extras (an intent among them described in turn).
 		static string Describe(Intent i)
 		{
-			if (i == null) return "(no intent)";
 			var extras = i.Extras;
 			var values = extras == null ? "" : " {" + string.Join(", ", extras.KeySet().Select(k =>
 			{
@@ -331,12 +326,8 @@ namespace AndroidHost
 			if (v is ICheckable) s.Append(((ICheckable)v).Checked ? " [x]" : " [ ]");
 			if (v is ProgressBar) s.Append(" progress ").Append(((ProgressBar)v).Progress).Append('/').Append(((ProgressBar)v).Max);
 			var web = v as WebView;
-			if (web != null && web.Data != null)
-			{
-				var body = web.Data.IndexOf("<body", StringComparison.OrdinalIgnoreCase);
-				var html = (body >= 0 ? web.Data.Substring(body) : web.Data).Replace("\n", " ");
-				s.Append(" html \"").Append(html.Length > 100 ? html.Substring(0, 100) + "..." : html).Append('"');
-			}
+			var html = web != null && web.Data != null ? web.Data.Substring(Math.Max(0, web.Data.LastIndexOf("<body", StringComparison.OrdinalIgnoreCase))).Replace("\n", " ") : null;
+			if (html != null) s.Append(" html \"").Append(html.Length > 100 ? html.Substring(0, 100) + "..." : html).Append('"');
 			else if (web != null && web.Url != null) s.Append(" page \"").Append(web.Url).Append('"');
 			if (web != null && web.JavascriptInterfaces.Count > 0) s.Append(" js ").Append(string.Join(", ", web.JavascriptInterfaces.Keys));
 			if (!v.Enabled) s.Append(" disabled");
@@ -347,8 +338,8 @@ namespace AndroidHost
 			if (list != null) s.Append(" (").Append(list.Count).Append(" items)");
 			if (pager != null && pager.Adapter != null) s.Append(" (page ").Append(pager.CurrentItem).Append(" of ").Append(pager.Adapter.Count).Append(')');
 			s.Append('\n');
-			if (web != null && web.Data != null)
-				foreach (Match m in Regex.Matches(web.Data, "href=[\"']([^\"']*)[\"']", RegexOptions.IgnoreCase)) s.Append(' ', depth * 2 + 2).Append("link \"").Append(m.Groups[1].Value).Append("\"\n");
+			if (html != null)
+				foreach (Match m in Regex.Matches(html, "href=[\"']([^\"']*)[\"']", RegexOptions.IgnoreCase)) s.Append(' ', depth * 2 + 2).Append("link \"").Append(m.Groups[1].Value).Append("\"\n");
 			var markers = v is MapView ? ((MapView)v).Map.Markers : new List<Marker>();
 			for (int i = 0; i < markers.Count; i++)
 				s.Append(' ', depth * 2 + 2).Append('[').Append(i).Append("] marker \"").Append(markers[i].Title).Append("\" \"").Append(markers[i].Snippet).Append("\" ").Append(markers[i].Position.Latitude.ToString(CultureInfo.InvariantCulture)).Append(',').Append(markers[i].Position.Longitude.ToString(CultureInfo.InvariantCulture)).Append('\n');
