@@ -15,6 +15,7 @@ namespace Nortaren.Mobile.Droid.Views
 			if (Intent.Extras != null && Intent.Extras.ContainsKey ("URL")) {
 				var url = Intent.GetStringExtra ("URL");					
 				ApplicationUriHelper.OpenApplicationUrl(url, null, true);
+				Finish ();
 			}
 			else 
 			{
