@@ -1,5 +1,6 @@
 // Stand-in for MvvmCross 3 (binding, platform-neutral): value converters found by name, the binding of one target to
-// one source path (converter, converter parameter, mode, fallback value), and the binding context that holds the data
+// one source path (converter, converter parameter, mode, fallback value; a path that can't be read, such as a getter
+// that throws, gives the target the fallback or its type's default), and the binding context that holds the data
 // context of a view tree and its bindings. Binding faults are traced, never thrown at the view.
 using System;
 using System.Collections.Generic;
@@ -132,7 +133,7 @@ namespace Cirrious.MvvmCross.Binding.Bindings
 				if ((!found || value == null) && description.HasFallbackValue)
 					value = description.FallbackValue;
 				else if (!found)
-					return;
+					value = null;
 				targetBinding.SetValue(MvxValueCoercion.To(value, targetBinding.TargetType));
 			}
 			catch (Exception exception)
