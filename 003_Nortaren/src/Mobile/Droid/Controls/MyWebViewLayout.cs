@@ -40,6 +40,8 @@ namespace Nortaren.Mobile.Droid.Controls
 
         private bool useLocalWebBrowser;
 
+        private Func<string, bool> navigateRequestCommand;
+
         private List<MyWebView> webViewsList = new List<MyWebView>();
 
         private int framelayoutId = 123;
@@ -76,6 +78,7 @@ namespace Nortaren.Mobile.Droid.Controls
         {
             set
             {
+                this.navigateRequestCommand = value;
                 if (this.webViewsList.Any())
                 {                    
                     this.webViewsList.ForEach(x => x.NavigateRequestCommand = value);
@@ -273,7 +276,8 @@ namespace Nortaren.Mobile.Droid.Controls
                                   VerticalScrollBarEnabled = false, 
                                   IsInList = this.isInList,
                                   CanZoom = this.canZoom,
-                                  UseLocalWebBrowser = this.useLocalWebBrowser
+                                  UseLocalWebBrowser = this.useLocalWebBrowser,
+                                  NavigateRequestCommand = this.navigateRequestCommand
                               };
             webView.Settings.CacheMode = Android.Webkit.CacheModes.NoCache;
             webView.Settings.LoadWithOverviewMode = true;
