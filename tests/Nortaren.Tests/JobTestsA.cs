@@ -1,15 +1,24 @@
 // Jobs J8-J12, J16, J17, J20, J21, J23-J25 through the app's own view models as NortarenApp joins them: each test starts
 // from a new install over a fresh copy of the CMS stand-in's data, loads the first conference, builds a view model from a
 // request as a view does, calls UpdateData as the view's OnStart does and checks what the page shows or what the stand-in stored.
+// J25's tweet runs on a device of its own (as in JobTestsBDevice), through the posting page's layout.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
+using Android.App;
+using Android.Content;
+using Android.StandIn;
+using Android.Views;
+using Android.Widget;
 using Cirrious.CrossCore;
 using Cirrious.MvvmCross.ViewModels;
 using Cirrious.MvvmCross.Views;
 using Nortaren.Mobile.Core.BL.Managers;
 using Nortaren.Mobile.Core.DAL;
+using Nortaren.Mobile.Droid.Plugins;
+using Nortaren.Mobile.Droid.Views.News;
 using Nortaren.ViewModels;
 using Nortaren.ViewModels.Areas;
 using Nortaren.ViewModels.Catalog;
@@ -269,6 +278,52 @@ namespace Nortaren.Tests
             ViewModelTests.WaitFor(() => !feed.IsRefreshing);
             var posted = feed.ItemsViewModel.Items.Single(n => n.Item.GetValue<string>("Text") == "Great keynote this morning!");
             Assert.Equal("Ada Lovelace", posted.Item.GetValue<string>("Author"));
+        }
+    }
+
+    public class JobTestsADevice
+    {
+        [Fact]
+        public void PostWithTwitterTickedGoesToTheTwitterAppWithTheConferencesTag()
+        {
+            DroidStartTests.RunOnNewDevice(typeof(Tweeting));
+        }
+    }
+
+    /// <summary>
+    /// The scenario, run inside the new device's load context: the app starts and opens a conference as in EventReminders,
+    /// then the posting page is shown, "Twitter" ticked with a tap, a message typed and sent.
+    /// </summary>
+    public static class Tweeting
+    {
+        public static void Run()
+        {
+            var service = DroidStart.StartService();
+            try
+            {
+                var container = DroidStart.LaunchAndLoadFirstConference();
+                Device.UiThread.Invoke(() => Mvx.Resolve<IMvxViewPresenter>().Show(new MvxViewModelRequest(typeof(SendNewsViewModel),
+                    new MvxBundle(new Dictionary<string, string> { { "collectionName", "News" } }), null, null)));
+                var page = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as SendNewsView);
+                var form = (ViewGroup)((ViewGroup)page.View).GetChildAt(0);
+                Device.UiThread.Invoke(() =>
+                {
+                    form.GetChildAt(3).PerformClick();
+                    ((EditText)form.GetChildAt(2)).Text = "Great keynote this morning!";
+                    page.ViewModel.SendCommand.Execute(null);
+                });
+
+                var tweet = Device.ExternalIntents.Last();
+                Assert.True(((CheckBox)form.GetChildAt(3)).Checked);
+                Assert.Equal(TwitterPoster.TwitterPackage, tweet.Package);
+                Assert.Equal("Great keynote this morning! #nortaren2027", tweet.GetStringExtra(Intent.ExtraText));
+                var thanks = DroidStart.WaitFor(() => Device.Dialogs.OfType<AlertDialog>().LastOrDefault());
+                Assert.Equal(page.ViewModel.LocalizationStrings.TwitterThanksMessage, thanks.Message);
+            }
+            finally
+            {
+                DroidStart.Stop(service);
+            }
         }
     }
 }

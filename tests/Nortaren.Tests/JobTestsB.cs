@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text.Json.Nodes;
 using Android.StandIn;
+using Android.Views;
 using Cirrious.CrossCore;
 using Cirrious.MvvmCross.ViewModels;
 using Cirrious.MvvmCross.Views;
@@ -16,6 +17,7 @@ using Nortaren.Localization;
 using Nortaren.Mobile.Core.BL.Managers;
 using Nortaren.Mobile.Core.DAL;
 using Nortaren.Mobile.Droid;
+using Nortaren.Mobile.Droid.Controls;
 using Nortaren.Mobile.Droid.ServiceConsumers.Notifications;
 using Nortaren.Mobile.Droid.Views;
 using Nortaren.ViewModels;
@@ -298,7 +300,7 @@ namespace Nortaren.Tests
 
     /// <summary>
     /// The scenario, run inside the new device's load context: the app starts and opens a conference as in BindingTests,
-    /// then an event of the programme is liked and unliked.
+    /// then an event of the programme is liked, which the menu's badge counts past the sign-in, and unliked.
     /// </summary>
     public static class EventReminders
     {
@@ -307,12 +309,18 @@ namespace Nortaren.Tests
             var service = DroidStart.StartService();
             try
             {
-                DroidStart.LaunchAndLoadFirstConference();
+                var container = DroidStart.LaunchAndLoadFirstConference();
 
                 var keynote = new EventInfoViewModel(DataManager.GetItem(1, "Events"));
                 var reminderAt = new DateTimeOffset(keynote.Item.GetValue<DateTime>("DateBegin") - SettingManager.RemindBeforeTime).ToUnixTimeMilliseconds();
                 Device.UiThread.Invoke(() => keynote.LikeCommand.Execute(null));
                 var alarm = DroidStart.WaitFor(() => Device.Alarms.FirstOrDefault(o => o.Operation.Intent.Extras.GetLong(NotificationExecutor.IdExtra) == 1));
+                Device.UiThread.Invoke(() => ((LoadingPageView)DroidStart.ShownFragment(container)).ViewModel.StartCommand.Execute(null));
+                var signIn = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as AuthenticationPageView);
+                Device.UiThread.Invoke(() => signIn.ViewModel.SkipAuthentication.Execute(null));
+                Func<View, IEnumerable<View>> views = null;
+                views = v => new[] { v }.Concat(v is ViewGroup g ? Enumerable.Range(0, g.ChildCount).SelectMany(i => views(g.GetChildAt(i))) : new View[0]);
+                DroidStart.WaitFor(() => views(container.Window.DecorView).OfType<MainMenuItemControl>().FirstOrDefault(o => o.MenuText == "Programme" && o.IndicatorText == "1"));
                 Assert.Equal(reminderAt, alarm.TriggerAtMillis);
                 Assert.Equal(keynote.Item.GetValue<string>("Title"), alarm.Operation.Intent.Extras.GetString(NotificationExecutor.TitleExtra));
 

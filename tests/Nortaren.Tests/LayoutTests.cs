@@ -2,15 +2,18 @@
 // does, and in its main activity every layout of the Resource class is inflated by the binding inflater, with no data.
 // Each view that the Droid code looks up (FindViewById<T>(id), read from the code itself) must be found in a layout that
 // the same source file names, with a type that the code's T accepts; a layout that the code casts when it inflates it
-// must have a root of that type.
+// must have a root of that type. A Visible or Hidden binding (a bool) takes no converter that gives ViewStates.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Android.StandIn;
 using Android.Views;
+using Cirrious.CrossCore;
+using Cirrious.MvvmCross.Binding.Binders;
 using Cirrious.MvvmCross.Binding.Droid.BindingContext;
 using Nortaren.Mobile.Droid;
 using Nortaren.Mobile.Droid.Views;
@@ -66,6 +69,12 @@ namespace Nortaren.Tests
                         failures.Add(name + " has no " + type + " root");
                 }
             }
+            // Visible and Hidden take a bool: a converter that returns the ViewStates of Visibility shows the view the wrong way round.
+            var converters = Mvx.Resolve<IMvxValueConverterLookup>();
+            foreach (var file in Directory.GetFiles(Path.Combine(SourceRoot(), "003_Nortaren", "Resources", "layout")))
+                foreach (Match m in Regex.Matches(File.ReadAllText(file), @"\b(?:Visible|Hidden) [^;""]*Converter=(\w+)"))
+                    if (new object[] { null, true, "" }.Any(v => { try { return converters.Find(m.Groups[1].Value).Convert(v, typeof(bool), null, CultureInfo.InvariantCulture) is ViewStates; } catch (Exception) { return false; } }))
+                        failures.Add(Path.GetFileName(file) + ": " + m.Value + " gives ViewStates to a bool");
             Assert.True(failures.Count == 0, string.Join(Environment.NewLine, failures));
         }
 
