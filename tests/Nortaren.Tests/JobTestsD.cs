@@ -34,7 +34,7 @@ namespace Nortaren.Tests
     public class JobTestsDDevice
     {
         [Fact]
-        public void EventProfileListsTheSpeakersAndFilesAndAFileTapDownloadsIt()
+        public void EventProfileListsTheSpeakersAndFilesAndAFileTapDownloadsAndOpensIt()
         {
             DroidStartTests.RunOnNewDevice(typeof(EventProfileSections));
         }
@@ -82,6 +82,7 @@ namespace Nortaren.Tests
                 Assert.Equal(LocalizationStrings.Instance.FileLoadStartedText, Device.Toasts.Last().Text);
                 var downloads = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
                 DroidStart.WaitFor(() => File.Exists(Path.Combine(downloads, "keynote.pdf")) ? slides : null);
+                Assert.Equal(Android.Content.Intent.ActionView, DroidStart.WaitFor(() => Device.ExternalIntents.Count > 0 ? Device.ExternalIntents.Last() : null).Action);
                 Assert.Empty(Device.Errors);
             }
             finally

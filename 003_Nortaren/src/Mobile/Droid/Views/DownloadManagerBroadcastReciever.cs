@@ -6,6 +6,8 @@ using Nortaren.Mobile.Core.BL.Managers;
 
 namespace Nortaren.Mobile.Droid.Views
 {
+	[BroadcastReceiver]
+	[IntentFilter(new[] { DownloadManager.ActionDownloadComplete })]
 	public class DownloadManagerBroadcastReciever : BroadcastReceiver
 	{		
          public override void OnReceive (Context context, Intent intent)
