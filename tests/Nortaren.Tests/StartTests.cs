@@ -1,7 +1,8 @@
 // Job J1, the start as Android makes it: the device stand-in (stubs/AndroidHost) runs as a process of its own from a
 // new install, against the CMS stand-in, and is driven through its standard input and output: the loading page
 // (registration, manifest, language, conference choice, conference data, welcome tour), then the first page of the
-// menu; a second start goes straight to the first page, refreshes the data in the background and its drawer lists the menu.
+// menu; on a second start, whose menu is built from the saved entry, a participant signs in by code and reaches the first
+// page, the data is refreshed in the background and the drawer lists the menu.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -62,7 +63,8 @@ namespace Nortaren.Tests
             using (var device = new Host(home))
             {
                 device.WaitFor("fragments [AuthenticationPageView]");
-                device.Tap("ButtonSettings");
+                device.Type("PinEditText", "1111");
+                device.Tap("ButtonEnter");
                 device.WaitFor("\"Opening keynote, moved to 9:45\"");
                 Assert.DoesNotContain("LoadingPageView", device.Output);
                 device.Tap("menuButton");
@@ -128,6 +130,11 @@ namespace Nortaren.Tests
             public void Tap(string target)
             {
                 process.StandardInput.WriteLine("tap " + target);
+            }
+
+            public void Type(string target, string text)
+            {
+                process.StandardInput.WriteLine("type " + target + " " + text);
             }
 
             public void Dispose()

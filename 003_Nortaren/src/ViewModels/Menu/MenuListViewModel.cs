@@ -234,9 +234,9 @@ namespace Nortaren.ViewModels.Menu
                     var document = XDocument.Parse(metadataMenuXml);
                     var menuElement = document.Descendants("menu").FirstOrDefault();
 
-                    // The saved last-opened id is read before entries are parsed, but the entries'
-                    // IsSelected flags are computed from selectedMenuItemId, the selection from
-                    // the previous build.
+                    // The saved last-opened id is read before entries are parsed; the entries'
+                    // IsSelected flags are computed from selectedMenuItemId, and marked again when
+                    // the selection is chosen below.
                     startupMenuId = SettingManager.GetSetting<int?>("LastOpenedMenuItem");
 
                     var isTiledAttribute = menuElement.Attribute(XName.Get("isTiled"));
@@ -295,6 +295,7 @@ namespace Nortaren.ViewModels.Menu
                         selectedMenuItemId = startupMenuId.HasValue
                             ? startupMenuId.Value
                             : (int?)menuElement.Attribute("StartupItemIndex");
+                        result.SelectMany(x => x).ToList().ForEach(x => x.IsSelected = x.Id == selectedMenuItemId);
                     }
 
                     if (IsEventsTabInMenu != isEventsTabInMenu)
