@@ -1,4 +1,4 @@
-// Jobs J6 (event profile), J21 (catalog item profile), J35 (appointments) and J38 (barcode scanner) through the app's own
+// Jobs J6 (event profile), J21 (catalog item profile), J32 (info pages), J35 (appointments) and J38 (barcode scanner) through the app's own
 // Droid views on a device of its own (as in JobTestsBDevice): each scenario opens the page as the app does and uses it as a
 // user would.
 using System;
@@ -43,6 +43,12 @@ namespace Nortaren.Tests
         public void CatalogItemProfileShowsItsSubItems()
         {
             DroidStartTests.RunOnNewDevice(typeof(CatalogSubItems));
+        }
+
+        [Fact]
+        public void LinkOnTheAboutPageOpensItsPage()
+        {
+            DroidStartTests.RunOnNewDevice(typeof(AboutPageLink));
         }
 
         [Fact]
@@ -109,6 +115,34 @@ namespace Nortaren.Tests
                 var page = (ViewGroup)((ViewGroup)profile.View).GetChildAt(0);
                 var subItems = (MvxListView)page.GetChildAt(page.ChildCount - 1);
                 DroidStart.WaitFor(() => subItems.Visibility == ViewStates.Visible && subItems.ChildCount == 1 ? subItems : null);
+                Assert.Empty(Device.Errors);
+            }
+            finally
+            {
+                DroidStart.Stop(service);
+            }
+        }
+    }
+
+    /// <summary>The scenario, run inside the new device's load context: past the loading page, a link on the About page.</summary>
+    public static class AboutPageLink
+    {
+        public static void Run()
+        {
+            var service = DroidStart.StartService();
+            try
+            {
+                var container = DroidStart.LaunchAndLoadFirstConference();
+                var loading = (LoadingPageView)DroidStart.ShownFragment(container);
+                Device.UiThread.Invoke(() => loading.ViewModel.StartCommand.Execute(null));
+                DroidStart.WaitFor(() => DroidStart.ShownFragment(container) is LoadingPageView ? null : container);
+
+                Device.UiThread.Invoke(() => Mvx.Resolve<IMvxViewPresenter>().Show(new MvxViewModelRequest(typeof(InfoPagesViewModel),
+                    new MvxBundle(new Dictionary<string, string> { { "infoPageType", "AboutPages" }, { "canZoom", "false" } }), null, null)));
+                var about = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as InfoPage);
+                Device.UiThread.Invoke(() => about.View.FindViewById<CachedWebView>(Resource.Id.infoPageWebView).FollowLink("http://apps.eventhub.example/nortaren2027/Events/1"));
+                var profile = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as EventProfileListView);
+                Assert.Equal(1, profile.ViewModel.Info.Item.ID);
                 Assert.Empty(Device.Errors);
             }
             finally

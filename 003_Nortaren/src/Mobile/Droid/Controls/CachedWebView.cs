@@ -73,8 +73,9 @@ namespace Nortaren.Mobile.Droid.Controls
             var webView = new MyWebViewClient
                 {
                     UseLocalWebBrowser = true,
-                    ClientUrlChangeCommand = url1 => false
+                    ClientUrlChangeCommand = url1 => this.NavigateRequestCommand?.Invoke(url1) ?? false
                 };
+            webView.UrlLoading += (s, e) => this.NavigateRequestCommand?.Invoke(e.Url);
 
             this.SetWebViewClient(webView);
 
