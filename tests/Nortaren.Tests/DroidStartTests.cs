@@ -24,6 +24,7 @@ using Nortaren.Mobile.Droid.Views;
 using Nortaren.Mobile.Droid.Views.Catalog;
 using Nortaren.Mobile.Core.BL.Managers;
 using Nortaren.ViewModels;
+using Nortaren.ViewModels.ApplicationObjects;
 using QuaroLin.CMS.Nortaren.MobileService.V2;
 using Xunit;
 
@@ -87,7 +88,18 @@ namespace Nortaren.Tests
         {
             Device.UiThread.Invoke(() => { foreach (var activity in Device.Activities) activity.Finish(); });
             Device.UiThread.WaitIdle();
+            StopBanners();
             service.Dispose();
+        }
+
+        /// <summary>
+        /// The banners' timers end with the app's process on a device; here the process goes on, and a later tick would
+        /// read the next test's database.
+        /// </summary>
+        private static void StopBanners()
+        {
+            AdvertisingManager.Instance.StopBarBanner();
+            AdvertisingManager.Instance.StopPageBanner();
         }
 
         /// <summary>
@@ -135,6 +147,7 @@ namespace Nortaren.Tests
                 // The app stops, and its update timer with it.
                 Device.UiThread.Invoke(() => { foreach (var activity in Device.Activities) activity.Finish(); });
                 Device.UiThread.WaitIdle();
+                StopBanners();
             }
         }
 
