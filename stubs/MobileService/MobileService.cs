@@ -580,6 +580,11 @@ namespace QuaroLin.CMS.Nortaren.MobileService.V2
                 {
                     if (field.Name == "RatingVotesCount")
                         wire[field.Name] = VotesCount(conference.InternalName, collection.InternalName, id);
+                    else if (field.Name == "RatingUserVote")
+                    {
+                        var own = OwnVote(Votes(), conference.InternalName, collection.InternalName, id);
+                        wire[field.Name] = own != null ? own["RateValue"].GetValue<double>() : 0d;
+                    }
                     else if (item.ContainsKey(field.Name))
                     {
                         var value = service.FieldValue(item[field.Name], field, Language);
@@ -606,6 +611,15 @@ namespace QuaroLin.CMS.Nortaren.MobileService.V2
                                           o["RateValue"].GetValue<double>() > 0);
             }
 
+            // The asking user's vote for an item, which travels with the item as its RatingUserVote.
+            private JsonObject OwnVote(JsonArray votes, string conference, string collection, long itemId)
+            {
+                return votes.OfType<JsonObject>().FirstOrDefault(o => o["UserId"].GetValue<string>() == UserId.ToString() &&
+                                                                      o["Conference"].GetValue<string>() == conference &&
+                                                                      o["Collection"].GetValue<string>() == collection &&
+                                                                      o["ItemId"].GetValue<long>() == itemId);
+            }
+
             private void SetUserVote()
             {
                 RegisteredUser(Users());
@@ -619,10 +633,7 @@ namespace QuaroLin.CMS.Nortaren.MobileService.V2
                     throw new InvalidOperationException("No item " + itemId + " in " + collection.InternalName);
 
                 var votes = Votes();
-                var own = votes.OfType<JsonObject>().FirstOrDefault(o => o["UserId"].GetValue<string>() == UserId.ToString() &&
-                                                                          o["Conference"].GetValue<string>() == conference.InternalName &&
-                                                                          o["Collection"].GetValue<string>() == collection.InternalName &&
-                                                                          o["ItemId"].GetValue<long>() == itemId);
+                var own = OwnVote(votes, conference.InternalName, collection.InternalName, itemId);
                 if (own != null)
                     votes.Remove(own);
                 if (rateValue != 0)
