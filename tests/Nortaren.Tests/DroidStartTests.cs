@@ -92,6 +92,14 @@ namespace Nortaren.Tests
             service.Dispose();
         }
 
+        /// <summary>Taps Start on the loaded loading page and waits until the page after it shows.</summary>
+        public static void PassLoadingPage(FragmentContainer container)
+        {
+            var loading = (LoadingPageView)ShownFragment(container);
+            Device.UiThread.Invoke(() => loading.ViewModel.StartCommand.Execute(null));
+            WaitFor(() => ShownFragment(container) is LoadingPageView ? null : container);
+        }
+
         /// <summary>
         /// The banners' timers end with the app's process on a device; here the process goes on, and a later tick would
         /// read the next test's database.

@@ -259,9 +259,7 @@ namespace Nortaren.Tests
             try
             {
                 var container = DroidStart.LaunchAndLoadFirstConference();
-                var loading = (LoadingPageView)DroidStart.ShownFragment(container);
-                Device.UiThread.Invoke(() => loading.ViewModel.StartCommand.Execute(null));
-                DroidStart.WaitFor(() => DroidStart.ShownFragment(container) is LoadingPageView ? null : container);
+                DroidStart.PassLoadingPage(container);
 
                 var message = new Intent(PushClient.IntentFromGcmMessage).AddCategory(Device.PackageName);
                 message.PutExtra("mobileUserId", SettingManager.MobileUserId.ToString());

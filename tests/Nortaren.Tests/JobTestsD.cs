@@ -133,9 +133,7 @@ namespace Nortaren.Tests
             try
             {
                 var container = DroidStart.LaunchAndLoadFirstConference();
-                var loading = (LoadingPageView)DroidStart.ShownFragment(container);
-                Device.UiThread.Invoke(() => loading.ViewModel.StartCommand.Execute(null));
-                DroidStart.WaitFor(() => DroidStart.ShownFragment(container) is LoadingPageView ? null : container);
+                DroidStart.PassLoadingPage(container);
 
                 Device.UiThread.Invoke(() => Mvx.Resolve<IMvxViewPresenter>().Show(new MvxViewModelRequest(typeof(InfoPagesViewModel),
                     new MvxBundle(new Dictionary<string, string> { { "infoPageType", "AboutPages" }, { "canZoom", "false" } }), null, null)));
@@ -204,9 +202,7 @@ namespace Nortaren.Tests
             try
             {
                 var container = DroidStart.LaunchAndLoadFirstConference();
-                var loading = (LoadingPageView)DroidStart.ShownFragment(container);
-                Device.UiThread.Invoke(() => loading.ViewModel.StartCommand.Execute(null));
-                DroidStart.WaitFor(() => DroidStart.ShownFragment(container) is LoadingPageView ? null : container);
+                DroidStart.PassLoadingPage(container);
                 Mvx.RegisterSingleton<IMvxTrace>(errors);
 
                 Device.UiThread.Invoke(() => Mvx.Resolve<IMvxViewPresenter>().Show(new MvxViewModelRequest(typeof(BarcodeScannerViewModel),
