@@ -63,6 +63,7 @@ namespace Nortaren.Tests
             }
             finally
             {
+                TestEnvironment.StopBanners();
                 service.Dispose();
             }
         }

@@ -15,6 +15,7 @@ using Cirrious.CrossCore;
 using Cirrious.CrossCore.Core;
 using Nortaren.Mobile.Core.BL.Managers;
 using Nortaren.Mobile.Core.DAL;
+using Nortaren.ViewModels.ApplicationObjects;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -60,6 +61,16 @@ namespace Nortaren.Tests
                 VotesManager.SyncVotes();
                 return false;
             });
+        }
+
+        /// <summary>
+        /// A menu entry's banners rotate on timers that end with the app's process on a device; here a tick would read the
+        /// next test's new database.
+        /// </summary>
+        internal static void StopBanners()
+        {
+            AdvertisingManager.Instance.HideBarBanner();
+            AdvertisingManager.Instance.HideFullscreenBanner();
         }
 
         /// <summary>A fresh copy of the CMS stand-in's data folder, for one test to change.</summary>

@@ -40,6 +40,7 @@ namespace Nortaren.Tests
 
         public void Dispose()
         {
+            TestEnvironment.StopBanners();
             service.Dispose();
         }
 
