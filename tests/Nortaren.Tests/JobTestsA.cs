@@ -44,6 +44,7 @@ namespace Nortaren.Tests
             Mvx.RegisterSingleton<IMvxViewDispatcher>(new MvxViewDispatcher(TestEnvironment.Inline));
             Mvx.RegisterSingleton<IMvxViewModelLoader>(new MvxViewModelLoader());
             new NortarenApp();
+            TestEnvironment.StopBanners();
             EntitiesManager.RecreateDataBase();
             DBCache.InvalidateCache();
             SettingManager.SelectedLanguage = "en-Us";

@@ -63,7 +63,6 @@ namespace Nortaren.Tests
             }
             finally
             {
-                TestEnvironment.StopBanners();
                 service.Dispose();
             }
         }
@@ -71,6 +70,7 @@ namespace Nortaren.Tests
         /// <summary>A new install that loads the first conference from the stand-in, as in JobTestsA.</summary>
         private static void LoadConference()
         {
+            TestEnvironment.StopBanners();
             EntitiesManager.RecreateDataBase();
             DBCache.InvalidateCache();
             SettingManager.SelectedLanguage = "en-Us";

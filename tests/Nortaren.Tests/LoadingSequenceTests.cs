@@ -26,6 +26,7 @@ namespace Nortaren.Tests
             dataDir = TestEnvironment.CopyServiceData();
             service = MobileServiceHost.Start(TestEnvironment.ServicePort, dataDir);
             // A new install: an empty database.
+            TestEnvironment.StopBanners();
             EntitiesManager.RecreateDataBase();
             DBCache.InvalidateCache();
             SettingManager.SelectedLanguage = "en-Us";

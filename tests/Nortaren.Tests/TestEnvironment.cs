@@ -64,8 +64,8 @@ namespace Nortaren.Tests
         }
 
         /// <summary>
-        /// A menu entry's banners rotate on timers that end with the app's process on a device; here a tick would read the
-        /// next test's new database.
+        /// A menu entry's banners rotate on timers that end with the app's process on a device; here, where view models of
+        /// earlier tests may have opened a menu entry, a tick would read the database while a test makes it anew.
         /// </summary>
         internal static void StopBanners()
         {

@@ -40,7 +40,6 @@ namespace Nortaren.Tests
 
         public void Dispose()
         {
-            TestEnvironment.StopBanners();
             service.Dispose();
         }
 
