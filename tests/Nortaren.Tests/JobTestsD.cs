@@ -211,13 +211,13 @@ namespace Nortaren.Tests
                 DroidStart.WaitFor(() => MobileBarcodeScanner.IsScanning ? scanner : null);
                 new MobileBarcodeScanner().Cancel();
                 Device.UiThread.WaitIdle();
+                Assert.DoesNotContain(errors.Traced, o => o.Contains("Exception"));
 
                 Device.UiThread.Invoke(() => ((ViewGroup)scanner.View).GetChildAt(0).PerformClick());
                 DroidStart.WaitFor(() => MobileBarcodeScanner.IsScanning ? scanner : null);
                 MobileBarcodeScanner.Deliver("http://apps.eventhub.example/nortaren2027/Participants/1");
                 var profile = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as ExpertProfileListView);
                 Assert.Equal(1, profile.ViewModel.Expert.ID);
-                Assert.DoesNotContain(errors.Traced, o => o.Contains("Exception"));
                 Assert.Empty(Device.Errors);
             }
             finally

@@ -2,11 +2,13 @@
 // new install, against the CMS stand-in, and is driven through its standard input and output: the loading page
 // (registration, manifest, language, conference choice, conference data, welcome tour), then the first page of the
 // menu; on a second start, whose menu is built from the saved entry, a participant signs in by code and reaches the first
-// page, the data is refreshed in the background and the drawer lists the menu.
+// page, the data is refreshed in the background and the drawer lists the menu. Signed in, the participant goes through
+// the drawer to a speaker's and a hall's profile, the news and the dialogues as a user does.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.Json.Nodes;
 using QuaroLin.CMS.Nortaren.MobileService.V2;
@@ -39,16 +41,8 @@ namespace Nortaren.Tests
         {
             using (var device = new Host(home))
             {
-                // The device speaks German, which the app does not offer, so after registering and loading the manifest it asks.
-                device.WaitFor("Select language");
+                PassLoadingPage(device);
                 Assert.Contains("\"Platform\": \"Android\"", File.ReadAllText(Path.Combine(dataDir, "users.json")));
-                device.Tap("mainDialogListView 0");
-                device.WaitFor("Nortaren Autumn Forum 2027");
-                device.Tap("MvxListView 0");
-                var tour = device.WaitFor("TextViewPlus#loadingPageImageLoaded \"Start\"\n");
-                Assert.Contains("ViewPager#loadingpage_viewpager (page 0 of 2)", tour);
-                device.Tap("loadingPageImageLoaded");
-                device.WaitFor("fragments [AuthenticationPageView]");
                 device.Tap("ButtonSettings");
                 var first = device.WaitFor("fragments [TabsHolderView [EventListView]]");
                 Assert.Contains("\"Opening keynote: data for people\"", first);
@@ -70,6 +64,56 @@ namespace Nortaren.Tests
                 device.Tap("menuButton");
                 device.WaitFor("TextViewPlus#menuItemTextTextView \"Speakers\"");
             }
+        }
+
+        [Fact]
+        public void SignedInParticipantPicksADayOnProfilesReadsNewsTitlesAndOpensADialogueFromItsRow()
+        {
+            using (var device = new Host(home))
+            {
+                PassLoadingPage(device);
+                device.Type("PinEditText", "1111");
+                device.Tap("ButtonEnter");
+                device.WaitFor("fragments [TabsHolderView [EventListView]]");
+
+                // A speaker's and a hall's profile list the events of the day picked.
+                foreach (var entry in new[] { "\"Anna Petrova\"", "<ExpertProfileListView>", "\"Main hall\"", "<AreaProfilePageView>" }.Chunk(2))
+                {
+                    device.Tap("menuButton");
+                    device.Tap(entry[0]);
+                    device.WaitFor(entry[1], "\"June 15\" [x]");
+                    device.Tap("\"June 16\"");
+                    device.WaitFor("\"Closing panel: the next five years\"");
+                }
+
+                // A news row shows the author, then the title.
+                device.Tap("menuButton");
+                device.Tap("menuItemTextTextView:11");
+                Assert.Contains("\"Organisers\"", device.WaitFor("\"Venue plan published\""));
+
+                // A row of the dialogues opens its conversation.
+                device.Tap("menuButton");
+                device.Tap("\"Messages\"");
+                device.WaitFor("<ConversationHistoryView>", "\"Miller\"");
+                device.Tap("MvxListView 0");
+                Assert.Contains("\"Hi Anna, shall we meet before the keynote?\"", device.WaitFor("fragments [ConversationView]"));
+            }
+        }
+
+        /// <summary>
+        /// A new install: the device speaks German, which the app does not offer, so after registering and loading the
+        /// manifest it asks; English and the first conference are chosen, and Start on the tour leads to the sign-in page.
+        /// </summary>
+        private static void PassLoadingPage(Host device)
+        {
+            device.WaitFor("Select language");
+            device.Tap("mainDialogListView 0");
+            device.WaitFor("Nortaren Autumn Forum 2027");
+            device.Tap("MvxListView 0");
+            var tour = device.WaitFor("TextViewPlus#loadingPageImageLoaded \"Start\"\n");
+            Assert.Contains("ViewPager#loadingpage_viewpager (page 0 of 2)", tour);
+            device.Tap("loadingPageImageLoaded");
+            device.WaitFor("fragments [AuthenticationPageView]");
         }
 
         // The host as a process of its own, and the screens it prints.
@@ -118,13 +162,13 @@ namespace Nortaren.Tests
                     screen.Append(line).Append('\n');
             }
 
-            public string WaitFor(string text)
+            public string WaitFor(params string[] texts)
             {
                 string s;
                 while (screens.TryTake(out s, TimeSpan.FromSeconds(60)))
-                    if (s.Contains(text))
+                    if (texts.All(s.Contains))
                         return s;
-                throw new TimeoutException("No screen with " + text + "; the host printed:\n" + Output);
+                throw new TimeoutException("No screen with " + string.Join(", ", texts) + "; the host printed:\n" + Output);
             }
 
             public void Tap(string target)

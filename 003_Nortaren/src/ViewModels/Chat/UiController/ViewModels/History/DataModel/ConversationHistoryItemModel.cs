@@ -1,6 +1,7 @@
 using System.Linq;
-using Cirrious.MvvmCross.ViewModels;
 using Nortaren.Mobile.Core.BL.Managers;
+using Nortaren.ViewModels.BasedViewModels;
+using Nortaren.ViewModels.Chat.UiController.ViewModels.Conversation;
 using Nortaren.ViewModels.Chat.DAL;
 using Nortaren.ViewModels.Chat.DataContracts;
 
@@ -8,20 +9,24 @@ namespace Nortaren.ViewModels.Chat.UiController.ViewModels.History.DataModel
 {
     /// <summary>
     /// One conversation of the history: the contact, the latest message, and whether the contact's messages are all read.
+    /// A tap opens the conversation.
     /// </summary>
-    public class ConversationHistoryItemModel : MvxNotifyPropertyChanged
+    public class ConversationHistoryItemModel : ListItemViewModel<Contact>
     {
         private Message _LastMessage;
 
         public ConversationHistoryItemModel(Contact contact, Message lastMessage)
         {
-            Contact = contact;
+            Item = contact;
             _LastMessage = lastMessage;
         }
 
         #region Properties
 
-        public Contact Contact { get; private set; }
+        public Contact Contact
+        {
+            get { return Item; }
+        }
 
         public Message LastMessage
         {
@@ -63,6 +68,11 @@ namespace Nortaren.ViewModels.Chat.UiController.ViewModels.History.DataModel
         public void UpdateIndicator()
         {
             RaisePropertyChanged("AllMessagesIsRead");
+        }
+
+        protected override void TapAction()
+        {
+            ShowViewModel<ConversationViewModel>(new { contactId = Contact.ContactId, contactCollection = Contact.ContactCollection });
         }
 
         #endregion Methods
