@@ -21,6 +21,7 @@ using Nortaren.Mobile.Droid;
 using Nortaren.Mobile.Droid.Views;
 using Nortaren.Mobile.Droid.Views.Catalog;
 using Nortaren.ViewModels;
+using Nortaren.ViewModels.ApplicationObjects;
 using Nortaren.ViewModels.Catalog;
 using Nortaren.ViewModels.Info;
 using Nortaren.ViewModels.Menu;
@@ -308,6 +309,10 @@ namespace Nortaren.Tests
                 Assert.EndsWith("/files/site.html", browser.ViewModel.Url);
                 var hit = EasyTracker.SentHits.Single(h => h["&t"] == "event");
                 Assert.Equal(new[] { "Advertising", "OpenUrl", "Nortaren Summit website" }, new[] { hit["&ec"], hit["&ea"], hit["&el"] });
+
+                // The tap stopped the banners; back on the menu entry's page they run again, on to the group's next banner.
+                Device.Back();
+                DroidStart.WaitFor(() => AdvertisingManager.Instance.BarBanner.Title == "Harbour Congress Centre" ? banner : null);
                 Assert.Empty(Device.Errors);
             }
             finally

@@ -14,6 +14,7 @@ namespace Nortaren.ViewModels.ApplicationObjects
     /// Shows the banners of the "Banners" collection: the bar banner under the pages and the full-screen page banner.
     /// A menu item names a group of banners (barBannerId / pageBannerId, matched with the banners' GroupId field);
     /// the banners of the group take turns, in SortIndex order, on a timer. A banner is shown once its image is cached.
+    /// A stopped timer (a banner's tap, a conversation) runs again when its group is shown again, the page banner's after its period.
     /// </summary>
     public class AdvertisingManager : MvxNotifyPropertyChanged
     {
@@ -31,6 +32,8 @@ namespace Nortaren.ViewModels.ApplicationObjects
         private long? pageBannerGroupId;
         private int barBannerIndex;
         private int pageBannerIndex;
+        private bool barBannerStopped;
+        private bool pageBannerStopped;
         private IAdvertisingView advertisingView;
         private BannerViewModel barBanner;
 
@@ -82,6 +85,10 @@ namespace Nortaren.ViewModels.ApplicationObjects
             {
                 if (barBannerGroupId == barBannerId)
                 {
+                    if (barBannerStopped)
+                    {
+                        StartBarBanner();
+                    }
                     return;
                 }
                 barBannerGroupId = barBannerId;
@@ -104,12 +111,14 @@ namespace Nortaren.ViewModels.ApplicationObjects
         {
             if (barBannerGroupId != null)
             {
+                barBannerStopped = false;
                 barBannerTimer.Change(TimeSpan.Zero, BarBannerPeriod);
             }
         }
 
         public void StopBarBanner()
         {
+            barBannerStopped = true;
             barBannerTimer.Change(Timeout.Infinite, Timeout.Infinite);
         }
 
@@ -119,6 +128,10 @@ namespace Nortaren.ViewModels.ApplicationObjects
             {
                 if (pageBannerGroupId == pageBannerId)
                 {
+                    if (pageBannerStopped)
+                    {
+                        StartPageBanner(PageBannerPeriod);
+                    }
                     return;
                 }
                 pageBannerGroupId = pageBannerId;
@@ -138,14 +151,21 @@ namespace Nortaren.ViewModels.ApplicationObjects
 
         public void StartPageBanner()
         {
+            StartPageBanner(TimeSpan.Zero);
+        }
+
+        private void StartPageBanner(TimeSpan dueTime)
+        {
             if (pageBannerGroupId != null)
             {
-                pageBannerTimer.Change(TimeSpan.Zero, PageBannerPeriod);
+                pageBannerStopped = false;
+                pageBannerTimer.Change(dueTime, PageBannerPeriod);
             }
         }
 
         public void StopPageBanner()
         {
+            pageBannerStopped = true;
             pageBannerTimer.Change(Timeout.Infinite, Timeout.Infinite);
         }
 
