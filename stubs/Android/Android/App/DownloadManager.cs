@@ -44,7 +44,13 @@ namespace Android.App
 		public long Enqueue(Request request)
 		{
 			Row row;
-			lock (rows) { row = new Row { Id = nextId++, Request = request }; rows[row.Id] = row; }
+			lock (rows)
+			{
+				row = new Row { Id = nextId++, Request = request };
+				// As on a device, the local URI is the destination asked for from the start, also for a download that fails.
+				row.Local = "file://" + (request.Destination ?? Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath, request.Uri.LastPathSegment ?? ("download" + row.Id)));
+				rows[row.Id] = row;
+			}
 			row.Task = Task.Run(() => Download(row));
 			return row.Id;
 		}
@@ -52,7 +58,7 @@ namespace Android.App
 		async Task Download(Row row)
 		{
 			var req = row.Request;
-			var dest = req.Destination ?? Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath, req.Uri.LastPathSegment ?? ("download" + row.Id));
+			var dest = new Uri(row.Local).LocalPath;
 			row.Status = DownloadStatus.Running;
 			try
 			{
@@ -68,7 +74,6 @@ namespace Android.App
 						using (var f = File.Create(dest)) await resp.Content.CopyToAsync(f);
 					}
 				}
-				row.Local = "file://" + dest;
 				row.Size = new FileInfo(dest).Length;
 				row.Status = DownloadStatus.Successful;
 			}
