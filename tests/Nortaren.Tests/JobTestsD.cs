@@ -89,6 +89,11 @@ namespace Nortaren.Tests
                 var downloads = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
                 DroidStart.WaitFor(() => File.Exists(Path.Combine(downloads, "keynote.pdf")) ? slides : null);
                 Assert.Equal(Android.Content.Intent.ActionView, DroidStart.WaitFor(() => Device.ExternalIntents.Count > 0 ? Device.ExternalIntents.Last() : null).Action);
+
+                // The row's Delete, bound before the download, runs the command that the page set once the file came.
+                var row = (ViewGroup)((MvxListItemView)list.GetChildAt(3)).Content;
+                Device.UiThread.Invoke(() => row.GetChildAt(row.ChildCount - 1).PerformClick());
+                Assert.False(File.Exists(Path.Combine(downloads, "keynote.pdf")));
                 Assert.Empty(Device.Errors);
             }
             finally

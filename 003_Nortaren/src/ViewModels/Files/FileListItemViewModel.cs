@@ -21,6 +21,7 @@ namespace Nortaren.ViewModels.Files
 	    private string sourceString;
 
         private bool isDeleting;
+        private ICommand deleteCommand;
 
 	    #endregion
 
@@ -86,7 +87,19 @@ namespace Nortaren.ViewModels.Files
             }
         }
 
-		public ICommand DeleteCommand { get; set; }
+		public ICommand DeleteCommand
+		{
+			get
+			{
+				return deleteCommand;
+			}
+			set
+			{
+				deleteCommand = value;
+				this.RaisePropertyChanged(() => this.DeleteCommand);
+				this.RaisePropertyChanged(() => this.IsDeleting);
+			}
+		}
 
         public string SourceString
         {
