@@ -250,7 +250,8 @@ namespace Nortaren.Tests
 
     /// <summary>
     /// The scenario, run inside the new device's load context: the app starts and opens a conference as in EventReminders,
-    /// then GCM delivers a message for this device's user.
+    /// then, past the sign-in, GCM delivers a message for this device's user; its notification opens the profile that it links,
+    /// and Back stays there.
     /// </summary>
     public static class PushMessages
     {
@@ -261,6 +262,8 @@ namespace Nortaren.Tests
             {
                 var container = DroidStart.LaunchAndLoadFirstConference();
                 DroidStart.PassLoadingPage(container);
+                Device.UiThread.Invoke(() => ((AuthenticationPageView)DroidStart.ShownFragment(container)).ViewModel.SkipAuthentication.Execute(null));
+                DroidStart.WaitFor(() => DroidStart.ShownFragment(container) is AuthenticationPageView ? null : container);
 
                 var message = new Intent(PushClient.IntentFromGcmMessage).AddCategory(Device.PackageName);
                 message.PutExtra("mobileUserId", SettingManager.MobileUserId.ToString());
@@ -273,6 +276,11 @@ namespace Nortaren.Tests
                 Device.UiThread.Invoke(() => Device.TapNotification(shown));
                 var profile = DroidStart.WaitFor(() => Device.TopActivity is FragmentContainer top ? DroidStart.ShownFragment(top) as ExpertProfileListView : null);
                 Assert.Equal(1, profile.ViewModel.Expert.ID);
+
+                // The notification's page starts a new back stack, so Back opens the menu over it.
+                Device.Back();
+                Device.UiThread.WaitIdle();
+                Assert.Same(profile, DroidStart.ShownFragment((FragmentContainer)Device.TopActivity));
                 Assert.Empty(Device.Errors);
                 TestEnvironment.WaitForVotesSent();
             }

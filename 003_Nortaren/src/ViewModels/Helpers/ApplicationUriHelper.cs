@@ -53,7 +53,7 @@ namespace Nortaren.ViewModels.Helpers
                                 {"id", id.ToString()},
                                 {"collectionName", "Participants"},
                                 {"eventsCollectionName", "Events"}
-                            }), new MvxBundle(), new MvxRequestedBy()));
+                            }), isFromNotification ? BaseViewModel.ClearBackstackPresentationBundle : new MvxBundle(), new MvxRequestedBy()));
                         return true;
                     }
 
@@ -68,7 +68,7 @@ namespace Nortaren.ViewModels.Helpers
                                     {"areaCollectionName", "Areas"},
                                     {"expertsCollectionName", "Experts"},
                                     {"eventTagsCollectionName", "EventTags"}
-                                }), new MvxBundle(), new MvxRequestedBy()));
+                                }), isFromNotification ? BaseViewModel.ClearBackstackPresentationBundle : new MvxBundle(), new MvxRequestedBy()));
                         return true;
                     }
 
@@ -80,7 +80,7 @@ namespace Nortaren.ViewModels.Helpers
                                 {"id", id.ToString()},
                                 {"collectionName", "Areas"},
                                 {"eventsCollectionName", "Events"}
-                            }), new MvxBundle(), new MvxRequestedBy()));
+                            }), isFromNotification ? BaseViewModel.ClearBackstackPresentationBundle : new MvxBundle(), new MvxRequestedBy()));
                         return true;
                     }
 
@@ -92,7 +92,7 @@ namespace Nortaren.ViewModels.Helpers
                                 {"id", id.ToString()},
                                 {"collectionName", "Catalog"},
                                 {"expertsCollectionNames", "Participants"}
-                            }), new MvxBundle(), new MvxRequestedBy()));
+                            }), isFromNotification ? BaseViewModel.ClearBackstackPresentationBundle : new MvxBundle(), new MvxRequestedBy()));
                         return true;
                     }
                 }
