@@ -300,7 +300,8 @@ namespace Nortaren.Tests
 
     /// <summary>
     /// The scenario, run inside the new device's load context: the app starts and opens a conference as in BindingTests,
-    /// then an event of the programme is liked, which the menu's badge counts past the sign-in, and unliked.
+    /// then an event of the programme is liked, which the menu's badge counts past the sign-in, its reminder goes and comes
+    /// back with the settings' notification switch, and it is unliked.
     /// </summary>
     public static class EventReminders
     {
@@ -323,6 +324,13 @@ namespace Nortaren.Tests
                 DroidStart.WaitFor(() => views(container.Window.DecorView).OfType<MainMenuItemControl>().FirstOrDefault(o => o.MenuText == "Programme" && o.IndicatorText == "1"));
                 Assert.Equal(reminderAt, alarm.TriggerAtMillis);
                 Assert.Equal(keynote.Item.GetValue<string>("Title"), alarm.Operation.Intent.Extras.GetString(NotificationExecutor.TitleExtra));
+
+                // The settings' notification switch cancels the reminder and sets it again.
+                var settings = new SettingsPageViewModel();
+                Device.UiThread.Invoke(() => settings.NotificationsSwitcher = false);
+                Assert.DoesNotContain(Device.Alarms, o => o.Operation.Intent.Extras.GetLong(NotificationExecutor.IdExtra) == 1);
+                Device.UiThread.Invoke(() => settings.NotificationsSwitcher = true);
+                Assert.Contains(Device.Alarms, o => o.Operation.Intent.Extras.GetLong(NotificationExecutor.IdExtra) == 1);
 
                 Device.UiThread.Invoke(() => keynote.LikeCommand.Execute(null));
                 Assert.DoesNotContain(Device.Alarms, o => o.Operation.Intent.Extras.GetLong(NotificationExecutor.IdExtra) == 1);

@@ -259,6 +259,7 @@ namespace Nortaren.ViewModels
 
         /// <summary>
         /// These switches hold no local state; each read and write goes directly to SettingManager.
+        /// A change of the notifications switch also goes to the favourites manager, which updates the reminders.
         /// </summary>
         public bool NotificationsSwitcher
         {
@@ -269,6 +270,7 @@ namespace Nortaren.ViewModels
             set
             {
                 SettingManager.NotificationsSwitcher = value;
+                Mvx.Resolve<IFavoritesManager>().ChangeAlarmsSettins(value);
             }
         }
         public Nortaren.Mobile.Core.BL.Managers.UserSelectableBool PushSwitcher

@@ -10,9 +10,15 @@ namespace Nortaren.Mobile.Droid.ServiceConsumers.Notifications
 		{
 			var favService = Mvx.Resolve<IFavoritesManagerClient> ();
 			favService.FaveStateChanged += Source_FaveStateChanged;
+			favService.AlarmsSettingChanged += Source_AlarmsSettingChanged;
 		}
 
 		private void Source_FaveStateChanged (object sender, FaveStateChangedEventArgs e)
+		{
+			NotificationManagerService.Update ();
+		}
+
+		private void Source_AlarmsSettingChanged (object sender, AlarmsSettingChangedEventArgs e)
 		{
 			NotificationManagerService.Update ();
 		}
