@@ -183,6 +183,8 @@ namespace Nortaren.Tests
         {
             var page = SignIn("0000");
             Assert.False(AuthenticationManager.IsUserAuthenticated);
+            // The page is no longer busy just before it reports the error.
+            ViewModelTests.WaitFor(() => errors.Count > 0);
             Assert.Equal(LocalizationStrings.Instance.AuthenticationFailedErrorMessage, Assert.Single(errors).Message);
 
             var skipped = AuthenticationManager.Instance.LoadSkipInfo();
