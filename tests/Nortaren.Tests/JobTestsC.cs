@@ -98,7 +98,6 @@ namespace Nortaren.Tests
         public void StartScreenEnabledInMetadataOpensWithTheMenusTilesAndATileOpensItsTabs()
         {
             SetMetadata("IsStartStreenEnabled", "true");
-            SetMetadata("Authentication", "false");
             try
             {
                 LoadConference();
@@ -119,6 +118,8 @@ namespace Nortaren.Tests
                 Assert.Equal("All conferences", start.AllConferenceTitle);
 
                 start.ItemsViewModel.Items.Single(t => t.Item.Title == "Exhibitors").TapCommand.Execute(null);
+                // Signed out, the tile asks for sign-in first; skipping it opens the tile's entry, not the start screen.
+                ((AuthenticationViewModel)ViewModelTests.Load(presenter.Requests.Last())).SkipAuthentication.Execute(null);
                 var tabs = (TabsHolderViewModel)ViewModelTests.Load(presenter.Requests.Last());
                 Assert.Equal(new[] { "All", "Favourites", "Photos" }, tabs.Tabs.Select(t => t.Title));
             }

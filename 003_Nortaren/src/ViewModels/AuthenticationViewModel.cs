@@ -161,7 +161,7 @@ namespace Nortaren.ViewModels
                 }
                 else
                 {
-                    MenuListViewModel.Instance.NavigateFirstPage(skipAuthentication: true);
+                    MenuListViewModel.Instance.NavigateFirstPage(skipAuthentication: true, firstPageId: MenuListViewModel.Instance.SelectedMenuItemId);
                 }
                 return;
             }
@@ -182,7 +182,7 @@ namespace Nortaren.ViewModels
             }
             else
             {
-                MenuListViewModel.Instance.NavigateFirstPage(skipAuthentication: true);
+                MenuListViewModel.Instance.NavigateFirstPage(skipAuthentication: true, firstPageId: MenuListViewModel.Instance.SelectedMenuItemId);
             }
         }
 
