@@ -1,11 +1,13 @@
 // Jobs J26, J27, J31, J32, J35-J37, J39 and J41 through the app's view models as NortarenApp joins them (set up as in
-// ViewModelTests, against the CMS stand-in), and J29, the reminders, on a device of its own (as in BindingTests).
+// ViewModelTests, against the CMS stand-in), and J29, the reminders, and J36's sign-out on a device of its own (as in BindingTests).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json.Nodes;
+using Android.App;
+using Android.Content;
 using Android.StandIn;
 using Android.Views;
 using Cirrious.CrossCore;
@@ -296,6 +298,12 @@ namespace Nortaren.Tests
         {
             DroidStartTests.RunOnNewDevice(typeof(EventReminders));
         }
+
+        [Fact]
+        public void SignOutFromSettingsShownAgainAfterTheSignInLeavesNoProgressDialog()
+        {
+            DroidStartTests.RunOnNewDevice(typeof(SettingsSignOut));
+        }
     }
 
     /// <summary>
@@ -328,6 +336,39 @@ namespace Nortaren.Tests
                 Assert.DoesNotContain(Device.Alarms, o => o.Operation.Intent.Extras.GetLong(NotificationExecutor.IdExtra) == 1);
                 TestEnvironment.WaitForVotesSent();
                 Assert.Empty(Device.Errors);
+            }
+            finally
+            {
+                DroidStart.Stop(service);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The scenario, run inside the new device's load context: Settings opens the sign-in page, which goes back to Settings
+    /// once signed in; the sign-out there shows its progress dialog and closes it.
+    /// </summary>
+    public static class SettingsSignOut
+    {
+        public static void Run()
+        {
+            var service = DroidStart.StartService();
+            try
+            {
+                var container = DroidStart.LaunchAndLoadFirstConference();
+                Device.UiThread.Invoke(() => Mvx.Resolve<IMvxViewPresenter>().Show(new MvxViewModelRequest(typeof(SettingsPageViewModel), null, null, null)));
+                var settings = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as SettingPageView);
+                Device.UiThread.Invoke(() => settings.ViewModel.GoAuthentication.Execute(null));
+                var signIn = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as AuthenticationPageView);
+                Device.UiThread.Invoke(() => { signIn.ViewModel.PassCode = "1111"; signIn.ViewModel.DoAuthentication.Execute(null); });
+                DroidStart.WaitFor(() => DroidStart.ShownFragment(container) == settings ? settings : null);
+
+                Device.UiThread.Invoke(() => settings.ViewModel.Logout.Execute(null));
+                var confirm = DroidStart.WaitFor(() => Device.Dialogs.OfType<AlertDialog>().SingleOrDefault());
+                Device.UiThread.Invoke(() => confirm.PerformButtonClick((int)DialogButtonType.Positive));
+                DroidStart.WaitFor(() => settings.ViewModel.LogoutButtonVisibility || settings.ViewModel.IsLoading ? null : settings);
+                Device.UiThread.WaitIdle();
+                Assert.Empty(Device.Dialogs);
             }
             finally
             {

@@ -13,6 +13,7 @@ namespace Nortaren.Mobile.Droid.Views
     {
       base.OnCreateView(inflater, null, savedInstanceState);
       SetHeaderContent(Resource.Layout.setting_header);
+      ViewModel.PropertyChanged -= ViewModelPropertyChanged;
       ViewModel.PropertyChanged += ViewModelPropertyChanged;
       return this.BindingInflate(Resource.Layout.setting_content, null);
     }
