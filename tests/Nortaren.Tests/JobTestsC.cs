@@ -98,6 +98,10 @@ namespace Nortaren.Tests
         public void StartScreenEnabledInMetadataOpensWithTheMenusTilesAndATileOpensItsTabs()
         {
             SetMetadata("IsStartStreenEnabled", "true");
+            // An entry of a view model the app doesn't have, before the Exhibitors: the menu, signed out too, keeps it and what follows.
+            var menu = Path.Combine(dataDir, "nortaren2027/menu.en-Us.xml");
+            File.WriteAllText(menu, File.ReadAllText(menu).Replace("<menuItem title=\"Exhibitors\"",
+                "<menuItem title=\"Coming soon\"><tabItem viewModelTitle=\"Nortaren.ViewModels.ComingSoonViewModel\" /></menuItem><menuItem title=\"Exhibitors\""));
             try
             {
                 LoadConference();
@@ -110,7 +114,7 @@ namespace Nortaren.Tests
                 Assert.Equal("15-16 June 2027, Helsinki", start.Subtitle);
                 // Every menu entry shown when logged out is a tile, but the conference list, which is the "all conferences" button.
                 var tiles = start.ItemsViewModel.Items.Select(t => t.Item.Title).ToList();
-                Assert.Equal(17, tiles.Count);
+                Assert.Equal(18, tiles.Count);
                 Assert.Equal("Programme", tiles[0]);
                 Assert.DoesNotContain("Messages", tiles);
                 Assert.DoesNotContain("Participants", tiles);
@@ -127,6 +131,7 @@ namespace Nortaren.Tests
             {
                 // Later tests find the conference as the stand-in's data has it.
                 File.Copy(Path.Combine(AppContext.BaseDirectory, "data/nortaren2027/Metadata.json"), Path.Combine(dataDir, "nortaren2027/Metadata.json"), true);
+                File.Copy(Path.Combine(AppContext.BaseDirectory, "data/nortaren2027/menu.en-Us.xml"), menu, true);
                 LoadConference();
                 MenuListViewModel.ResetMainMenu();
             }

@@ -402,7 +402,7 @@ namespace Nortaren.ViewModels.Menu
 					// tab's expertsGroups value is "SpeakersGroups". The decrement undoes
 					// ParceMenuItem's increment so the next entry reuses this Id, while XmlId
 					// keeps counting.
-					if (!isAuthenticated && menuItem.Tabs.Any(x => x.ViewModelType.IsSubclassOf(typeof(ExpertListPageViewModelBase)) && x.NavigatingParams.ContainsKey("expertsGroups") && x.NavigatingParams["expertsGroups"] != "SpeakersGroups"))
+					if (!isAuthenticated && menuItem.Tabs.Any(x => x.ViewModelType != null && x.ViewModelType.IsSubclassOf(typeof(ExpertListPageViewModelBase)) && x.NavigatingParams.ContainsKey("expertsGroups") && x.NavigatingParams["expertsGroups"] != "SpeakersGroups"))
 	                {
 						menuItemCounter--;
 						continue;
