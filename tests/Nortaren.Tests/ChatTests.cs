@@ -93,6 +93,17 @@ namespace Nortaren.Tests
             }
         }
 
+        [Fact]
+        public void ConversationOpenedBeforeItsHistoryIsDownloadedShowsItWhenItComes()
+        {
+            using (var anna = new PeerDevice())
+            {
+                anna.Call("SignIn", "1111");
+                anna.Call("OpenConversation", 2L);
+                anna.Call("ExpectMessages", 2);
+            }
+        }
+
         private void StartService()
         {
             service = MobileServiceHost.Start(TestEnvironment.ServicePort, dataDir, ChatPort);
@@ -274,6 +285,15 @@ namespace Nortaren.Tests
         {
             conversation = new ConversationViewModel();
             conversation.Init(contactId, "Participants");
+        }
+
+        /// <summary>
+        /// The conversation, opened on an empty database, shows the messages of the history that its opening downloads.
+        /// </summary>
+        public static void ExpectMessages(int count)
+        {
+            Assert.True(SpinWait.SpinUntil(() => conversation.Messages.Count == count, Timeout), "the history did not show");
+            conversation.Destroy();
         }
 
         /// <summary>

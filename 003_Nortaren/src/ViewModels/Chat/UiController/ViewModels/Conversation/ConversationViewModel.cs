@@ -155,13 +155,13 @@ namespace Nortaren.ViewModels.Chat.UiController.ViewModels.Conversation
 
             try
             {
-                UpdateSuppressed = true;
-
                 if (this.Messages == null || !Messages.Any())
                 {
                     LoadPreviosPage();
                     return;
                 }
+
+                UpdateSuppressed = true;
 
                 var isLastVisibleMessage = LastVisibleItemIndex == Messages.Count - 1;
 
