@@ -7,10 +7,13 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Runtime.Loader;
 using System.Threading;
+using Android.App;
+using Android.Content;
 using Android.StandIn;
 using Android.Widget;
 using Cirrious.CrossCore;
@@ -36,6 +39,12 @@ namespace Nortaren.Tests
         public void SetupStartsTheAppAndThePresenterShowsEachViewModelsFragmentInFragmentContainer()
         {
             RunOnNewDevice(typeof(DroidStart));
+        }
+
+        [Fact]
+        public void FailedConferenceLoadAsksOnceARetryAndLeavesNoPromptOnceItLoads()
+        {
+            RunOnNewDevice(typeof(LoadingRetry));
         }
 
         /// <summary>Runs the scenario's static Run() on a new device (a load context of its own).</summary>
@@ -77,10 +86,10 @@ namespace Nortaren.Tests
     public static class DroidStart
     {
         /// <summary>Starts the CMS stand-in in the test's own load context, where ASP.NET Core's assemblies are.</summary>
-        public static IDisposable StartService()
+        public static IDisposable StartService(string dataDir = null)
         {
             var host = AssemblyLoadContext.Default.LoadFromAssemblyName(typeof(MobileServiceHost).Assembly.GetName()).GetType(typeof(MobileServiceHost).FullName);
-            return (IDisposable)host.GetMethod("Start").Invoke(null, new object[] { TestEnvironment.ServicePort, TestEnvironment.CopyServiceData(), 0 });
+            return (IDisposable)host.GetMethod("Start").Invoke(null, new object[] { TestEnvironment.ServicePort, dataDir ?? TestEnvironment.CopyServiceData(), 0 });
         }
 
         /// <summary>The app stops, its update timer with it, and then the CMS stand-in.</summary>
@@ -178,6 +187,48 @@ namespace Nortaren.Tests
                 Thread.Sleep(50);
             }
             throw new TimeoutException(string.Join(", ", Device.Errors));
+        }
+    }
+
+    /// <summary>
+    /// The scenario, run inside the new device's load context: the start's loading page gives way to the conference list;
+    /// with a collection broken on the CMS the conference's loading page asks to try again, once on each failure, and
+    /// once the collection is mended a retry loads the conference and no prompt stays on screen.
+    /// </summary>
+    public static class LoadingRetry
+    {
+        public static void Run()
+        {
+            var dataDir = TestEnvironment.CopyServiceData();
+            var news = Path.Combine(dataDir, "nortaren2027/News.json");
+            var stored = File.ReadAllText(news);
+            File.WriteAllText(news, "[");
+            var service = DroidStart.StartService(dataDir);
+            try
+            {
+                SettingManager.SelectedLanguage = "en-Us";
+                Device.LaunchMain(typeof(Setup).Assembly);
+                var container = DroidStart.WaitFor(() => Device.TopActivity as FragmentContainer);
+                // The start's loading page, which the conference list replaces, stays in memory until the garbage collector takes it.
+                var start = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as LoadingPageView).ViewModel;
+                var conferences = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as ConferencesListView);
+                Device.UiThread.Invoke(() => conferences.ViewModel.ConferenceList[0].TapCommand.Execute(null));
+                var loading = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as LoadingPageView);
+                for (var retry = 0; retry < 2; retry++)
+                {
+                    var prompt = DroidStart.WaitFor(() => Device.Dialogs.OfType<AlertDialog>().LastOrDefault());
+                    if (retry == 1)
+                        File.WriteAllText(news, stored);
+                    Device.UiThread.Invoke(() => prompt.PerformButtonClick((int)DialogButtonType.Positive));
+                }
+                DroidStart.WaitFor(() => loading.ViewModel.State == LoadingPageViewModel.LoadingState.Done ? loading : null);
+                Assert.Empty(Device.Dialogs.OfType<AlertDialog>());
+                GC.KeepAlive(start);
+            }
+            finally
+            {
+                DroidStart.Stop(service);
+            }
         }
     }
 }

@@ -317,6 +317,7 @@ namespace Nortaren.ViewModels
             Instance = null;
             UpdateManager.UpdateConferenceFinished -= updateConferenceFinishedHandler.Handler;
             UpdateManager.UpdateManifestFinished -= updateManifestFinishedHandler.Handler;
+            sao.AppResumed -= saoAppResumedHandler.Handler;
         }
 
         private void GoFirstPage()
