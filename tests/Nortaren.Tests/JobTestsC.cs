@@ -99,7 +99,10 @@ namespace Nortaren.Tests
         public void StartScreenEnabledInMetadataOpensWithTheMenusTilesAndATileOpensItsTabs()
         {
             SetMetadata("IsStartStreenEnabled", "true");
-            SetMetadata("Authentication", "false");
+            // An entry of a view model the app doesn't have, before the Exhibitors: the menu, signed out too, keeps it and what follows.
+            var menu = Path.Combine(dataDir, "nortaren2027/menu.en-Us.xml");
+            File.WriteAllText(menu, File.ReadAllText(menu).Replace("<menuItem title=\"Exhibitors\"",
+                "<menuItem title=\"Coming soon\"><tabItem viewModelTitle=\"Nortaren.ViewModels.ComingSoonViewModel\" /></menuItem><menuItem title=\"Exhibitors\""));
             try
             {
                 LoadConference();
@@ -112,7 +115,7 @@ namespace Nortaren.Tests
                 Assert.Equal("15-16 June 2027, Helsinki", start.Subtitle);
                 // Every menu entry shown when logged out is a tile, but the conference list, which is the "all conferences" button.
                 var tiles = start.ItemsViewModel.Items.Select(t => t.Item.Title).ToList();
-                Assert.Equal(17, tiles.Count);
+                Assert.Equal(18, tiles.Count);
                 Assert.Equal("Programme", tiles[0]);
                 Assert.DoesNotContain("Messages", tiles);
                 Assert.DoesNotContain("Participants", tiles);
@@ -120,6 +123,8 @@ namespace Nortaren.Tests
                 Assert.Equal("All conferences", start.AllConferenceTitle);
 
                 start.ItemsViewModel.Items.Single(t => t.Item.Title == "Exhibitors").TapCommand.Execute(null);
+                // Signed out, the tile asks for sign-in first; skipping it opens the tile's entry, not the start screen.
+                ((AuthenticationViewModel)ViewModelTests.Load(presenter.Requests.Last())).SkipAuthentication.Execute(null);
                 var tabs = (TabsHolderViewModel)ViewModelTests.Load(presenter.Requests.Last());
                 Assert.Equal(new[] { "All", "Favourites", "Photos" }, tabs.Tabs.Select(t => t.Title));
             }
@@ -127,6 +132,7 @@ namespace Nortaren.Tests
             {
                 // Later tests find the conference as the stand-in's data has it.
                 File.Copy(Path.Combine(AppContext.BaseDirectory, "data/nortaren2027/Metadata.json"), Path.Combine(dataDir, "nortaren2027/Metadata.json"), true);
+                File.Copy(Path.Combine(AppContext.BaseDirectory, "data/nortaren2027/menu.en-Us.xml"), menu, true);
                 LoadConference();
                 MenuListViewModel.ResetMainMenu();
             }
