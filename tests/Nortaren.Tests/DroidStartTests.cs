@@ -27,7 +27,6 @@ using Nortaren.Mobile.Droid.Views;
 using Nortaren.Mobile.Droid.Views.Catalog;
 using Nortaren.Mobile.Core.BL.Managers;
 using Nortaren.ViewModels;
-using Nortaren.ViewModels.ApplicationObjects;
 using QuaroLin.CMS.Nortaren.MobileService.V2;
 using Xunit;
 
@@ -97,7 +96,7 @@ namespace Nortaren.Tests
         {
             Device.UiThread.Invoke(() => { foreach (var activity in Device.Activities) activity.Finish(); });
             Device.UiThread.WaitIdle();
-            StopBanners();
+            TestEnvironment.StopBanners();
             service.Dispose();
         }
 
@@ -107,16 +106,6 @@ namespace Nortaren.Tests
             var loading = (LoadingPageView)ShownFragment(container);
             Device.UiThread.Invoke(() => loading.ViewModel.StartCommand.Execute(null));
             WaitFor(() => ShownFragment(container) is LoadingPageView ? null : container);
-        }
-
-        /// <summary>
-        /// The banners' timers end with the app's process on a device; here the process goes on, and a later tick would
-        /// read the next test's database.
-        /// </summary>
-        private static void StopBanners()
-        {
-            AdvertisingManager.Instance.StopBarBanner();
-            AdvertisingManager.Instance.StopPageBanner();
         }
 
         /// <summary>
@@ -164,7 +153,7 @@ namespace Nortaren.Tests
                 // The app stops, and its update timer with it.
                 Device.UiThread.Invoke(() => { foreach (var activity in Device.Activities) activity.Finish(); });
                 Device.UiThread.WaitIdle();
-                StopBanners();
+                TestEnvironment.StopBanners();
             }
         }
 

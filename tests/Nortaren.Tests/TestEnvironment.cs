@@ -64,8 +64,9 @@ namespace Nortaren.Tests
         }
 
         /// <summary>
-        /// A menu entry's banners rotate on timers that end with the app's process on a device; here, where view models of
-        /// earlier tests may have opened a menu entry, a tick would read the database while a test makes it anew.
+        /// A menu entry's banners rotate on timers that end with the app's process on a device; here the process goes on,
+        /// and where view models of earlier tests may have opened a menu entry, a tick would read the database while a test
+        /// makes it anew. Hidden, not only stopped: a stopped banner runs again when its menu entry's page shows again.
         /// </summary>
         internal static void StopBanners()
         {
