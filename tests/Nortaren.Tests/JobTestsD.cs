@@ -1,4 +1,4 @@
-// Jobs J6 (event profile), J21 (catalog item profile), J32 (info pages), J35 (appointments) and J38 (barcode scanner) through the app's own
+// Jobs J6 (event profile), J17 (area profile), J21 (catalog item profile), J32 (info pages), J35 (appointments) and J38 (barcode scanner) through the app's own
 // Droid views on a device of its own (as in JobTestsBDevice): each scenario opens the page as the app does and uses it as a
 // user would.
 using System;
@@ -19,9 +19,11 @@ using Nortaren.Mobile.Droid.Adapters;
 using Nortaren.Mobile.Droid.Controls;
 using Nortaren.Mobile.Droid.Views;
 using Nortaren.Mobile.Droid.Views.Appointments;
+using Nortaren.Mobile.Droid.Views.Areas;
 using Nortaren.Mobile.Droid.Views.Catalog;
 using Nortaren.Mobile.Droid.Views.Program;
 using Nortaren.ViewModels;
+using Nortaren.ViewModels.Areas;
 using Nortaren.ViewModels.Catalog;
 using Nortaren.ViewModels.Experts;
 using Nortaren.ViewModels.Files;
@@ -37,6 +39,12 @@ namespace Nortaren.Tests
         public void EventProfileListsTheSpeakersAndFilesAndAFileTapDownloadsAndOpensIt()
         {
             DroidStartTests.RunOnNewDevice(typeof(EventProfileSections));
+        }
+
+        [Fact]
+        public void AreaProfileLoadingItsEventsAgainChangesItsDaysOnlyOnTheUiThread()
+        {
+            DroidStartTests.RunOnNewDevice(typeof(AreaProfileReload));
         }
 
         [Fact]
@@ -69,7 +77,8 @@ namespace Nortaren.Tests
     {
         public static void Run()
         {
-            var service = DroidStart.StartService();
+            var dataDir = TestEnvironment.CopyServiceData();
+            var service = DroidStart.StartService(dataDir);
             try
             {
                 var container = DroidStart.LaunchAndLoadFirstConference();
@@ -84,16 +93,62 @@ namespace Nortaren.Tests
                 var slides = (FileListItemViewModel)rows[3];
                 Assert.Equal("Keynote slides", slides.Name);
 
+                // The slides are missing on the server at first: that download fails, and the next one opens the file once.
+                var onServer = Path.Combine(dataDir, "files", "keynote.pdf");
+                File.Move(onServer, onServer + ".gone");
+                Device.UiThread.Invoke(() => list.PerformItemClick(3));
+                Android.App.DownloadManager.Instance.WaitAll();
+                Device.UiThread.WaitIdle();
+                File.Move(onServer + ".gone", onServer);
                 Device.UiThread.Invoke(() => list.PerformItemClick(3));
                 Assert.Equal(LocalizationStrings.Instance.FileLoadStartedText, Device.Toasts.Last().Text);
                 var downloads = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
                 DroidStart.WaitFor(() => File.Exists(Path.Combine(downloads, "keynote.pdf")) ? slides : null);
-                Assert.Equal(Android.Content.Intent.ActionView, DroidStart.WaitFor(() => Device.ExternalIntents.Count > 0 ? Device.ExternalIntents.Last() : null).Action);
+                DroidStart.WaitFor(() => Device.ExternalIntents.Count > 0 ? slides : null);
+                Assert.Equal(Android.Content.Intent.ActionView, Assert.Single(Device.ExternalIntents).Action);
 
                 // The row's Delete, bound before the download, runs the command that the page set once the file came.
                 var row = (ViewGroup)((MvxListItemView)list.GetChildAt(3)).Content;
                 Device.UiThread.Invoke(() => row.GetChildAt(row.ChildCount - 1).PerformClick());
                 Assert.False(File.Exists(Path.Combine(downloads, "keynote.pdf")));
+                Assert.Empty(Device.Errors);
+            }
+            finally
+            {
+                DroidStart.Stop(service);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The scenario, run inside the new device's load context: the congress centre's profile loads its events again, as on
+    /// Back to it, while the UI thread lays the page out; the days that the day selector reads change only when it is done.
+    /// </summary>
+    public static class AreaProfileReload
+    {
+        public static void Run()
+        {
+            var service = DroidStart.StartService();
+            try
+            {
+                var container = DroidStart.LaunchAndLoadFirstConference();
+                Device.UiThread.Invoke(() => Mvx.Resolve<IMvxViewPresenter>().Show(new MvxViewModelRequest(typeof(AreaProfilePageViewModel),
+                    new MvxBundle(new Dictionary<string, string> { { "id", "1" }, { "collectionName", "Areas" } }), null, null)));
+                var page = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as AreaProfilePageView);
+                var events = page.ViewModel.EventsGroupedCollection;
+                var dates = DroidStart.WaitFor(() => events.Dates != null && events.Dates.Count == 2 ? events.Dates : null);
+
+                var datesWhileBusy = new List<List<DateTime>>();
+                Device.UiThread.Invoke(() =>
+                {
+                    page.ViewModel.UpdateData();
+                    for (var i = 0; i < 20; i++)
+                    {
+                        System.Threading.Thread.Sleep(50);
+                        datesWhileBusy.Add(events.Dates);
+                    }
+                });
+                Assert.All(datesWhileBusy, d => Assert.Same(dates, d));
                 Assert.Empty(Device.Errors);
             }
             finally

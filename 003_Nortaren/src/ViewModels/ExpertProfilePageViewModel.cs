@@ -210,7 +210,7 @@ namespace Nortaren.ViewModels
 		private void UpdateEvents()
 		{
 		    events = DataManager.GetLinkedItems(CollectionTypes.Events, "Speakers", expertId).ToList();
-			EventsGroupedCollection.SourceEvents = events;
+			InvokeOnMainThread(() => EventsGroupedCollection.SourceEvents = events);
 		}
 
 		private void UpdateCompatibilitiesFinished(object sender, EventArgs e)

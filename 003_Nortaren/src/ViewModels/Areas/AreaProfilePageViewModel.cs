@@ -100,7 +100,7 @@ namespace Nortaren.ViewModels.Areas
                 events = events.Union(areaEvs).ToList();
             }
 
-            EventsGroupedCollection.SourceEvents = events;
+            InvokeOnMainThread(() => EventsGroupedCollection.SourceEvents = events);
         }
 
         protected override IEnumerable<BusinessEntityBase> GetItems()

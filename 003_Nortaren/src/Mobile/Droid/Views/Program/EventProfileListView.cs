@@ -100,6 +100,7 @@ namespace Nortaren.Mobile.Droid.Views.Program
                     item.RaisePropertyChanged("LoadingState");
                     SettingManager.SetSetting(item.Url, downloadId);
                     SettingManager.SetSetting(downloadId.ToString(), item.Url);
+                    DownloadManagerBroadcastReciever.DownloadCompleted -= FileDownloadCompleted;
                     DownloadManagerBroadcastReciever.DownloadCompleted += FileDownloadCompleted;
                 });
             ViewModel.PropertyChanged += ViewModelPropertyChanged;
