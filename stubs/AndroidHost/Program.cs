@@ -40,6 +40,7 @@ using Android.App;
 using Android.Content;
 using Android.Gms.Maps;
 using Android.Gms.Maps.Model;
+using Android.Graphics.Drawables;
 using Android.StandIn;
 using Android.Support.V4.App;
 using Android.Support.V4.Widget;
@@ -325,6 +326,7 @@ namespace AndroidHost
 			if (text is EditText && text.Text.Length == 0 && text.Hint != null) s.Append(" hint \"").Append(text.Hint).Append('"');
 			if (v is ImageView && ((ImageView)v).Drawable is ResourceDrawable) s.Append(' ').Append(((ImageView)v).Drawable);
 			if (v is ICheckable) s.Append(((ICheckable)v).Checked ? " [x]" : " [ ]");
+			if (v.Background is ColorDrawable) s.Append(" background ").Append(v.Background);
 			if (v is RatingBar) s.Append(" rating ").Append(((RatingBar)v).Rating).Append('/').Append(((RatingBar)v).NumStars);
 			else if (v is ProgressBar) s.Append(" progress ").Append(((ProgressBar)v).Progress).Append('/').Append(((ProgressBar)v).Max);
 			var web = v as WebView;

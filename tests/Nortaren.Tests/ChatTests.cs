@@ -123,7 +123,7 @@ namespace Nortaren.Tests
             return JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "messages.json"))).AsArray().OfType<JsonObject>().ToList();
         }
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(System.Net.IPAddress.Loopback, 0);
             listener.Start();

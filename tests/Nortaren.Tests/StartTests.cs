@@ -3,7 +3,8 @@
 // (registration, manifest, language, conference choice, conference data, welcome tour), then the first page of the
 // menu; on a second start, whose menu is built from the saved entry, a participant signs in by code and reaches the first
 // page, the data is refreshed in the background and the drawer lists the menu. Signed in, the participant goes through
-// the drawer to a speaker's and a hall's profile, the news and the dialogues as a user does.
+// the drawer to a speaker's and a hall's profile, the news and the dialogues as a user does, and the drawer marks the
+// entry opened last; a message that another participant's device sends after the dialogue was left stays unread there.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -18,15 +19,18 @@ namespace Nortaren.Tests
 {
     public class StartTests : IDisposable
     {
-        private readonly string dataDir, home;
+        private static readonly int ChatPort = ChatTests.FreePort();
+        private readonly string dataDir, home, otherHome;
         private readonly IDisposable service;
 
         public StartTests()
         {
             dataDir = TestEnvironment.CopyServiceData();
-            service = MobileServiceHost.Start(TestEnvironment.ServicePort, dataDir);
+            service = MobileServiceHost.Start(TestEnvironment.ServicePort, dataDir, ChatPort);
             home = Path.Combine(Path.GetTempPath(), "nortaren-device-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(home, "Documents"));
+            otherHome = home + "-other";
+            Directory.CreateDirectory(Path.Combine(otherHome, "Documents"));
         }
 
         public void Dispose()
@@ -34,6 +38,7 @@ namespace Nortaren.Tests
             service.Dispose();
             Directory.Delete(dataDir, true);
             Directory.Delete(home, true);
+            Directory.Delete(otherHome, true);
         }
 
         [Fact]
@@ -86,8 +91,9 @@ namespace Nortaren.Tests
                     device.WaitFor("\"Closing panel: the next five years\"");
                 }
 
-                // A news row shows the author, then the title.
+                // The drawer marks the entry opened last; a news row shows the author, then the title.
                 device.Tap("menuButton");
+                Assert.Matches("MenuItemBackground background #\\w+\n.*\n.*\"Main hall\"", device.WaitFor("menuListGrid"));
                 device.Tap("menuItemTextTextView:11");
                 Assert.Contains("\"Organisers\"", device.WaitFor("\"Venue plan published\""));
 
@@ -97,6 +103,29 @@ namespace Nortaren.Tests
                 device.WaitFor("<ConversationHistoryView>", "\"Miller\"");
                 device.Tap("MvxListView 0");
                 Assert.Contains("\"Hi Anna, shall we meet before the keynote?\"", device.WaitFor("fragments [ConversationView]"));
+
+                // James writes once Anna has left the dialogue: its row shows the message unread.
+                device.Back();
+                device.WaitFor("<ConversationHistoryView>", "@drawable/RoundBlue gone");
+                using (var james = new Host(otherHome))
+                {
+                    PassLoadingPage(james);
+                    james.Type("PinEditText", "2222");
+                    james.Tap("ButtonEnter");
+                    james.WaitFor("fragments [TabsHolderView [EventListView]]");
+                    james.Tap("menuButton");
+                    james.Tap("\"Messages\"");
+                    james.WaitFor("<ConversationHistoryView>", "\"Petrova\"");
+                    james.Tap("MvxListView 0");
+                    james.WaitFor("fragments [ConversationView]");
+                    james.Type("txtNewMessage", "Are you at the hall yet?");
+                    james.Tap("btnSend");
+                    device.WaitFor("<ConversationHistoryView>", "@drawable/RoundBlue\n");
+                }
+                // The left conversation, had it kept reading, would have marked the message read by now.
+                System.Threading.Thread.Sleep(2000);
+                device.Tap("menuButton");
+                Assert.Contains("@drawable/RoundBlue\n", device.WaitFor("menuListGrid"));
             }
         }
 
@@ -132,6 +161,7 @@ namespace Nortaren.Tests
                     RedirectStandardError = true,
                 };
                 start.Environment["HOME"] = home;
+                start.Environment["NORTAREN_CHAT_PORT"] = ChatPort.ToString();
                 start.Environment["LANG"] = start.Environment["LC_ALL"] = "de_DE.UTF-8";
                 process = Process.Start(start);
                 process.OutputDataReceived += (s, e) => Read(e.Data);
@@ -179,6 +209,11 @@ namespace Nortaren.Tests
             public void Type(string target, string text)
             {
                 process.StandardInput.WriteLine("type " + target + " " + text);
+            }
+
+            public void Back()
+            {
+                process.StandardInput.WriteLine("back");
             }
 
             public void Dispose()

@@ -127,11 +127,18 @@ namespace Android.Widget
 		// The host's tap on item position of the list (its view, if built, goes with it).
 		public bool PerformItemClick(int position) { return PerformItemClick(GetViewForPosition(position), position, GetItemIdAtPosition(position)); }
 
+		// As on the device, only a list in a shown window is laid out; a list out of one is laid out when it is attached again.
 		internal void RequestPopulate()
 		{
 			if (populatePending) return;
 			populatePending = true;
-			Looper.MainLooper.Post(() => { populatePending = false; Populate(); });
+			Looper.MainLooper.Post(() => { populatePending = false; if (Window != null) Populate(); else populateSkipped = true; });
+		}
+		bool populateSkipped;
+		internal override void DispatchAttached(Window window)
+		{
+			base.DispatchAttached(window);
+			if (populateSkipped) { populateSkipped = false; RequestPopulate(); }
 		}
 
 		internal virtual void Populate()
