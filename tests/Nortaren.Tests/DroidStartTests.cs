@@ -100,6 +100,14 @@ namespace Nortaren.Tests
             service.Dispose();
         }
 
+        /// <summary>Shows a view model's page from a request, as the app's navigation does, and waits until its view shows.</summary>
+        public static TView ShowPage<TView>(FragmentContainer container, Type viewModel, Dictionary<string, string> parameters = null) where TView : class
+        {
+            Device.UiThread.Invoke(() => Mvx.Resolve<IMvxViewPresenter>().Show(new MvxViewModelRequest(viewModel,
+                parameters != null ? new MvxBundle(parameters) : null, null, null)));
+            return WaitFor(() => ShownFragment(container) as TView);
+        }
+
         /// <summary>Taps Start on the loaded loading page and waits until the page after it shows.</summary>
         public static void PassLoadingPage(FragmentContainer container)
         {

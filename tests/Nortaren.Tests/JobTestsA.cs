@@ -315,9 +315,8 @@ namespace Nortaren.Tests
             try
             {
                 var container = DroidStart.LaunchAndLoadFirstConference();
-                Device.UiThread.Invoke(() => Mvx.Resolve<IMvxViewPresenter>().Show(new MvxViewModelRequest(typeof(SendNewsViewModel),
-                    new MvxBundle(new Dictionary<string, string> { { "collectionName", "News" } }), null, null)));
-                var page = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as SendNewsView);
+                var page = DroidStart.ShowPage<SendNewsView>(container, typeof(SendNewsViewModel),
+                    new Dictionary<string, string> { { "collectionName", "News" } });
                 var form = (ViewGroup)((ViewGroup)page.View).GetChildAt(0);
                 Device.UiThread.Invoke(() =>
                 {

@@ -366,8 +366,7 @@ namespace Nortaren.Tests
             try
             {
                 var container = DroidStart.LaunchAndLoadFirstConference();
-                Device.UiThread.Invoke(() => Mvx.Resolve<IMvxViewPresenter>().Show(new MvxViewModelRequest(typeof(SettingsPageViewModel), null, null, null)));
-                var settings = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as SettingPageView);
+                var settings = DroidStart.ShowPage<SettingPageView>(container, typeof(SettingsPageViewModel));
                 Device.UiThread.Invoke(() => settings.ViewModel.GoAuthentication.Execute(null));
                 var signIn = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as AuthenticationPageView);
                 Device.UiThread.Invoke(() => { signIn.ViewModel.PassCode = "1111"; signIn.ViewModel.DoAuthentication.Execute(null); });

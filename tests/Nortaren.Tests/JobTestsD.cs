@@ -10,8 +10,6 @@ using Android.Views;
 using Cirrious.CrossCore;
 using Cirrious.CrossCore.Platform;
 using Cirrious.MvvmCross.Binding.Droid.Views;
-using Cirrious.MvvmCross.ViewModels;
-using Cirrious.MvvmCross.Views;
 using Nortaren.Localization;
 using Nortaren.Mobile.Core.DAL;
 using Nortaren.Mobile.Droid;
@@ -132,9 +130,8 @@ namespace Nortaren.Tests
             try
             {
                 var container = DroidStart.LaunchAndLoadFirstConference();
-                Device.UiThread.Invoke(() => Mvx.Resolve<IMvxViewPresenter>().Show(new MvxViewModelRequest(typeof(AreaProfilePageViewModel),
-                    new MvxBundle(new Dictionary<string, string> { { "id", "1" }, { "collectionName", "Areas" } }), null, null)));
-                var page = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as AreaProfilePageView);
+                var page = DroidStart.ShowPage<AreaProfilePageView>(container, typeof(AreaProfilePageViewModel),
+                    new Dictionary<string, string> { { "id", "1" }, { "collectionName", "Areas" } });
                 var events = page.ViewModel.EventsGroupedCollection;
                 var dates = DroidStart.WaitFor(() => events.Dates != null && events.Dates.Count == 2 ? events.Dates : null);
 
@@ -195,9 +192,8 @@ namespace Nortaren.Tests
                 var container = DroidStart.LaunchAndLoadFirstConference();
                 DroidStart.PassLoadingPage(container);
 
-                Device.UiThread.Invoke(() => Mvx.Resolve<IMvxViewPresenter>().Show(new MvxViewModelRequest(typeof(InfoPagesViewModel),
-                    new MvxBundle(new Dictionary<string, string> { { "infoPageType", "AboutPages" }, { "canZoom", "false" } }), null, null)));
-                var about = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as InfoPage);
+                var about = DroidStart.ShowPage<InfoPage>(container, typeof(InfoPagesViewModel),
+                    new Dictionary<string, string> { { "infoPageType", "AboutPages" }, { "canZoom", "false" } });
                 Device.UiThread.Invoke(() => about.View.FindViewById<CachedWebView>(Resource.Id.infoPageWebView).FollowLink("http://apps.eventhub.example/nortaren2027/Events/1"));
                 var profile = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as EventProfileListView);
                 Assert.Equal(1, profile.ViewModel.Info.Item.ID);
@@ -265,9 +261,8 @@ namespace Nortaren.Tests
                 DroidStart.PassLoadingPage(container);
                 Mvx.RegisterSingleton<IMvxTrace>(errors);
 
-                Device.UiThread.Invoke(() => Mvx.Resolve<IMvxViewPresenter>().Show(new MvxViewModelRequest(typeof(BarcodeScannerViewModel),
-                    new MvxBundle(new Dictionary<string, string> { { "autoStartScan", "true" } }), null, null)));
-                var scanner = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as BarcodeScannerView);
+                var scanner = DroidStart.ShowPage<BarcodeScannerView>(container, typeof(BarcodeScannerViewModel),
+                    new Dictionary<string, string> { { "autoStartScan", "true" } });
                 DroidStart.WaitFor(() => MobileBarcodeScanner.IsScanning ? scanner : null);
                 new MobileBarcodeScanner().Cancel();
                 Device.UiThread.WaitIdle();

@@ -76,10 +76,7 @@ namespace Nortaren.Tests
         {
             using (var device = new Host(home))
             {
-                PassLoadingPage(device);
-                device.Type("PinEditText", "1111");
-                device.Tap("ButtonEnter");
-                device.WaitFor("fragments [TabsHolderView [EventListView]]");
+                SignIn(device, "1111");
 
                 // A speaker's and a hall's profile list the events of the day picked.
                 foreach (var entry in new[] { "\"Anna Petrova\"", "<ExpertProfileListView>", "\"Main hall\"", "<AreaProfilePageView>" }.Chunk(2))
@@ -98,26 +95,15 @@ namespace Nortaren.Tests
                 Assert.Contains("\"Organisers\"", device.WaitFor("\"Venue plan published\""));
 
                 // A row of the dialogues opens its conversation.
-                device.Tap("menuButton");
-                device.Tap("\"Messages\"");
-                device.WaitFor("<ConversationHistoryView>", "\"Miller\"");
-                device.Tap("MvxListView 0");
-                Assert.Contains("\"Hi Anna, shall we meet before the keynote?\"", device.WaitFor("fragments [ConversationView]"));
+                Assert.Contains("\"Hi Anna, shall we meet before the keynote?\"", OpenDialogue(device, "\"Miller\""));
 
                 // James writes once Anna has left the dialogue: its row shows the message unread.
                 device.Back();
                 device.WaitFor("<ConversationHistoryView>", "@drawable/RoundBlue gone");
                 using (var james = new Host(otherHome))
                 {
-                    PassLoadingPage(james);
-                    james.Type("PinEditText", "2222");
-                    james.Tap("ButtonEnter");
-                    james.WaitFor("fragments [TabsHolderView [EventListView]]");
-                    james.Tap("menuButton");
-                    james.Tap("\"Messages\"");
-                    james.WaitFor("<ConversationHistoryView>", "\"Petrova\"");
-                    james.Tap("MvxListView 0");
-                    james.WaitFor("fragments [ConversationView]");
+                    SignIn(james, "2222");
+                    OpenDialogue(james, "\"Petrova\"");
                     james.Type("txtNewMessage", "Are you at the hall yet?");
                     james.Tap("btnSend");
                     device.WaitFor("<ConversationHistoryView>", "@drawable/RoundBlue\n");
@@ -143,6 +129,25 @@ namespace Nortaren.Tests
             Assert.Contains("ViewPager#loadingpage_viewpager (page 0 of 2)", tour);
             device.Tap("loadingPageImageLoaded");
             device.WaitFor("fragments [AuthenticationPageView]");
+        }
+
+        /// <summary>A new install, past its loading page, signs in with the participant's code and shows the first page.</summary>
+        private static void SignIn(Host device, string code)
+        {
+            PassLoadingPage(device);
+            device.Type("PinEditText", code);
+            device.Tap("ButtonEnter");
+            device.WaitFor("fragments [TabsHolderView [EventListView]]");
+        }
+
+        /// <summary>Opens Messages through the drawer and taps the first dialogue, with the contact shown; returns its screen.</summary>
+        private static string OpenDialogue(Host device, string contact)
+        {
+            device.Tap("menuButton");
+            device.Tap("\"Messages\"");
+            device.WaitFor("<ConversationHistoryView>", contact);
+            device.Tap("MvxListView 0");
+            return device.WaitFor("fragments [ConversationView]");
         }
 
         // The host as a process of its own, and the screens it prints.
