@@ -51,6 +51,8 @@ namespace QuaroLin.Nortaren.DataManifest
                 }
                 else if (value == typeof(DateTime))
                     TypeString = "DateTime";
+                else if (value == typeof(bool))
+                    TypeString = "bool";
                 else if (value == typeof(double))
                     TypeString = "double";
                 else if (value == typeof(byte[]))
