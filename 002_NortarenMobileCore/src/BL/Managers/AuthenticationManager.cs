@@ -356,7 +356,7 @@ namespace Nortaren.Mobile.Core.BL.Managers
             {
                 AutorisedConferenceInternalNames = new List<string>();
             } else {
-                AutorisedConferenceInternalNames.Clear();
+                autorisedConferenceInternalNames = null;
             }
 
 
