@@ -23,7 +23,14 @@ namespace Nortaren.Mobile.Core.BL.Managers
 				return;
 			}
 
-			Conferencies = ParseManifest(SettingManager.ManifestString).Conferences;
+			try
+			{
+				Conferencies = ParseManifest(SettingManager.ManifestString).Conferences;
+			}
+			catch (Exception e)
+			{
+				Logger.Instance.Log(e);
+			}
 		}
 
 		public static List<ConferenceManifest> Conferencies
@@ -209,12 +216,21 @@ namespace Nortaren.Mobile.Core.BL.Managers
 						{
 							await DataManager.RunInTransactionAsync(saveManifestString);
 						}
-						catch
+						catch (Exception e)
 						{
-							//	Parsing the old manifest
-							var manifest = ParseManifest(SettingManager.ManifestString);
+							Logger.Instance.Log(e);
 
-							Conferencies = manifest.Conferences;
+							//	Parsing the old manifest
+							try
+							{
+								var manifest = ParseManifest(SettingManager.ManifestString);
+
+								Conferencies = manifest.Conferences;
+							}
+							catch (Exception parseError)
+							{
+								Logger.Instance.Log(parseError);
+							}
 							return false;
 						} 
 					}
