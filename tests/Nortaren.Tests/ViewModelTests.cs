@@ -49,6 +49,8 @@ namespace Nortaren.Tests
             SettingManager.MobileUserId = Guid.Empty;
             SettingManager.LatestManifestUpdateTime = null;
             SettingManager.CurrentConferenceInternalName = null;
+            // The language chosen before any conference, as on a first start.
+            SettingManager.SelectedLanguage = "en-Us";
 
             Mvx.Resolve<IMvxAppStart>().Start();
 

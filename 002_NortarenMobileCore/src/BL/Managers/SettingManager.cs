@@ -138,6 +138,7 @@ namespace Nortaren.Mobile.Core.BL.Managers
 
 				DataManager.SaveSystemItem(conferenceName, SettingsInternalName);
 			    currentConferenceInternalName = value;
+			    curentSelectedLanguage = null;
 			}
 		}
 
