@@ -176,7 +176,15 @@ namespace Nortaren.Mobile.Core.BL.Managers
                 {
                     SettingManager.SetIsConferenceFullyUpdated(conference.InternalName, true);
                 }
-                UpdateConferenceFinished.Invoke(null, ea);
+                if (!needToAbortUpdate)
+                {
+                    UpdateConferenceFinished.Invoke(null, ea);
+                }
+                else
+                {
+                    needToAbortUpdate = false;
+                    UpdateAborted.Invoke(null, EventArgs.Empty);
+                }
             }
         }
 
@@ -189,7 +197,10 @@ namespace Nortaren.Mobile.Core.BL.Managers
 
         private static bool IsCollectionUpdating(string collectionName)
         {
-            return (UpdateManager.IsConferenceUpdating || collectionsInUpdate.Contains(collectionName));
+            lock (collectionsInUpdate)
+            {
+                return (UpdateManager.IsConferenceUpdating || collectionsInUpdate.Contains(collectionName));
+            }
         }
 
         public static async void UpdateConference(ConferenceManifest conference)
@@ -238,6 +249,7 @@ namespace Nortaren.Mobile.Core.BL.Managers
             }
             catch (AbortOperationException)
             {
+                ea.Success = false;
                 LoadingPercentage = 0;
             }
             catch (Exception e)
@@ -272,7 +284,10 @@ namespace Nortaren.Mobile.Core.BL.Managers
 
             UpdateCollectionFinishedEventArgs ea = new UpdateCollectionFinishedEventArgs(conference.InternalName, internalCollectionName, true);
 
-            collectionsInUpdate.Add(internalCollectionName);
+            lock (collectionsInUpdate)
+            {
+                collectionsInUpdate.Add(internalCollectionName);
+            }
             Task.Run(async () =>
             {
                 try
@@ -286,7 +301,10 @@ namespace Nortaren.Mobile.Core.BL.Managers
                 }
                 finally
                 {
-                    collectionsInUpdate.Remove(internalCollectionName);
+                    lock (collectionsInUpdate)
+                    {
+                        collectionsInUpdate.Remove(internalCollectionName);
+                    }
                     UpdateManager.UpdateCollectionFinished.Invoke(null, ea);
                 }
             }); 
@@ -314,6 +332,7 @@ namespace Nortaren.Mobile.Core.BL.Managers
                     }
                     else
                     {
+                        ea.Success = false;
                         throw;
                     }
 
@@ -391,12 +410,14 @@ namespace Nortaren.Mobile.Core.BL.Managers
                 {
                     Logger.Instance.Log(e);
                     Console.WriteLine("!-- error while geting {1} collection change.({0})", e.Message, manifestItem.TableName);
+                    throw;
                 }
             }
             catch (System.ServiceModel.EndpointNotFoundException e)
             {
                 Logger.Instance.Log(e);
                 Console.WriteLine("!-- error while geting {1} collection change.({0}) : System.ServiceModel.EndpointNotFoundException", e.Message, manifestItem.TableName);
+                throw;
             }
             catch (Exception e)
             {
