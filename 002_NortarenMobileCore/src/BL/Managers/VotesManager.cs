@@ -37,6 +37,8 @@ namespace Nortaren.Mobile.Core.BL.Managers
 
         private static bool syncInProgress;
 
+        private static readonly object syncLock = new object();
+
         #endregion Propetries
 
         #region Manifests
@@ -75,29 +77,44 @@ namespace Nortaren.Mobile.Core.BL.Managers
 
         public async static void SyncVotes()
         {
-            if (VotesManager.syncInProgress)
-                return;
-            
-            //LoadVotes
-            var votes = DataManager.GetSystemItems(VotesInternalName).ToList();
-            if(votes != null)
+            lock (syncLock)
             {
+                if (VotesManager.syncInProgress)
+                    return;
                 VotesManager.syncInProgress = true;
+            }
 
-                foreach (var vote in votes)
+            try
+            {
+                //LoadVotes
+                var votes = DataManager.GetSystemItems(VotesInternalName).ToList();
+                if(votes != null)
                 {
-                    var collectionInternalName = (string)vote.Fields["CollectionInternalName"].Value;
-                    var itemId = (long)vote.Fields["ItemId"].Value;
-                    var rateValue = (double)vote.Fields["RateValue"].Value;
-
-                    var client = new ServiceClient();
-                    var response = await Task.Run(() => client.SetUserVoteAsync(collectionInternalName, itemId, rateValue));
-                    if (response.Success)
+                    foreach (var vote in votes)
                     {
-                        VotesManager.DeleteVoteWithParameters(vote);        
+                        var collectionInternalName = (string)vote.Fields["CollectionInternalName"].Value;
+                        var itemId = (long)vote.Fields["ItemId"].Value;
+                        var rateValue = (double)vote.Fields["RateValue"].Value;
+
+                        var client = new ServiceClient();
+                        var response = await Task.Run(() => client.SetUserVoteAsync(collectionInternalName, itemId, rateValue));
+                        if (response.Success)
+                        {
+                            VotesManager.DeleteVoteWithParameters(vote);        
+                        }
                     }
                 }
-                VotesManager.syncInProgress = false;
+            }
+            catch (Exception e)
+            {
+                Logger.Instance.Log(e);
+            }
+            finally
+            {
+                lock (syncLock)
+                {
+                    VotesManager.syncInProgress = false;
+                }
             }
         }
 
