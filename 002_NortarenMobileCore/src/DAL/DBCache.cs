@@ -27,12 +27,15 @@ namespace Nortaren.Mobile.Core.DAL
 
         public static void InvalidateCache()
         {
-            foreach (CollectionCache collectionCache in collectionCaches)
+            lock (createNewSyncObject)
             {
-                collectionCache.Invalidate();
-            }
+                foreach (CollectionCache collectionCache in collectionCaches)
+                {
+                    collectionCache.Invalidate();
+                }
 
-            collectionCaches.Clear();
+                collectionCaches.Clear();
+            }
         }
     }
 }
