@@ -71,7 +71,7 @@ namespace Nortaren.Mobile.Core.DAL
                     //NOTE: this can throw on android
                     SaveSystemItem(note, NOTES_COLLECTION_NAME);
                 }
-                catch (Exception e) { e.ToString(); }
+                catch (Exception e) { Logger.Instance.Log(e); }
             }
         }
 
