@@ -58,6 +58,7 @@ namespace Nortaren.Mobile.Core.DL
         /// path, so tables have to be created again with CreateTables afterwards.
         /// </summary>
         public static void RecreateDataBase(){
+            me.Close();
             File.Delete(dbLocation);
             me = new MainDatabase(dbLocation);
         }
@@ -180,11 +181,19 @@ namespace Nortaren.Mobile.Core.DL
                 // One transaction around all saves so the batch commits together; SaveItem
                 // re-enters the lock already held here.
                 me.BeginTransaction();
-                foreach (var item in items)
+                try
                 {
-                    SaveItem(item, manifest);
+                    foreach (var item in items)
+                    {
+                        SaveItem(item, manifest);
+                    }
+                    me.Commit();
                 }
-                me.Commit();
+                catch
+                {
+                    me.Rollback();
+                    throw;
+                }
             }
         }
 
@@ -195,8 +204,16 @@ namespace Nortaren.Mobile.Core.DL
                 me.BeginTransaction();
                 // Items go in through BulkInsert rather than SaveItem, so no update is tried
                 // first.
-                me.BulkInsert(items, "", manifest);
-                me.Commit();
+                try
+                {
+                    me.BulkInsert(items, "", manifest);
+                    me.Commit();
+                }
+                catch
+                {
+                    me.Rollback();
+                    throw;
+                }
             }
         }
         #endregion

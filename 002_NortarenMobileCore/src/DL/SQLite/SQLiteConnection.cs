@@ -29,6 +29,14 @@ namespace Nortaren.Mobile.Core.DL.SQLite
             Run(() => { connection.Open(); return 0; });
         }
 
+        public void Close()
+        {
+            lock (sync)
+            {
+                connection.Dispose();
+            }
+        }
+
         /// <summary>
         /// Creates the manifest's table and returns true, or adds the columns of new manifest fields to the
         /// existing table and returns false.
@@ -245,6 +253,14 @@ namespace Nortaren.Mobile.Core.DL.SQLite
                     Execute("commit");
                 }
             }
+        }
+
+        /// <summary>
+        /// Rolls back the whole transaction, as EndTransaction does when a run throws.
+        /// </summary>
+        public void Rollback()
+        {
+            EndTransaction("rollback");
         }
 
         /// <summary>
