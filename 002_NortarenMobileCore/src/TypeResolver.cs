@@ -95,7 +95,7 @@ namespace Nortaren.Mobile.Core
             {
                 innerStartIndex = innerStartIndex + bracketsCount;
                 int innerEndIndex = typeName.LastIndexOf("]", typeName.Length - bracketsCount - 1, typeName.Length - bracketsCount - innerStartIndex);
-                endIndex = innerEndIndex < 0 ? typeName.IndexOf(",", innerStartIndex) : innerEndIndex;
+                endIndex = innerEndIndex < 0 ? typeName.IndexOf("]", innerStartIndex) : innerEndIndex;
                 if (endIndex >= 0)
                 {
                     startIndex = endIndex;
