@@ -4,6 +4,7 @@ using Cirrious.CrossCore;
 using Cirrious.MvvmCross.ViewModels;
 using Cirrious.MvvmCross.Views;
 using Nortaren.Localization;
+using Nortaren.Mobile.Core;
 using Nortaren.Mobile.Core.BL.Managers;
 using Nortaren.ViewModels;
 using System.Threading;
@@ -97,9 +98,9 @@ namespace Nortaren.ApplicationObjects
                     Mvx.Resolve<IMessageReporter>().ReportError(LocalizationStrings.Instance.AccessManagerNetworkError);
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                Logger.Instance.Log(ex);
             }
             finally
             {
