@@ -33,7 +33,7 @@ namespace Nortaren.ApplicationObjects
 		{
 			EntitiesManager.FilterConferences = false;
 
-			updateTimer = new Timer(StartUpdate);
+			updateTimer = new Timer(TimerCallback);
 		}
 
 		public event EventHandler<LanguagePopupRequestEventArgs> PopupRequested;
@@ -136,10 +136,10 @@ namespace Nortaren.ApplicationObjects
 			{
 				if (e.Success)
 				{
-					Mvx.Resolve<IInternetActivityReporter>().RemoveInternetActivity();
-
 					if (ChooseCurrentLanguage())
 					{
+						Mvx.Resolve<IInternetActivityReporter>().RemoveInternetActivity();
+
 						ChooseAndLoadConference();
 					}
 				}
@@ -192,6 +192,9 @@ namespace Nortaren.ApplicationObjects
 
                     UpdateManager.UpdateConferenceFinished -= UpdateManager_UpdateConferenceFinished;
 					UpdateManager.UpdateConferenceFinished += UpdateManager_UpdateConferenceFinished;
+
+					UpdateManager.UpdateAborted -= UpdateManager_UpdateAborted;
+					UpdateManager.UpdateAborted += UpdateManager_UpdateAborted;
 
 					Mvx.Resolve<IInternetActivityReporter>().AddInternetActivity();
 
