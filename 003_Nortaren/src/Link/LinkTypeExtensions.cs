@@ -29,7 +29,7 @@ namespace Nortaren.Link
 				return LinkType.Email;
 			}
 
-			var extension = Path.GetExtension(url);
+			var extension = Path.GetExtension(url.Split('?', '#')[0]).ToLowerInvariant();
 			if (string.IsNullOrEmpty(extension))
 			{
 				return LinkType.WebSite;
