@@ -183,7 +183,7 @@ namespace Nortaren.Localization
 
 			SurveySend = "Submit";
 
-			SurveySending = "Submit";
+			SurveySending = "Sending";
 
 			// The escaped quotes make the message show the button label in quotation marks.
 			SurveySendNotes = "Please press the \"Submit\" button, if you are sure everything is filled in correctly. You will not be able to edit answers after submit.";;
