@@ -129,10 +129,14 @@ namespace Nortaren.Mobile.Droid.Adapters
 			return this.viewTypeIndexDict[flattnedTemplatelList[position]];
 		}
 
+		protected override View GetView(int position, View convertView, ViewGroup parent, int templateId)
+		{
+			return base.GetView(position, convertView, parent, flattnedTemplatelList[position]);
+		}
+
 		protected override View GetBindableView(View convertView, object source, int templateId)
 		{
-			var templateIdIndex = this.flattnedViewModelList.IndexOf(source);
-			return base.GetBindableView(convertView, source, flattnedTemplatelList[templateIdIndex]);
+			return base.GetBindableView(convertView, source, templateId);
 		}
 
 		protected override IMvxListItemView CreateBindableView(object dataContext, int templateId)

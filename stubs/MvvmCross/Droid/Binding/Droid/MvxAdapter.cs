@@ -112,7 +112,12 @@ namespace Cirrious.MvvmCross.Binding.Droid.Views
 
 		public override View GetView(int position, View convertView, ViewGroup parent)
 		{
-			return GetBindableView(convertView, GetRawItem(position), ItemTemplateId);
+			return GetView(position, convertView, parent, ItemTemplateId);
+		}
+
+		protected virtual View GetView(int position, View convertView, ViewGroup parent, int templateId)
+		{
+			return GetBindableView(convertView, GetRawItem(position), templateId);
 		}
 
 		public override View GetDropDownView(int position, View convertView, ViewGroup parent)
