@@ -180,6 +180,9 @@ namespace Nortaren.Mobile.Droid.ColorsTransform
 
 			canvas.DrawBitmap(bitmap, 0, 0, paint);
 
+			if (!ReferenceEquals(srcBmp, destBmp))
+				srcBmp.Dispose();
+
 			return destBmp;
 		}
 
@@ -216,6 +219,9 @@ namespace Nortaren.Mobile.Droid.ColorsTransform
 
 			canvas.DrawBitmap(bitmap, 0, 0, paint);
 
+			if (!ReferenceEquals(srcBmp, destBmp))
+				srcBmp.Dispose();
+
 			return destBmp;
 		}
 
@@ -238,6 +244,9 @@ namespace Nortaren.Mobile.Droid.ColorsTransform
 			paint.SetColorFilter(filter);
 
 			canvas.DrawBitmap(bitmap, 0, 0, paint);
+
+			if (!ReferenceEquals(srcBmp, destBmp))
+				srcBmp.Dispose();
 
 			return destBmp;
 		}
