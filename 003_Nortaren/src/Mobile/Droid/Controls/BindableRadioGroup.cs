@@ -39,6 +39,8 @@ namespace Nortaren.Mobile.Droid.Controls
 			base(context)
 		{
 			this.SetWillNotDraw(false);
+
+			this.CheckedChange += RadioGroup_CheckedChange;
 		}
 
 		public BindableRadioGroup(Context context, IAttributeSet attrs) : 
@@ -62,6 +64,9 @@ namespace Nortaren.Mobile.Droid.Controls
 			set {
 
 				bool needRedraw = false;
+
+				if (value == null)
+					value = new List<string>();
 				
 				if (itemsCaptions == null || itemsCaptions.Count != value.Count)
 				{
