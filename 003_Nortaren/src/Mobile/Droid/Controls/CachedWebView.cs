@@ -80,7 +80,7 @@ namespace Nortaren.Mobile.Droid.Controls
             this.SetWebViewClient(webView);
 
             Settings.JavaScriptEnabled = true;
-            Settings.DefaultTextEncodingName = "ansi-1251";
+            Settings.DefaultTextEncodingName = "windows-1251";
             
             try
             {
