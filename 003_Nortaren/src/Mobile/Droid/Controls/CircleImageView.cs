@@ -21,7 +21,7 @@ namespace Nortaren.Mobile.Droid.Controls
 
 		protected override void OnDraw(Android.Graphics.Canvas canvas)
 		{
-			if (this.Drawable == null || ((this.Drawable as BitmapDrawable)).Bitmap == null) {
+			if (this.Drawable == null || !(this.Drawable is BitmapDrawable) || ((this.Drawable as BitmapDrawable)).Bitmap == null) {
 				return;
 			}
 
