@@ -90,11 +90,11 @@ namespace Nortaren.Mobile.Droid.Controls
             base.OnSizeChanged(w, h, oldw, oldh);
 
             // A size change with the flag clear comes from outside, such as new content. The state
-            // is then recomputed from the new height h. The flag is set first so that the resize
-            // the State setter may trigger is consumed and not measured again.
+            // is then recomputed from the new height h. The State setter sets the flag itself only
+            // when it changes the height, so that resize is consumed and not measured again.
             if (!this.innerStateChangeFlag)
             {
-                this.innerStateChangeFlag = true;
+                this.innerStateChangeFlag = false;
                 // Taller than the limit means collapsing is useful. For example, h = 250 with a
                 // 100 px limit gives collapsed, while h = 80 gives hiden.
                 if (h > this.minimizedHeight)
