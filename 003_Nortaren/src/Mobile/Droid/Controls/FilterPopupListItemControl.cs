@@ -50,7 +50,16 @@ namespace Nortaren.Mobile.Droid.Controls
 
 		public FilterPopupListItemControl(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
-			InitComponents();
+			if (this.ChildCount == 0)
+			{
+				InitComponents();
+			}
+			else
+			{
+				this.mainTextView = this.FindViewById<TextView>(Resource.Id.mainTextView);
+				this.checkImageView = this.FindViewById<ImageView>(Resource.Id.checkImageView);
+				this.colorLine = this.FindViewById<LinearLayout>(Resource.Id.line);
+			}
 		}
 
         public event EventHandler<Android.Widget.CompoundButton.CheckedChangeEventArgs> CheckedChange;
