@@ -335,11 +335,17 @@ namespace Nortaren.Mobile.Droid.Controls
         }
 
         /// <summary>
-        /// Runs from both constructors and again from every UpdateControlsView. Each time it wires
-        /// the child event handlers and pushes the stored TextSize and ViewType into the children.
+        /// Runs from both constructors and again from every UpdateControlsView. Only the first run
+        /// inflates the layout, wires the child event handlers and pushes the stored TextSize and
+        /// ViewType into the children; later runs return at once.
         /// </summary>
         private void InitComponents()
         {
+            if (this.radioGroup != null)
+            {
+                return;
+            }
+
             var inflater = (LayoutInflater)Context.GetSystemService(Context.LayoutInflaterService);
             inflater.Inflate(Resource.Layout.GroupSelector, this);
 
