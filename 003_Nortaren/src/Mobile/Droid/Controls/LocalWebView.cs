@@ -27,7 +27,9 @@ namespace Nortaren.Mobile.Droid.Controls
 
         public LocalWebView(Context context)
             : base(context)
-        { }
+        {
+            Init();
+        }
 
         #endregion
 
