@@ -60,7 +60,14 @@ namespace Nortaren.Mobile.Droid.Controls
         public MainMenuItemControl(IntPtr javaReference, JniHandleOwnership transfer)
             : base(javaReference, transfer)
         {
-            InitComponents();
+            if (ChildCount > 0)
+            {
+                BindComponents();
+            }
+            else
+            {
+                InitComponents();
+            }
         }
 
         /// <summary>
@@ -216,6 +223,14 @@ namespace Nortaren.Mobile.Droid.Controls
             this.menuText = (TextViewPlus)FindViewById<TextViewPlus>(Resource.Id.menuItemTextTextView);
             this.menuText.SetTextColor(ViewColors.GrayOrWhiteSelectorTextColor);
             this.menuIndicator = (TextViewPlus)FindViewById<TextViewPlus>(Resource.Id.menuItemIndicatorTextView);
+        }
+
+        private void BindComponents()
+        {
+            this.menuItemBackground = FindViewById<RelativeLayout>(Resource.Id.MenuItemBackground);
+            this.image = FindViewById<CachedImageView>(Resource.Id.menuItemImageView);
+            this.menuText = FindViewById<TextViewPlus>(Resource.Id.menuItemTextTextView);
+            this.menuIndicator = FindViewById<TextViewPlus>(Resource.Id.menuItemIndicatorTextView);
         }
     }
 }
