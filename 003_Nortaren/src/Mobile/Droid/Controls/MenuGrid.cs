@@ -76,7 +76,7 @@ namespace Nortaren.Mobile.Droid.Controls
         {
             get
             {
-                return this.sectionsDictionary;
+                return this.rawSingleSection;
             }
 
             set
@@ -124,7 +124,7 @@ namespace Nortaren.Mobile.Droid.Controls
             var itemParams = new LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.WrapContent, 1f);
 
             this.bindingContextsList.Clear();
-            foreach (var section in this.sectionsDictionary)
+            foreach (var section in this.sectionsDictionary ?? new object[0])
             {
                 // The header binds to the section object itself, so the header template's bindings
                 // work against the section and not against one of its items.
