@@ -62,7 +62,7 @@ namespace Nortaren.Mobile.Droid.Controls
 		public override void SubscribeToEvents()
 		{
 			var textView = this.EditText;
-			if ((textView == null))
+			if ((textView == null) || _subscribed)
 			{
 				return;
 			}
