@@ -245,8 +245,9 @@ namespace Nortaren.Mobile.Droid.Controls
                 {
                     // WebView - html
                     parts.Add(new WebViewPart(WebViewPartType.Html, html.Substring(0, index)));
-                    html = html.Remove(0, index + YOUTUBE_FRAME_TEXT_START.Length);
                 }
+
+                html = html.Remove(0, index + YOUTUBE_FRAME_TEXT_START.Length);
 
                 var index1 = html.IndexOf("\"");
                 // YouTube - video ID
