@@ -18,6 +18,7 @@ namespace Nortaren.Mobile.Droid.Controls
         public OnlineStateControl(Context context, IAttributeSet attrs) : base(context, attrs)
         {
             CreateViews();
+            SetTextAndDrawable();
         }
 
         public bool IsOnline
