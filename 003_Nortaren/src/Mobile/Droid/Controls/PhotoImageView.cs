@@ -67,7 +67,10 @@ namespace Nortaren.Mobile.Droid.Controls
 
                 Bitmap bitmap = BitmapFactory.DecodeByteArray(value, 0, value.Length);
                 this.SetImageBitmap(bitmap);
-                bitmap.Dispose();
+                if (bitmap != null)
+                {
+                    bitmap.Dispose();
+                }
                 this.Visibility = ViewStates.Visible;
             }
         }
