@@ -33,6 +33,7 @@ namespace Nortaren.Mobile.Droid.Controls
                     this.displayedValues = value;
 
                     this.PopulateLeftPicker();
+                    this.leftNumberPicker.Value = 0;
 
                     this.SelectedHour = value.First().Key;
 
@@ -73,6 +74,7 @@ namespace Nortaren.Mobile.Droid.Controls
         private void PopulateLeftPicker()
         {
             var hours = this.displayedValues.Select(x => x.Key.ToString()).ToArray();
+            this.leftNumberPicker.SetDisplayedValues(null);
             this.leftNumberPicker.MinValue = 0;
             this.leftNumberPicker.MaxValue = hours.Count() - 1;
             this.leftNumberPicker.SetDisplayedValues(hours);
@@ -85,6 +87,7 @@ namespace Nortaren.Mobile.Droid.Controls
             this.rightNumberPicker.MinValue = 0;
             this.rightNumberPicker.MaxValue = minutes.Count() - 1;
             this.rightNumberPicker.SetDisplayedValues(minutes);
+            this.SelectedMinute = this.displayedValues[this.SelectedHour][this.rightNumberPicker.Value];
         }
 
         private void LeftNumberChanged(object sender, NumberPicker.ValueChangeEventArgs e)
