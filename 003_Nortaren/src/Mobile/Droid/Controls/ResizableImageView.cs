@@ -28,7 +28,7 @@ namespace Nortaren.Mobile.Droid.Controls
 		/// <summary>
 		/// установка фиксированной высоты
 		/// </summary>
-		public int? FixedHeight { get { return fixedHeight; } set { fixedHeight = (int)Views.ScreenHelper.ConvertDPIToPixels((int)value); } }
+		public int? FixedHeight { get { return fixedHeight; } set { fixedHeight = value == null ? (int?)null : (int)Views.ScreenHelper.ConvertDPIToPixels((int)value); } }
 		int? fixedHeight;
 		#endregion
 
