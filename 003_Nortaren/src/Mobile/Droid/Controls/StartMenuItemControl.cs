@@ -26,11 +26,13 @@ namespace Nortaren.Mobile.Droid.Controls
 		public StartMenuItemControl(Context context)
 			: base(context)
 		{
+			this.InitComponents();
 		}
 
 		public StartMenuItemControl(Context context, IAttributeSet attrs)
 			: base(context, attrs)
 		{
+			this.InitComponents();
 		}
 
 		public StartMenuItemControl(IntPtr javaReference, JniHandleOwnership transfer)
@@ -102,6 +104,11 @@ namespace Nortaren.Mobile.Droid.Controls
 
 		private void InitComponents()
 		{
+			if (this.menuText != null)
+			{
+				return;
+			}
+
 			var inflater = (LayoutInflater)this.Context.GetSystemService(Context.LayoutInflaterService);
 
 			inflater.Inflate(Resource.Layout.StartMenuItemControl, this);
