@@ -42,6 +42,7 @@ namespace Android.Media
 		public void Stop() { startPosition = 0; clock.Reset(); prepared = false; }
 		public void SeekTo(int msec) { var running = clock.IsRunning; startPosition = Math.Max(0, Math.Min(msec, Duration)); clock.Reset(); if (running) Start(); }
 		public void Release() { Stop(); DataSource = null; }
+		public void Reset() { Release(); }
 		public void SetOnBufferingUpdateListener(IOnBufferingUpdateListener l) { buffering = l; }
 		public void SetOnCompletionListener(IOnCompletionListener l) { completion = l; }
 	}

@@ -118,6 +118,7 @@ namespace Android.OS
 		public Looper Looper { get { return looper; } }
 		public bool Post(Action work) { looper.Enqueue(work, 0, this); return true; }
 		public bool PostDelayed(Action work, long delayMillis) { looper.Enqueue(work, delayMillis, this); return true; }
+		public void RemoveCallbacksAndMessages(Java.Lang.Object token) { looper.Remove(this, null); }
 	}
 
 	public static class Environment

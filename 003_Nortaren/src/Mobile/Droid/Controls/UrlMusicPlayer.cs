@@ -56,12 +56,27 @@ namespace Nortaren.Mobile.Droid.Controls
 			}
 		}
 
+		protected override void OnAttachedToWindow()
+		{
+			base.OnAttachedToWindow();
+			if (mediaPlayer == null)
+			{
+				mediaPlayer = new MediaPlayer();
+				mediaPlayer.SetOnBufferingUpdateListener(this);
+				mediaPlayer.SetOnCompletionListener(this);
+			}
+		}
+
 		protected override void OnDetachedFromWindow()
 		{
 			base.OnDetachedFromWindow();
 			if (mediaPlayer != null)
 			{
+				handler.RemoveCallbacksAndMessages(null);
 				mediaPlayer.Stop();
+				mediaPlayer.Release();
+				mediaPlayer = null;
+				mediaFileLengthInMilliseconds = 0;
 			}
 		}
 
@@ -81,16 +96,21 @@ namespace Nortaren.Mobile.Droid.Controls
 				return;
 			}
 
-			try
+			if (mediaFileLengthInMilliseconds == 0)
 			{
-				mediaPlayer.SetDataSource(Url);
-				mediaPlayer.Prepare(); // might take long! (for buffering, etc)
-			}
-			catch
-			{
-			}
+				try
+				{
+					mediaPlayer.SetDataSource(Url);
+					mediaPlayer.Prepare(); // might take long! (for buffering, etc)
+				}
+				catch
+				{
+					mediaPlayer.Reset();
+					return;
+				}
 
-			mediaFileLengthInMilliseconds = mediaPlayer.Duration; // this is the time (TOTAL Duration)
+				mediaFileLengthInMilliseconds = mediaPlayer.Duration; // this is the time (TOTAL Duration)
+			}
 			if (!mediaPlayer.IsPlaying)
 			{
 				mediaPlayer.Start();
