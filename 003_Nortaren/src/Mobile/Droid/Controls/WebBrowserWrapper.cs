@@ -54,7 +54,7 @@ namespace Nortaren.Mobile.Droid.Controls
 				string sourceId = consoleMessage.SourceId();
 				if (messageLevel == ConsoleMessage.MessageLevel.Error)
 				{
-					throw new Exception(string.Format("Javascript error at file '{0}' line: {1}, message: '{2}'", sourceId, lineNumber, message));
+					Android.Util.Log.Error("WebBrowserWrapper", string.Format("Javascript error at file '{0}' line: {1}, message: '{2}'", sourceId, lineNumber, message));
 				}
 
 				return base.OnConsoleMessage(consoleMessage);
