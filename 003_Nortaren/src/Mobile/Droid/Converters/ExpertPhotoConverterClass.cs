@@ -8,7 +8,7 @@ namespace Nortaren.Mobile.Droid.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            if ((string)value != "")
+            if (!string.IsNullOrEmpty((string)value))
             {
                 return value;
             }
