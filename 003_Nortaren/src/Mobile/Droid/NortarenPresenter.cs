@@ -28,12 +28,9 @@ namespace Nortaren.Mobile.Droid
 				{					
 					var fragmentManagerIntent = new Intent(Activity, typeof(FragmentContainer));
 					fragmentManagerIntent.AddFlags(ActivityFlags.ReorderToFront);
-					if (FragmentContainer == null)
-					{
-						FragmentContainer.StartFragmentType = viewType;
-						FragmentContainer.StartFragmentViewModelType = request.ViewModelType;
-						FragmentContainer.StartFragmentViewModelRequest = request;
-					}
+					FragmentContainer.StartFragmentType = viewType;
+					FragmentContainer.StartFragmentViewModelType = request.ViewModelType;
+					FragmentContainer.StartFragmentViewModelRequest = request;
 					Activity.StartActivity(fragmentManagerIntent);
 				}
 				else
