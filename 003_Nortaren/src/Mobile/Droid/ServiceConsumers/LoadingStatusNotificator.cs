@@ -17,6 +17,8 @@ namespace Nortaren.Mobile.Droid.ServiceConsumers
 		{
 			context = applicationContext;
 			var source = Mvx.Resolve<IInternetActivityService> ();
+			source.ActivityShown += Source_ActivityShown;
+			source.ActivityHidden += Source_ActivityHidden;
 			notifer = (NotificationManager)context.GetSystemService (Context.NotificationService);			
 		}
 
