@@ -13,6 +13,7 @@ namespace Nortaren.Mobile.Droid.Views
     {
       base.OnCreateView(inflater, null, savedInstanceState);
       SetHeaderContent(Resource.Layout.input_question_header);
+      ViewModel.PropertyChanged -= ViewModelPropertyChanged;
       ViewModel.PropertyChanged += ViewModelPropertyChanged;
       return this.BindingInflate(Resource.Layout.input_question_content, null);
     }
@@ -32,6 +33,7 @@ namespace Nortaren.Mobile.Droid.Views
         else if (dialog != null)
         {
           dialog.Dismiss();
+          dialog = null;
         }
       }
     }
