@@ -37,6 +37,7 @@ namespace Nortaren.Mobile.Droid.Views
 
             var enterTextView = view.FindViewById<TextView>(Resource.Id.PinEditText);            
             enterTextView.EditorAction += HandleTextEditorAction;
+            ViewModel.PropertyChanged -= ViewModelPropertyChanged;
             ViewModel.PropertyChanged += ViewModelPropertyChanged;
 
             return view;
@@ -69,7 +70,10 @@ namespace Nortaren.Mobile.Droid.Views
                 ViewModel.DoAuthentication.Execute(null);
                 e.Handled = true;
             }
-            e.Handled = false;
+            else
+            {
+                e.Handled = false;
+            }
         }
 
 
