@@ -32,12 +32,12 @@ namespace Nortaren.Mobile.Droid.Views
                 return;
 
             Dialog.Window.SetBackgroundDrawable(new ColorDrawable(Color.Transparent));
-            SetStyle(StyleNormal, Resource.Style.CustomDialog);
         }
 
         public override Dialog OnCreateDialog(Bundle savedState)
         {
             EnsureBindingContextSet(savedState);
+            SetStyle(StyleNormal, Resource.Style.CustomDialog);
             var dialog = base.OnCreateDialog(savedState);
             
             dialog.RequestWindowFeature((int)WindowFeatures.NoTitle);
