@@ -40,7 +40,7 @@ namespace Nortaren.Mobile.Droid.Views.Catalog
                 ViewModel.RaisePropertyChanged<string>(() => ViewModel.SearchText);
                 e.Handled = true;
             }
-            e.Handled = false;
+            else e.Handled = false;
         }
 
         public override void OnStart()
