@@ -88,6 +88,7 @@ namespace Nortaren.Mobile.Droid.Views
 				SettingManager.SetSetting (downloadId.ToString (), item.Url);
 
 
+				DownloadManagerBroadcastReciever.DownloadCompleted -= FileDownloadCompleted;
 				DownloadManagerBroadcastReciever.DownloadCompleted += FileDownloadCompleted;
 			});
 
@@ -234,7 +235,7 @@ namespace Nortaren.Mobile.Droid.Views
 								file.RaisePropertyChanged ("LoadingState");
 								continue;
 							}
-							else if (fileArgs.Status == DownloadStatus.Running)
+							else if (fileArgs.Status == DownloadStatus.Running || fileArgs.Status == DownloadStatus.Pending || fileArgs.Status == DownloadStatus.Paused)
 							{
 								file.LoadingState = LocalizationStrings.Instance.FileLoadingText;
 
