@@ -29,9 +29,9 @@ namespace Nortaren.Mobile.Droid.Views
             ViewModel.UpdateData();
         }
 
-        public override void OnPause()
+        public override void OnStop()
         {
-            base.OnPause();
+            base.OnStop();
             MessagesLogic.MessageReceived -= MessageReceived;
         }
 
