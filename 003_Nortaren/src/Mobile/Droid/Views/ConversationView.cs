@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Android.App;
 using Android.Content;
@@ -28,6 +29,7 @@ namespace Nortaren.Mobile.Droid.Views
 
         private int _PreviousVisibleItemCount;
         private ConversationViewListAdapter listAdapter;
+        private readonly Dictionary<MessageCell, Tuple<MessageModel, System.ComponentModel.PropertyChangedEventHandler>> cellHandlers = new Dictionary<MessageCell, Tuple<MessageModel, System.ComponentModel.PropertyChangedEventHandler>>();
 
         #endregion
 
@@ -59,7 +61,13 @@ namespace Nortaren.Mobile.Droid.Views
                      cell.IsLeft = !item.IsMine;
                      cell.IsSent = item.IsSent;
                      cell.IsRead = item.IsRead;
-                     item.PropertyChanged += (s, e) =>
+                     Tuple<MessageModel, System.ComponentModel.PropertyChangedEventHandler> previous;
+                     if (this.cellHandlers.TryGetValue(cell, out previous))
+                     {
+                         previous.Item1.PropertyChanged -= previous.Item2;
+                     }
+
+                     System.ComponentModel.PropertyChangedEventHandler handler = (s, e) =>
                      {
                          if (e.PropertyName == "IsSent")
                          {
@@ -71,6 +79,8 @@ namespace Nortaren.Mobile.Droid.Views
                              cell.IsRead = item.IsRead;
                          }
                      };
+                     item.PropertyChanged += handler;
+                     this.cellHandlers[cell] = Tuple.Create(item, handler);
 
                      return cell;
                  }) { ItemsSource = ViewModel.Messages };
@@ -101,6 +111,16 @@ namespace Nortaren.Mobile.Droid.Views
             MessagesLogic.CurrentlyOpenedConversationContactCollection = ViewModel.ConversationContact.ContactCollection;
         }
 
+        public override void OnResume()
+        {
+            base.OnResume();
+            AdvertisingManager.Instance.StopBarBanner();
+            AdvertisingManager.Instance.StopPageBanner();
+
+            MessagesLogic.CurrentlyOpenedConversationContactId = ViewModel.ConversationContact.ContactId;
+            MessagesLogic.CurrentlyOpenedConversationContactCollection = ViewModel.ConversationContact.ContactCollection;
+        }
+
         public override void OnPause()
         {
             base.OnPause();
@@ -109,6 +129,18 @@ namespace Nortaren.Mobile.Droid.Views
 
             MessagesLogic.CurrentlyOpenedConversationContactId = null;
             MessagesLogic.CurrentlyOpenedConversationContactCollection = null;
+        }
+
+        public override void OnDestroyView()
+        {
+            ViewModel.PropertyChanged -= this.ViewModel_PropertyChanged;
+            foreach (var entry in this.cellHandlers.Values)
+            {
+                entry.Item1.PropertyChanged -= entry.Item2;
+            }
+
+            this.cellHandlers.Clear();
+            base.OnDestroyView();
         }
 
         private void ScrollToLastVisiblePositionIfNeed()
