@@ -31,22 +31,29 @@ namespace Nortaren.Mobile.Droid.Views
             var query = new DownloadManager.Query();
             query.SetFilterById(downloadId);
             var cursor = downloadManager.InvokeQuery(query);
-            if (!cursor.MoveToFirst())
-                return null;
-            int statusColumn = cursor.GetColumnIndex(DownloadManager.ColumnStatus);
-            DownloadStatus downloadStatus;
-            Enum.TryParse(cursor.GetInt(statusColumn).ToString(), out downloadStatus);
-
-            string mime = downloadManager.GetMimeTypeForDownloadedFile(downloadId);
-
-            return new DownloadedEventArgs()
+            try
             {
-                DownloadId = downloadId,
-                LocalFilePath = cursor.GetString(cursor.GetColumnIndex(DownloadManager.ColumnLocalUri)),
-                FileUrl = cursor.GetString(cursor.GetColumnIndex(DownloadManager.ColumnUri)),
-                FileType = mime,
-                Status = downloadStatus
-            };
+                if (!cursor.MoveToFirst())
+                    return null;
+                int statusColumn = cursor.GetColumnIndex(DownloadManager.ColumnStatus);
+                DownloadStatus downloadStatus;
+                Enum.TryParse(cursor.GetInt(statusColumn).ToString(), out downloadStatus);
+
+                string mime = downloadManager.GetMimeTypeForDownloadedFile(downloadId);
+
+                return new DownloadedEventArgs()
+                {
+                    DownloadId = downloadId,
+                    LocalFilePath = cursor.GetString(cursor.GetColumnIndex(DownloadManager.ColumnLocalUri)),
+                    FileUrl = cursor.GetString(cursor.GetColumnIndex(DownloadManager.ColumnUri)),
+                    FileType = mime,
+                    Status = downloadStatus
+                };
+            }
+            finally
+            {
+                cursor.Close();
+            }
         }
 
         public static event EventHandler<DownloadedEventArgs> DownloadCompleted = (param0, param1) => { };
