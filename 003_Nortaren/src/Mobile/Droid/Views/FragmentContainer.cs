@@ -145,9 +145,14 @@ namespace Nortaren.Mobile.Droid.Views
             return Intent.Extras != null && Intent.Extras.ContainsKey("URL");
         }
 
+        private int backStackCount = 0;
+
         private void BackStackChanged(object sender, EventArgs e)
         {
-            if (pagesList != null && pagesList.Count > 1)
+            var count = SupportFragmentManager.BackStackEntryCount;
+            var popped = count < backStackCount;
+            backStackCount = count;
+            if (popped && pagesList != null && pagesList.Count > 1)
             {
                 pagesList.RemoveAt(pagesList.Count - 1);
                 var pageParam = pagesList.Last();
@@ -233,7 +238,7 @@ namespace Nortaren.Mobile.Droid.Views
             }
 
             progressDialog = new ProgressDialog();
-            progressDialog.Show(SupportFragmentManager, null);
+            SupportFragmentManager.BeginTransaction().Add(progressDialog, null).CommitAllowingStateLoss();
 
 	        if (!IsInTabletMode && pageMenuDrawer!=null)
 	        {
@@ -250,7 +255,7 @@ namespace Nortaren.Mobile.Droid.Views
 
             ShowWithoutMenuClose(fragmentType, viewModelType, request, clearTop);
             this.clearTop = false;
-                progressDialog.Dismiss();
+                progressDialog.DismissAllowingStateLoss();
         }
 
         void ShowWithoutMenuClose(Type fragmentType, Type viewModelType, MvxViewModelRequest request, bool clearTop = false)

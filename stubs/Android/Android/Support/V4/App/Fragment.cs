@@ -80,7 +80,7 @@ namespace Android.Support.V4.App
 	{
 		public const int StyleNormal = 0, StyleNoTitle = 1, StyleNoFrame = 2, StyleNoInput = 3;
 
-		bool dismissed = true, viewDestroyed;
+		bool dismissed, shownByMe, viewDestroyed;
 
 		public DialogFragment() { }
 		protected DialogFragment(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
@@ -92,8 +92,10 @@ namespace Android.Support.V4.App
 		public int Theme { get; private set; }
 
 		public void SetStyle(int style, int theme) { Style = style; Theme = theme; }
-		public virtual void Show(FragmentManager manager, string tag) { dismissed = false; manager.BeginTransaction().Add(this, tag).Commit(); }
-		public virtual int Show(FragmentTransaction transaction, string tag) { dismissed = false; return transaction.Add(this, tag).Commit(); }
+		public virtual void Show(FragmentManager manager, string tag) { dismissed = false; shownByMe = true; manager.BeginTransaction().Add(this, tag).Commit(); }
+		public virtual int Show(FragmentTransaction transaction, string tag) { dismissed = false; shownByMe = true; return transaction.Add(this, tag).Commit(); }
+		// Added by a transaction of the app's own, it counts as shown once it is attached.
+		public override void OnAttach(Android.App.Activity activity) { base.OnAttach(activity); if (!shownByMe) dismissed = false; }
 		public virtual void Dismiss() { DismissInternal(); }
 		public virtual void DismissAllowingStateLoss() { DismissInternal(); }
 
