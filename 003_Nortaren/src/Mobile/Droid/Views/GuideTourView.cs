@@ -36,6 +36,7 @@ namespace Nortaren.Mobile.Droid.Views
             indicator = view.FindViewById<CirclePageIndicator>(Resource.Id.indicator);
             indicator.PositionChanged += indicator_PositionChanged;
 
+            ViewModel.OnNext -= this.ViewModel_NextButton_Click;
             ViewModel.OnNext += this.ViewModel_NextButton_Click;
 
             indicator.SetViewPager(pager);
