@@ -63,7 +63,9 @@ namespace Nortaren.Mobile.Droid.Views
       indicator.SetViewPager(pager);
       pager.OffscreenPageLimit = 2;
       ViewModel.ShowLanguageSelectiorDialog = ShowLanguagePopupDialog;
+      ViewModel.UpdateConferenceFinished -= ViewModel_UpdateConferenceFinished;
       ViewModel.UpdateConferenceFinished += ViewModel_UpdateConferenceFinished;
+      ViewModel.NextButton_Click -= ViewModel_NextButton_Click;
       ViewModel.NextButton_Click += ViewModel_NextButton_Click;
       return view;
     }
