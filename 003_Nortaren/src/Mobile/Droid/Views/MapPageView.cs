@@ -62,6 +62,7 @@ namespace Nortaren.Mobile.Droid.Views
 			frame.SetBackgroundColor(Color.Transparent);
 			(view as ViewGroup).AddView(frame, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.FillParent, ViewGroup.LayoutParams.FillParent));
 
+			ViewModel.PropertyChanged -= ViewModel_PropertyChanged;
 			ViewModel.PropertyChanged += ViewModel_PropertyChanged;
 			return view;
 		}
