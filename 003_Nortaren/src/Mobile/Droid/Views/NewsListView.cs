@@ -49,6 +49,7 @@ namespace Nortaren.Mobile.Droid.Views
                 if (progressDialog != null)
                 {
                     progressDialog.Dismiss();
+                    progressDialog = null;
                 }
             }
         }
