@@ -13,6 +13,7 @@ namespace Nortaren.Mobile.Droid.Views
     {
       base.OnCreateView(inflater, null, savedInstanceState);
       SetHeaderContent(Resource.Layout.sendexpertmessage_header);
+      ViewModel.PropertyChanged -= ViewModelPropertyChanged;
       ViewModel.PropertyChanged += ViewModelPropertyChanged;
       return this.BindingInflate(Resource.Layout.sendexpertmessage_content, null);
     }
@@ -32,6 +33,7 @@ namespace Nortaren.Mobile.Droid.Views
         else if (dialog != null)
         {
           dialog.Dismiss();
+          dialog = null;
         }
       }
     }
