@@ -267,7 +267,7 @@ namespace Nortaren.Mobile.Droid.Views
             }
             else
             {
-                edittext.InputType = InputTypes.TextFlagMultiLine;
+                edittext.InputType = InputTypes.ClassText | InputTypes.TextFlagMultiLine;
                 edittext.Hint = ViewLocalizationStrings.Instance.SurveyWriteHere;
                 edittext.SetMinLines(12);
                 edittext.SetSingleLine(false);
