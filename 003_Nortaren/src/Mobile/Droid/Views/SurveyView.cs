@@ -71,7 +71,7 @@ namespace Nortaren.Mobile.Droid.Views
                 {
                     ViewModel.PageIndex = (e.Position);
                     nextBtn.Visibility = e.Position == ViewModel.SurveyUI.Pages.Count - 1 ? ViewStates.Gone : ViewStates.Visible;
-                    prevBtn.Visibility = e.Position == 0 ? ViewStates.Gone : ViewStates.Visible;
+                    prevBtn.Visibility = e.Position == 0 || ViewModel.IsReadonly ? ViewStates.Gone : ViewStates.Visible;
                     progress.Progress = ((int)(((double)(ViewModel.PageIndex + 1) / (double)ViewModel.SurveyUI.Pages.Count) * 100.0d));
                     activity.CloseKeyboard();
                 };
@@ -106,6 +106,7 @@ namespace Nortaren.Mobile.Droid.Views
                 else if (dialog != null)
                 {
                     dialog.Dismiss();
+                    dialog = null;
                     if (ViewModel.IsReadonly)
                         prevBtn.Visibility = ViewStates.Gone;
                 }
