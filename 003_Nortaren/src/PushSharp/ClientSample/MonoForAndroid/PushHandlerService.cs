@@ -103,13 +103,14 @@ namespace PushSharp.ClientSample.MonoForAndroid
             intent.SetFlags(ActivityFlags.NewTask | ActivityFlags.ClearTop);
             intent.PutExtra("URL", url);
 
-            PendingIntent pendingIntent = PendingIntent.GetActivity(this, 1, intent, PendingIntentFlags.CancelCurrent);
+            int notificationId = (int)DateTime.UtcNow.Ticks;
+            PendingIntent pendingIntent = PendingIntent.GetActivity(this, notificationId, intent, PendingIntentFlags.CancelCurrent);
 
             Notification notification = new Notification.Builder(this).SetContentIntent(pendingIntent).SetSmallIcon(Resource.Drawable.Icon).SetDefaults(NotificationDefaults.All).SetContentTitle(title).SetContentText(desc).SetAutoCancel(true).Build();
 
             if (notificationManager != null)
             {
-                notificationManager.Notify((int)DateTime.UtcNow.Ticks, notification);
+                notificationManager.Notify(notificationId, notification);
             }
         }
 	}
