@@ -107,8 +107,8 @@ namespace Nortaren.ViewModels.Areas
                     {
                         double x = 0; double y = 0;
 
-                        if (double.TryParse(coords[0], System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture, out y) &&
-                            double.TryParse(coords[1], System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture, out x))
+                        if (double.TryParse(coords[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out y) &&
+                            double.TryParse(coords[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out x))
                         {
 
                             marker.Latitude = x;
