@@ -50,6 +50,10 @@ namespace Nortaren.ViewModels
                     {
                         UserLastName = String.Join(" ", nameParts.Skip(1));
                     }
+                    else
+                    {
+                        UserLastName = String.Empty;
+                    }
                 }
             }
         }
