@@ -14,16 +14,18 @@ namespace Nortaren.ViewModels
 	{
 		private bool blockFlayoutGestures;
 		private string linkedConferenceName;
+		private readonly WeakEventHandler<UpdateConferenceFinishedEventArgs> updateConferenceFinishedHandler;
 		
 		public BasePageViewModel()
 		{
-			UpdateManager.UpdateConferenceFinished += new WeakEventHandler<UpdateConferenceFinishedEventArgs>(HandleUpdateConferenceFinished).Handler;
+			this.updateConferenceFinishedHandler = new WeakEventHandler<UpdateConferenceFinishedEventArgs>(HandleUpdateConferenceFinished);
+			UpdateManager.UpdateConferenceFinished += this.updateConferenceFinishedHandler.Handler;
 			this.linkedConferenceName = SettingManager.CurrentConferenceInternalName;
 			IsLoading = false;
 		}
 
 		~BasePageViewModel() {
-			UpdateManager.UpdateConferenceFinished -= HandleUpdateConferenceFinished;
+			UpdateManager.UpdateConferenceFinished -= this.updateConferenceFinishedHandler.Handler;
 		}
 		
 		private bool isLoading;				
@@ -69,7 +71,7 @@ namespace Nortaren.ViewModels
 		}
 
 		public void ReleaseDelegates(){
-			UpdateManager.UpdateConferenceFinished -= HandleUpdateConferenceFinished;
+			UpdateManager.UpdateConferenceFinished -= this.updateConferenceFinishedHandler.Handler;
 		}
 
 		public void HandleUpdateConferenceFinished (object sender, UpdateConferenceFinishedEventArgs e)
