@@ -165,12 +165,10 @@ namespace Nortaren.ViewModels.Chat.UiController.ViewModels.Conversation
 
                 var isLastVisibleMessage = LastVisibleItemIndex == Messages.Count - 1;
 
-                var messagesLoadedCount = LoadMessages(0, Messages.Count);
+                LoadMessages(0, Messages.Count);
 
                 if (isLastVisibleMessage)
                     LastVisibleItemIndex = Messages.Count - 1;
-                else
-                    LastVisibleItemIndex += messagesLoadedCount;
             }
             finally
             {
