@@ -172,29 +172,32 @@ namespace Nortaren.ViewModels.Chat.ViewModels.History
 			UiThreadDispatcher.RequestMainThreadAction(
 				() =>
 					{
-						var item = HistoryItems.FirstOrDefault(x => x.Contact.ContactId == contactId);
-
-						if (item == null)
+						lock (HistoryItems)
 						{
-							if (targetContact == null)
-							{
-								throw new InvalidOperationException();
-							}
+							var item = HistoryItems.FirstOrDefault(x => x.Contact.ContactId == contactId);
 
-							var o = CreateDataModel(targetContact, message);
-							o.LastMessageText.Contains("fifuif");
-							HistoryItems.Insert(0, o);
-							RaisePropertyChanged(() => HistoryItems);
-							RaisePropertyChanged(() => IsConversationHistoryEmpty);
-						}
-						else
-						{
-							if (message.Date >= item.LastMessage.Date)
+							if (item == null)
 							{
-								item.LastMessage = message;
-							}
+								if (targetContact == null)
+								{
+									throw new InvalidOperationException();
+								}
 
-							item.UpdateIndicator();
+								var o = CreateDataModel(targetContact, message);
+								o.LastMessageText.Contains("fifuif");
+								HistoryItems.Insert(0, o);
+								RaisePropertyChanged(() => HistoryItems);
+								RaisePropertyChanged(() => IsConversationHistoryEmpty);
+							}
+							else
+							{
+								if (message.Date >= item.LastMessage.Date)
+								{
+									item.LastMessage = message;
+								}
+
+								item.UpdateIndicator();
+							}
 						}
 					});
 		}
