@@ -104,7 +104,7 @@ namespace Nortaren.ViewModels.Experts
                     double.TryParse(value.Value.ToString(), System.Globalization.NumberStyles.Any, CultureInfo.InvariantCulture, out realValue);
 
                     var likenessValueFieldExists = Item.Fields.Contains("Compatibility");
-                    var compatibilityValue = likenessValueFieldExists ? (double)Item.Fields["Compatibility"].Value : 0;
+                    var compatibilityValue = likenessValueFieldExists && Item.Fields["Compatibility"].Value != null ? (double)Item.Fields["Compatibility"].Value : 0;
                     if (compatibilityValue >= realValue)
                     {
                         return true;
@@ -387,6 +387,7 @@ namespace Nortaren.ViewModels.Experts
             await Nortaren.Mobile.Core.BL.Managers.VotesManager.GetRatingVotesCount(this.Item);
 
             this.RaisePropertyChanged(()=>this.LikeButtonTitle);
+            this.RaisePropertyChanged(()=>this.RatingVotesCount);
         }
 
         protected override void TapAction()
