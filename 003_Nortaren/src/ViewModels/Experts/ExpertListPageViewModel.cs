@@ -69,8 +69,14 @@ namespace Nortaren.ViewModels.Experts
 
         protected override void ApplySearchFilterForGroup(IEnumerable<Mobile.Core.BL.Contracts.BusinessEntityBase> groupItems, string groupValue)
         {
-            var targetExpertsGroup =
-                participationGroupWithParticipationType.Values.First(o => o.GroupKey == groupValue);
+            ExpertsGroupedListViewModel targetExpertsGroup;
+            lock (participationGroupWithParticipationType)
+            {
+                targetExpertsGroup =
+                    participationGroupWithParticipationType.Values.FirstOrDefault(o => o.GroupKey == groupValue);
+            }
+            if (targetExpertsGroup == null)
+                return;
             targetExpertsGroup.ItemsList = groupItems.ToArray();
         }
 
@@ -94,25 +100,28 @@ namespace Nortaren.ViewModels.Experts
 
             if (typesTitlesChanged || ShowFavorites)
             {
-                var targetParticipationGroups = participationGroupWithParticipationType.Keys.ToArray();
-                for (int i = 0; i < targetParticipationGroups.Length; i++)
+                lock (participationGroupWithParticipationType)
                 {
-                    if (!TypesTitles.ContainsValue(targetParticipationGroups[i]))
+                    var targetParticipationGroups = participationGroupWithParticipationType.Keys.ToArray();
+                    for (int i = 0; i < targetParticipationGroups.Length; i++)
                     {
-                        participationGroupWithParticipationType.Remove(targetParticipationGroups[i]);
+                        if (!TypesTitles.ContainsValue(targetParticipationGroups[i]))
+                        {
+                            participationGroupWithParticipationType.Remove(targetParticipationGroups[i]);
+                        }
                     }
-                }
 
-                lock (TypesTitles)
-                {
-                    foreach (var group in TypesTitles)
+                    lock (TypesTitles)
                     {
-                        var groupExperts =
-                            group.Key == "KF_ALL"
-                                ? Items
-                                : Items.Where(o => (string)o.Fields["Type"].Value == group.Key);
-                        string groupKey = group.Value;
-                        participationGroupWithParticipationType[groupKey] = CreateGroupModel(groupExperts, groupKey);
+                        foreach (var group in TypesTitles)
+                        {
+                            var groupExperts =
+                                group.Key == "KF_ALL"
+                                    ? Items
+                                    : Items.Where(o => (string)o.Fields["Type"].Value == group.Key);
+                            string groupKey = group.Value;
+                            participationGroupWithParticipationType[groupKey] = CreateGroupModel(groupExperts, groupKey);
+                        }
                     }
                 }
             }
