@@ -64,7 +64,7 @@ namespace Nortaren.ViewModels.Experts
             List<Group<String, BusinessEntityBase>> groupedList =
                 new List<Group<String, BusinessEntityBase>>(Math.Min(nameFilteredBlocks.Length, 8));
 
-            if (nameFilteredBlocks.Length > 0 && !Char.IsLetter(nameFilteredBlocks[0].GetValue<String>("LastName")[0]))
+            if (nameFilteredBlocks.Length > 0 && (String.IsNullOrEmpty(nameFilteredBlocks[0].GetValue<String>("LastName")) || !Char.IsLetter(nameFilteredBlocks[0].GetValue<String>("LastName")[0])))
             {
                 groupedList.Add(new Group<String, BusinessEntityBase>(currentGroupKey.ToString(), Enumerable.Empty<BusinessEntityBase>()));
             }
@@ -72,7 +72,7 @@ namespace Nortaren.ViewModels.Experts
             foreach (var expert in nameFilteredBlocks)
             {
                 var value = expert.GetValue<String>("LastName");
-                Char key = value[0];
+                Char key = String.IsNullOrEmpty(value) ? '#' : value[0];
                 if (groupedList.Count == 1 && !Char.IsLetter(key) ||
                     Char.ToUpperInvariant(key) == currentGroupKey)
                 {
