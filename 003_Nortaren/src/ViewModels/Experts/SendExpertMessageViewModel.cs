@@ -49,7 +49,7 @@ namespace Nortaren.ViewModels.Experts
                         return;
                     }
 
-                    var regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,4})+)$");
+                    var regex = new Regex(@"^([\w\.\-\+]+)@([\w\-]+)((\.(\w){2,})+)$");
                     var match = regex.Match(this.UserEmail ?? "");
                     if (!Anonymous && !match.Success)
                     {
@@ -244,7 +244,7 @@ namespace Nortaren.ViewModels.Experts
 
         public override void UpdateData()
         {
-            var item = DataManager.GetItem(this.ItemId, "Participants");
+            var item = DataManager.GetItem(this.ItemId, String.IsNullOrEmpty(this.CollectionName) ? "Participants" : this.CollectionName);
             if (item == null)
             {
                 this.Close(this);
