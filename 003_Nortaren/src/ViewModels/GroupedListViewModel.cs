@@ -121,7 +121,7 @@ namespace Nortaren.ViewModels.BasedViewModels
         {
             get
             {
-                if (this.itemsList.Any())
+                if (this.itemsList != null && this.itemsList.Any())
                 {
                     return false;
                 }
