@@ -9,6 +9,7 @@ using Nortaren.ViewModels.ApplicationObjects;
 using System.Globalization;
 using Nortaren.Mobile.Core.SAL;
 using System.ComponentModel;
+using Nortaren.Mobile.Core;
 
 namespace Nortaren.ViewModels
 {
@@ -18,10 +19,12 @@ namespace Nortaren.ViewModels
         #region Constructors
         public HomeViewModel()
 		{
-			AdvertisingManager.Instance.PropertyChanged += (sender, e) =>
-				{
-					RaisePropertyChanged("BarBanner");
-				};
+			AdvertisingManager.Instance.PropertyChanged += new WeakEventHandler<PropertyChangedEventArgs>(OnAdvertisingPropertyChanged).Handler;
+        }
+
+        private void OnAdvertisingPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            RaisePropertyChanged("BarBanner");
         }
         
 		#endregion
