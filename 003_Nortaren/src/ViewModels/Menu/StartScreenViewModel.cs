@@ -127,6 +127,7 @@ namespace Nortaren.ViewModels.Menu
 					int menuIndex = -1;
 
                     allConferenceId = null;
+                    AllConferenceTitle = null;
 
 					foreach(var menuItem in xml.Descendants("menuItem")){
 						var autorizeAccessOnly = menuItem.Attribute("autorizeAccessOnly") != null ? bool.Parse(menuItem.Attribute("autorizeAccessOnly").Value) : false;
