@@ -97,6 +97,7 @@ namespace Nortaren.ViewModels.News
 
                 message = value;
                 RaisePropertyChanged(() => TwitterMessageLengthLeft);
+                RaisePropertyChanged(() => SendButtomEnabled);
             }
         }
 
