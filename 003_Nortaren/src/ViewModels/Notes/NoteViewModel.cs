@@ -60,7 +60,7 @@ namespace Nortaren.ViewModels.Notes
                     case NoteType.Person:
                         var names = new List<string>();
                         
-                        if (Item != null)
+                        if (linkedItem != null)
                         {
                             var firstName = (string)linkedItem.Fields["FirstName"].Value;
                             var lastName = (string)linkedItem.Fields["LastName"].Value;
