@@ -351,7 +351,7 @@ namespace Nortaren.ViewModels.Panorama
             var eventsProfileData = rootEvents
                 .Where(o => 
                     o.Fields["DateBegin"].Value != null &&
-                    ((DateTime?)o.Fields["DateEnd"].Value).Value > DateTime.Now)
+                    (DateTime?)o.Fields["DateEnd"].Value > DateTime.Now)
                 .OrderBy(o => (DateTime?)o.Fields["DateBegin"].Value)
                 .ThenBy(o => o.Fields["Title"].Value)
                 .Take(6)
