@@ -240,7 +240,9 @@ namespace Nortaren.ViewModels.Program.EventProfile
                     .Select(o => o.Key);
 
             var workersType = DataManager.GetItemsWhere("Parameter", "ParticipantsGroups", "Metadata").FirstOrDefault();
-            var workersTypesAOC = workersType.Fields["Value"].Value.ToString().Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            var workersTypesAOC = workersType == null
+                ? new string[0]
+                : workersType.Fields["Value"].Value.ToString().Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
             var SpeakersTypes = new StringBuilder();
             int i = 0;
             foreach (var type in expertTypes)
@@ -263,7 +265,7 @@ namespace Nortaren.ViewModels.Program.EventProfile
 
         public ExpertInfoViewModel FirstExpert
         {
-            get { return ExpertsCollection.Items.FirstOrDefault(); }
+            get { return ExpertsCollection == null ? null : ExpertsCollection.Items.FirstOrDefault(); }
         }
     }
 
