@@ -85,7 +85,7 @@ namespace Nortaren.ViewModels.Program
             get
             {
                 var result = DataManager.GetItemsWhere("Parameter", "LogoBackgroundUrl", "Metadata").First();
-                var backgroundUrl = result.Fields["Value"].Value.ToString();
+                var backgroundUrl = Convert.ToString(result.Fields["Value"].Value);
 
                 if (string.IsNullOrEmpty(backgroundUrl))
                     return null;
