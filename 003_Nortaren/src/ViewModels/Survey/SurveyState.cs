@@ -101,9 +101,9 @@ namespace Nortaren.ViewModels.Survey
             url.AppendFormat(PostResponseUrl, SurveyId);
             foreach (KeyValuePair<int, Dictionary<int, string>> questionAnswer in state)
             {
-                // A question with exactly one entry is sent as data[question] and must have been
-                // saved under option 0, or the lookup throws.
-                if (questionAnswer.Value.Count == 1)
+                // A question whose only entry is option 0 is sent as data[question]; otherwise each
+                // option is sent as data[question][option].
+                if (questionAnswer.Value.Count == 1 && questionAnswer.Value.ContainsKey(0))
                 {
                     url.AppendFormat("&data[{0}]={1}", questionAnswer.Key, Uri.EscapeDataString(questionAnswer.Value[0]));
                 }
