@@ -90,6 +90,7 @@ namespace Nortaren.ViewModels.Survey
             string surveyJson = LoadSurveyData();
             if (string.IsNullOrEmpty(surveyJson))
             {
+                currentSurveyJson = null;
                 this.SurveyUI = null;
                 return;
             }
@@ -142,12 +143,15 @@ namespace Nortaren.ViewModels.Survey
                         try
                         {
                             var state = this.SurveyUI.GetState();
-                            var client = new HttpClient();
-
-                            var url = state.CreateSurveyResponseUrl();
-                            var task = client.GetStringAsync(url);
-                            task.Wait();
-                            var responce = JsonConvert.DeserializeObject<SurveyResponse>(task.Result);
+                            string result;
+                            using (var client = new HttpClient())
+                            {
+                                var url = state.CreateSurveyResponseUrl();
+                                var task = client.GetStringAsync(url);
+                                task.Wait();
+                                result = task.Result;
+                            }
+                            var responce = JsonConvert.DeserializeObject<SurveyResponse>(result);
 
                             if (responce.Result)
                             {
