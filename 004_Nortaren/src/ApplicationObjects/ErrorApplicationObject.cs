@@ -28,7 +28,7 @@ namespace Nortaren.ApplicationObjects
 
 		public void ShowMessage(String message, Action<Boolean> callback)
 		{
-			if (MessageShown == null)
+			if (PromptShown == null)
 				return;
 
 			InvokeOnMainThread(() => { var handler = PromptShown; if (handler != null) handler(this, new MessageEventArgs(message, callback)); });
