@@ -136,6 +136,8 @@ namespace Nortaren.ApplicationObjects
             {
                 _appResumed(this, EventArgs.Empty);
             }
+            UpdateManager.UpdateManifestFinished -= UpdateManager_UpdateManifestFinished;
+            UsersManager.EnsureUserRegistrationFinished -= UsersManager_EnsureUserRegistrationFinished;
             UpdateManager.UpdateManifestFinished += UpdateManager_UpdateManifestFinished;
             UsersManager.EnsureUserRegistrationFinished += UsersManager_EnsureUserRegistrationFinished;
             this.GetService<IInternetActivityReporter>().AddInternetActivity();
@@ -216,7 +218,12 @@ namespace Nortaren.ApplicationObjects
                 }
                 else
                 {
-                    EventHandler<UpdateConferenceFinishedEventArgs> updateManager_UpdateConferenceFinished = (s, e1) => this.GetService<IInternetActivityReporter>().RemoveInternetActivity();
+                    EventHandler<UpdateConferenceFinishedEventArgs> updateManager_UpdateConferenceFinished = null;
+                    updateManager_UpdateConferenceFinished = (s, e1) =>
+                    {
+                        UpdateManager.UpdateConferenceFinished -= updateManager_UpdateConferenceFinished;
+                        this.GetService<IInternetActivityReporter>().RemoveInternetActivity();
+                    };
                     UpdateManager.UpdateConferenceFinished += updateManager_UpdateConferenceFinished;
                     UpdateManager.UpdateConference(EntitiesManager.CurrentConference);
                 }
