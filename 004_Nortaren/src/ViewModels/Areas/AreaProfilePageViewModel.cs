@@ -94,14 +94,15 @@ namespace Nortaren.ViewModels.Areas
 
         public override void UpdateData()
         {
-            Area = DataManager.GetItem(areaId, "Areas");
+            var area = DataManager.GetItem(areaId, "Areas");
 
-            if (Area == null)
+            if (area == null)
             {
                 RequestClose(this);
                 return;
             }
 
+            Area = area;
             SubAreas = new AreaListViewModel(Area.ID, CollectionNames);
             events = DataManager.GetItemsWhere("Area", Area.ID, "Events").ToList(); ;
             EventsGroupedCollection.SourceEvents = events;
