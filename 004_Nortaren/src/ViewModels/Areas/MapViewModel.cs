@@ -231,7 +231,7 @@ namespace Nortaren.ViewModels.Areas
                                 double lat = 0;
                                 double lon = 0;
 
-                                if (double.TryParse(splitLatLon[0], NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out lon) && double.TryParse(splitLatLon[1], NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out lat))
+                                if (double.TryParse(splitLatLon[0], NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign | NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite, CultureInfo.InvariantCulture, out lon) && double.TryParse(splitLatLon[1], NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign | NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite, CultureInfo.InvariantCulture, out lat))
                                 {
                                     marker.Latitude = lat;
                                     marker.Longitude = lon;
