@@ -45,7 +45,7 @@ namespace Nortaren.ViewModels.BasedViewModels
         { 
             get 
             {
-                if (itemsList.Count() > 0)
+                if (itemsList != null && itemsList.Count() > 0)
                 {
                     return false;
                 }
