@@ -116,6 +116,7 @@ namespace Nortaren.ViewModels.Catalog
 
             RaisePropertyChanged("IsVisibleLinks");
             RaisePropertyChanged("IsVisibleContactsCollection");
+            RaisePropertyChanged("IsVisibleSubItems");
         }
     }
 }
