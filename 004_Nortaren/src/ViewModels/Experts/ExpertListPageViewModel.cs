@@ -112,6 +112,7 @@ namespace Nortaren.ViewModels.Experts
                 return new MvxRelayCommand(() =>
                                                {
                                                    searchText = "";
+                                                   RaisePropertyChanged(() => SearchText);
                                                    UpdateSearchData(null);
                                                });
             }
@@ -129,6 +130,10 @@ namespace Nortaren.ViewModels.Experts
         {
             ThreadPool.QueueUserWorkItem((state) =>
                                          {
+                                             lock (dataLock)
+                                             {
+                                             if (typesTitles == null || participationGroupsData == null)
+                                                 return;
                                              foreach (var group in typesTitles)
                                              {
                                                  var exOfTheGroup =
@@ -141,6 +146,7 @@ namespace Nortaren.ViewModels.Experts
                                                      selectedGroup.ItemsList = ApplySearchFilter(exOfTheGroup,
                                                                                                  searchText.ToLower());
                                                  }
+                                             }
                                              }
                                              RaisePropertyChanged(() => IsEmptyVisible);
                                          });
@@ -188,6 +194,8 @@ namespace Nortaren.ViewModels.Experts
         private void ParseParticipationTypes()
         {
             var first = DataManager.GetItemsWhere("Parameter", CollectionNames["expertsGroups"], "Metadata").FirstOrDefault();
+            if (first == null)
+                return;
             var parametrs = first.Fields["Value"].Value.ToString().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
             typesTitles = new Dictionary<string, string>();
             foreach (var split in parametrs)
@@ -200,11 +208,15 @@ namespace Nortaren.ViewModels.Experts
 
         private void LoadData(Object state)
         {
+            lock (dataLock)
+            {
             if (participationGroupWithParticipationType == null)
                 participationGroupWithParticipationType = new Dictionary<string, ExpertsGroupedListViewModel>();
 
             participationGroupsData = DataManager.GetItems(CollectionNames["collectionName"]).GroupBy(o => o.Fields["Type"].Value.ToString());
             ParseParticipationTypes();
+            if (typesTitles == null)
+                return;
 
             var keys = participationGroupWithParticipationType.Keys.ToList();
 
@@ -244,6 +256,7 @@ namespace Nortaren.ViewModels.Experts
             RaisePropertyChanged(() => ParticipationTypeKeys);
             RaisePropertyChanged("typesTitles");
             RaisePropertyChanged(() => IsEmptyVisible);
+            }
         }
         #endregion
 
@@ -254,6 +267,7 @@ namespace Nortaren.ViewModels.Experts
         private IEnumerable<IGrouping<string, BusinessEntityBase>> participationGroupsData;
         private Timer searchTimer;
         private string searchText;
+        private readonly object dataLock = new object();
         #endregion
     }
 }
