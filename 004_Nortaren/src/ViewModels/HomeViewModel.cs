@@ -45,13 +45,13 @@ namespace Nortaren.ViewModels
                 CultureInfo ci = new CultureInfo(SettingManager.SelectedLanguage);
                 string format;
                 //if only on this day
-                if (workBeginnings.Day == workEnds.Day)
+                if (workBeginnings.Date == workEnds.Date)
                 {
                     format = SettingManager.SelectedLanguage == "ru-Ru" ? "{0:d MMMM yyyy}" : "{0:m}, {0:yyyy}";
                     return string.Format(ci, format, workBeginnings);
                 }
                     //else if only on this month
-                else if (workBeginnings.Month == workEnds.Month)
+                else if (workBeginnings.Year == workEnds.Year && workBeginnings.Month == workEnds.Month)
                 {
                     format = SettingManager.SelectedLanguage == "ru-Ru" ? "{0: d} - {1:d MMMM yyyy}" : "{0:m} - {1: d}, {0:yyyy}";
                     return string.Format(ci, format, workBeginnings, workEnds);
