@@ -121,6 +121,7 @@ namespace Nortaren.ViewModels
 				if (e.InternalConferenceName == SettingManager.CurrentConferenceInternalName)
 				{
 					this.sao.AppResumed -= this.SaoAppResumedHandler.Handler;
+					UpdateManager.LoadingPercentageChanged -= this.UpdateManager_LoadingPercentageChanged;
 					HomeViewModel.NavigateFirstPage();
 				}
 			}
@@ -198,6 +199,7 @@ namespace Nortaren.ViewModels
 
 		private void Sao_AppResumed(object sender, EventArgs e)
 		{
+			UpdateManager.UpdateConferenceFinished -= this.updateConferenceFinishedHandler.Handler;
 			UpdateManager.UpdateConferenceFinished += this.updateConferenceFinishedHandler.Handler;
 
 			this.LoadingBlockVisible = true;
@@ -215,6 +217,10 @@ namespace Nortaren.ViewModels
 			this.RaisePropertyChanged("LoadingBlockVisible");
 			this.RaisePropertyChanged("ErrorBlockVisible");
 			this.AddInternetActivity();
+
+			UpdateManager.UpdateManifestFinished -= this.updateManifestFinishedHandler.Handler;
+			UsersManager.EnsureUserRegistrationFinished -= this.ensureUserRegistrationFinishedHandler.Handler;
+			UpdateManager.UpdateConferenceFinished -= this.updateConferenceFinishedHandler.Handler;
 
 			UpdateManager.UpdateManifestFinished +=
 				new EventHandler<UpdateFinishedEventArgs>(this.updateManifestFinishedHandler.Handler);
