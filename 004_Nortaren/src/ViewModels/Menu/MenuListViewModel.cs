@@ -43,6 +43,12 @@ namespace Nortaren.ViewModels.Menu
 	    /// </summary>
 	    public static void ResetMainMenu()
 	    {
+	        if (instance != null)
+	        {
+	            UpdateManager.UpdateConferenceFinished -=
+	                new EventHandler<UpdateConferenceFinishedEventArgs>(instance.HandleUpdateConferenceFinished);
+	        }
+
 	        instance = null;
 	    }
 
