@@ -86,9 +86,7 @@ namespace Nortaren.ViewModels.News
             }
             fileName = "<html><head><title></title><meta http-equiv=\"content-type\" content=\"text/html;charset=windows-1251\"><style>@font-face{font-family: \"Roboto\";src: url('Roboto_regular.ttf');}a{color:";
             fileName += Color;
-            fileName += "!important;text-decoration:none!important;}p{font-family: Helvetica Neue, 'Roboto';}img{padding:2pt;border:1pt solid #E2E2E2;background-color:#FFFFFF;}</style></head><body><p align=\"right\" style=\"color:";
-            fileName += Color;
-            fileName += "!important;text-decoration:none!important;}@font-face{font-family: \"Roboto\";src: url('Roboto_regular.ttf');}p{font-family: Helvetica Neue, 'Roboto';}img{padding:2pt;border:1pt solid #E2E2E2;background-color:#FFFFFF;}</style></head><body>";
+            fileName += "!important;text-decoration:none!important;}p{font-family: Helvetica Neue, 'Roboto';}img{padding:2pt;border:1pt solid #E2E2E2;background-color:#FFFFFF;}</style></head><body>";
             fileName += "<p align=\"right\" style=\"color:";
             fileName += Color;
             fileName += "; margin-bottom: -10pt; font-size:12\">";
