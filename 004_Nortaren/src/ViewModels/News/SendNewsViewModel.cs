@@ -182,7 +182,11 @@ namespace Nortaren.ViewModels.News
         private void PhotoTaken(Stream stream)
         {
             var ms = new byte[stream.Length];
-            stream.Read(ms, 0, (int)stream.Length);
+            int offset = 0, read;
+            while (offset < ms.Length && (read = stream.Read(ms, offset, ms.Length - offset)) > 0)
+            {
+                offset += read;
+            }
 
             this.Photo = ms;
             RaisePropertyChanged(() => this.Photo);
