@@ -88,6 +88,7 @@ namespace Nortaren.ViewModels.Program.EventProfile
             }
             subEvents =  DataManager.GetItemsWhere( "ParentId", currentEvent.ID, CollectionNames[ "collectionName" ] ).ToList();
 
+            currentArea = null;
             if ( currentEvent.Fields[ "Area" ].Value != null )
             {
                 currentArea = DataManager.GetItem( ( long ) currentEvent.Fields[ "Area" ].Value, CollectionNames[ "areaCollectionName" ] );
@@ -95,15 +96,25 @@ namespace Nortaren.ViewModels.Program.EventProfile
             experts = DataManager.GetItemsWithIdsString( ( string ) currentEvent.Fields[ "Speakers" ].Value, CollectionNames[ "expertsCollectionName" ] ).OrderBy( o => ( string ) o.Fields[ "LastName" ].Value ); 
             ExpertsCollection = new ExpertsListViewModel( experts, ExpertCollectionNames );
             var checkNames = DataManager.GetItemsWhere("Parameter","ParticipantsGroups","Metadata").FirstOrDefault();
-            string[] checker_string = checkNames.Fields["Value"].Value.ToString().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
-            string[] splitsplit = checker_string[0].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-            ExpertsCollectionTitle = splitsplit[1];
+            if ( checkNames != null )
+            {
+                string[] checker_string = checkNames.Fields["Value"].Value.ToString().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] splitsplit = checker_string.Length > 0 ? checker_string[0].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
+                if ( splitsplit.Length > 1 )
+                {
+                    ExpertsCollectionTitle = splitsplit[1];
+                }
+            }
             Info.Item = currentEvent;
             Info.UpdateLike();
             Info.UpdateInfo();
             if ( currentArea != null )
             {
                 AreaInfo = new AreaListItemViewModel( currentArea, AreaCollectionNames );
+            }
+            else
+            {
+                AreaInfo = null;
             }
             Files = new FilesListViewModel( ( string ) currentEvent.Fields[ "Urls" ].Value );
             EventsGroupedCollection.SourceEvents = subEvents;
@@ -119,6 +130,7 @@ namespace Nortaren.ViewModels.Program.EventProfile
             RaisePropertyChanged( "ExpertsCollection" );
             RaisePropertyChanged( "EventsGroupedCollection" );
             RaisePropertyChanged( "Files" );
+            RaisePropertyChanged( "AreaInfo" );
         }
     }
 }
