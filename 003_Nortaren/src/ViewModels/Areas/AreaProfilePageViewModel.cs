@@ -64,12 +64,13 @@ namespace Nortaren.ViewModels.Areas
 
         public override async void UpdateData()
         {
-            Area = DataManager.GetItem(areaId, CollectionName);
-            if (Area == null)
+            var area = DataManager.GetItem(areaId, CollectionName);
+            if (area == null)
             {
                 Close(this);
                 return;
             }
+            Area = area;
 
             base.UpdateData();
 
