@@ -317,6 +317,7 @@ namespace Nortaren.ViewModels
             Instance = null;
             UpdateManager.UpdateConferenceFinished -= updateConferenceFinishedHandler.Handler;
             UpdateManager.UpdateManifestFinished -= updateManifestFinishedHandler.Handler;
+            UpdateManager.LoadingPercentageChanged -= UpdateManager_LoadingPercentageChanged;
             sao.AppResumed -= saoAppResumedHandler.Handler;
         }
 
