@@ -280,7 +280,11 @@ namespace Nortaren.ViewModels.News
         private void PhotoTaken(Stream stream)
         {
             var bytes = new byte[stream.Length];
-            stream.Read(bytes, 0, (int)stream.Length);
+            int offset = 0, read;
+            while (offset < bytes.Length && (read = stream.Read(bytes, offset, bytes.Length - offset)) > 0)
+            {
+                offset += read;
+            }
 
             Photo = bytes;
             RaisePropertyChanged(() => Photo);
