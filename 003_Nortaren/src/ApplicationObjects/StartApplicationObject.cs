@@ -296,6 +296,7 @@ namespace Nortaren.ApplicationObjects
 
 			if (e.Success)
 			{
+				UpdateManager.UpdateManifestFinished -= UpdateManager_UpdateManifestFinished;
 				UpdateManager.UpdateManifestFinished += UpdateManager_UpdateManifestFinished;
 				UpdateManager.UpdateManifest();
 			}
