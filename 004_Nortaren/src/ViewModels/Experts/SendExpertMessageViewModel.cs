@@ -72,7 +72,7 @@ namespace Nortaren.ViewModels.Experts
                         return;
                     }
 
-                    Regex regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,4})+)$");
+                    Regex regex = new Regex(@"^([\w\.\-\+]+)@([\w\-]+)((\.(\w){2,})+)$");
                     Match match = regex.Match(UserEmail);
                     if (!match.Success)
                     {
