@@ -82,7 +82,7 @@ namespace Nortaren.ViewModels.Conferences
 						resultString = string.Format(culture, stringFormat, startDate);
                     }
                 }
-				else if(startDate.Month == endDate.Month)
+				else if(startDate.Year == endDate.Year && startDate.Month == endDate.Month)
                 {
 					if (startDate.Year == DateTime.Now.Year)
                     {
