@@ -122,6 +122,39 @@ namespace Nortaren.Tests
         }
 
         [Fact]
+        public void FailedBatchIsRolledBackAndTheNextOneCommits()
+        {
+            var rooms = Manifest("DbTestRooms", false, new FieldManifest("Name", "string"));
+            MainDatabase.CreateTables(Collection(rooms));
+            MainDatabase.AddItems(new[] { Item(rooms, 1, "Name", "Hall") }, rooms);
+
+            Assert.ThrowsAny<Exception>(() => MainDatabase.AddItems(new[] { Item(rooms, 2, "Name", "Foyer"), Item(rooms, 1, "Name", "Hall") }, rooms));
+            MainDatabase.SaveItems(new[] { Item(rooms, 3, "Name", "Terrace") }, rooms);
+
+            Assert.Equal(new long[] { 1, 3 }, MainDatabase.GetItems(rooms).Select(i => i.ID).OrderBy(i => i));
+        }
+
+        [Fact]
+        public void EachConferenceKeepsItsOwnLanguage()
+        {
+            var current = SettingManager.CurrentConferenceInternalName;
+            try
+            {
+                SettingManager.CurrentConferenceInternalName = "DbTestForum";
+                SettingManager.SelectedLanguage = "ru-Ru";
+                SettingManager.CurrentConferenceInternalName = "DbTestSummit";
+                SettingManager.SelectedLanguage = "en-Us";
+
+                SettingManager.CurrentConferenceInternalName = "DbTestForum";
+                Assert.Equal("ru-Ru", SettingManager.SelectedLanguage);
+            }
+            finally
+            {
+                SettingManager.CurrentConferenceInternalName = current;
+            }
+        }
+
+        [Fact]
         public void ReadingATableNotYetCreatedReportsNoSuchTable()
         {
             var ex = Assert.Throws<SQLiteException>(() => MainDatabase.GetItems(Manifest("DbTestNeverCreated", false)));

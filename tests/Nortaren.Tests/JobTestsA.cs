@@ -147,6 +147,12 @@ namespace Nortaren.Tests
 
             ViewModelTests.WaitFor(() => Server("participantMessages.json").Any(m => m["ParticipantId"].GetValue<long>() == 1
                 && m["MessageText"].GetValue<string>() == "Could we meet after your talk?" && m["SenderEmail"].GetValue<string>() == "ada@example.org"));
+
+            // An address with a tag and a longer domain ending is as valid.
+            form.UserEmail = "ada+summit@lovelace.online";
+            form.Message = "Or at the reception?";
+            form.SendCommand.Execute(null);
+            ViewModelTests.WaitFor(() => Server("participantMessages.json").Any(m => m["SenderEmail"].GetValue<string>() == "ada+summit@lovelace.online"));
         }
 
         [Fact]
@@ -163,6 +169,14 @@ namespace Nortaren.Tests
             experts.SearchText = "baltic";
             ViewModelTests.WaitFor(() => experts.SelectedParticipationGroup.GropedItems.SelectMany(g => g.GetItems()).Count() == 1);
             Assert.Equal("Ivanova", experts.SelectedParticipationGroup.GropedItems.Single().GetItems().Single().Item.GetValue<string>("LastName"));
+
+            // A guest known by one name only is listed under '#'.
+            var chen = DataManager.GetItem(4, "Participants");
+            chen.Fields["LastName"].Value = "";
+            DataManager.SaveItem(chen);
+            var withOneName = Open<ExpertListPageViewModel>("collectionName", "Participants", "expertsGroups", "ParticipantsGroups",
+                "typeKey", "Guest", "expertTagsCollectionName", "ParticipantTags", "isFavoritesView", "False");
+            Assert.Equal(new[] { "#", "I" }, withOneName.SelectedParticipationGroup.GropedItems.Select(g => g.Key));
         }
 
         [Fact]
@@ -202,6 +216,11 @@ namespace Nortaren.Tests
             var venue = Open<AreaProfilePageViewModel>("id", "1", "collectionName", "Areas");
             ViewModelTests.WaitFor(() => venue.EventsGroupedCollection.SourceEvents != null);
             Assert.Equal(new long[] { 1, 2, 3, 4, 5, 6 }, venue.EventsGroupedCollection.SourceEvents.Select(e => e.ID).OrderBy(id => id));
+
+            // An update that removes the area closes its page.
+            DataManager.DeleteItem(2, "Areas");
+            hall.UpdateData();
+            Assert.Contains(hall, presenter.Closed);
         }
 
         [Fact]

@@ -224,6 +224,11 @@ namespace Nortaren.Tests
             Assert.Equal(2027, sent["SurveyId"].GetValue<int>());
             Assert.Equal("Useful", sent["Data"]["data[10][102]"].GetValue<string>());
             Assert.Null(sent["Data"]["data[10][101]"]);
+
+            // A question with a single option (one check box) goes out under that option's id.
+            var single = new SurveyState(2027);
+            single.SaveParameter(11, "Keynotes", 111);
+            Assert.EndsWith("&data[11][111]=Keynotes", single.CreateSurveyResponseUrl());
         }
 
         [Fact]

@@ -46,8 +46,8 @@ namespace Nortaren.Tests
         }
 
         /// <summary>
-        /// Waits until the votes the app queued have gone to the CMS stand-in, syncing as VotesManager's timer would: a vote
-        /// still on its way when the stand-in stops ends the process (SyncVotes has no error handling).
+        /// Waits until the votes the app queued have gone to the CMS stand-in, syncing as VotesManager's timer would, so that
+        /// no vote is still on its way when the stand-in stops.
         /// </summary>
         internal static void WaitForVotesSent()
         {

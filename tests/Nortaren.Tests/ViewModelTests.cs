@@ -140,6 +140,8 @@ namespace Nortaren.Tests
         {
             public readonly List<MvxViewModelRequest> Requests = new List<MvxViewModelRequest>();
 
+            public readonly List<IMvxViewModel> Closed = new List<IMvxViewModel>();
+
             public void Show(MvxViewModelRequest request)
             {
                 lock (Requests)
@@ -148,6 +150,8 @@ namespace Nortaren.Tests
 
             public void Close(IMvxViewModel viewModel)
             {
+                lock (Closed)
+                    Closed.Add(viewModel);
             }
         }
     }
