@@ -42,7 +42,15 @@ namespace Nortaren.Mobile.Droid.Controls.Dialogs
         public DatePickerListItemControl(IntPtr javaReference, JniHandleOwnership transfer)
             : base(javaReference, transfer)
         {
-            InitComponents();
+            if (ChildCount == 0)
+            {
+                InitComponents();
+            }
+            else
+            {
+                mainTextView = FindViewById<TextView>(Resource.Id.mainTextView);
+                checkImageView = FindViewById<ImageView>(Resource.Id.checkImageView);
+            }
         }
         #endregion
 

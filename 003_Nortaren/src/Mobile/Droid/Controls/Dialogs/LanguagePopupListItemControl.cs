@@ -126,7 +126,16 @@ namespace Nortaren.Mobile.Droid.Controls.Dialogs
         public LanguagePopupListItemControl(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer)
             : base(javaReference, transfer)
         {
-            InitComponents();
+            if (ChildCount == 0)
+            {
+                InitComponents();
+            }
+            else
+            {
+                mainTextView = FindViewById<TextView>(Resource.Id.mainTextView);
+                checkImageView = FindViewById<ImageView>(Resource.Id.checkImageView);
+                colorLine = FindViewById<LinearLayout>(Resource.Id.lineLayout);
+            }
         }
         #endregion
 
