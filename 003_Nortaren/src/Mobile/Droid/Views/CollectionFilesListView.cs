@@ -92,6 +92,7 @@ namespace Nortaren.Mobile.Droid.Views
 				DownloadManagerBroadcastReciever.DownloadCompleted += FileDownloadCompleted;
 			});
 
+			ViewModel.PropertyChanged -= ViewModelPropertyChanged;
 			ViewModel.PropertyChanged += ViewModelPropertyChanged;
 
 			return view;

@@ -17,6 +17,7 @@ namespace Nortaren.Mobile.Droid.Views
             base.OnCreateView(inflater, null, savedInstanceState);
             SetHeaderContent(Resource.Layout.news_list_header);
 
+            ViewModel.PropertyChanged -= ViewModelPropertyChanged;
             ViewModel.PropertyChanged += ViewModelPropertyChanged;
 
             return this.BindingInflate(Resource.Layout.news_list_view, null);

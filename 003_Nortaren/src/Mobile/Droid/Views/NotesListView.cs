@@ -14,6 +14,7 @@ namespace Nortaren.Mobile.Droid.Views
             base.OnCreateView(inflater, null, savedInstanceState);
             SetHeaderContent(Resource.Layout.notes_list_header);
 
+            ViewModel.ItemsViewModel.PropertyChanged -= ViewModelPropertyChanged;
             ViewModel.ItemsViewModel.PropertyChanged += ViewModelPropertyChanged;
 
             return this.BindingInflate(Resource.Layout.notes_list_view, null);

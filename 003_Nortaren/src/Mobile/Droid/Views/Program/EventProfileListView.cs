@@ -103,6 +103,7 @@ namespace Nortaren.Mobile.Droid.Views.Program
                     DownloadManagerBroadcastReciever.DownloadCompleted -= FileDownloadCompleted;
                     DownloadManagerBroadcastReciever.DownloadCompleted += FileDownloadCompleted;
                 });
+            ViewModel.PropertyChanged -= ViewModelPropertyChanged;
             ViewModel.PropertyChanged += ViewModelPropertyChanged;
             ViewModel.ShowQuestionViewCommand = new MvxCommand(() => 
             {
@@ -261,7 +262,7 @@ namespace Nortaren.Mobile.Droid.Views.Program
                             file.RaisePropertyChanged("LoadingState");
                             continue;
                         }
-                        if (eventArgs.Status == Android.App.DownloadStatus.Running)
+                        if (eventArgs.Status == Android.App.DownloadStatus.Running || eventArgs.Status == Android.App.DownloadStatus.Pending || eventArgs.Status == Android.App.DownloadStatus.Paused)
                         {
                             file.LoadingState = LocalizationStrings.Instance.FileLoadingText;
                             file.RaisePropertyChanged("LoadingState");
