@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Android.StandIn;
+using Android.Widget;
 using Android.Views;
 using Cirrious.CrossCore;
 using Cirrious.CrossCore.Platform;
@@ -227,6 +228,16 @@ namespace Nortaren.Tests
                 Device.UiThread.Invoke(() => new ExpertInfoViewModel(DataManager.GetItem(2, "Participants")).AppointmentCommand.Execute(null));
                 var form = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as AppointmentProfileView);
                 DroidStart.WaitFor(() => form.ViewModel.AvalibleTimes != null && !form.ViewModel.IsLoading ? form : null);
+
+                // Anna meets David at 13:00, so 13 o'clock offers only half past, and the time picker gives that.
+                Assert.Equal(new List<int> { 30 }, form.ViewModel.AvalibleTimes[13]);
+                Device.UiThread.Invoke(() => form.View.FindViewById<View>(Resource.Id.AppointmentProfileAppointmentTimeLayout).PerformClick());
+                var times = DroidStart.WaitFor(() => Device.Dialogs.LastOrDefault(d => d.FindViewById<RangeTimePicker>(Resource.Id.AppointmentDialogTimePicker_Picker) != null));
+                Device.UiThread.Invoke(() => ((NumberPicker)times.FindViewById<RangeTimePicker>(Resource.Id.AppointmentDialogTimePicker_Picker).GetChildAt(0))
+                    .PickValue(form.ViewModel.AvalibleTimes.Keys.ToList().IndexOf(13)));
+                Device.UiThread.Invoke(() => times.FindViewById<Button>(Resource.Id.AppointmentDialogTimePicker_OkButton).PerformClick());
+                Assert.Equal(new TimeSpan(13, 30, 0), form.ViewModel.SelectedDate.TimeOfDay);
+
                 Device.UiThread.Invoke(() => form.ViewModel.SelectAreaCommand.Execute(null));
                 var rooms = DroidStart.WaitFor(() => DroidStart.ShownFragment(container) as AppointmentsAreaChooserView);
                 var room = rooms.ViewModel.ItemsViewModel.Items.First();
