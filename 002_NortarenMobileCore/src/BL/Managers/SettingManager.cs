@@ -115,11 +115,11 @@ namespace Nortaren.Mobile.Core.BL.Managers
 				if (!String.IsNullOrEmpty(currentConferenceInternalName))
 					return currentConferenceInternalName;
 
-				var conferenceName = GetSettingWithParameter("CurrentConferenceInternalName");
+				var conferenceNameSetting = GetSettingWithParameter("CurrentConferenceInternalName");
 
-				if (conferenceName != null)
+				if (conferenceNameSetting != null)
 				{
-					currentConferenceInternalName = (String) conferenceName.Fields["Value"].Value;
+					currentConferenceInternalName = (String) conferenceNameSetting.Fields["Value"].Value;
 					return currentConferenceInternalName;
 				}
 
@@ -127,16 +127,16 @@ namespace Nortaren.Mobile.Core.BL.Managers
 			}
 			set
 			{
-				var conferenceName = GetSettingWithParameter("CurrentConferenceInternalName");
+				var conferenceNameSetting = GetSettingWithParameter("CurrentConferenceInternalName");
 
-				if (conferenceName != null)
-					DataManager.DeleteSystemItem(conferenceName.ID, SettingsInternalName);
+				if (conferenceNameSetting != null)
+					DataManager.DeleteSystemItem(conferenceNameSetting.ID, SettingsInternalName);
 
-				conferenceName = new SystemEntityBase(SettingsManifest);
-				conferenceName.Fields["Parameter"].Value = "CurrentConferenceInternalName";
-				conferenceName.Fields["Value"].Value = value;
+				conferenceNameSetting = new SystemEntityBase(SettingsManifest);
+				conferenceNameSetting.Fields["Parameter"].Value = "CurrentConferenceInternalName";
+				conferenceNameSetting.Fields["Value"].Value = value;
 
-				DataManager.SaveSystemItem(conferenceName, SettingsInternalName);
+				DataManager.SaveSystemItem(conferenceNameSetting, SettingsInternalName);
 			    currentConferenceInternalName = value;
 			    curentSelectedLanguage = null;
 			}
@@ -207,22 +207,22 @@ namespace Nortaren.Mobile.Core.BL.Managers
 			{
 				if (!String.IsNullOrEmpty(curentSelectedLanguage)) return curentSelectedLanguage;
 
-				var predefined = !String.IsNullOrEmpty(CurrentConferenceInternalName) ? CurrentConferenceInternalName : Global;
-				var selectedLanguageSetting = GetSettingWithParameter(predefined + ".SelectedLanguage");
+				var scope = !String.IsNullOrEmpty(CurrentConferenceInternalName) ? CurrentConferenceInternalName : Global;
+				var selectedLanguageSetting = GetSettingWithParameter(scope + ".SelectedLanguage");
 
 				return selectedLanguageSetting != null ?
 					   (curentSelectedLanguage = ((String) selectedLanguageSetting.Fields["Value"].Value)) : "";
 			}
 			set
 			{
-				var predefined = !String.IsNullOrEmpty(CurrentConferenceInternalName) ? CurrentConferenceInternalName : Global;
-				var selectedLanguageSetting = GetSettingWithParameter(predefined + ".SelectedLanguage");
+				var scope = !String.IsNullOrEmpty(CurrentConferenceInternalName) ? CurrentConferenceInternalName : Global;
+				var selectedLanguageSetting = GetSettingWithParameter(scope + ".SelectedLanguage");
 
 				if (selectedLanguageSetting != null)
 					DataManager.DeleteSystemItem(selectedLanguageSetting.ID, SettingsInternalName);
 
 				selectedLanguageSetting = new SystemEntityBase(SettingsManifest);
-				selectedLanguageSetting.Fields["Parameter"].Value = predefined + ".SelectedLanguage";
+				selectedLanguageSetting.Fields["Parameter"].Value = scope + ".SelectedLanguage";
 				selectedLanguageSetting.Fields["Value"].Value = value;
 
 				DataManager.SaveSystemItem(selectedLanguageSetting, SettingsInternalName);
@@ -234,21 +234,21 @@ namespace Nortaren.Mobile.Core.BL.Managers
 		{
 			get
 			{
-				var predefined = !String.IsNullOrEmpty(CurrentConferenceInternalName) ? CurrentConferenceInternalName : Global;
-				var languageSetting = GetSettingWithParameter(predefined + ".LoadedLanguage");
+				var scope = !String.IsNullOrEmpty(CurrentConferenceInternalName) ? CurrentConferenceInternalName : Global;
+				var languageSetting = GetSettingWithParameter(scope + ".LoadedLanguage");
 
 				return languageSetting != null ? (String)languageSetting.Fields["Value"].Value : "";
 			}
 			set
 			{
-				var predefined = !String.IsNullOrEmpty(CurrentConferenceInternalName) ? CurrentConferenceInternalName : Global;
-				var languageSetting = GetSettingWithParameter(predefined + ".LoadedLanguage");
+				var scope = !String.IsNullOrEmpty(CurrentConferenceInternalName) ? CurrentConferenceInternalName : Global;
+				var languageSetting = GetSettingWithParameter(scope + ".LoadedLanguage");
 
 				if (languageSetting != null)
 					DataManager.DeleteSystemItem(languageSetting.ID, SettingsInternalName);
 
 				languageSetting = new SystemEntityBase(SettingsManifest);
-				languageSetting.Fields["Parameter"].Value = predefined + ".LoadedLanguage";
+				languageSetting.Fields["Parameter"].Value = scope + ".LoadedLanguage";
 				languageSetting.Fields["Value"].Value = value;
 
 				DataManager.SaveSystemItem(languageSetting, SettingsInternalName);
@@ -411,14 +411,14 @@ namespace Nortaren.Mobile.Core.BL.Managers
             {
                 var value = setting.Fields["Value"].Value;
 
-                var isBoolOrNullableBool = typeof(T) == typeof(bool);
+                var isBool = typeof(T) == typeof(bool);
                 var isNullableInt32 = typeof(T) == typeof(Int32?);
-                if (isBoolOrNullableBool || typeof(T) == typeof(Int32) || isNullableInt32)
+                if (isBool || typeof(T) == typeof(Int32) || isNullableInt32)
                 {
                     int result;
                     if (Int32.TryParse((String) value, out result))
                     {
-                        var returnValue = isBoolOrNullableBool ? (object) (result > 0) : result;
+                        var returnValue = isBool ? (object) (result > 0) : result;
                         return (T) returnValue;
                     }
                     else

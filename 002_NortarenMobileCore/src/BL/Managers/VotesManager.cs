@@ -16,7 +16,7 @@ namespace Nortaren.Mobile.Core.BL.Managers
         #region Params
         private const string VotesInternalName = "Votes";
 
-        private static TimeSpan Time = new TimeSpan(0, 5, 0);
+        private static TimeSpan SyncInterval = new TimeSpan(0, 5, 0);
 
         private static Timer timer;
 
@@ -72,7 +72,7 @@ namespace Nortaren.Mobile.Core.BL.Managers
         {
             timer = new Timer(o => { SyncVotes(); });
 
-            timer.Change(Time, Time);
+            timer.Change(SyncInterval, SyncInterval);
         }
 
         public async static void SyncVotes()
@@ -123,7 +123,7 @@ namespace Nortaren.Mobile.Core.BL.Managers
             //Добавляем Vote  в список
             AddVoteToSync(collectionInternalName, itemId, rateValue);
 
-            timer.Change(TimeSpan.Zero, Time);
+            timer.Change(TimeSpan.Zero, SyncInterval);
         }
 
         #endregion Public methods
