@@ -183,7 +183,7 @@ namespace Nortaren.Tests
         [Fact]
         public void WrongCodeReportsAnErrorAndSkippingCounts()
         {
-            var page = SignIn("0000");
+            SignIn("0000");
             Assert.False(AuthenticationManager.IsUserAuthenticated);
             // The page is no longer busy just before it reports the error.
             ViewModelTests.WaitFor(() => errors.Count > 0);

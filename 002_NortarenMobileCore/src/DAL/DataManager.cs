@@ -101,15 +101,13 @@ namespace Nortaren.Mobile.Core.DAL
         {
             var ids = GetFavoriteIds(internalCollectionName);
             if (String.IsNullOrEmpty(ids)) return new List<BusinessEntityBase>();
-            var retVal = GetItemsWithIdsString(ids, internalCollectionName);
-            return retVal;
+            return GetItemsWithIdsString(ids, internalCollectionName);
         }
 
         public static bool IsFavoriteItem(BusinessEntityBase item, string internalCollectionName)
         {
             var favoriteIds = ManyToManyHelper.ParseIdsString(GetFavoriteIds(internalCollectionName));
-            var retVal = favoriteIds.Contains(item.ID);
-            return retVal;
+            return favoriteIds.Contains(item.ID);
         }
 
         public static void FaveItem(BusinessEntityBase item, string internalCollectionName)
@@ -230,8 +228,7 @@ namespace Nortaren.Mobile.Core.DAL
             if (EntitiesManager.CurrentConference == null) return new List<BusinessEntityBase>();
             var manifest = EntitiesManager.CurrentConference.Entities.FirstOrDefault(o => o.InternalName == internalCollectionName);
             if (manifest == null) return new List<BusinessEntityBase>();
-            var retVal = DBCache.GetCache(manifest).Items;
-            return retVal;
+            return DBCache.GetCache(manifest).Items;
         }
 
         public static IEnumerable<BusinessEntityBase> GetItemsWhere(string fieldName, object value, string internalCollectionName)
@@ -242,10 +239,9 @@ namespace Nortaren.Mobile.Core.DAL
 
             var items = DBCache.GetCache(manifest).Items;
 
-            var retVal = items.Where(o =>
+            return items.Where(o =>
                                      o.Fields[fieldName].Value == null ? value == null :
                                      o.Fields[fieldName].Value.Equals(value));
-            return retVal;
         }
         public static IEnumerable<BusinessEntityBase> GetItemsWhere(string fieldName, object value, CollectionTypes collectionType)
         {
@@ -273,8 +269,7 @@ namespace Nortaren.Mobile.Core.DAL
             var manifest = EntitiesManager.CurrentConference.Entities.FirstOrDefault(o => o.InternalName == internalCollectionName);
             if (manifest == null) return new List<BusinessEntityBase>();
 
-            var retVal = DBCache.GetCache(manifest).Items.Where(o => ids.Contains(o.ID));
-            return retVal;
+            return DBCache.GetCache(manifest).Items.Where(o => ids.Contains(o.ID));
         }
         public static IEnumerable<BusinessEntityBase> GetItemsWithIdsString(string idsString, string internalCollectionName)
         {
@@ -283,8 +278,7 @@ namespace Nortaren.Mobile.Core.DAL
             if (manifest == null) return new List<BusinessEntityBase>();
 
             var ids = ManyToManyHelper.ParseIdsString(idsString);
-            var retVal = DBCache.GetCache(manifest).Items.Where(o => ids.Contains(o.ID));
-            return retVal;
+            return DBCache.GetCache(manifest).Items.Where(o => ids.Contains(o.ID));
         }
 
         /// <summary>
@@ -297,8 +291,7 @@ namespace Nortaren.Mobile.Core.DAL
             if (manifest == null) return new List<BusinessEntityBase>();
 
             var ids = ManyToManyHelper.ParseIdsString((string)field.Value);
-            var retVal = DBCache.GetCache(manifest).Items.Where(o => ids.Contains(o.ID));
-            return retVal;
+            return DBCache.GetCache(manifest).Items.Where(o => ids.Contains(o.ID));
         }
 
         /// <summary>
@@ -317,8 +310,7 @@ namespace Nortaren.Mobile.Core.DAL
                 .Select(o => (long)o.Fields["FirstId"].Value);
 
             // now lets fetch them
-            var retVal = DBCache.GetCache(manifest).Items.Where(o => linkedIds.Contains(o.ID));
-            return retVal;
+            return DBCache.GetCache(manifest).Items.Where(o => linkedIds.Contains(o.ID));
         }
 
         /// <summary>
@@ -340,8 +332,7 @@ namespace Nortaren.Mobile.Core.DAL
             var manifest = EntitiesManager.CurrentConference.Entities.FirstOrDefault(o => o.InternalName == internalCollectionName);
             if (manifest == null) return null;
 
-            var retVal = DBCache.GetCache(manifest).Items.FirstOrDefault(o => o.ID == id);
-            return retVal;
+            return DBCache.GetCache(manifest).Items.FirstOrDefault(o => o.ID == id);
         }
 
         /// <summary>
@@ -445,15 +436,13 @@ namespace Nortaren.Mobile.Core.DAL
         {
             var manifest = EntitiesManager.SystemEntities[internalCollectionName];
             var items = DBCache.GetCache(manifest).Items;
-            var retVal = items.FirstOrDefault(x => x.ID == id);
-            return retVal;
+            return items.FirstOrDefault(x => x.ID == id);
         }
 
         public static IEnumerable<BusinessEntityBase> GetSystemItems(string internalCollectionName)
         {
             var manifest = EntitiesManager.SystemEntities[internalCollectionName];
-            var retVal = DBCache.GetCache(manifest).Items;
-            return retVal;
+            return DBCache.GetCache(manifest).Items;
         }
 
         public static void SaveSystemItem(BusinessEntityBase item, string internalCollectionName)

@@ -19,8 +19,7 @@ namespace Nortaren.Mobile.Core.DAL
         public static void UpdateLinks(EntityManifest manifest, FieldManifest field, BusinessEntityBase value)
         {
             DeleteLinks(manifest.TableName, value.ID, field.Name);
-            var ids = (string)value.Fields[field.Name].Value;
-            SaveLinks(manifest.TableName, value.ID, field.Name, ParseIdsString(ids));
+            SaveLinks(manifest.TableName, value.ID, field.Name, ParseIdsString((string)value.Fields[field.Name].Value));
         }
 
         public static long DeleteLinks(string tableName, long id, string fieldName = null)

@@ -76,8 +76,7 @@ namespace Nortaren.Mobile.Core.DL
         {
             get {
                 var documentsPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments);
-                var path = Path.Combine(documentsPath, "MainDB.db3");
-                return path;
+                return Path.Combine(documentsPath, "MainDB.db3");
             }
         }
 

@@ -154,8 +154,7 @@ namespace Nortaren.Mobile.Core.SAL
             // floor is sent instead; any later date passes unchanged.
             parameters["LastUpdateDate"] = lastUpdateDate > sqlMinDateTime ? lastUpdateDate : sqlMinDateTime;
 
-            ServiceResponse serviceResponse = await GetResponseAsync("GetHistoryUpdate", appContext, parameters);
-            return serviceResponse;
+            return await GetResponseAsync("GetHistoryUpdate", appContext, parameters);
         }
 
         /// <summary>
@@ -203,8 +202,7 @@ namespace Nortaren.Mobile.Core.SAL
                 parameters["UserName"] = userName;
             }
 
-            var serviceResponse = await GetResponseAsync("Login", appContext, parameters);
-            return serviceResponse;
+            return await GetResponseAsync("Login", appContext, parameters);
         }
 
         /// <summary>
@@ -234,8 +232,7 @@ namespace Nortaren.Mobile.Core.SAL
             parameters["ConferenceInternalName"] = SettingManager.CurrentConferenceInternalName;
             parameters["Participants"] = participantsIds;
 
-            ServiceResponse serviceResponse = await GetResponseAsync("GetCompatibilityWithParticipants", appContext, parameters);
-            return serviceResponse;
+            return await GetResponseAsync("GetCompatibilityWithParticipants", appContext, parameters);
         }
 
         /// <summary>
@@ -267,8 +264,7 @@ namespace Nortaren.Mobile.Core.SAL
             AppContext appContext = GenerateDefaultAppContext();
             Dictionary<string, object> parameters = new Dictionary<string, object>();
             parameters["ConferenceInternalName"] = SettingManager.CurrentConferenceInternalName;
-            var serviceResponse = await GetResponseAsync("GetAppointments", appContext, parameters);
-            return serviceResponse;
+            return await GetResponseAsync("GetAppointments", appContext, parameters);
         }
 
         /// <summary>
@@ -283,8 +279,7 @@ namespace Nortaren.Mobile.Core.SAL
             parameters["Date"] = date;
             parameters["ParticipantId"] = participantId;
             parameters["ParticipantCollection"] = participantCollection;
-            var serviceResponse = await GetResponseAsync("GetAvailableAreas", appContext, parameters);
-            return serviceResponse;
+            return await GetResponseAsync("GetAvailableAreas", appContext, parameters);
         }
 
         /// <summary>
@@ -303,8 +298,7 @@ namespace Nortaren.Mobile.Core.SAL
             parameters["StartDateTime"] = startDateTime;
             parameters["Duration"] = duration;
             parameters["AreaId"] = areaId;
-            var serviceResponse = await GetResponseAsync("MakeAppointment", appContext, parameters);
-            return serviceResponse;
+            return await GetResponseAsync("MakeAppointment", appContext, parameters);
         }
 
         /// <summary>
@@ -317,8 +311,7 @@ namespace Nortaren.Mobile.Core.SAL
             Dictionary<string, object> parameters = new Dictionary<string, object>();
             parameters["ConferenceInternalName"] = SettingManager.CurrentConferenceInternalName;
             parameters["AppointmentId"] = appointmentId;
-            var serviceResponse = await GetResponseAsync("AcceptAppointment", appContext, parameters);
-            return serviceResponse;
+            return await GetResponseAsync("AcceptAppointment", appContext, parameters);
         }
 
         public async Task<ServiceResponse> CancelAppointment(long appointmentId)
@@ -327,8 +320,7 @@ namespace Nortaren.Mobile.Core.SAL
             Dictionary<string, object> parameters = new Dictionary<string, object>();
             parameters["ConferenceInternalName"] = SettingManager.CurrentConferenceInternalName;
             parameters["AppointmentId"] = appointmentId;
-            var serviceResponse = await GetResponseAsync("CancelAppointment", appContext, parameters);
-            return serviceResponse;
+            return await GetResponseAsync("CancelAppointment", appContext, parameters);
         }
 
         public async Task<ServiceResponse> DeclineAppointment(long appointmentId)
@@ -337,8 +329,7 @@ namespace Nortaren.Mobile.Core.SAL
             Dictionary<string, object> parameters = new Dictionary<string, object>();
             parameters["ConferenceInternalName"] = SettingManager.CurrentConferenceInternalName;
             parameters["AppointmentId"] = appointmentId;
-            var serviceResponse = await GetResponseAsync("DeclineAppointment", appContext, parameters);
-            return serviceResponse;
+            return await GetResponseAsync("DeclineAppointment", appContext, parameters);
         }
 
         public void PostEventComment(long eventId, string senderName, string senderEmail, string messageText)
@@ -504,7 +495,7 @@ namespace Nortaren.Mobile.Core.SAL
                 
 				postStream.Close();
 
-                IAsyncResult result = (IAsyncResult)request.BeginGetResponse(new AsyncCallback(GetResponseCallback), request);
+                IAsyncResult result = request.BeginGetResponse(new AsyncCallback(GetResponseCallback), request);
                 // Marked pending before the wait; GetResponseCallback sets the flag to true in its
                 // finally, whether it succeeded or failed.
                 requestCompleted[result] = false;

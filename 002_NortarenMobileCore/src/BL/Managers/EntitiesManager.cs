@@ -249,32 +249,23 @@ namespace Nortaren.Mobile.Core.BL.Managers
 		{
 			var collection = new EntitityManifestCollection();
 
-			var settingsEntity = CreateSettingsTableManifest();
-			collection.Add(settingsEntity);
+			collection.Add(CreateSettingsTableManifest());
 
-			var votesEntity = CreateVotesTableManifest();
-			collection.Add(votesEntity);
+			collection.Add(CreateVotesTableManifest());
 
-			var linksEntity = CreateManyToManyTableManifest();
-			collection.Add(linksEntity);
+			collection.Add(CreateManyToManyTableManifest());
 
-			var favoriteEntity = CreateFavoritesTableManifest();
-			collection.Add(favoriteEntity);
+			collection.Add(CreateFavoritesTableManifest());
 
-			var notesEntity = CreateNotesTableManifest();
-			collection.Add(notesEntity);
+			collection.Add(CreateNotesTableManifest());
 
-			var appointmentEntity = CreateAppointmentsTableManifest();
-			collection.Add(appointmentEntity);
+			collection.Add(CreateAppointmentsTableManifest());
 
-			var conferenceUsersEntity = CreateConferenceUsersTableManifest();
-			collection.Add(conferenceUsersEntity);
+			collection.Add(CreateConferenceUsersTableManifest());
 
-			var contactEntity = CreateContactsTableManifest();
-			collection.Add(contactEntity);
+			collection.Add(CreateContactsTableManifest());
 
-			var messageEntity = CreateMessagesTableManifest();
-			collection.Add(messageEntity);
+			collection.Add(CreateMessagesTableManifest());
 
 			return collection;
 		}

@@ -263,9 +263,7 @@ namespace Nortaren.Mobile.Core.BL.Managers
 
 				if (setting != null && setting.Fields["Value"].Value is String)
 				{
-					var selectedTags = new List<string>();
-					selectedTags = ((string)setting.Fields["Value"].Value).Split('\n').ToList();
-					return selectedTags;
+					return ((string)setting.Fields["Value"].Value).Split('\n').ToList();
 				}
 
 				return new List<string>();

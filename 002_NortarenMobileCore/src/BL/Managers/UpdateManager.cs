@@ -154,7 +154,7 @@ namespace Nortaren.Mobile.Core.BL.Managers
                             if ((await Task.WhenAny(t, Task.Delay(60000))) == t && t.Status != TaskStatus.Faulted)
                             {
                                 CollectionLoadedCount++;
-                                LoadingPercentage = (double)CollectionLoadedCount / (double)EntitiesManager.CurrentConference.Entities.Count * 100;
+                                LoadingPercentage = (double)CollectionLoadedCount / EntitiesManager.CurrentConference.Entities.Count * 100;
                                 LoadingPercentageChanged.Invoke(null, new EventArgs());
                             }
                             else
@@ -241,7 +241,7 @@ namespace Nortaren.Mobile.Core.BL.Managers
                                 throw new AbortOperationException();
                             }
 
-                            LoadingPercentage = ((double)CollectionLoadedCount / (double)EntitiesManager.CurrentConference.Entities.Count) * 100;
+                            LoadingPercentage = ((double)CollectionLoadedCount / EntitiesManager.CurrentConference.Entities.Count) * 100;
                             LoadingPercentageChanged.Invoke(null, EventArgs.Empty);
                         }
                     }
