@@ -39,7 +39,7 @@ namespace Nortaren.Mobile.Core.SAL
                     foreach (var field in manifest.Fields) //Processing files caching
                     {
                         if (field.CachePriority.HasValue && field.DataType == DataType.Binary &&
-                            field.CachePriority.Value <= 1)
+                            field.CachePriority.Value <= CoreConstants.PreloadPriorityLevel)
                         {
                             var file = dest.GetValue<string>(field.Name);
                             if (!string.IsNullOrEmpty(file))

@@ -152,9 +152,9 @@ namespace Android.App
 			public Builder SetView(View v) { view = v; return this; }
 			public Builder SetCancelable(bool flag) { cancelable = flag; return this; }
 			public Builder SetItems(string[] list, EventHandler<DialogClickEventArgs> handler) { items = list; itemHandler = handler; return this; }
-			public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { buttons[-1] = new KeyValuePair<string, EventHandler<DialogClickEventArgs>>(text, handler); return this; }
-			public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { buttons[-2] = new KeyValuePair<string, EventHandler<DialogClickEventArgs>>(text, handler); return this; }
-			public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { buttons[-3] = new KeyValuePair<string, EventHandler<DialogClickEventArgs>>(text, handler); return this; }
+			public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { buttons[(int)DialogButtonType.Positive] = new KeyValuePair<string, EventHandler<DialogClickEventArgs>>(text, handler); return this; }
+			public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { buttons[(int)DialogButtonType.Negative] = new KeyValuePair<string, EventHandler<DialogClickEventArgs>>(text, handler); return this; }
+			public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { buttons[(int)DialogButtonType.Neutral] = new KeyValuePair<string, EventHandler<DialogClickEventArgs>>(text, handler); return this; }
 			public Builder SetOnCancelListener(IDialogInterfaceOnCancelListener l) { cancelListener = l; return this; }
 			IDialogInterfaceOnCancelListener cancelListener;
 

@@ -151,7 +151,7 @@ namespace Android.StandIn
 			return null;
 		}
 
-		public static string IdName(int id) { string kind; return id == -1 || id == 0 ? null : Name(id, out kind); }
+		public static string IdName(int id) { string kind; return id == Android.Views.View.NoId || id == 0 ? null : Name(id, out kind); }
 
 		// The file of a layout id: <ResourcesFolder>/layout/<name>.axml (or .xml).
 		public static string LayoutFile(int layoutId)
@@ -287,8 +287,8 @@ namespace Android.StandIn
 
 		public static int ParseLayoutSize(string s)
 		{
-			if (s == "match_parent" || s == "fill_parent") return -1;
-			if (s == "wrap_content") return -2;
+			if (s == "match_parent" || s == "fill_parent") return Android.Views.ViewGroup.LayoutParams.MatchParent;
+			if (s == "wrap_content") return Android.Views.ViewGroup.LayoutParams.WrapContent;
 			return (int)Math.Round(ParseDimension(s));
 		}
 

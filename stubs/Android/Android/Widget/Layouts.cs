@@ -150,7 +150,7 @@ namespace Android.Widget
 			public LayoutParams(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		}
 
-		int checkedId = -1;
+		int checkedId = NoId;
 		bool protect;
 
 		public RadioGroup(Context context) : base(context) { Orientation = Orientation.Vertical; }
@@ -162,12 +162,12 @@ namespace Android.Widget
 
 		public virtual void Check(int id)
 		{
-			if (id != -1 && id == checkedId) return;
-			if (checkedId != -1) SetChecked(checkedId, false);
-			if (id != -1) SetChecked(id, true);
+			if (id != NoId && id == checkedId) return;
+			if (checkedId != NoId) SetChecked(checkedId, false);
+			if (id != NoId) SetChecked(id, true);
 			SetCheckedId(id);
 		}
-		public void ClearCheck() { Check(-1); }
+		public void ClearCheck() { Check(NoId); }
 
 		void SetChecked(int id, bool value)
 		{
@@ -184,13 +184,13 @@ namespace Android.Widget
 		internal void ChildCheckedChanged(CompoundButton child, bool isChecked)
 		{
 			if (protect || !isChecked) return;
-			if (checkedId != -1 && checkedId != child.Id) SetChecked(checkedId, false);
+			if (checkedId != NoId && checkedId != child.Id) SetChecked(checkedId, false);
 			SetCheckedId(child.Id);
 		}
 		public override void AddView(View child, int index, ViewGroup.LayoutParams lp)
 		{
 			var b = child as RadioButton;
-			if (b != null && b.Checked) { if (checkedId != -1) SetChecked(checkedId, false); checkedId = b.Id; }
+			if (b != null && b.Checked) { if (checkedId != NoId) SetChecked(checkedId, false); checkedId = b.Id; }
 			base.AddView(child, index, lp);
 		}
 		public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) { return new LayoutParams(Context, attrs); }

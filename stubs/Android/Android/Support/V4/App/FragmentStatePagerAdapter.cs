@@ -27,7 +27,7 @@ namespace Android.Support.V4.App
 			f = GetItem(position);
 			fragments[position] = f;
 			if (current == null) current = manager.BeginTransaction();
-			if (container.Id == -1) container.Id = Android.StandIn.ResourceTable.Find("id", "pager_" + container.GetHashCode());
+			if (container.Id == View.NoId) container.Id = Android.StandIn.ResourceTable.Find("id", "pager_" + container.GetHashCode());
 			current.Add(container.Id, f);
 			return f;
 		}
