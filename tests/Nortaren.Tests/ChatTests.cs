@@ -1,4 +1,4 @@
-// Jobs J13-J15, the chat, through the app's own code as NortarenApp joins it after a login (MessagesLogic.Init,
+// The chat, through the app's own code as NortarenApp joins it after a login (MessagesLogic.Init,
 // NortarenServiceClient.StartAutoreconnect, MessageProcessingQueueLogic.Init), against the CMS stand-in and its chat hub,
 // started on free loopback ports (NORTAREN_SERVICE_URL, NORTAREN_CHAT_PORT) over a copy of its data folder.
 // Each participant is a device of its own: this assembly and the app's loaded again in an AssemblyLoadContext, with their

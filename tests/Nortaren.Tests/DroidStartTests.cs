@@ -1,4 +1,4 @@
-// The start (jobs.md §1) through the app's own Droid code on the device stand-in: the launcher starts SplashScreen,
+// The start through the app's own Droid code on the device stand-in: the launcher starts SplashScreen,
 // whose MvvmCross base runs Setup against the stand-ins and starts the app; NortarenPresenter then shows each view
 // model's fragment view inside FragmentContainer. The device is a new install of its own: the same assemblies loaded
 // once more in an AssemblyLoadContext, whose module initializer gives it its own HOME (database) and an address where

@@ -1,4 +1,4 @@
-// Job J1, the loading sequence, through Core as the app joins it: registration, manifest and conference updates
+// The loading sequence, through Core as the app joins it: registration, manifest and conference updates
 // against the CMS stand-in (stubs/MobileService), started on the loopback port that NORTAREN_SERVICE_URL names, over
 // a copy of its data folder.
 using System;

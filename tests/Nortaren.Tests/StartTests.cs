@@ -1,4 +1,4 @@
-// Job J1, the start as Android makes it: the device stand-in (stubs/AndroidHost) runs as a process of its own from a
+// The start as Android makes it: the device stand-in (stubs/AndroidHost) runs as a process of its own from a
 // new install, against the CMS stand-in, and is driven through its standard input and output: the loading page
 // (registration, manifest, language, conference choice, conference data, welcome tour), then the first page of the
 // menu; on a second start, whose menu is built from the saved entry, a participant signs in by code and reaches the first

@@ -1,6 +1,6 @@
-// Jobs J6 (event profile), J17 (area profile), J21 (catalog item profile), J32 (info pages), J35 (appointments) and J38 (barcode scanner) through the app's own
-// Droid views on a device of its own (as in JobTestsBDevice): each scenario opens the page as the app does and uses it as a
-// user would.
+// The event profile, the area profile, the catalog item profile, the info pages, the appointments and the barcode
+// scanner through the app's own Droid views on a device of its own (as in ReminderAndSignOutDeviceTests): each scenario
+// opens the page as the app does and uses it as a user would.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -32,7 +32,7 @@ using ZXing.Mobile;
 
 namespace Nortaren.Tests
 {
-    public class JobTestsDDevice
+    public class ProfilePageDeviceTests
     {
         [Fact]
         public void EventProfileListsTheSpeakersAndFilesAndAFileTapDownloadsAndOpensIt()

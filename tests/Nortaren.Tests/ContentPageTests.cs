@@ -1,7 +1,8 @@
-// Jobs J8-J12, J16, J17, J20, J21, J23-J25 through the app's own view models as NortarenApp joins them: each test starts
-// from a new install over a fresh copy of the CMS stand-in's data, loads the first conference, builds a view model from a
-// request as a view does, calls UpdateData as the view's OnStart does and checks what the page shows or what the stand-in stored.
-// J25's tweet runs on a device of its own (as in JobTestsBDevice), through the posting page's layout.
+// The event questions, messages, experts, areas, catalog and news pages through the app's own view models as
+// NortarenApp joins them: each test starts from a new install over a fresh copy of the CMS stand-in's data, loads the
+// first conference, builds a view model from a request as a view does, calls UpdateData as the view's OnStart does and
+// checks what the page shows or what the stand-in stored.
+// The tweet of a news post runs on a device of its own (as in ReminderAndSignOutDeviceTests), through the posting page's layout.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,13 +31,13 @@ using Xunit;
 
 namespace Nortaren.Tests
 {
-    public class JobTestsA : IDisposable
+    public class ContentPageTests : IDisposable
     {
         private readonly string dataDir = TestEnvironment.CopyServiceData();
         private readonly IDisposable service;
         private readonly ViewModelTests.RecordingPresenter presenter = new ViewModelTests.RecordingPresenter();
 
-        public JobTestsA()
+        public ContentPageTests()
         {
             service = MobileServiceHost.Start(TestEnvironment.ServicePort, dataDir);
             Mvx.RegisterSingleton<IMvxViewPresenter>(presenter);
@@ -313,7 +314,7 @@ namespace Nortaren.Tests
         }
     }
 
-    public class JobTestsADevice
+    public class NewsPostDeviceTests
     {
         [Fact]
         public void PostWithTwitterTickedGoesToTheTwitterAppWithTheConferencesTag()

@@ -1,5 +1,6 @@
-// Jobs J26, J27, J31, J32, J35-J37, J39 and J41 through the app's view models as NortarenApp joins them (set up as in
-// ViewModelTests, against the CMS stand-in), and J29, the reminders, and J36's sign-out on a device of its own (as in BindingTests).
+// Notes, collection files, sharing, info pages, settings, sign-in, the guide tour, access errors and appointments
+// through the app's view models as NortarenApp joins them (set up as in ViewModelTests, against the CMS stand-in), and
+// the reminders and the sign-out from the settings on a device of its own (as in BindingTests).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -34,7 +35,7 @@ using Xunit;
 
 namespace Nortaren.Tests
 {
-    public class JobTestsB : IDisposable
+    public class UserFeatureTests : IDisposable
     {
         private readonly string dataDir = TestEnvironment.CopyServiceData();
         private readonly IDisposable service;
@@ -42,7 +43,7 @@ namespace Nortaren.Tests
         private readonly List<MessageEventArgs> errors = new List<MessageEventArgs>();
         private readonly List<MessageEventArgs> messages = new List<MessageEventArgs>();
 
-        public JobTestsB()
+        public UserFeatureTests()
         {
             // Page view models of earlier tests, whose views are gone, no longer follow the conference updates.
             GC.Collect();
@@ -293,7 +294,7 @@ namespace Nortaren.Tests
         }
     }
 
-    public class JobTestsBDevice
+    public class ReminderAndSignOutDeviceTests
     {
         [Fact]
         public void FavouringAnUpcomingEventSetsItsReminderAndUnfavouringCancelsIt()

@@ -1,5 +1,6 @@
-// Jobs J3, J19, J22, J33, J34 and J40 through the app's view models as NortarenApp joins them (set up as in JobTestsA,
-// against the CMS stand-in), and J28, the push notifications, and J30, the banners, on a device of its own (as in JobTestsBDevice).
+// The start screen, the scheme, the photo gallery, info pages' web links, the survey and analytics through the app's
+// view models as NortarenApp joins them (set up as in ContentPageTests, against the CMS stand-in), and the push
+// notifications and the banners on a device of its own (as in ReminderAndSignOutDeviceTests).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -33,19 +34,19 @@ using Xunit;
 
 namespace Nortaren.Tests
 {
-    public class JobTestsC : IDisposable
+    public class StartScreenSchemeAndSurveyTests : IDisposable
     {
         private readonly string dataDir = TestEnvironment.CopyServiceData();
         private readonly IDisposable service;
         private readonly ViewModelTests.RecordingPresenter presenter = new ViewModelTests.RecordingPresenter();
 
-        static JobTestsC()
+        static StartScreenSchemeAndSurveyTests()
         {
             // The survey's answers go to the CMS stand-in (SurveyState reads it once).
             Environment.SetEnvironmentVariable("NORTAREN_SURVEY_URL", "http://127.0.0.1:" + TestEnvironment.ServicePort);
         }
 
-        public JobTestsC()
+        public StartScreenSchemeAndSurveyTests()
         {
             service = MobileServiceHost.Start(TestEnvironment.ServicePort, dataDir);
             Mvx.RegisterSingleton<IMvxViewPresenter>(presenter);
@@ -68,7 +69,7 @@ namespace Nortaren.Tests
             }
         }
 
-        /// <summary>A new install that loads the first conference from the stand-in, as in JobTestsA.</summary>
+        /// <summary>A new install that loads the first conference from the stand-in, as in ContentPageTests.</summary>
         private static void LoadConference()
         {
             TestEnvironment.StopBanners();
@@ -245,7 +246,7 @@ namespace Nortaren.Tests
         }
     }
 
-    public class JobTestsCDevice
+    public class PushAndBannerDeviceTests
     {
         [Fact]
         public void PushMessageShowsANotificationThatOpensTheLinkedItem()
