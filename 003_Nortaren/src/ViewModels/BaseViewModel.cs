@@ -79,9 +79,9 @@ namespace Nortaren.ViewModels
 		
 		public Color BadgeConferenceAccentColor {
 			get {
-				var clr = ConferenceAccentColor;
-				clr.A = 78;
-				return clr;
+				var badgeColor = ConferenceAccentColor;
+				badgeColor.A = 78;
+				return badgeColor;
 			}
 		}
 	
@@ -270,11 +270,11 @@ namespace Nortaren.ViewModels
 					if (staticAccentColor != null) {
 						return staticAccentColor;
 					}
-					var ci_re = Nortaren.Mobile.Core.DAL.DataManager.GetItemsWhere("Parameter", "AccentColor", "Metadata");
-					var isOk = ci_re.Count() > 0;
+					var colorParameters = Nortaren.Mobile.Core.DAL.DataManager.GetItemsWhere("Parameter", "AccentColor", "Metadata");
+					var isOk = colorParameters.Count() > 0;
 					string ret = "";
 					if (isOk)
-						ret = (string)ci_re.First().Fields["Value"].Value;
+						ret = (string)colorParameters.First().Fields["Value"].Value;
 					else
 				 		ret = "#377D80";
 						if (ret [0] != '#')
@@ -310,12 +310,12 @@ namespace Nortaren.ViewModels
 					return staticDatesColor;
 				}
 				if(Nortaren.Mobile.Core.DAL.DataManager.GetItemsWhere ("Parameter", "DatesColor", "Metadata")!= null){
-				var ci_re = Nortaren.Mobile.Core.DAL.DataManager.GetItemsWhere ("Parameter", "DatesColor", "Metadata");
+				var colorParameters = Nortaren.Mobile.Core.DAL.DataManager.GetItemsWhere ("Parameter", "DatesColor", "Metadata");
 				
-				var isOk = ci_re.Count() > 0;
+				var isOk = colorParameters.Count() > 0;
 				string ret = "";
 				if (isOk)
-					ret = (string)ci_re.First ().Fields ["Value"].Value;
+					ret = (string)colorParameters.First ().Fields ["Value"].Value;
 				else
 					ret = StaticAccentColor;
 				if (ret [0] != '#')
@@ -335,12 +335,12 @@ namespace Nortaren.ViewModels
 						return staticDatesColor;
 					}
 					if(Nortaren.Mobile.Core.DAL.DataManager.GetItemsWhere ("Parameter", "DatesColor", "Metadata")!= null){
-					var ci_re = Nortaren.Mobile.Core.DAL.DataManager.GetItemsWhere ("Parameter", "TitlesColor", "Metadata");
+					var colorParameters = Nortaren.Mobile.Core.DAL.DataManager.GetItemsWhere ("Parameter", "TitlesColor", "Metadata");
 					
-					var isOk = ci_re.Count() > 0;
+					var isOk = colorParameters.Count() > 0;
 					string ret = "";
 					if (isOk)
-						ret = (string)ci_re.First ().Fields ["Value"].Value;
+						ret = (string)colorParameters.First ().Fields ["Value"].Value;
 					else
 						ret = StaticAccentColor;
 						if (ret [0] != '#')
@@ -365,12 +365,12 @@ namespace Nortaren.ViewModels
 						return staticDatesColor;
 					}
 					if(Nortaren.Mobile.Core.DAL.DataManager.GetItemsWhere ("Parameter", "DatesColor", "Metadata")!= null){
-					var ci_re = Nortaren.Mobile.Core.DAL.DataManager.GetItemsWhere ("Parameter", "OtherAccentColor", "Metadata");
+					var colorParameters = Nortaren.Mobile.Core.DAL.DataManager.GetItemsWhere ("Parameter", "OtherAccentColor", "Metadata");
 					
-					var isOk = ci_re.Count() > 0;
+					var isOk = colorParameters.Count() > 0;
 					string ret = "";
 					if (isOk)
-						ret = (string)ci_re.First ().Fields ["Value"].Value;
+						ret = (string)colorParameters.First ().Fields ["Value"].Value;
 					else
 						ret = StaticAccentColor;
 						if (ret [0] != '#')

@@ -129,8 +129,8 @@ namespace Nortaren.ViewModels
             if (urlToOpen.Contains("mailto:"))
             {
                 Cirrious.MvvmCross.Plugins.Email.PluginLoader.Instance.EnsureLoaded();
-                var emailTest = Mvx.Resolve<IMvxComposeEmailTask>();
-                emailTest.ComposeEmail(urlToOpen.Replace("mailto:", string.Empty), null, string.Empty, string.Format(LocalizationStrings.FileListItemViewModelSendText, LocalizationStrings.ApplicationTitle));
+                var emailTask = Mvx.Resolve<IMvxComposeEmailTask>();
+                emailTask.ComposeEmail(urlToOpen.Replace("mailto:", string.Empty), null, string.Empty, string.Format(LocalizationStrings.FileListItemViewModelSendText, LocalizationStrings.ApplicationTitle));
                 return true;
             }
 

@@ -37,12 +37,12 @@ namespace Nortaren.ViewModels
             foreach (var l in ApplicationConstants.SupportedLanguage)
             {
                 var lang = l.Split(languageSeparator, StringSplitOptions.RemoveEmptyEntries);
-                var l_code = new LanguageFormat { LanguageCode = lang[0], LanguageTitle = lang[1] };
-                if (!fixed_selected_index && l_code.LanguageCode == SettingManager.SelectedLanguage)
+                var language = new LanguageFormat { LanguageCode = lang[0], LanguageTitle = lang[1] };
+                if (!fixed_selected_index && language.LanguageCode == SettingManager.SelectedLanguage)
                 {
                     index = selectedIndex;
                 }
-                SupportedLanguage.Add(new LanguageSelectorItemViewModel(l_code, fixed_selected_index ? null : EntitiesManager.CurrentConference));
+                SupportedLanguage.Add(new LanguageSelectorItemViewModel(language, fixed_selected_index ? null : EntitiesManager.CurrentConference));
 
                 selectedIndex++;
             }

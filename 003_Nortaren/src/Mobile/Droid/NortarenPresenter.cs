@@ -20,8 +20,8 @@ namespace Nortaren.Mobile.Droid
 		{	
 			bool clearBackstack = request.PresentationValues != null && 
 				request.PresentationValues.ContainsKey("ClearBackstack") && request.PresentationValues["ClearBackstack"] == bool.TrueString;
-			IMvxViewsContainer toolsContainer = (IMvxViewsContainer)Mvx.Resolve<IMvxViewsContainer>();
-			Type viewType = toolsContainer.GetViewType(request.ViewModelType);
+			IMvxViewsContainer viewsContainer = Mvx.Resolve<IMvxViewsContainer>();
+			Type viewType = viewsContainer.GetViewType(request.ViewModelType);
 			if (viewType.IsSubclassOf(typeof(Fragment)))
 			{				
 				if (FragmentContainer == null || FragmentContainer.IsFinishing || FragmentContainer.IsAfterSaveInstanceState)

@@ -29,8 +29,8 @@ namespace Nortaren.ViewModels.ApplicationObjects
             endCalendar.Set(dateEnd.Year, dateEnd.Month - 1, dateEnd.Day, 23, 59, 59);
             end = endCalendar.TimeInMillis;
 
-            var droidModel = Mvx.Resolve<IMvxAndroidCurrentTopActivity>();
-            var activity = droidModel.Activity;
+            var topActivity = Mvx.Resolve<IMvxAndroidCurrentTopActivity>();
+            var activity = topActivity.Activity;
             var cr = activity.ContentResolver;
             var values = new ContentValues();
             var timeZone = Java.Util.TimeZone.Default;
@@ -47,8 +47,8 @@ namespace Nortaren.ViewModels.ApplicationObjects
 
         private static void DeleteCalendarEvent(string id)
         {
-            var droidModel = Mvx.Resolve<IMvxAndroidCurrentTopActivity>();
-            var activity = droidModel.Activity;
+            var topActivity = Mvx.Resolve<IMvxAndroidCurrentTopActivity>();
+            var activity = topActivity.Activity;
             var cr = activity.ContentResolver;
             Android.Net.Uri deleteUri = null;
             deleteUri = ContentUris.WithAppendedId(CalendarContract.Events.ContentUri, Int64.Parse(id));

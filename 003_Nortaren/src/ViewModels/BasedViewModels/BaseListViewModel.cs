@@ -28,14 +28,14 @@ namespace Nortaren.ViewModels.BasedViewModels
 
         protected void FillList(IEnumerable<TItem> source)
         {
-            var source2 = source.Select(o =>
+            var itemViewModels = source.Select(o =>
             {
                 var itemViewModel = new TItemViewModel();
                 itemViewModel.Update(o);
                 return itemViewModel;
             });
 
-            this.Items = new ObservableCollection<TItemViewModel>(source2);
+            this.Items = new ObservableCollection<TItemViewModel>(itemViewModels);
         }
 
         protected void ItemsSort<TKey>(Func<TItemViewModel, TKey> keySelector)

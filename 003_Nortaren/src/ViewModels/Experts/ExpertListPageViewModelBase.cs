@@ -128,7 +128,7 @@ namespace Nortaren.ViewModels.Experts
 
         protected bool ParseParticipationTypes()
         {
-            bool equals = false;
+            bool typesTitlesChanged = false;
             var expertsGroups = DataManager.GetItemsWhere("Parameter", this.expertsGroups, "Metadata").FirstOrDefault();
             if (expertsGroups != null)
             {
@@ -141,15 +141,15 @@ namespace Nortaren.ViewModels.Experts
                         string title;
                         if (!TypesTitles.TryGetValue(group[0], out title) || title != group[1])
                         {
-                            equals = true;
+                            typesTitlesChanged = true;
                             break;
                         }
                     }
                 }
                 else
-                    equals = true;
+                    typesTitlesChanged = true;
 
-                if (equals)
+                if (typesTitlesChanged)
                 {
                     lock (TypesTitles)
                     {
@@ -161,7 +161,7 @@ namespace Nortaren.ViewModels.Experts
                     }
                 }
             }
-            return equals;
+            return typesTitlesChanged;
         }
 
         protected virtual bool ContainsSearchRequest(BusinessEntityBase expert, string request)

@@ -56,20 +56,20 @@ namespace Nortaren.ViewModels.Experts
 
         public override IEnumerable<IGrouping<String, BusinessEntityBase>> GetGroupedItems(IEnumerable<BusinessEntityBase> experts)
         {
-            BusinessEntityBase[] nameFilteredBlocks = experts
+            BusinessEntityBase[] sortedExperts = experts
 				.OrderBy(o => o.GetValue<String>("LastName"),
 					StringComparer.OrdinalIgnoreCase)
 				.ToArray();
             Char currentGroupKey = '#';
             List<Group<String, BusinessEntityBase>> groupedList =
-                new List<Group<String, BusinessEntityBase>>(Math.Min(nameFilteredBlocks.Length, 8));
+                new List<Group<String, BusinessEntityBase>>(Math.Min(sortedExperts.Length, 8));
 
-            if (nameFilteredBlocks.Length > 0 && (String.IsNullOrEmpty(nameFilteredBlocks[0].GetValue<String>("LastName")) || !Char.IsLetter(nameFilteredBlocks[0].GetValue<String>("LastName")[0])))
+            if (sortedExperts.Length > 0 && (String.IsNullOrEmpty(sortedExperts[0].GetValue<String>("LastName")) || !Char.IsLetter(sortedExperts[0].GetValue<String>("LastName")[0])))
             {
                 groupedList.Add(new Group<String, BusinessEntityBase>(currentGroupKey.ToString(), Enumerable.Empty<BusinessEntityBase>()));
             }
 
-            foreach (var expert in nameFilteredBlocks)
+            foreach (var expert in sortedExperts)
             {
                 var value = expert.GetValue<String>("LastName");
                 Char key = String.IsNullOrEmpty(value) ? '#' : value[0];

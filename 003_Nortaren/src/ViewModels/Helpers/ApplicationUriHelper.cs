@@ -17,8 +17,8 @@ namespace Nortaren.ViewModels.Helpers
     public static class ApplicationUriHelper
     {
         private const RegexOptions regexopt = RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.IgnorePatternWhitespace | RegexOptions.CultureInvariant;
-        private static readonly Regex regex1 = new Regex(@"http://apps.eventhub.example/(?<InternalConferenceName>[-_\w]+)/(?<InternalCollectionName>[-_\w]+)/(?<Id>\w+)", regexopt);
-        private static readonly Regex regex2 = new Regex(@"http://apps.eventhub.example/ViewModel/(?<ViewModel>(\w|\.)+)[\?&](?<name>[^&=]+)=(?<value>[^&=]+)", regexopt);
+        private static readonly Regex itemUrlRegex = new Regex(@"http://apps.eventhub.example/(?<InternalConferenceName>[-_\w]+)/(?<InternalCollectionName>[-_\w]+)/(?<Id>\w+)", regexopt);
+        private static readonly Regex viewModelUrlRegex = new Regex(@"http://apps.eventhub.example/ViewModel/(?<ViewModel>(\w|\.)+)[\?&](?<name>[^&=]+)=(?<value>[^&=]+)", regexopt);
         private static readonly Regex regex_par = new Regex(@"[\?&](?<name>[^&=]+)=(?<value>[^&=]+)", regexopt);
         private static readonly Regex regex_base = new Regex(@"http://apps.eventhub.example/ViewModel/(?<ViewModel>(\w|\.)+)", regexopt);
 
@@ -35,9 +35,9 @@ namespace Nortaren.ViewModels.Helpers
                 return false;
             }
 
-            if (regex1.IsMatch(url))
+            if (itemUrlRegex.IsMatch(url))
             {
-                var match = regex1.Match(url);
+                var match = itemUrlRegex.Match(url);
                 var groups = match.Groups;
                 string internalConferenceName = groups["InternalConferenceName"].Value;
                 string internalCollectionName = groups["InternalCollectionName"].Value;
@@ -99,13 +99,13 @@ namespace Nortaren.ViewModels.Helpers
             }
 
             {
-                MvxViewModelRequest aaa = ParseUrlViewModelRequest(url);
-                if (aaa != null)
+                MvxViewModelRequest parsedRequest = ParseUrlViewModelRequest(url);
+                if (parsedRequest != null)
                 {
                     try
                     {
-                        presenter.Show(new MvxViewModelRequest(aaa.ViewModelType,
-                            new MvxBundle(aaa.ParameterValues), isFromNotification ? BaseViewModel.ClearBackstackPresentationBundle : new MvxBundle(), new MvxRequestedBy()));
+                        presenter.Show(new MvxViewModelRequest(parsedRequest.ViewModelType,
+                            new MvxBundle(parsedRequest.ParameterValues), isFromNotification ? BaseViewModel.ClearBackstackPresentationBundle : new MvxBundle(), new MvxRequestedBy()));
                     }
                     catch (Exception ex)
                     {
@@ -121,7 +121,7 @@ namespace Nortaren.ViewModels.Helpers
 
         private static MvxViewModelRequest ParseUrlViewModelRequest(string url)
         {
-            if (url != null && regex2.IsMatch(url))
+            if (url != null && viewModelUrlRegex.IsMatch(url))
             {
                 var splittedUrl = url.Split('?');
                 var matchBase = regex_base.Match(splittedUrl.First());

@@ -472,7 +472,7 @@ namespace Nortaren.ViewModels.Menu
 				int.TryParse(menuItemElement.Attribute("startTabIndex").Value, out startTabIndex);
 			}
 
-            var periodItem = new MenuListItem
+            var menuItem = new MenuListItem
             {
                 Title = menuItemElement.Attribute("title") != null ? menuItemElement.Attribute("title").Value : "",
                 IconUrl = menuItemElement.Attribute("icon") != null ? menuItemElement.Attribute("icon").Value : "",
@@ -492,7 +492,7 @@ namespace Nortaren.ViewModels.Menu
             {
                 var tab = ParseTab(tabsElement);
 
-                periodItem.AddTab(tab);
+                menuItem.AddTab(tab);
 
                 var isEventsListTab = tab.ViewModelType == typeof(EventsListPageViewModel);
                 // The |= keeps the flag true once any entry in the whole menu has an events list
@@ -521,12 +521,12 @@ namespace Nortaren.ViewModels.Menu
             // without searching again.
             if (selectedMenuItemId == menuItemCounter)
             {
-                startupMenuItem = periodItem;
+                startupMenuItem = menuItem;
             }
 
             menuItemCounter++;
             menuXmlItemCounter++;
-            return periodItem;
+            return menuItem;
         }
 
         /// <summary>

@@ -177,10 +177,10 @@ namespace Nortaren.Mobile.Droid.Controls
 					
 					if (items.Count != 0)
 					{
-						int temp = checkedId;
+						int previousCheckedId = checkedId;
 						
 						Check(-1);
-						Check(temp >= 0 ? temp : 0);
+						Check(previousCheckedId >= 0 ? previousCheckedId : 0);
 					}
 				}
 			}

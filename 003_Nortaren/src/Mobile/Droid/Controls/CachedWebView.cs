@@ -70,14 +70,14 @@ namespace Nortaren.Mobile.Droid.Controls
         {
             var url = value;
 
-            var webView = new MyWebViewClient
+            var webViewClient = new MyWebViewClient
                 {
                     UseLocalWebBrowser = true,
-                    ClientUrlChangeCommand = url1 => this.NavigateRequestCommand?.Invoke(url1) ?? false
+                    ClientUrlChangeCommand = clientUrl => this.NavigateRequestCommand?.Invoke(clientUrl) ?? false
                 };
-            webView.UrlLoading += (s, e) => this.NavigateRequestCommand?.Invoke(e.Url);
+            webViewClient.UrlLoading += (s, e) => this.NavigateRequestCommand?.Invoke(e.Url);
 
-            this.SetWebViewClient(webView);
+            this.SetWebViewClient(webViewClient);
 
             Settings.JavaScriptEnabled = true;
             Settings.DefaultTextEncodingName = "windows-1251";
@@ -102,12 +102,12 @@ namespace Nortaren.Mobile.Droid.Controls
             }
             catch
             {
-                var html1 = string.Empty;
+                var errorHtml = string.Empty;
                 using (var stream = Context.Assets.Open("Content/ErrorHtmlPage.html"))
                         using (var sr = new StreamReader(stream))
-                            html1 = sr.ReadToEnd();
+                            errorHtml = sr.ReadToEnd();
 
-                this.LoadData(String.Format(html1, ViewLocalizationStrings.Instance.MyWebViewErrorLoading), "text/html", "utf-8");
+                this.LoadData(String.Format(errorHtml, ViewLocalizationStrings.Instance.MyWebViewErrorLoading), "text/html", "utf-8");
             }
         }
 

@@ -115,13 +115,13 @@ namespace Nortaren.Mobile.Droid.Controls
             // Without subscribers the selection is never read and the dialog simply closes.
             if (ItemSelected != null)
             {
-                IEnumerable<TItemDataModel> goodList = ((UniversalDialogListAdapter<TItemControl, TItemDataModel>)dialogListView.Adapter).CheckedList;
+                IEnumerable<TItemDataModel> checkedList = ((UniversalDialogListAdapter<TItemControl, TItemDataModel>)dialogListView.Adapter).CheckedList;
 
                 // The first sequence holds items that were initially selected but are now
                 // unchecked, and the second holds newly checked items; for initial {A, B} and
                 // checked {B, C} they are {A} and {C}. Both are deferred LINQ queries using
                 // default equality, evaluated when a handler enumerates them.
-                SelectionChangedEventArgs args = new SelectionChangedEventArgs(SelectedItems.Except(goodList), goodList.Except(SelectedItems));
+                SelectionChangedEventArgs args = new SelectionChangedEventArgs(SelectedItems.Except(checkedList), checkedList.Except(SelectedItems));
 
                 ItemSelected(this, args);
             }

@@ -102,27 +102,27 @@ namespace Nortaren.Mobile.Droid.Controls
             add
             {
                 EventHandler<EventArgs> eventHandler;
-                EventHandler<EventArgs> ages = this.clientLoadingComplete;
+                EventHandler<EventArgs> handler = this.clientLoadingComplete;
                 do
                 {
-                    eventHandler = ages;
-                    EventHandler<EventArgs> eventHandler1 = (EventHandler<EventArgs>)Delegate.Combine(eventHandler, value);
-                    ages = System.Threading.Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.clientLoadingComplete, eventHandler1, eventHandler);
+                    eventHandler = handler;
+                    EventHandler<EventArgs> newHandler = (EventHandler<EventArgs>)Delegate.Combine(eventHandler, value);
+                    handler = System.Threading.Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.clientLoadingComplete, newHandler, eventHandler);
                 }
-                while ((object)ages != (object)eventHandler);
+                while ((object)handler != (object)eventHandler);
             }
 
             remove
             {
                 EventHandler<EventArgs> eventHandler;
-                EventHandler<EventArgs> ages = this.clientLoadingComplete;
+                EventHandler<EventArgs> handler = this.clientLoadingComplete;
                 do
                 {
-                    eventHandler = ages;
-                    EventHandler<EventArgs> eventHandler1 = (EventHandler<EventArgs>)Delegate.Remove(eventHandler, value);
-                    ages = System.Threading.Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.clientLoadingComplete, eventHandler1, eventHandler);
+                    eventHandler = handler;
+                    EventHandler<EventArgs> newHandler = (EventHandler<EventArgs>)Delegate.Remove(eventHandler, value);
+                    handler = System.Threading.Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.clientLoadingComplete, newHandler, eventHandler);
                 }
-                while ((object)ages != (object)eventHandler);
+                while ((object)handler != (object)eventHandler);
             }
         }
 

@@ -73,27 +73,27 @@ namespace Nortaren.Mobile.Droid.Controls
             add
             {
                 EventHandler eventHandler;
-                EventHandler ages = this.clientLoadingStarted;
+                EventHandler handler = this.clientLoadingStarted;
                 do
                 {
-                    eventHandler = ages;
-                    EventHandler eventHandler1 = (EventHandler)Delegate.Combine(eventHandler, value);
-                    ages = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.clientLoadingStarted, eventHandler1, eventHandler);
+                    eventHandler = handler;
+                    EventHandler newHandler = (EventHandler)Delegate.Combine(eventHandler, value);
+                    handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.clientLoadingStarted, newHandler, eventHandler);
                 }
-                while ((object)ages != (object)eventHandler);
+                while ((object)handler != (object)eventHandler);
             }
 
             remove
             {
                 EventHandler eventHandler;
-                EventHandler ages = this.clientLoadingStarted;
+                EventHandler handler = this.clientLoadingStarted;
                 do
                 {
-                    eventHandler = ages;
-                    EventHandler eventHandler1 = (EventHandler)Delegate.Remove(eventHandler, value);
-                    ages = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.clientLoadingStarted, eventHandler1, eventHandler);
+                    eventHandler = handler;
+                    EventHandler newHandler = (EventHandler)Delegate.Remove(eventHandler, value);
+                    handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.clientLoadingStarted, newHandler, eventHandler);
                 }
-                while ((object)ages != (object)eventHandler);
+                while ((object)handler != (object)eventHandler);
             }
         }
 
@@ -105,27 +105,27 @@ namespace Nortaren.Mobile.Droid.Controls
             add
             {
                 EventHandler eventHandler;
-                EventHandler ages = this.clientLoadingComplete;
+                EventHandler handler = this.clientLoadingComplete;
                 do
                 {
-                    eventHandler = ages;
-                    EventHandler eventHandler1 = (EventHandler)Delegate.Combine(eventHandler, value);
-                    ages = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.clientLoadingComplete, eventHandler1, eventHandler);
+                    eventHandler = handler;
+                    EventHandler newHandler = (EventHandler)Delegate.Combine(eventHandler, value);
+                    handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.clientLoadingComplete, newHandler, eventHandler);
                 }
-                while ((object)ages != (object)eventHandler);
+                while ((object)handler != (object)eventHandler);
             }
 
             remove
             {
                 EventHandler eventHandler;
-                EventHandler ages = this.clientLoadingComplete;
+                EventHandler handler = this.clientLoadingComplete;
                 do
                 {
-                    eventHandler = ages;
-                    EventHandler eventHandler1 = (EventHandler)Delegate.Remove(eventHandler, value);
-                    ages = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.clientLoadingComplete, eventHandler1, eventHandler);
+                    eventHandler = handler;
+                    EventHandler newHandler = (EventHandler)Delegate.Remove(eventHandler, value);
+                    handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.clientLoadingComplete, newHandler, eventHandler);
                 }
-                while ((object)ages != (object)eventHandler);
+                while ((object)handler != (object)eventHandler);
             }
         }
 
@@ -137,27 +137,27 @@ namespace Nortaren.Mobile.Droid.Controls
             add
             {
                 UrlLoadingEventHandler urlLoadingEventHandler;
-                UrlLoadingEventHandler uris = this.urlLoading;
+                UrlLoadingEventHandler handler = this.urlLoading;
                 do
                 {
-                    urlLoadingEventHandler = uris;
-                    UrlLoadingEventHandler urlLoadingEventHandler1 = (UrlLoadingEventHandler)Delegate.Combine(urlLoadingEventHandler, value);
-                    uris = System.Threading.Interlocked.CompareExchange<UrlLoadingEventHandler>(ref this.urlLoading, urlLoadingEventHandler1, urlLoadingEventHandler);
+                    urlLoadingEventHandler = handler;
+                    UrlLoadingEventHandler newHandler = (UrlLoadingEventHandler)Delegate.Combine(urlLoadingEventHandler, value);
+                    handler = System.Threading.Interlocked.CompareExchange<UrlLoadingEventHandler>(ref this.urlLoading, newHandler, urlLoadingEventHandler);
                 }
-                while ((object)uris != (object)urlLoadingEventHandler);
+                while ((object)handler != (object)urlLoadingEventHandler);
             }
 
             remove
             {
                 UrlLoadingEventHandler urlLoadingEventHandler;
-                UrlLoadingEventHandler uris = this.urlLoading;
+                UrlLoadingEventHandler handler = this.urlLoading;
                 do
                 {
-                    urlLoadingEventHandler = uris;
-                    UrlLoadingEventHandler urlLoadingEventHandler1 = (UrlLoadingEventHandler)Delegate.Remove(urlLoadingEventHandler, value);
-                    uris = System.Threading.Interlocked.CompareExchange<UrlLoadingEventHandler>(ref this.urlLoading, urlLoadingEventHandler1, urlLoadingEventHandler);
+                    urlLoadingEventHandler = handler;
+                    UrlLoadingEventHandler newHandler = (UrlLoadingEventHandler)Delegate.Remove(urlLoadingEventHandler, value);
+                    handler = System.Threading.Interlocked.CompareExchange<UrlLoadingEventHandler>(ref this.urlLoading, newHandler, urlLoadingEventHandler);
                 }
-                while ((object)uris != (object)urlLoadingEventHandler);
+                while ((object)handler != (object)urlLoadingEventHandler);
             }
         }
 

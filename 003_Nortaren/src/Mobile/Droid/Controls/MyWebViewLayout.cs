@@ -249,13 +249,13 @@ namespace Nortaren.Mobile.Droid.Controls
 
                 html = html.Remove(0, index + YOUTUBE_FRAME_TEXT_START.Length);
 
-                var index1 = html.IndexOf("\"");
+                var videoIdEnd = html.IndexOf("\"");
                 // YouTube - video ID
-                parts.Add(new WebViewPart(WebViewPartType.YouTubeVideo, html.Substring(0, index1)));
+                parts.Add(new WebViewPart(WebViewPartType.YouTubeVideo, html.Substring(0, videoIdEnd)));
 
-                var index2 = html.IndexOf(YOUTUBE_FRAME_TEXT_END);
-                var index22 = index2 + YOUTUBE_FRAME_TEXT_END.Length;
-                html = html.Remove(0, index22);
+                var frameEndIndex = html.IndexOf(YOUTUBE_FRAME_TEXT_END);
+                var frameEnd = frameEndIndex + YOUTUBE_FRAME_TEXT_END.Length;
+                html = html.Remove(0, frameEnd);
 
                 index = html.IndexOf(YOUTUBE_FRAME_TEXT_START);
             }

@@ -71,27 +71,27 @@ namespace Nortaren.Mobile.Droid.Controls
                 // both give 0.85; unparsable or null input leaves the result at 0.
                 float.TryParse(value != null ? value.Replace(",", ".") : null, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out result);
                 // The fraction becomes a whole percentage: 0.85 gives 85 and the text "85%".
-                double result2 = System.Math.Round(result * 100);
-                var realVal = result2.ToString() + "%";
+                double percent = System.Math.Round(result * 100);
+                var realVal = percent.ToString() + "%";
                 this.SetText(realVal, BufferType.Normal);
                 // Values of 60 and below keep this default color, while 61 to 69, 70 to 79, 80 to
                 // 89 and 90 and up each get their own color; 85, for example, is drawn on
                 // "#b9e100".
-                string value2 = "#ff7937";
-                if (result2 > 60 && result2 < 70)
-                { value2 = "#ffbd1f"; }
-                if (result2 >= 70 && result2 < 80)
-                { value2 = "#e1c900"; }
-                if (result2 >= 80 && result2 < 90)
-                { value2 = "#b9e100"; }
-                if (result2 >= 90)
-                { value2 = "#00aa00"; }
+                string badgeColor = "#ff7937";
+                if (percent > 60 && percent < 70)
+                { badgeColor = "#ffbd1f"; }
+                if (percent >= 70 && percent < 80)
+                { badgeColor = "#e1c900"; }
+                if (percent >= 80 && percent < 90)
+                { badgeColor = "#b9e100"; }
+                if (percent >= 90)
+                { badgeColor = "#00aa00"; }
 
                 // A rounded rectangle filled with the chosen color replaces the background, with
                 // white text on top.
                 var shape = new Android.Graphics.Drawables.GradientDrawable();
                 shape.SetCornerRadius((float)5);
-                shape.SetColor(Android.Graphics.Color.ParseColor(value2).ToArgb());
+                shape.SetColor(Android.Graphics.Color.ParseColor(badgeColor).ToArgb());
                 this.SetBackgroundDrawable(shape);
                 this.SetTextColor(Android.Graphics.Color.White);
             }
@@ -228,8 +228,8 @@ namespace Nortaren.Mobile.Droid.Controls
                 // Picks the tint for the current drawable state, falling back to transparent if no
                 // state matches, and reapplies it so that pressing swaps the badge colors.
                 int color = indicatorBackgroundColor.GetColorForState(GetDrawableState(), Android.Graphics.Color.Transparent);
-                var colorStr = new Android.Graphics.Color(color);
-                Background.SetColorFilter(colorStr, Android.Graphics.PorterDuff.Mode.Multiply);
+                var tintColor = new Android.Graphics.Color(color);
+                Background.SetColorFilter(tintColor, Android.Graphics.PorterDuff.Mode.Multiply);
                 this.Invalidate();
             }
         }

@@ -39,12 +39,12 @@ namespace Nortaren.Mobile.Droid.Views
 
 			ImageView searchButton = headerView.FindViewById<ImageView> (Resource.Id.SearchButton);
 			searchButton.Click += SearchButton_Click;
-			var background = Resources.GetDrawable (Resource.Drawable.header_icon_search);
-			if (background != null)
+			var searchIcon = Resources.GetDrawable (Resource.Drawable.header_icon_search);
+			if (searchIcon != null)
 			{
-				background.SetColorFilter(ColorsBitmapTransformator.AccentColor, PorterDuff.Mode.Multiply);
+				searchIcon.SetColorFilter(ColorsBitmapTransformator.AccentColor, PorterDuff.Mode.Multiply);
 
-				searchButton.SetImageDrawable(background);
+				searchButton.SetImageDrawable(searchIcon);
 			}
 
 			ICacherListHelper cacherHelper;

@@ -35,21 +35,21 @@ namespace Nortaren.Mobile.Droid.Views
 			var view = this.BindingInflate(Resource.Layout.ExpertProfileListView, null);
 
 			ImageView favouritesButton = headerView.FindViewById<ImageView> (Resource.Id.ExpertProfileAddToFavourites);
-			var background = Resources.GetDrawable (Resource.Drawable.symbol_star);
-			if (background != null)
+			var starIcon = Resources.GetDrawable (Resource.Drawable.symbol_star);
+			if (starIcon != null)
 			{
-				background.SetColorFilter(ColorsBitmapTransformator.AccentColor, PorterDuff.Mode.Multiply);
+				starIcon.SetColorFilter(ColorsBitmapTransformator.AccentColor, PorterDuff.Mode.Multiply);
 
-				favouritesButton.SetImageDrawable(background);
+				favouritesButton.SetImageDrawable(starIcon);
 			}
 
 			ImageView matchingPointsButton = headerView.FindViewById<ImageView> (Resource.Id.ProfilePageMatchingPointsButton);
-			var background2 = Resources.GetDrawable (Resource.Drawable.symbol_percent);
-			if (background2 != null)
+			var percentIcon = Resources.GetDrawable (Resource.Drawable.symbol_percent);
+			if (percentIcon != null)
 			{
-				background2.SetColorFilter(ColorsBitmapTransformator.AccentColor, PorterDuff.Mode.Multiply);
+				percentIcon.SetColorFilter(ColorsBitmapTransformator.AccentColor, PorterDuff.Mode.Multiply);
 
-				matchingPointsButton.SetImageDrawable(background2);
+				matchingPointsButton.SetImageDrawable(percentIcon);
 			}
 			return view;
 		}

@@ -50,8 +50,8 @@ namespace Nortaren.Mobile.Droid.Views
     {
       base.OnCreateView(inflater, null, savedInstanceState);
       var view = this.BindingInflate(Resource.Layout.loading_page_view, null);
-      var rightMenu = view.FindViewById<RelativeLayout>(Resource.Id.loadingpage_content);
-      rightMenu.Visibility = ViewStates.Visible;
+      var content = view.FindViewById<RelativeLayout>(Resource.Id.loadingpage_content);
+      content.Visibility = ViewStates.Visible;
       nextButton = view.FindViewById<ImageView>(Resource.Id.loadingpage_nextButton);
       loaded = view.FindViewById<TextViewPlus>(Resource.Id.loadingPageImageLoaded);
       loaded.Visibility = ViewStates.Gone;

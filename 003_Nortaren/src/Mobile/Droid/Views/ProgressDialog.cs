@@ -51,10 +51,10 @@ namespace Nortaren.Mobile.Droid.Views
                     if (Dialog != null)
                         Dialog.Dismiss();
 
-                    NortarenPresenter fc;
-                    if (Mvx.TryResolve(out fc))
+                    NortarenPresenter presenter;
+                    if (Mvx.TryResolve(out presenter))
                     {
-                        fc.FragmentContainer.OnBackPressed();
+                        presenter.FragmentContainer.OnBackPressed();
                     }
                 
                     return true;

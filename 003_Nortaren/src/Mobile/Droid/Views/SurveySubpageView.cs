@@ -81,14 +81,14 @@ namespace Nortaren.Mobile.Droid.Views
                     surveyViewModel.SendSurveyCommand.Execute(null);
                 };
 
-            var textView1 = new TextView(Activity);
-            textView1.SetTextColor(Color.White);
-            textView1.SetTextSize(ComplexUnitType.Sp, 19);
-            textView1.Text = ViewLocalizationStrings.Instance.SurveySend;
+            var sendTextView = new TextView(Activity);
+            sendTextView.SetTextColor(Color.White);
+            sendTextView.SetTextSize(ComplexUnitType.Sp, 19);
+            sendTextView.Text = ViewLocalizationStrings.Instance.SurveySend;
             RelativeLayout.LayoutParams textViewLayoutParams = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
             textViewLayoutParams.AddRule(LayoutRules.CenterVertical);
             textViewLayoutParams.AddRule(LayoutRules.CenterHorizontal);
-            buttonRelativeLayout.AddView(textView1, textViewLayoutParams);
+            buttonRelativeLayout.AddView(sendTextView, textViewLayoutParams);
 
             linLayout.AddView(textView);
             linLayout.AddView(buttonRelativeLayout, layoutParams);

@@ -240,14 +240,14 @@ namespace Nortaren.ViewModels.Program.EventProfile
                     .Select(o => o.Key);
 
             var workersType = DataManager.GetItemsWhere("Parameter", "ParticipantsGroups", "Metadata").FirstOrDefault();
-            var workersTypesAOC = workersType == null
+            var workersTypeLines = workersType == null
                 ? new string[0]
                 : workersType.Fields["Value"].Value.ToString().Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
             var SpeakersTypes = new StringBuilder();
             int i = 0;
             foreach (var type in expertTypes)
             {
-                string result = workersTypesAOC.FirstOrDefault(o => o.Contains(type));
+                string result = workersTypeLines.FirstOrDefault(o => o.Contains(type));
                 if (result != null)
                 {
                     if (i++ > 0) SpeakersTypes.Append(", ");
