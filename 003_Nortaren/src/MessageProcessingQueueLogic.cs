@@ -215,9 +215,7 @@ namespace Nortaren
 
         static bool ProcessMessageMarkAsRead(QueueItem item)
         {
-            var result = NortarenServiceClient.MarkAsRead(item.Message.SenderId, item.Message.Date);
-
-            return result;
+            return NortarenServiceClient.MarkAsRead(item.Message.SenderId, item.Message.Date);
         }
     }
 }

@@ -27,22 +27,22 @@ namespace Nortaren
 			
 			Mvx.RegisterSingleton<IAccessManager>(() => new AccessManager());
 			var messageAppObject = new ErrorApplicationObject();
-			Mvx.RegisterSingleton<IMessageReporter>(() => (IMessageReporter)messageAppObject);
-			Mvx.RegisterSingleton<IMessageSource>(() => (IMessageSource)messageAppObject);
+			Mvx.RegisterSingleton<IMessageReporter>(() => messageAppObject);
+			Mvx.RegisterSingleton<IMessageSource>(() => messageAppObject);
 			var shareAppObject = new ShareApplicationObject();
-			Mvx.RegisterSingleton<IShareSource>(() => (IShareSource)shareAppObject);
-			Mvx.RegisterSingleton<IShareReporter>(() => (IShareReporter)shareAppObject);
-			var iaAppObject = new InternetActivityApplicationObject();
-			Mvx.RegisterSingleton<IInternetActivityService>(() => (IInternetActivityService)iaAppObject);
-			Mvx.RegisterSingleton<IInternetActivityReporter>(() => (IInternetActivityReporter)iaAppObject);
+			Mvx.RegisterSingleton<IShareSource>(() => shareAppObject);
+			Mvx.RegisterSingleton<IShareReporter>(() => shareAppObject);
+			var internetActivityAppObject = new InternetActivityApplicationObject();
+			Mvx.RegisterSingleton<IInternetActivityService>(() => internetActivityAppObject);
+			Mvx.RegisterSingleton<IInternetActivityReporter>(() => internetActivityAppObject);
 			var favManager = new FavoritesManager();
 			Mvx.RegisterSingleton<IFavoritesManagerClient>(favManager);
 			Mvx.RegisterSingleton<IFavoritesManager>(favManager);
 			var indicatorManager = new IndicatorManager();
 			Mvx.RegisterSingleton<IIndicatorManager>(indicatorManager);
-			var attObject = new AnalyticsTrackerApplicationObject();
-			Mvx.RegisterSingleton<IAnalyticsTracker>(() => (IAnalyticsTracker)attObject);
-			Mvx.RegisterSingleton<IAnalyticsTrackerSource>(() => (IAnalyticsTrackerSource)attObject);
+			var analyticsTrackerAppObject = new AnalyticsTrackerApplicationObject();
+			Mvx.RegisterSingleton<IAnalyticsTracker>(() => analyticsTrackerAppObject);
+			Mvx.RegisterSingleton<IAnalyticsTrackerSource>(() => analyticsTrackerAppObject);
 
 			if (AuthenticationManager.IsUserAuthenticated)
 			{
@@ -102,7 +102,7 @@ namespace Nortaren
 		private static void InitializeStartNavigation()
 		{
 			CoreConstants.AppInternalName = "APP-INTERNAL-NAME-PLACEHOLDER";
-			CoreConstants.AppVersion = 1.0;
+			CoreConstants.AppVersion = ApplicationConstants.AppVersion;
 
 			var startNavigationAppObject = new StartApplicationObject();
 			Mvx.RegisterSingleton<IMvxAppStart>(startNavigationAppObject);

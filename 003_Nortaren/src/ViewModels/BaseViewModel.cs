@@ -169,9 +169,7 @@ namespace Nortaren.ViewModels
 					ConferenceAccentColor              // when not pressed
 				};
 
-				ColorStateList myList = new ColorStateList (states, colors);
-
-				return myList;
+				return new ColorStateList (states, colors);
             }
 		}
 
@@ -187,9 +185,7 @@ namespace Nortaren.ViewModels
 					ConferenceTitlesColor              // when not pressed
 				};
 
-				ColorStateList myList = new ColorStateList (states, colors);
-
-				return myList;
+				return new ColorStateList (states, colors);
             }
 		}
 
@@ -205,9 +201,7 @@ namespace Nortaren.ViewModels
 					GrayTextColor              // when not pressed
 				};
 
-				ColorStateList myList = new ColorStateList (states, colors);
-
-				return myList;
+				return new ColorStateList (states, colors);
             }
 		}
 
@@ -223,9 +217,7 @@ namespace Nortaren.ViewModels
 					GrayTextColor              // when not pressed
 				};
 
-				ColorStateList myList = new ColorStateList (states, colors);
-
-				return myList;
+				return new ColorStateList (states, colors);
             }
 		}
 
@@ -241,9 +233,7 @@ namespace Nortaren.ViewModels
 					GrayTextColor              // when not pressed
 				};
 
-				ColorStateList myList = new ColorStateList (states, colors);
-
-				return myList;
+				return new ColorStateList (states, colors);
             }
 		}
 
@@ -259,9 +249,7 @@ namespace Nortaren.ViewModels
 					DarkGrayTextColor              // when not pressed
 				};
 
-				ColorStateList myList = new ColorStateList (states, colors);
-
-				return myList;
+				return new ColorStateList (states, colors);
             }
 		}
 

@@ -98,7 +98,7 @@ namespace Nortaren.ViewModels.Areas
                 item.Item.TryGetValue("Color", out color);
                 marker.Color = string.IsNullOrWhiteSpace(color) ? "#FF0000" : color;
 
-                var mapPoint = ((object)item.Item.Fields["MapPoint"].Value).ToString();
+                var mapPoint = item.Item.Fields["MapPoint"].Value.ToString();
 
                 if (!string.IsNullOrEmpty(mapPoint))
                 {

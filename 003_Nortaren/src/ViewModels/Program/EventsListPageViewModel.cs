@@ -131,8 +131,7 @@ namespace Nortaren.ViewModels.Program
 
         protected override IEnumerable<BusinessEntityBase> GetItems()
         {
-            var result = DataManager.GetItemsWhere("ParentId", 0L, CollectionName);
-            return result;
+            return DataManager.GetItemsWhere("ParentId", 0L, CollectionName);
         }
 
         protected override void OnItemsUpdated()

@@ -29,8 +29,7 @@ namespace Nortaren.Mobile.Droid.ColorsTransform
 				{
 					color = "#" + color;
 				}
-				Color newColor = Color.ParseColor(color);
-				return newColor;
+				return Color.ParseColor(color);
 			}
 		}
 		public static  Color DatesColor
@@ -52,8 +51,7 @@ namespace Nortaren.Mobile.Droid.ColorsTransform
 				{
 					color = "#" + color;
 				}
-				Color newColor = Color.ParseColor(color);
-				return newColor;
+				return Color.ParseColor(color);
 			}
 		}
 		public static Color TitlesColor
@@ -75,8 +73,7 @@ namespace Nortaren.Mobile.Droid.ColorsTransform
 				{
 					color = "#" + color;
 				}
-				Color newColor = Color.ParseColor(color);
-				return newColor;
+				return Color.ParseColor(color);
 			}
 		}
 		public static Color OtherAccentColor
@@ -98,8 +95,7 @@ namespace Nortaren.Mobile.Droid.ColorsTransform
 				{
 					color = "#" + color;
 				}
-				Color newColor = Color.ParseColor(color);
-				return newColor;
+				return Color.ParseColor(color);
 			}
 		}
         

@@ -31,8 +31,7 @@ namespace Nortaren.Mobile.Droid.ColorsTransform
 				{
 					color = "#" + color;
 				}
-				Color newColor = Color.ParseColor(color);
-				return newColor;
+				return Color.ParseColor(color);
 			}
 		}
 		public static Color White
@@ -63,9 +62,7 @@ namespace Nortaren.Mobile.Droid.ColorsTransform
 					new int[] { }
 				};
 
-				ColorStateList colorList = new ColorStateList(states, new int[] { White, ConferenceAccentColor });
-
-				return colorList;
+				return new ColorStateList(states, new int[] { White, ConferenceAccentColor });
 			}
 		}
 		public static ColorStateList GrayOrWhiteSelectorTextColor
@@ -77,9 +74,7 @@ namespace Nortaren.Mobile.Droid.ColorsTransform
 					new int[] { }
 				};
 
-				ColorStateList colorList = new ColorStateList(states, new int[] { White, GrayTextColor });
-
-				return colorList;
+				return new ColorStateList(states, new int[] { White, GrayTextColor });
 			}
 		}
 		public static ColorStateList GrayOrConferenceSelectorTextColor
@@ -91,9 +86,7 @@ namespace Nortaren.Mobile.Droid.ColorsTransform
 					new int[] { }
 				};
 
-				ColorStateList colorList = new ColorStateList(states, new int[] { ConferenceAccentColor, GrayTextColor });
-
-				return colorList;
+				return new ColorStateList(states, new int[] { ConferenceAccentColor, GrayTextColor });
 			}
 		}
 		public static ColorStateList DarkOrLightGraySelectorTextColor
@@ -105,9 +98,7 @@ namespace Nortaren.Mobile.Droid.ColorsTransform
 					new int[] { }
 				};
 
-				ColorStateList colorList = new ColorStateList(states, new int[] { LightGrayTextColor, DarkGrayTextColor });
-
-				return colorList;
+				return new ColorStateList(states, new int[] { LightGrayTextColor, DarkGrayTextColor });
 			}
 		}
 		public static ColorStateList SpinnerItemSelectedTextColor
@@ -118,9 +109,7 @@ namespace Nortaren.Mobile.Droid.ColorsTransform
 					new int[0],
 				};
 
-				ColorStateList colorList = new ColorStateList(states, new int[] { ConferenceAccentColor });
-
-				return colorList;
+				return new ColorStateList(states, new int[] { ConferenceAccentColor });
 			}
 		}
 		public static ColorStateList SpinnerItemDefaultTextColor
@@ -132,9 +121,7 @@ namespace Nortaren.Mobile.Droid.ColorsTransform
 					new int[] { }
 				};
 
-				ColorStateList colorList = new ColorStateList(states, new int[] { ConferenceAccentColor, DarkGrayTextColor });
-
-				return colorList;
+				return new ColorStateList(states, new int[] { ConferenceAccentColor, DarkGrayTextColor });
 			}
 		}
 		public static ColorStateList SpinnerItemSelectedTextColorStandart
@@ -145,9 +132,7 @@ namespace Nortaren.Mobile.Droid.ColorsTransform
 					new int[0],
 				};
 
-				ColorStateList colorList = new ColorStateList(states, new int[] { ConferenceAccentColor });
-
-				return colorList;
+				return new ColorStateList(states, new int[] { ConferenceAccentColor });
 			}
 		}
 		public static ColorStateList SpinnerItemDefaultTextColorStandart
@@ -159,9 +144,7 @@ namespace Nortaren.Mobile.Droid.ColorsTransform
 					new int[] { }
 				};
 
-				ColorStateList colorList = new ColorStateList(states, new int[] { ConferenceAccentColor, DarkGrayTextColor });
-
-				return colorList;
+				return new ColorStateList(states, new int[] { ConferenceAccentColor, DarkGrayTextColor });
 			}
 		}
 		#endregion

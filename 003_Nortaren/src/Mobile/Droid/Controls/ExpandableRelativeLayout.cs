@@ -118,7 +118,7 @@ namespace Nortaren.Mobile.Droid.Controls
             var typedArray = Context.ObtainStyledAttributes(attrs, Resource.Styleable.ExpandableRelativeLayout);
             // Read in pixels with a default of 0. When the attribute is missing, any content with
             // a positive height counts as taller than the limit.
-            this.minimizedHeight = typedArray.GetDimensionPixelOffset((int)Resource.Styleable.ExpandableRelativeLayout_collapsedHeitght, 0);
+            this.minimizedHeight = typedArray.GetDimensionPixelOffset(Resource.Styleable.ExpandableRelativeLayout_collapsedHeitght, 0);
             typedArray.Recycle();
         }
 

@@ -91,7 +91,7 @@ namespace Nortaren.Mobile.Droid.Controls
                     case SelectorViewType.RadioGroup:
                         return this.radioGroup.CheckedRadioButtonId;
                     case SelectorViewType.Spiner:
-                        return (int)this.customSpinner.SelectedId;
+                        return this.customSpinner.SelectedId;
                     default:
                         return this.checkedId;
                 }
@@ -371,9 +371,9 @@ namespace Nortaren.Mobile.Droid.Controls
         {
             var typedArray = Context.ObtainStyledAttributes(attrs, Resource.Styleable.GroupTypeSelector);
             // Read as a plain integer with a default of 20. IsTextSuitable treats it as dp.
-            this.TextSize = typedArray.GetInteger((int)Resource.Styleable.GroupTypeSelector_textSize, 20);
+            this.TextSize = typedArray.GetInteger(Resource.Styleable.GroupTypeSelector_textSize, 20);
 
-            string viewType = typedArray.GetString((int)Resource.Styleable.GroupTypeSelector_viewType);
+            string viewType = typedArray.GetString(Resource.Styleable.GroupTypeSelector_viewType);
             // The attribute is compared as a string. Only exactly "0x1" selects GroupSelector, and
             // any other value, including a missing attribute, gives DatesSelector.
             if (viewType == "0x1")
@@ -385,10 +385,10 @@ namespace Nortaren.Mobile.Droid.Controls
                 this.ViewType = ViewTypes.DatesSelector;
             }
 
-            int defultBindingHorizontalPadding = typedArray.GetDimensionPixelOffset((int)Resource.Styleable.GroupTypeSelector_defultBindingHorizontalPadding, 0);
-            int defultBindingVerticalPadding = typedArray.GetDimensionPixelOffset((int)Resource.Styleable.GroupTypeSelector_defultBindingVerticalPadding, 0);
-            int defultBindingTop = typedArray.GetDimensionPixelOffset((int)Resource.Styleable.GroupTypeSelector_defultBindingTop, 0);
-            int defultBindingBottom = typedArray.GetDimensionPixelOffset((int)Resource.Styleable.GroupTypeSelector_defultBindingBottom, 0);
+            int defultBindingHorizontalPadding = typedArray.GetDimensionPixelOffset(Resource.Styleable.GroupTypeSelector_defultBindingHorizontalPadding, 0);
+            int defultBindingVerticalPadding = typedArray.GetDimensionPixelOffset(Resource.Styleable.GroupTypeSelector_defultBindingVerticalPadding, 0);
+            int defultBindingTop = typedArray.GetDimensionPixelOffset(Resource.Styleable.GroupTypeSelector_defultBindingTop, 0);
+            int defultBindingBottom = typedArray.GetDimensionPixelOffset(Resource.Styleable.GroupTypeSelector_defultBindingBottom, 0);
             this.SetChildPadding(defultBindingHorizontalPadding, defultBindingTop, defultBindingVerticalPadding, defultBindingBottom);
 
             typedArray.Recycle();

@@ -103,8 +103,8 @@ namespace Nortaren.Mobile.Droid.Controls
         private void InitAttrs(IAttributeSet attrs)
         {
             var typedArray = Context.ObtainStyledAttributes(attrs, Resource.Styleable.MenuGrid);
-            this.defaultSectionItemTemplate = typedArray.GetResourceId((int)Resource.Styleable.MenuGrid_sectionItemDefaultTemplate, 0);
-            this.defaultSectionHeaderTemplate = typedArray.GetResourceId((int)Resource.Styleable.MenuGrid_sectionHeaderDefaultTemplate, 0);
+            this.defaultSectionItemTemplate = typedArray.GetResourceId(Resource.Styleable.MenuGrid_sectionItemDefaultTemplate, 0);
+            this.defaultSectionHeaderTemplate = typedArray.GetResourceId(Resource.Styleable.MenuGrid_sectionHeaderDefaultTemplate, 0);
 
             typedArray.Recycle();
         }

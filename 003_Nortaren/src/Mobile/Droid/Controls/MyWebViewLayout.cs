@@ -188,8 +188,7 @@ namespace Nortaren.Mobile.Droid.Controls
                         var currentSubFragment = currentFragmentContainer.SupportFragmentManager.Fragments.FirstOrDefault(x => x != null);
                         if (currentSubFragment != null)
                         {
-                            var fragmentManager1 = (FragmentManager)currentSubFragment.ChildFragmentManager;
-                            fragmentTransaction = fragmentManager1.BeginTransaction();
+                            fragmentTransaction = currentSubFragment.ChildFragmentManager.BeginTransaction();
                         }
                     }
                 }

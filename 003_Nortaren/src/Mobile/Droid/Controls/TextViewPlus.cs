@@ -90,7 +90,7 @@ namespace Nortaren.Mobile.Droid.Controls
                 // A rounded rectangle filled with the chosen color replaces the background, with
                 // white text on top.
                 var shape = new Android.Graphics.Drawables.GradientDrawable();
-                shape.SetCornerRadius((float)5);
+                shape.SetCornerRadius(5);
                 shape.SetColor(Android.Graphics.Color.ParseColor(badgeColor).ToArgb());
                 this.SetBackgroundDrawable(shape);
                 this.SetTextColor(Android.Graphics.Color.White);
@@ -138,8 +138,7 @@ namespace Nortaren.Mobile.Droid.Controls
                 SetTextSize(Android.Util.ComplexUnitType.Dip, 12);
                 this.SetText(value, BufferType.Normal);
                 // The font is loaded from the app assets on every assignment.
-                Android.Graphics.Typeface face = Android.Graphics.Typeface.CreateFromAsset(Context.Assets, "dincondensedc.ttf");
-                this.Typeface = face;
+                this.Typeface = Android.Graphics.Typeface.CreateFromAsset(Context.Assets, "dincondensedc.ttf");
                 this.Invalidate();
             }
         }
@@ -171,8 +170,7 @@ namespace Nortaren.Mobile.Droid.Controls
                 SetTextColor(textColor);
                 SetTextSize(Android.Util.ComplexUnitType.Dip, 9);
                 this.SetText(value, BufferType.Normal);
-                Android.Graphics.Typeface face = Android.Graphics.Typeface.CreateFromAsset(Context.Assets, "dincondensedc.ttf");
-                this.Typeface = face;
+                this.Typeface = Android.Graphics.Typeface.CreateFromAsset(Context.Assets, "dincondensedc.ttf");
                 Background.SetColorFilter(orange, Android.Graphics.PorterDuff.Mode.Multiply);
                 this.Invalidate();
             }

@@ -13,8 +13,7 @@ namespace Nortaren.Mobile.Droid.Converters
 	{
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			List<string> itemsToPass = ((List<LanguageSelectorItemViewModel>)value).Select(o => o.LanguageTitle).ToList();
-			return itemsToPass;
+			return ((List<LanguageSelectorItemViewModel>)value).Select(o => o.LanguageTitle).ToList();
 		}
 
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

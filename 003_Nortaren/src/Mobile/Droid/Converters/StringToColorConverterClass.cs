@@ -23,8 +23,7 @@ namespace Nortaren.Mobile.Droid.Converters
                     resultString = "#" + resultString;
                 }
 
-                var res = Color.ParseColor(resultString);
-                return res;
+                return Color.ParseColor(resultString);
             }
         }
 

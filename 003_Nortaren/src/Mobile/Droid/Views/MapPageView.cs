@@ -100,7 +100,7 @@ namespace Nortaren.Mobile.Droid.Views
 				if (GooglePlayServicesUtil.IsUserRecoverableError(resultCode))
 				{
 					GooglePlayServicesUtil.ShowErrorDialogFragment(
-						resultCode, (Android.App.Activity)activity, 1, this);
+						resultCode, activity, 1, this);
 				}
 			}
 			else
@@ -323,7 +323,7 @@ namespace Nortaren.Mobile.Droid.Views
 
 		public void OnCancel(IDialogInterface dialog)
 		{
-			((Activity)this.activity).OnBackPressed();
+			this.activity.OnBackPressed();
 		}
 	}
 }
