@@ -40,7 +40,7 @@ namespace Nortaren
         protected void InitialiseStartNavigation()
         {
             CoreConstants.AppInternalName = "YOUR_APP_INTERNAL_NAME";
-            CoreConstants.AppVersion = 1d;
+            CoreConstants.AppVersion = ApplicationConstants.AppVersion;
             var startApplicationObject = new StartApplicationObject();
             this.RegisterServiceInstance<IMvxStartNavigation>(startApplicationObject);
         }

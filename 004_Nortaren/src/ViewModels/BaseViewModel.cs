@@ -65,11 +65,11 @@ namespace Nortaren.ViewModels
             {
                 // Queried on every read of the property, with no caching, so a conference update
                 // is picked up; only the Value field of the first result is used.
-                var managers = Nortaren.Mobile.Core.DAL.DataManager.GetItemsWhere("Parameter", "AccentColor", "Metadata");
+                var accentColorItems = Nortaren.Mobile.Core.DAL.DataManager.GetItemsWhere("Parameter", "AccentColor", "Metadata");
                 string colorString;
-                if (managers != null && managers.Count() != 0)
+                if (accentColorItems != null && accentColorItems.Count() != 0)
                 {
-                    colorString = managers.FirstOrDefault().Fields["Value"].Value.ToString();
+                    colorString = accentColorItems.FirstOrDefault().Fields["Value"].Value.ToString();
                 }
                 else
                 {

@@ -10,10 +10,10 @@ namespace Nortaren.ViewModels.Areas
 {
     public class AreaInfoViewModel : AreaListItemViewModel
     {
-        public AreaInfoViewModel(BusinessEntityBase currentEvent, Dictionary<string, string> collectionNames)
+        public AreaInfoViewModel(BusinessEntityBase currentArea, Dictionary<string, string> collectionNames)
         {
             this.collectionNames = collectionNames;
-            Item = currentEvent;
+            Item = currentArea;
         }
 
         public string AreaDescription
@@ -21,8 +21,7 @@ namespace Nortaren.ViewModels.Areas
             get
             {
                 var converter = new HtmlConverter();
-                var phone = converter.StyleHtmlConverter(Item.Fields["Description"].Value);
-                return phone;
+                return converter.StyleHtmlConverter(Item.Fields["Description"].Value);
             }
         }
 

@@ -32,12 +32,12 @@ namespace Nortaren.ViewModels.Experts
             {
                 if (Item != null)
                 {
-                    var middleName = (string) Item.Fields["FirstName"].Value;
-                    if (string.IsNullOrWhiteSpace(middleName))
+                    var firstName = (string) Item.Fields["FirstName"].Value;
+                    if (string.IsNullOrWhiteSpace(firstName))
                         return ((string) Item.Fields["LastName"].Value).Trim();
 
-                    var firstMiddleName = (string) Item.Fields["MiddleName"].Value;
-                    return string.IsNullOrWhiteSpace(firstMiddleName)
+                    var middleName = (string) Item.Fields["MiddleName"].Value;
+                    return string.IsNullOrWhiteSpace(middleName)
                                ? string.Format("{0} {1}",
                                                ((string) Item.Fields["FirstName"].Value).Trim(),
                                                ((string) Item.Fields["LastName"].Value).Trim())
@@ -57,9 +57,9 @@ namespace Nortaren.ViewModels.Experts
             {
                 if (Item != null)
                 {
-                    var middleName = (string) Item.Fields["FirstName"].Value;
+                    var firstName = (string) Item.Fields["FirstName"].Value;
                     
-					if (string.IsNullOrWhiteSpace(middleName))
+					if (string.IsNullOrWhiteSpace(firstName))
 						return ((string) Item.Fields["LastName"].Value).Trim();
 
                     return string.Format("{0} {1}",
@@ -77,15 +77,15 @@ namespace Nortaren.ViewModels.Experts
             {
 				if (Item != null)
                 {
-                    var isPositionEmpty = !string.IsNullOrWhiteSpace((string) Item.Fields["Position"].Value);
-                    var isOrganisattionEmpty = !string.IsNullOrWhiteSpace((string) Item.Fields["Organization"].Value);
-                    if (isPositionEmpty && isOrganisattionEmpty)
+                    var hasPosition = !string.IsNullOrWhiteSpace((string) Item.Fields["Position"].Value);
+                    var hasOrganization = !string.IsNullOrWhiteSpace((string) Item.Fields["Organization"].Value);
+                    if (hasPosition && hasOrganization)
                         return string.Format("{0}, {1}",
                                                ((string) Item.Fields["Position"].Value).Trim(),
                                                ((string) Item.Fields["Organization"].Value).Trim());
-					if (isOrganisattionEmpty)
+					if (hasOrganization)
 						return ((string) Item.Fields["Organization"].Value).Trim();
-					if (isPositionEmpty)
+					if (hasPosition)
 						return ((string) Item.Fields["Position"].Value).Trim();
                 }
 
@@ -109,8 +109,7 @@ namespace Nortaren.ViewModels.Experts
             get
             {
                 var convert =new  HtmlConverter();
-                string adapter=convert.StyleHtmlConverter((string) Item.Fields["Bio"].Value);
-                return adapter;
+                return convert.StyleHtmlConverter((string) Item.Fields["Bio"].Value);
             }
     
         }
@@ -119,8 +118,7 @@ namespace Nortaren.ViewModels.Experts
         {
             get
             {
-                var isExpertDescriptionVisible = !string.IsNullOrWhiteSpace((string) Item.Fields["Bio"].Value);
-                return isExpertDescriptionVisible;
+                return !string.IsNullOrWhiteSpace((string) Item.Fields["Bio"].Value);
             }    
         }
 

@@ -24,15 +24,15 @@ namespace Nortaren.ViewModels.News
 
         public void UpdateData(int itemsCountToTake)
         {
-            var needNewsLoad = DataManager.GetItems(CollectionNames["collectionName"]).OrderByDescending(o => o.Fields["PublicationDate"].Value);
+            var orderedNews = DataManager.GetItems(CollectionNames["collectionName"]).OrderByDescending(o => o.Fields["PublicationDate"].Value);
 
             if (itemsCountToTake > 0)
             {
-                Items = new ObservableCollection<NewsListItemViewModel>(needNewsLoad.Select(news => new NewsListItemViewModel(news, CollectionNames["collectionName"], false, false)).Take(itemsCountToTake));
+                Items = new ObservableCollection<NewsListItemViewModel>(orderedNews.Select(news => new NewsListItemViewModel(news, CollectionNames["collectionName"], false, false)).Take(itemsCountToTake));
             }
             else
             {
-                Items = new ObservableCollection<NewsListItemViewModel>(needNewsLoad.Select(news => new NewsListItemViewModel(news, CollectionNames["collectionName"], false, false)));
+                Items = new ObservableCollection<NewsListItemViewModel>(orderedNews.Select(news => new NewsListItemViewModel(news, CollectionNames["collectionName"], false, false)));
             }
 
             RaisePropertyChanged("NewsViewModelList");

@@ -71,25 +71,25 @@ namespace Nortaren.ViewModels.News
 
         public void FillNewsHtmlText(string localUrl)
         {
-            string fileName = string.Empty;
+            string html = string.Empty;
 
-            string Color = ((object)Nortaren.Mobile.Core.DAL.DataManager.GetItemsWhere("Parameter", "AccentColor", "Metadata").First().Fields["Value"].Value).ToString();
+            string accentColor = ((object)Nortaren.Mobile.Core.DAL.DataManager.GetItemsWhere("Parameter", "AccentColor", "Metadata").First().Fields["Value"].Value).ToString();
 
-            if (Color[0] != '#')
+            if (accentColor[0] != '#')
             {
-                Color = string.Format("#{0}", Color);
+                accentColor = string.Format("#{0}", accentColor);
             }
 
-            if (Color.Length == 9)
+            if (accentColor.Length == 9)
             {
-                Color = string.Format("{0}{1}", '#', Color.Substring(3, 6));
+                accentColor = string.Format("{0}{1}", '#', accentColor.Substring(3, 6));
             }
-            fileName = "<html><head><title></title><meta http-equiv=\"content-type\" content=\"text/html;charset=windows-1251\"><style>@font-face{font-family: \"Roboto\";src: url('Roboto_regular.ttf');}a{color:";
-            fileName += Color;
-            fileName += "!important;text-decoration:none!important;}p{font-family: Helvetica Neue, 'Roboto';}img{padding:2pt;border:1pt solid #E2E2E2;background-color:#FFFFFF;}</style></head><body>";
-            fileName += "<p align=\"right\" style=\"color:";
-            fileName += Color;
-            fileName += "; margin-bottom: -10pt; font-size:12\">";
+            html = "<html><head><title></title><meta http-equiv=\"content-type\" content=\"text/html;charset=windows-1251\"><style>@font-face{font-family: \"Roboto\";src: url('Roboto_regular.ttf');}a{color:";
+            html += accentColor;
+            html += "!important;text-decoration:none!important;}p{font-family: Helvetica Neue, 'Roboto';}img{padding:2pt;border:1pt solid #E2E2E2;background-color:#FFFFFF;}</style></head><body>";
+            html += "<p align=\"right\" style=\"color:";
+            html += accentColor;
+            html += "; margin-bottom: -10pt; font-size:12\">";
 
             //PublicationDate
             DateTime Date = (DateTime)NewsInfo.Item.Fields["PublicationDate"].Value;
@@ -106,7 +106,7 @@ namespace Nortaren.ViewModels.News
                 DateFormat = "{0:m}, {0:t}";
             }
 
-            fileName += string.Format(selectedCulture, DateFormat, Date)
+            html += string.Format(selectedCulture, DateFormat, Date)
                 .Replace("Январь", "января")
                 .Replace("Февраль", "февраля")
                 .Replace("Март", "марта")
@@ -119,46 +119,46 @@ namespace Nortaren.ViewModels.News
                 .Replace("Октябрь", "октября")
                 .Replace("Ноябрь", "ноября")
                 .Replace("Декабрь", "декабря");
-            fileName += "</p>";
-            fileName += "<p style=\"color:#2C2C2C; margin-bottom: 5pt; font-size:16\"><b>";
-            fileName += SecurityElement.Escape((string)NewsInfo.Item.Fields["Title"].Value);
-            fileName += "</b></p>";
-            fileName += "<p style=\"color:#2C2C2C; margin-bottom: 5pt; font-size:13\">";
-            fileName += SecurityElement.Escape((string)NewsInfo.Item.Fields["Author"].Value);
-            fileName += "</p>";
+            html += "</p>";
+            html += "<p style=\"color:#2C2C2C; margin-bottom: 5pt; font-size:16\"><b>";
+            html += SecurityElement.Escape((string)NewsInfo.Item.Fields["Title"].Value);
+            html += "</b></p>";
+            html += "<p style=\"color:#2C2C2C; margin-bottom: 5pt; font-size:13\">";
+            html += SecurityElement.Escape((string)NewsInfo.Item.Fields["Author"].Value);
+            html += "</p>";
 
             //Photo
             if (localUrl == null)
             {
                 if (!string.IsNullOrWhiteSpace((string)NewsInfo.Item.Fields["Photo"].Value))
                 {
-                    fileName += "<img width=100% src=\"";
-                    fileName += "file:/" + GlobalUrlCacher.Cacher.GetUrl((string)NewsInfo.Item.Fields["Photo"].Value);
-                    fileName += "\"/>";
+                    html += "<img width=100% src=\"";
+                    html += "file:/" + GlobalUrlCacher.Cacher.GetUrl((string)NewsInfo.Item.Fields["Photo"].Value);
+                    html += "\"/>";
                 }
             }
             else
             {
-                fileName += "<img width=100% src=\"";
-                fileName += localUrl;
-                fileName += "\"/>";
+                html += "<img width=100% src=\"";
+                html += localUrl;
+                html += "\"/>";
             }
 
             //Text
-            fileName += "<p style=\"color:#666666; font-size:13\">";
-            fileName += (string)NewsInfo.Item.Fields["Text"].Value;
-            fileName += "</p>";
+            html += "<p style=\"color:#666666; font-size:13\">";
+            html += (string)NewsInfo.Item.Fields["Text"].Value;
+            html += "</p>";
 
             //Url
             if (!string.IsNullOrWhiteSpace((string)NewsInfo.Item.Fields["Url"].Value))
             {
-                fileName += "<p><a style=\"font-size:13\" href=\"";
-                fileName += SecurityElement.Escape((string)NewsInfo.Item.Fields["Url"].Value);
-                fileName += "\">" + LocalizationStrings.NewsProfilePageViewModelGoLink + "</a></p>";
+                html += "<p><a style=\"font-size:13\" href=\"";
+                html += SecurityElement.Escape((string)NewsInfo.Item.Fields["Url"].Value);
+                html += "\">" + LocalizationStrings.NewsProfilePageViewModelGoLink + "</a></p>";
             }
             
-            fileName += "</body></html>";
-            this.NewsHtmlText = fileName;
+            html += "</body></html>";
+            this.NewsHtmlText = html;
         }
     }
 }

@@ -181,14 +181,14 @@ namespace Nortaren.ViewModels.News
 
         private void PhotoTaken(Stream stream)
         {
-            var ms = new byte[stream.Length];
+            var bytes = new byte[stream.Length];
             int offset = 0, read;
-            while (offset < ms.Length && (read = stream.Read(ms, offset, ms.Length - offset)) > 0)
+            while (offset < bytes.Length && (read = stream.Read(bytes, offset, bytes.Length - offset)) > 0)
             {
                 offset += read;
             }
 
-            this.Photo = ms;
+            this.Photo = bytes;
             RaisePropertyChanged(() => this.Photo);
             RaisePropertyChanged(() => this.CameraButtonEnabled);
             RaisePropertyChanged(() => this.PhotoPreviewVisible);

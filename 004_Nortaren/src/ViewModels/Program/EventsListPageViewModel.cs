@@ -205,9 +205,9 @@ namespace Nortaren.ViewModels.Program
 		{
 			get
 			{
-				Color blItemColor = this.ConferenceColor;
-				blItemColor.A = 78;
-				return blItemColor;
+				Color badgeColor = this.ConferenceColor;
+				badgeColor.A = 78;
+				return badgeColor;
 			}
 		}
 

@@ -53,8 +53,7 @@ namespace Nortaren.ViewModels.Program.EventProfile
         {
             get {
                 HtmlConverter converter = new HtmlConverter();
-                string descr = converter.StyleHtmlConverter( ( string ) Item.Fields[ "Description" ].Value );
-                return descr;
+                return converter.StyleHtmlConverter( ( string ) Item.Fields[ "Description" ].Value );
 
 
             }

@@ -95,14 +95,14 @@ namespace Nortaren.ViewModels.Program.EventProfile
             }
             experts = DataManager.GetItemsWithIdsString( ( string ) currentEvent.Fields[ "Speakers" ].Value, CollectionNames[ "expertsCollectionName" ] ).OrderBy( o => ( string ) o.Fields[ "LastName" ].Value ); 
             ExpertsCollection = new ExpertsListViewModel( experts, ExpertCollectionNames );
-            var checkNames = DataManager.GetItemsWhere("Parameter","ParticipantsGroups","Metadata").FirstOrDefault();
-            if ( checkNames != null )
+            var workersType = DataManager.GetItemsWhere("Parameter","ParticipantsGroups","Metadata").FirstOrDefault();
+            if ( workersType != null )
             {
-                string[] checker_string = checkNames.Fields["Value"].Value.ToString().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
-                string[] splitsplit = checker_string.Length > 0 ? checker_string[0].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
-                if ( splitsplit.Length > 1 )
+                string[] workersTypeLines = workersType.Fields["Value"].Value.ToString().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] firstTypeParts = workersTypeLines.Length > 0 ? workersTypeLines[0].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
+                if ( firstTypeParts.Length > 1 )
                 {
-                    ExpertsCollectionTitle = splitsplit[1];
+                    ExpertsCollectionTitle = firstTypeParts[1];
                 }
             }
             Info.Item = currentEvent;
