@@ -72,7 +72,7 @@ namespace Nortaren.Converters
 			html.Append(htmlElements);
 			html.Append("</body></html>");
 
-            var accentColor = DataManager.GetItemValue<string>("Parameter", "AccentColor", @"Metadata") ?? "#377D80";
+            var accentColor = DataManager.GetItemValue<string>("Parameter", "AccentColor", @"Metadata") ?? ApplicationConstants.DefaultAccentColor;
 
             if (accentColor[0] != '#')
             {

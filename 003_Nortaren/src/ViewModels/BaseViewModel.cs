@@ -264,7 +264,7 @@ namespace Nortaren.ViewModels
 					if (isOk)
 						ret = (string)colorParameters.First().Fields["Value"].Value;
 					else
-				 		ret = "#377D80";
+				 		ret = ApplicationConstants.DefaultAccentColor;
 						if (ret [0] != '#')
 							ret = string.Format ("#{0}", ret);
 

@@ -74,7 +74,7 @@ namespace Nortaren.ViewModels
                 else
                 {
                     // Fallback grey, used when the query returns null or no items.
-                    colorString = "5E5E5E";
+                    colorString = ApplicationConstants.DefaultAccentColor;
                 }
 
                 // Color.ParseColor needs a leading #, so a stored FF8800 becomes #FF8800, while

@@ -22,7 +22,7 @@ namespace Nortaren.Mobile.Droid.ColorsTransform
 				}
 				else
 				{
-					color = "#377D80";
+					color = ApplicationConstants.DefaultAccentColor;
 				}
 				
 				if (color[0] != '#')

@@ -24,7 +24,7 @@ namespace Nortaren.Mobile.Droid.ColorsTransform
 				}
 				else
 				{
-					color = "#377D80";
+					color = ApplicationConstants.DefaultAccentColor;
                 }
 
 				if (color[0] != '#')
