@@ -46,6 +46,12 @@ namespace Nortaren.Tests
             RunOnNewDevice(typeof(LoadingRetry));
         }
 
+        [Fact]
+        public void AppStartedAgainAfterItsContainerClosedShowsThePageTheStartAsksFor()
+        {
+            RunOnNewDevice(typeof(Relaunch));
+        }
+
         /// <summary>Runs the scenario's static Run() on a new device (a load context of its own).</summary>
         internal static void RunOnNewDevice(Type scenario)
         {
@@ -184,6 +190,33 @@ namespace Nortaren.Tests
                 Thread.Sleep(50);
             }
             throw new TimeoutException(string.Join(", ", Device.Errors));
+        }
+    }
+
+    /// <summary>
+    /// The scenario, run inside the new device's load context: the app, closed on its loaded conference's loading page, is
+    /// started again from the launcher; the start asks for the sign-in page and the new FragmentContainer shows it.
+    /// </summary>
+    public static class Relaunch
+    {
+        public static void Run()
+        {
+            var service = DroidStart.StartService();
+            try
+            {
+                var container = DroidStart.LaunchAndLoadFirstConference();
+                Device.UiThread.Invoke(() => container.Finish());
+                Device.UiThread.WaitIdle();
+
+                Device.LaunchMain(typeof(Setup).Assembly);
+                var again = DroidStart.WaitFor(() => Device.TopActivity is FragmentContainer top && top != container ? top : null);
+                DroidStart.WaitFor(() => DroidStart.ShownFragment(again) as AuthenticationPageView);
+                Assert.Empty(Device.Errors);
+            }
+            finally
+            {
+                DroidStart.Stop(service);
+            }
         }
     }
 
