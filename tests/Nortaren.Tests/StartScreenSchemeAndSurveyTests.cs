@@ -284,7 +284,8 @@ namespace Nortaren.Tests
                 message.PutExtra("url", "http://apps.eventhub.example/nortaren2027/Participants/1");
                 Device.Application.SendBroadcast(message);
 
-                var shown = DroidStart.WaitFor(() => { lock (Device.Notifications) return Device.Notifications.LastOrDefault(); });
+                // The ongoing notification of a load that may still run is not the push's.
+                var shown = DroidStart.WaitFor(() => { lock (Device.Notifications) return Device.Notifications.LastOrDefault(p => (p.Notification.Flags & Android.App.NotificationFlags.OngoingEvent) == 0); });
                 Assert.Equal("Anna Petrova is on stage now", shown.Notification.ContentText);
                 Device.UiThread.Invoke(() => Device.TapNotification(shown));
                 var profile = DroidStart.WaitFor(() => Device.TopActivity is FragmentContainer top ? DroidStart.ShownFragment(top) as ExpertProfileListView : null);
