@@ -48,10 +48,10 @@ namespace Nortaren.Tests
             TestEnvironment.StopBanners();
             EntitiesManager.RecreateDataBase();
             DBCache.InvalidateCache();
-            SettingManager.SelectedLanguage = "en-Us";
             // App objects of earlier tests still listen to the static update events and load the current conference:
             // let that be the one loaded here, and let any such update end before the test.
             SettingManager.CurrentConferenceInternalName = "nortaren2027";
+            SettingManager.SelectedLanguage = "en-Us";
             ViewModelTests.LoadConference();
             ViewModelTests.WaitFor(() => !UpdateManager.IsConferenceUpdating);
         }

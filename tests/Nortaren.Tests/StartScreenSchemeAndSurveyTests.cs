@@ -75,8 +75,8 @@ namespace Nortaren.Tests
             TestEnvironment.StopBanners();
             EntitiesManager.RecreateDataBase();
             DBCache.InvalidateCache();
-            SettingManager.SelectedLanguage = "en-Us";
             SettingManager.CurrentConferenceInternalName = "nortaren2027";
+            SettingManager.SelectedLanguage = "en-Us";
             ViewModelTests.LoadConference();
             ViewModelTests.WaitFor(() => !UpdateManager.IsConferenceUpdating);
         }

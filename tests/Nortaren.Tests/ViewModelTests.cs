@@ -108,7 +108,10 @@ namespace Nortaren.Tests
                 h => UsersManager.EnsureUserRegistrationFinished -= h, UsersManager.EnsureUserRegistration);
             Assert.True(LoadingSequenceTests.UpdateManifest().Success);
             var conference = EntitiesManager.Conferencies.First();
+            // The language chosen goes with the conference, as the app's start carries it over.
+            var language = SettingManager.SelectedLanguage;
             EntitiesManager.CurrentConference = conference;
+            SettingManager.SelectedLanguage = language;
             Assert.True(LoadingSequenceTests.UpdateConference(conference).Success);
             return conference;
         }
