@@ -171,20 +171,29 @@ namespace Nortaren.Mobile.Core.BL.Managers
             }
             finally
             {
-                IsConferenceUpdating = false;
-                if (ea.Success)
-                {
-                    SettingManager.SetIsConferenceFullyUpdated(conference.InternalName, true);
-                }
-                if (!needToAbortUpdate)
-                {
-                    UpdateConferenceFinished.Invoke(null, ea);
-                }
-                else
-                {
-                    needToAbortUpdate = false;
-                    UpdateAborted.Invoke(null, EventArgs.Empty);
-                }
+                EndConferenceUpdate(conference, ea);
+            }
+        }
+
+        /// <summary>
+        /// Ends an update or a reload of the conference: records a full update, then raises the finished event, or the
+        /// aborted one when an abort was asked for.
+        /// </summary>
+        private static void EndConferenceUpdate(ConferenceManifest conference, UpdateConferenceFinishedEventArgs ea)
+        {
+            IsConferenceUpdating = false;
+            if (ea.Success)
+            {
+                SettingManager.SetIsConferenceFullyUpdated(conference.InternalName, true);
+            }
+            if (!needToAbortUpdate)
+            {
+                UpdateConferenceFinished.Invoke(null, ea);
+            }
+            else
+            {
+                needToAbortUpdate = false;
+                UpdateAborted.Invoke(null, EventArgs.Empty);
             }
         }
 
@@ -259,20 +268,7 @@ namespace Nortaren.Mobile.Core.BL.Managers
             }
             finally
             {
-                IsConferenceUpdating = false;
-                if (ea.Success)
-                {
-                    SettingManager.SetIsConferenceFullyUpdated(conference.InternalName, true);
-                }
-                if (!needToAbortUpdate)
-                {
-                    UpdateConferenceFinished.Invoke(null, ea);
-                }
-                else
-                {
-                    needToAbortUpdate = false;
-                    UpdateAborted.Invoke(null, EventArgs.Empty);
-                }
+                EndConferenceUpdate(conference, ea);
             }
         }
 
