@@ -104,11 +104,6 @@ namespace Nortaren.Mobile.Droid.Views
             base.OnStart();
 
             ViewModel.UpdateData();
-            AdvertisingManager.Instance.StopBarBanner();
-            AdvertisingManager.Instance.StopPageBanner();
-
-            MessagesLogic.CurrentlyOpenedConversationContactId = ViewModel.ConversationContact.ContactId;
-            MessagesLogic.CurrentlyOpenedConversationContactCollection = ViewModel.ConversationContact.ContactCollection;
         }
 
         public override void OnResume()
