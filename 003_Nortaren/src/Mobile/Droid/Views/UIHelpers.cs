@@ -30,28 +30,19 @@ namespace Nortaren.Mobile.Droid.Views
 			{
 				if(!(view is ScrollView))
 					view.Touch += OnTouchListener;
-
-				if (view is ViewGroup)
-				{
-					for (int i = 0; i < ((ViewGroup)view).ChildCount; i++)
-					{
-						View child = ((ViewGroup)view).GetChildAt(i);
-						SetUserInteractionEnabled(child, readOnly);
-					}
-				}
 			}
 			else
 			{
 				if(!(view is ScrollView))
 					view.Touch -= OnTouchListener;
+			}
 
-				if (view is ViewGroup)
+			if (view is ViewGroup)
+			{
+				for (int i = 0; i < ((ViewGroup)view).ChildCount; i++)
 				{
-					for (int i = 0; i < ((ViewGroup)view).ChildCount; i++)
-					{
-						View child = ((ViewGroup)view).GetChildAt(i);
-						SetUserInteractionEnabled(child, readOnly);
-					}
+					View child = ((ViewGroup)view).GetChildAt(i);
+					SetUserInteractionEnabled(child, readOnly);
 				}
 			}
 		}
