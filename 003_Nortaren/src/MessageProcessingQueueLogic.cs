@@ -81,6 +81,7 @@ namespace Nortaren
 
         static void InvokeMessageProcessed(MessageProcessedResultEventArgs e)
         {
+            lastProcessingStatus = e.Status;
             var handler = MessageProcessed;
             if (handler != null)
                 handler(null, e);
@@ -88,10 +89,13 @@ namespace Nortaren
 
         static void StartProcessingThreadIfNeeded()
         {
-            if (isProcessingThreadRunning)
-                return;
+            lock (messageQueue)
+            {
+                if (isProcessingThreadRunning)
+                    return;
 
-            isProcessingThreadRunning = true;
+                isProcessingThreadRunning = true;
+            }
 
             ThreadPool.QueueUserWorkItem(x =>
             {
@@ -138,7 +142,13 @@ namespace Nortaren
             }
             finally
             {
-                isProcessingThreadRunning = false;
+                // A message enqueued after the empty queue was seen found the flag still set.
+                lock (messageQueue)
+                {
+                    isProcessingThreadRunning = false;
+                    if (messageQueue.Count != 0)
+                        StartProcessingThreadIfNeeded();
+                }
             }
         }
 
