@@ -56,11 +56,11 @@ namespace Nortaren.Mobile.Droid.ImageCacher
 		public Task<string> LoadAsync (string url, byte cachePriority = 0, string conferenceName = "")
 		{
 			var request = new MvxImageRequest<Bitmap>(url);
-			request.Start();
 
 			var tcs = new TaskCompletionSource<string>();
 			request.Complete+= (sender, args) => tcs.SetResult("");
 			request.Error += (sender, args) => tcs.SetResult(null);
+			request.Start();
 			return tcs.Task;
 		}
 		#endregion
