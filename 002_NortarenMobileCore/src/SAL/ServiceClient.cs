@@ -4,7 +4,7 @@
  * hands both to one of two transports. GetResponseAsync serializes a ServiceRequest with
  * SerializerHelper.Serializer, awaits the reply and returns the deserialized ServiceResponse, so
  * both results and exceptions reach the awaiting caller. SendRequestAsync returns at once: it
- * stores the request in the shared requestData field, GetRequestStreamCallback writes it, and
+ * hands its own request to GetRequestStreamCallback, which writes it, and
  * GetResponseCallback reads the reply. On that path, success and failure come back only through
  * the OperationCompleted event. Most operations scope themselves to
  * SettingManager.CurrentConferenceInternalName, read at call time.
@@ -457,10 +457,9 @@ namespace Nortaren.Mobile.Core.SAL
         {
             try
             {
-                // Kept in a field because AsyncState carries the HttpWebRequest.
-                // GetRequestStreamCallback serializes whatever this field holds when the stream
-                // becomes available, which is the request from the latest SendRequestAsync call.
-                requestData = new ServiceRequest()
+                // Handed to GetRequestStreamCallback with the callback, because AsyncState carries
+                // the HttpWebRequest; each call's stream gets that call's request.
+                var requestData = new ServiceRequest()
                 {
                     AppContext = appContext,
                     Operation = operation,
@@ -471,7 +470,7 @@ namespace Nortaren.Mobile.Core.SAL
                 // Returns immediately, and the body is written in GetRequestStreamCallback. Only
                 // exceptions thrown synchronously here are caught, and their Message becomes the
                 // error text.
-                request.BeginGetRequestStream(new AsyncCallback(GetRequestStreamCallback), request);
+                request.BeginGetRequestStream(asyncResult => GetRequestStreamCallback(asyncResult, requestData), request);
             }
             catch (Exception e)
             {
@@ -479,9 +478,7 @@ namespace Nortaren.Mobile.Core.SAL
             }
         }
 
-        private ServiceRequest requestData;
-
-		private void GetRequestStreamCallback(IAsyncResult asynchronousResult)
+		private void GetRequestStreamCallback(IAsyncResult asynchronousResult, ServiceRequest requestData)
 		{
 			try
 			{
