@@ -172,6 +172,12 @@ namespace Nortaren.Tests
             Assert.True(AuthenticationManager.IsUserAuthenticated);
             Assert.Equal(2, AuthenticationManager.CurrentUserId);
             Assert.Equal("Miller", SettingManager.GetSetting<string>("LastName"));
+            // The code is kept only in its encrypted form, which a return to the conference takes over as it is.
+            var storedCode = DataManager.GetSystemItems(AuthenticationManager.ConferenceUsersTableName)
+                .First(o => o.GetValue<string>("InternalConferenceName") == SettingManager.CurrentConferenceInternalName).GetValue<string>("Passcode");
+            Assert.NotEqual("2222", storedCode);
+            AuthenticationManager.UppdateCurrentUser();
+            Assert.Equal(storedCode, SettingManager.GetSetting<string>("UserPass"));
 
             var settings = (SettingsPageViewModel)Load(ViewModelTests.Request<SettingsPageViewModel>());
             Assert.True(settings.LogoutButtonVisibility);

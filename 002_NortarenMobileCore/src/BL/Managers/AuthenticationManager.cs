@@ -129,7 +129,7 @@ namespace Nortaren.Mobile.Core.BL.Managers
                 participant.GetValue<string>("Email"),
                 participant.GetValue<string>("Permissions")
             );
-            SetCurrentPass(participant.GetValue<string>("Passcode"));
+            SettingManager.SetSetting("UserPass", participant.GetValue<string>("Passcode"));
         }
 
         public static void SaveAuthenticatedParticipant(long participantId, string participantCollectionName, string firstName, string lastName, string email, string permissionsString)
@@ -296,7 +296,7 @@ namespace Nortaren.Mobile.Core.BL.Managers
             if (result.ContainsKey("Participants"))
             {
                 DataManager.ClearSystemItems(AuthenticationManager.ConferenceUsersTableName);
-                SaveParticipants((Dictionary<string, Dictionary<string, object>>)result["Participants"], currentPass);
+                SaveParticipants((Dictionary<string, Dictionary<string, object>>)result["Participants"], SettingManager.GetSetting<string>("UserPass"));
             }
             else
             {
@@ -308,7 +308,7 @@ namespace Nortaren.Mobile.Core.BL.Managers
                 var d = new Dictionary<string, Dictionary<string, object>>();
                 d.Add(EntitiesManager.CurrentConference.InternalName, result);
 
-                SaveParticipants(d, currentPass);
+                SaveParticipants(d, SettingManager.GetSetting<string>("UserPass"));
             }
 
             currentPass = string.Empty;
