@@ -87,7 +87,7 @@ namespace Nortaren.ViewModels.Chat.UiController.ViewModels.Contacts
 
         protected override void TapAction()
         {
-            ShowViewModel<Chat.UiController.ViewModels.Conversation.ConversationViewModel>(new {contactId = this.ContactId, contactCollection = this.Item.CollectionName});
+            ShowViewModel<Chat.UiController.ViewModels.Conversation.ConversationViewModel>(new {contactId = this.ContactId, contactCollection = (string)this.Item.Fields["ContactCollection"].Value});
         }
     }
 }
