@@ -160,6 +160,8 @@ namespace Nortaren.Mobile.Core.BL.Managers
                             else
                             {
                                 ea.Success = false;
+                                // A collection past the time limit still finishes inside this transaction.
+                                await Task.WhenAny(t);
                             }
                         }
                     }
