@@ -75,6 +75,11 @@ namespace Nortaren.Tests
             var tabs = (TabsHolderViewModel)Load(tabsRequest);
             Assert.NotEmpty(tabs.Tabs);
             Assert.Equal(tabs.Tabs.Select(t => t.ViewModelType), tabs.TabViewModels.Select(v => v.GetType()));
+            // A menu without entries opens no page.
+            MenuListViewModel.Instance.MetadataMenuXml = "<menu />";
+            MenuListViewModel.Instance.NavigateFirstPage(skipAuthentication: true, firstPageId: 0);
+            Assert.Same(tabsRequest, presenter.Requests.Last());
+            MenuListViewModel.Instance.UpdateData();
 
             var events = (EventsListPageViewModel)Load(Request<EventsListPageViewModel>("collectionName", "Events", "isFavoritesView", "False"));
             events.UpdateData();

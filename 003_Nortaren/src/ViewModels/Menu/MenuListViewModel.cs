@@ -358,6 +358,11 @@ namespace Nortaren.ViewModels.Menu
                         // a selected id of 7 gives a lookup of 0.
                         this.startupMenuItem = GetMenuListItem(SelectedMenuItemId > -1 && SelectedMenuItemId < GropedItems.Sum(x => x.Count) ? SelectedMenuItemId : 0);
                     }
+                    // A menu with no visible entries has no page to open.
+                    if (startupMenuItem == null)
+                    {
+                        return;
+                    }
 	                if (startupMenuItem.BarBannerId.HasValue)
 	                {
 		                AdvertisingManager.Instance.ShowBarBanner(startupMenuItem.BarBannerId.Value);
