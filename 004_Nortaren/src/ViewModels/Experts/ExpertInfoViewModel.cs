@@ -159,7 +159,7 @@ namespace Nortaren.ViewModels.Experts
         {
             RequestNavigate<ExpertProfilePageViewModel>(new
                                                             {
-                                                                expertId = Item.ID,
+                                                                id = Item.ID,
                                                                 collectionName = collectionNames["collectionName"],
                                                                 eventsCollectionName = collectionNames["eventsCollectionName"],
                                                                 expertsGroups = collectionNames["expertsGroups"]
@@ -170,7 +170,7 @@ namespace Nortaren.ViewModels.Experts
         {
             RequestNavigate<SendExpertMessageViewModel>(new
                                                             {
-                                                                expertId = Item.ID.ToString(),
+                                                                key = Item.ID.ToString(),
                                                                 collectionName = collectionNames["collectionName"],
                                                                 eventsCollectionName = collectionNames["eventsCollectionName"]
                                                             });
