@@ -176,8 +176,8 @@ namespace Nortaren.Mobile.Droid.Views
                     states.SetColorFilter(Color.ParseColor(Nortaren.ViewModels.BaseViewModel.StaticAccentColor), PorterDuff.Mode.Multiply);
                     states.AddState(new int[] { global::Android.Resource.Attribute.StateChecked, global::Android.Resource.Attribute.StateFocused }, img);
                     states.AddState(new int[] { -global::Android.Resource.Attribute.StateChecked, global::Android.Resource.Attribute.StateFocused }, img2);
-                    states.AddState(new int[] { -global::Android.Resource.Attribute.StateChecked }, img);
-                    states.AddState(new int[] { global::Android.Resource.Attribute.StateChecked }, img2);
+                    states.AddState(new int[] { -global::Android.Resource.Attribute.StateChecked }, img2);
+                    states.AddState(new int[] { global::Android.Resource.Attribute.StateChecked }, img);
                     btn.SetButtonDrawable(states);
                     btn.Tag = radio.Id;
                     btn.Text = radio.Text;
